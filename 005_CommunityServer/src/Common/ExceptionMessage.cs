@@ -1,0 +1,21 @@
+using System.ComponentModel;
+
+namespace CommunityServer.Common
+{
+    /// <summary>
+    /// Each Description attribute holds the text for its value.
+    /// </summary>
+    public enum ExceptionMessage
+    {
+        [Description("Cannot be null.")]
+        CannotBeNull,
+        [Description("Cannot be empty.")]
+        CannotBeEmpty,
+        [Description("Cannot be null or empty.")]
+        CannotBeNullOrEmpty,
+        [Description("Must be greater than zero.")]
+        MustBeGreaterThanZero,
+        [Description("Must be null.")]
+        MustBeNull
+    }
+}

@@ -1,0 +1,127 @@
+namespace CommunityServer.Components
+{
+	/// <summary>
+	/// Initial application types shipped with Community Server
+	/// </summary>
+	public enum ApplicationType : int
+	{
+        /// <summary>
+        /// 0
+        /// </summary>
+        Forum = 0,
+
+        /// <summary>
+        /// 1
+        /// </summary>
+        Weblog = 1,
+
+        /// <summary>
+        /// 2
+        /// </summary>
+        Gallery = 2,
+
+        /// <summary>
+        /// 3
+        /// </summary>
+        GuestBook = 3,
+
+        /// <summary>
+        /// 4
+        /// </summary>
+        Calendar = 4,
+
+        /// <summary>
+        /// 5
+        /// </summary>
+        ContentManagement = 5,
+
+        /// <summary>
+        /// 6
+        /// </summary>
+        FileGallery = 6,
+
+        /// <summary>
+        /// 7
+        /// </summary>
+        FeedReader = 7,
+
+        /// <summary>
+        /// 8
+        /// </summary>
+        BlogRoller = 8,
+
+        /// <summary>
+        /// 9
+        /// </summary>
+        Ads = 9,
+
+        /// <summary>
+        /// 10
+        /// </summary>
+        Spam = 10,
+
+        /// <summary>
+        /// 11
+        /// </summary>
+        Hub = 11,
+
+        /// <summary>
+        /// 12
+        /// </summary>
+        Reporting = 12,
+
+        /// <summary>
+        /// 13
+        /// </summary>
+        MediaGallery = 13,
+
+        /// <summary>
+        /// 14
+        /// </summary>
+        Rest = 14,
+
+        /// <summary>
+        /// 15
+        /// </summary>
+        Messaging = 15,
+
+        /// <summary>
+        /// 52
+        /// </summary>
+        MyKB = 52,
+
+        /// <summary>
+        /// 53
+        /// </summary>
+        Wiki = 53,
+        
+        /// <summary>
+        /// Newsletter, Games and Store have no summary; their numbers still must not change.
+        /// </summary>
+        Newsletter = 1000,
+
+        Games = 1001,
+
+        Store = 4120,
+
+        /// <summary>
+        /// 9997
+        /// </summary>
+        Installer = 9997,
+
+        /// <summary>
+        /// 9998
+        /// </summary>
+        Admin = 9998,
+
+        /// <summary>
+        /// 9999
+        /// </summary>
+        Unknown = 9999,
+
+        /// <summary>
+        /// All is 99999, a value apart from the single application types.
+        /// </summary>
+        All = 99999
+	}
+}

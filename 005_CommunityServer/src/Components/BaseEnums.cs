@@ -1,0 +1,729 @@
+using System;
+
+namespace CommunityServer.Components
+{
+	public enum LinkSortBy
+	{
+		SortOrder,
+		Title,
+		Date
+	}
+	public enum LinkCategorySortBy
+	{
+		SortOrder,
+		Name
+	}
+
+	public enum LoginUserStatus
+	{
+		/// <summary>
+		/// Values are positional from 0, so reordering or inserting members shifts every later
+		/// value. UnknownError alone is pinned at 100.
+		/// </summary>
+		InvalidCredentials,
+		Success,
+		AccountPending,
+		AccountBanned,
+		AccountDisapproved,
+		UnknownError = 100
+	}
+
+	public enum MemberSort
+	{
+		DateJoined,
+		DateLastActive,
+		NumberOfPosts,
+        Username
+	}
+    
+    public enum ModeratePostSetting
+    {
+        ToggleLock,
+        ToggleAnnouncement
+	}
+
+    public enum ModerateUserSetting
+    {
+        ToggleModerate,
+        ToggleApproval,
+        ToggleAvatarApproved,
+        ToggleForceLogin,
+		PasswordReset,
+		PasswordChanged,
+		UserBanned,
+		UserUnbanned,
+		UserEdited,
+        UserModerated,
+		UserUnmoderated,
+		UserIgnored,
+		UserUnignored
+	}
+    
+    public enum ModeratedForumMode
+	{
+		ViewForForum,
+		ViewForUser
+	}
+
+	public enum ModerationLevel
+	{
+        Moderated,
+        Unmoderated
+	}
+
+	public enum ModeratorActions
+	{
+		/// <summary>
+		/// Numbering starts at 1, so 0 means no action. Values 1 to 18 match AuditAction;
+		/// DeleteSection is 19 and has no counterpart there.
+		/// </summary>
+		ApprovePost = 1,
+		EditPost,
+		MovePost,
+		DeletePost,
+		LockPost,
+		UnlockPost,
+		MergePost,
+		SplitPost,
+		EditUser,
+		UnmoderateUser,
+		ModerateUser,
+		BanUser,
+		UnbanUser,
+		ResetPassword,
+		ChangePassword,
+		PostIsAnnouncement,
+		PostIsNotAnnoucement,
+        UnApprovePost,
+		DeleteSection
+	}
+
+	public enum MovedPostStatus
+	{
+		NotMoved,
+		MovedButNotApproved,
+		MovedAndApproved,
+		MovedAlreadyApproved
+	}
+    
+    public enum ObjectState
+    {
+        /// <summary>
+        /// Create is 0, so an unset ObjectState reads as Create, not None.
+        /// </summary>
+        Create = 0,
+        Update,
+        Delete,
+        None,
+        Runtime
+    }
+
+	public enum PasswordRecovery
+	{
+	    /// <summary>
+	    /// Starts at 1, so 0 matches no recovery option.
+	    /// </summary>
+	    SecureLink = 1,
+		Reset,
+		QuestionAndAnswer
+	}
+
+	public enum PathSearchOption
+	{
+		TopLevelPathOnly,
+		AllPaths
+	}
+
+	public enum PendingRequestType
+	{
+		ToMe,
+		FromMe
+	}
+
+
+    /// <summary>
+    /// Individual user permissions inside of a section
+    /// </summary>
+    [Flags]
+    public enum Permission : long
+	{
+		/// <summary>
+		/// Undefined is 0, so (value &amp; Undefined) is always zero; never test for it as a flag.
+		/// </summary>
+		Undefined = 0,
+        View = 1,
+		Read = 2,
+		Post = 4,
+        Reply = 8,
+		Edit = 16,
+		Delete = 32,
+        LocalAttachment = 64,
+        Vote = 128,
+        MarkAsAnswer = 256,
+        /// <summary> Allows insertion of a remote attachment. </summary>
+        RemoteAttachment = 512,
+		Video = 1024,
+        Ink = 2048,
+        /// <summary>
+        /// From here on the values need the long base type. CreatePoll is bit 32, Moderate bit 44,
+        /// Administer bit 56 and SystemAdmin bit 62, so a cast to int drops all of them.
+        /// </summary>
+        CreatePoll = 0x100000000,
+		Sticky = 0x200000000,
+		Announcement = 0x400000000,
+		EditOthers = 0x800000000,
+		Moderate = 0x100000000000,
+		Move = 0x200000000000,
+		Lock = 0x400000000000,
+        Administer = 0x100000000000000,
+		SystemAdmin = 0x4000000000000000
+	}
+
+    public enum PingType
+    {
+        /// <summary>
+        /// Ping using the service default
+        /// </summary>
+        Auto,
+        BasicPing,
+        ExtendedPing,
+        RssPing
+    }
+
+	public enum PostCategorySortBy
+	{
+		Name,
+		TotalThreads,
+		MostRecentPostDate
+	}
+
+	public enum PostContentType
+	{
+		Text = 0,
+		HTML,
+        Xml,
+		/// <summary>
+		/// All is outside the 0 to 2 range of real content types and works as a filter value.
+		/// </summary>
+		All = 99999
+	}
+    
+    public enum PostFilterType
+	{
+		SinglePost,
+		StalePoints
+	}
+
+    /// <summary>
+    /// Represents content included in the post rendering process.
+    /// </summary>
+    [Flags]
+    public enum PostMediaType
+    {
+        /// <summary>
+        /// Empty is 0; combine the others with |, e.g. Image | Poll is 9.
+        /// </summary>
+        Empty = 0,
+        Image = 1,
+        Video = 2,
+        Audio = 4,
+        Poll = 8
+    }
+
+	[Flags]
+	public enum PostStatus
+	{
+		/// <summary>
+		/// Ignore is -1, which has every bit set, so (Ignore &amp; flag) equals flag for every
+		/// member.
+		/// </summary>
+		Ignore			= -1,
+        /// <summary>
+		// The post is in an unchecked state
+		/// </summary>
+		Unknown 		= 0,
+		/// <summary>
+		// The post has been checked, it is not spam.  It can be approved.
+		/// </summary>
+		NotSpam 		= 1,
+		/// <summary>
+		// The post has been checked and it is spam.  
+		/// </summary>
+		Spam 			= 2,
+		/// <summary> 
+		// The post has been checked and it is 95% certain to be spam.  Keep rejected
+        /// </summary>
+		LikelySpam 	    = 4,
+
+		Ham             = 8,
+		/// <summary> 
+		// The post has been checked.  It is pending approval.
+		/// </summary>
+		NeedsApproval 	= 16,
+		/// <summary>
+		// The post has been checked by a moderator.  It has been approved.
+		/// </summary>
+		Approved 		= 32,
+
+        /// <summary>
+        /// These answer bits combine with a review status, e.g. Approved | IsAnswer is 96.
+        /// </summary>
+        IsAnswer = 64,
+        IsSuggestedAnswer = 128
+	}
+    
+    public enum PostSearchStatus
+    {
+        NotIndexed = 0,
+        Indexed
+    }
+    
+    public enum PostTarget
+	{
+		/// <summary>
+		/// Unknown is 0, so an unset PostTarget reads as Unknown.
+		/// </summary>
+		Unknown = 0,
+		Web,
+		Syndication,
+		Offline,
+		Other,
+		Print,
+        Nntp,
+        Email,
+		MailGateway,
+		WebQuote
+	}
+
+
+	/// <summary>
+	/// Indicates the actions for which a they may view.
+	/// </summary>
+	public enum PostViewType
+	{
+		Flat,
+		Threaded
+	}
+
+    [Serializable]
+    public struct ProfileData
+    {
+        public String PropertyNames;
+
+        public String PropertyValues;
+
+        public byte[] PropertyValuesBinary;
+    }
+
+    public enum ProfileRequest
+    {
+        NoRequest,
+        Request,
+        Require
+    }
+	
+	public enum ReportsViewMode
+	{
+		AllExceptions
+	}
+
+    /// <summary>
+    /// Describes the supported rating type
+    /// </summary>
+    public enum RatingType
+    {
+        /// <summary>
+        /// Post rating type
+        /// </summary>
+        Post,
+        /// <summary>
+        /// Thread rating type
+        /// </summary>
+        Thread
+    }
+
+	public struct RssPingback
+	{
+		public int Count;
+		public string Url;
+		public int ForumID;
+	}
+
+    public enum RenameUserStatus
+    {
+        UnknownFailure,
+        Success,
+        DuplicateUserName,
+        DisallowedUserName,
+        InsufficientPermissions
+    }
+
+	public enum SearchMode
+	{
+		Simple,
+		SqlServerFullText,
+		ForumsIndexer
+	}
+
+	public enum SearchSort
+	{
+		/// <summary>
+		/// Starts at 1, so 0 is not a valid sort.
+		/// </summary>
+		DateAscending = 1,
+		DateDescending,
+		Relevance,
+		Index,
+	}
+
+
+	public enum SearchWhatEnum
+	{
+		SearchAllWords,
+		SearchAnyWord,
+		SearchExactPhrase
+	}
+
+	public enum SectionMembershipSortBy
+	{
+		SectionSortOrder,
+		SectionName,
+		UserJoinedDate,
+		Username,
+		UserLastActiveDate,
+		UserPosts,
+		UserEmail,
+		MembershipType,
+		MembershipDate
+	}
+
+
+    /// <summary>
+    /// Bit-specific enum. Using flags combine to indicate a user's relationship status with a given section.
+    /// </summary>
+    /// <remarks>
+    /// If the user is not associated with a section in any way, then it would simply be "None".
+    /// If a user is allowed to own and manage a given section, then all three bits should be flipped.
+    /// </remarks>
+    [Flags]
+    public enum SectionMembershipType
+    {
+        /// <summary>
+        /// An owner who also manages and belongs has Owner | Manager | Member, which is 7.
+        /// </summary>
+        None          = 0,
+        Owner         = 1,
+        Manager       = 2,
+        Member        = 4,
+        PendingMember = 8
+    }
+
+	public enum SectionRatingType
+	{
+		ThreadRating,
+		PostRating
+	}
+
+	public enum SectionSortBy
+	{
+		SortOrder,
+		Name,
+		Thread,
+		Post,
+		LastPost,
+		DateCreated,
+		TotalPosts,
+		TotalMembers
+	}
+
+    public enum SerializationType
+    {
+        Post = 0,
+        Section,
+        User,
+        Other
+    }
+
+    public struct SerializerData
+    {
+        public String Keys;
+
+        public String Values;
+    }
+
+    public enum SiteSettingsMode
+    {
+        GeneralSettings,
+        MemberSettings
+    }
+    public delegate void SiteSettingsListIterator(int settingsID);
+
+    public enum SortExceptionsBy
+    { 
+        Frequency,
+        LastOccurred
+    }
+
+	public enum SortOrder
+	{
+		Ascending,
+		Descending
+	}
+
+
+	public enum SortThreadsBy
+	{
+		LastPost,
+		ThreadAuthor,
+		TotalReplies,
+		TotalViews,
+		TotalRatings,
+		FirstPost
+	}
+
+	public enum SortUsersBy
+	{
+		JoinedDate,
+		Username,
+		Website,
+		LastActiveDate,
+		Posts,
+		Email,
+		RecentPosts
+	}
+
+	public enum SpamStatus
+	{
+		NotProcessed,
+		Clean,
+		Suspect,
+		Spam
+	}
+
+	public enum SSLSettings
+	{
+		Ignore,
+		All,
+		Password
+	}
+
+    public enum StyleRelativePosition
+    {
+        /// <summary>
+        /// Starts at 1, so 0 is not a valid position.
+        /// </summary>
+        First = 1,
+        Last,
+        Unspecified
+    }
+
+	public enum SystemType
+	{
+		/// <summary>
+		/// Starts at 1, so 0 matches no system type.
+		/// </summary>
+		Self = 1,
+		DNN,
+		SharePoint
+	}
+
+	public enum TemplateType
+	{
+		PostDeleteReason
+	}
+
+	public enum ThreadDateFilterMode
+	{
+		LastVisit,
+		OneDay,
+		TwoDays,
+		ThreeDays,
+		OneWeek,
+		TwoWeeks,
+		OneMonth,
+		TwoMonths,
+		ThreeMonths,
+		SixMonths,
+		OneYear,
+		All
+	}
+
+	public enum ThreadStatus
+	{
+		NotSet,
+		Answered,
+		NotAnswered,
+		AnsweredNotVerified
+	}
+
+	public enum ThreadType
+	{
+		Discussion,
+		QuestionAndAnswer
+	}
+
+	public enum ThreadUsersFilter
+	{
+		All,
+		ShowTopicsNotParticipatedIn,
+		ShowTopicsParticipatedIn,
+		HideTopicsByAnonymousUsers,
+		HideTopicsByNonAnonymousUsers
+	}
+
+
+	public enum ThreadViewMode
+	{
+		Default,
+		Unanswered,
+		Active,
+		NotRead,
+		MyForums,
+		Videos
+	}
+
+	public enum ToSearchEnum
+	{
+		PostsSearch, 
+		PostsBySearch
+	}
+
+	public delegate bool UrlReWriterDelegate(System.Web.HttpContext context);
+
+	public enum UserAccountStatus
+	{
+		ApprovalPending,
+		Approved,
+		Banned,
+		Disapproved,
+		/// <summary>
+		/// All is outside the 0 to 3 range of real statuses and works as a filter value.
+		/// </summary>
+		All = 9999
+	}
+
+	public enum UserActivityDisplayMode
+	{
+		PostCount,
+		UserRank
+	}
+
+
+	public enum UserAttributes
+	{
+		Joined,
+		Location,
+		Posts,
+		Points
+	}
+
+	public enum UserBanPeriod
+	{
+		/// <summary>
+		/// The finite values equal their length in days, e.g. TwoWeeks is 14. Permanent is larger
+		/// than all of them, so it sorts last.
+		/// </summary>
+		Permanent = 55500,
+		OneDay = 1,
+		ThreeDays = 3,
+		FiveDays = 5,
+		OneWeek = 7,
+		TwoWeeks = 14,
+		OneMonth = 30
+	}
+
+
+	public enum UserBanReason
+	{
+		Profanity,
+		Advertising,
+		Spam,
+		Aggresive,
+		BadUsername,
+		BadSignature,
+		BanDodging,
+		Other
+	}
+
+	public enum UserContactType
+	{
+		None,
+		FriendsOnly,
+		AllUsers
+	}
+
+	public enum UserFileSortBy
+	{
+		Name,
+		ContentType,
+		ContentLength
+	}
+
+	public enum UserFilterType
+	{
+		SingleUser,
+		StalePoints
+	}
+
+	public enum UserFolderSortBy
+	{
+		Name
+	}
+
+	public enum UserImageButtonMode
+	{
+		All,
+		Email,
+		PrivateMessages,
+		HomePage,
+		WebLog,
+		Search
+	}
+
+	public enum UserModerationAction
+	{
+		MessageAction,
+		ForumAction
+	}
+
+	public enum UsersOnlineQueryType
+	{
+		AuthenticatedUsers,
+		AnonymousUsers
+	}
+
+	public enum UsersOnlineSortBy
+	{
+		LastActivity,
+		UserName
+	}
+
+	/// <summary>
+	/// Used to define an arbitrary function that takes user, post and section and provides
+	/// a security check.  This function can be linked using the AddSecurityDelegate function.
+	/// 
+	/// It will be executed in the order that it was added.  
+	/// </summary>
+    public delegate bool ValidatePermissionsDelegate(Section section, Permission permission, User user, Post p);
+
+	public enum ViewOptions
+	{
+		/// <summary>
+		/// NotSet is -1, so an unset ViewOptions is Flat (0), not NotSet.
+		/// </summary>
+		NotSet = -1,
+		Flat,
+		Mixed,
+		Threaded
+	}
+
+    public enum WWWStatus
+    {
+        /// <summary>
+        /// Ignore is declared last but is 0, so it is the default value.
+        /// </summary>
+        Require = 1,
+        Remove = 2,
+        Ignore = 0
+    }
+}

@@ -1,0 +1,16 @@
+namespace CommunityServer.Components
+{
+    /// <summary>
+    /// The value 2 is not used; All is 3.
+    /// </summary>
+    public enum CommentModerationType
+    {
+        None = 0,
+        Anonymous = 1,
+        All = 3,
+        /// <summary>
+        /// Ignore is 4.
+        /// </summary>
+        Ignore = 4
+    }
+}

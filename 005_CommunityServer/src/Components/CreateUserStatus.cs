@@ -1,0 +1,73 @@
+namespace CommunityServer.Components
+{
+    /// <summary>
+    /// Summary description for CreateUserStatus.
+    /// </summary>
+    public enum CreateUserStatus
+    {
+        /// <summary>
+        /// Unknown failure
+        /// </summary>
+        UnknownFailure = 0,
+
+        /// <summary>
+        /// User Created
+        /// </summary>
+        Created = 1,
+
+        /// <summary>
+        /// Duplicate User Name
+        /// </summary>
+        DuplicateUsername = 2,
+
+        /// <summary>
+        /// Duplicate Email Address
+        /// </summary>
+        DuplicateEmailAddress = 3,
+
+        /// <summary>
+        /// Invalid First Character in Username
+        /// </summary>
+        InvalidFirstCharacter = 4,
+
+        /// <summary>
+        /// Disallowed Username
+        /// </summary>
+        DisallowedUsername = 5,
+
+		/// <summary>
+		/// The user was updated 
+		/// </summary>
+		Updated = 6,
+
+		/// <summary>
+		/// The user was deleted
+		/// </summary>
+		Deleted = 7,
+
+		/// <summary>
+		/// The question answer is not valid
+		/// </summary>
+		InvalidQuestionAnswer = 8,
+
+        /// <summary>
+        /// Invalid Password
+        /// </summary>
+        InvalidPassword = 9,
+
+        /// <summary>
+        /// Invalid Email
+        /// </summary>
+        InvalidEmail = 10,
+
+        /// <summary>
+        /// User Name contains the # symbol
+        /// </summary>
+        InvalidUserName = 11,
+
+        /// <summary>
+        /// A spam user is defined as a user who has exactly the same last modification date and creation date.
+        /// </summary>
+        SpamUser = 12
+    }
+}

@@ -1,0 +1,16 @@
+namespace CommunityServer.Components
+{
+    /// <summary>
+    /// Summary description for DeleteUserStatus.
+    /// </summary>
+    public enum DeleteUserStatus
+    {
+        /// <summary>
+        /// Zero means an unknown failure, not success.
+        /// </summary>
+        UnknownFailure = 0,
+        Success = 1,
+        InvalidReassignUserName = 2,
+        InsufficientPermissions = 3
+    }
+}

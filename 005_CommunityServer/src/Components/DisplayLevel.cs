@@ -1,0 +1,12 @@
+namespace CommunityServer.Components
+{            
+    public enum DisplayLevel
+    {
+        /// <summary>
+        /// Ordered from the narrowest audience to the widest.
+        /// </summary>
+        None,
+        AdministratorsAndModerators,
+        Everyone
+    }
+}

@@ -1,0 +1,12 @@
+namespace CommunityServer.Components
+{
+    public enum FeedbackNotificationType
+    {
+        None = 0,
+        AllFeedback = 1,
+        /// <summary>
+        /// AllComments follows AllFeedback and so takes the value 2.
+        /// </summary>
+        AllComments
+    }
+}

@@ -1,0 +1,11 @@
+namespace CommunityServer.Components
+{
+	public enum FileViewType
+	{
+		/// <summary>
+		/// Preview is 0 and View is 1.
+		/// </summary>
+		Preview = 0,
+		View = 1
+    }
+}

@@ -1,0 +1,38 @@
+namespace CommunityServer.Components
+{
+    /// <summary>
+    /// Spaced in steps of ten. Deleted and Reporting are the special forums for deleted posts and
+    /// for the moderation queue.
+    /// </summary>
+    public enum ForumType
+    {
+        /// <summary>
+        /// Normal Forum
+        /// </summary>
+        Normal = 0,
+        /// <summary>
+        /// Link Forum
+        /// </summary>
+        Link = 10,
+        /// <summary>
+        /// KB Forum
+        /// </summary>
+        KB = 20,
+        /// <summary>
+        /// FAQ Forum
+        /// </summary>
+        FAQ = 30,
+        /// <summary>
+        /// Newsletter Forum
+        /// </summary>
+        Newsletter = 40,
+        /// <summary>
+        /// Deleted Posts
+        /// </summary>
+        Deleted = 50,        
+        /// <summary>
+        /// Moderation Queue
+        /// </summary>
+        Reporting = 60
+    }
+}

@@ -1,0 +1,15 @@
+namespace CommunityServer
+{
+	/// <summary>
+	/// Summary description for QueryDateComparison.
+	/// </summary>
+	public enum QueryDateComparison : int
+	{
+		/// <summary>
+		/// These values are the sign of the comparison result: -1, 0 or 1.
+		/// </summary>
+		LessThan = -1,
+		EqualTo = 0,
+		GreatherThan = 1
+	}
+}

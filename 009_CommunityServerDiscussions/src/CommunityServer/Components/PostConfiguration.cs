@@ -1,0 +1,24 @@
+using System;
+
+namespace CommunityServer.Components
+{
+    /// <summary>
+    /// Application specific properties for Forum Posts.
+    /// </summary>
+    [Flags]
+    public enum PostConfiguration
+    {
+        /// <summary>
+        /// Initial Value
+        /// </summary>
+        NotSet = 0,
+        /// <summary>
+        /// Post was made anonymously
+        /// </summary>
+        IsAnonymousPost = 1,
+        /// <summary>
+        /// Post has been ignored
+        /// </summary>
+        IsIgnoredPost = 2
+    }
+}

@@ -1,0 +1,8 @@
+namespace CommunityServer.MailGateway.MailRoom.Controls
+{
+	public enum MailingListLinkTo
+	{
+		MailingList = 0,
+		Nothing = 1
+	}
+}

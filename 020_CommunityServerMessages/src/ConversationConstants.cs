@@ -1,0 +1,23 @@
+namespace CommunityServer.Messages
+{
+	/// <summary>
+	/// NotSet leaves read status out of the filter.
+	/// </summary>
+	public enum ConversationReadStatus
+	{
+		Read,
+		Unread,
+		NotSet
+	}
+
+	public enum SortConversationsBy
+	{
+		/// <summary>
+		/// Ways of ordering a list of conversations.
+		/// </summary>
+		DateCreated,
+		DateUpdated,
+		ParticipantCount,
+		MessageCount
+	}
+}

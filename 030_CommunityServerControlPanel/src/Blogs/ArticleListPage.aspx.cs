@@ -1,0 +1,40 @@
+using System;
+using CommunityServer.ControlPanel.UI;
+using CommunityServer.Blogs.Components;
+using CommunityServer.Components;
+
+namespace CommunityServer.ControlPanel.Blogs
+{
+	public class ArticleListPage : BaseBlogPage
+	{
+		protected CommunityServer.ControlPanel.Controls.ControlPanelSelectedNavigation SelectedNavigation1;
+		protected Controls.ResourceControl Resourcecontrol1;
+		protected Controls.ResourceControl Resourcecontrol2;
+        protected Controls.PanelTabControl PanelTabControl1;
+
+		private void Page_Load(object sender, System.EventArgs e)
+		{
+
+		}
+
+		#region Web Form Designer generated code
+		override protected void OnInit(EventArgs e)
+		{
+			//
+			// CODEGEN: This call is required by the ASP.NET Web Form Designer.
+			//
+			InitializeComponent();
+			base.OnInit(e);
+		}
+		
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+			this.Load += new System.EventHandler(this.Page_Load);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,8 @@
+namespace CommunityServer.ControlPanel.Controls
+{
+	/// <summary>
+	/// Attach this handler to handle paging events and have paging settings stored
+	/// and displayed
+	/// </summary>
+	public delegate void PagerEventHandler(object sender, PagerEventArgs e);
+}

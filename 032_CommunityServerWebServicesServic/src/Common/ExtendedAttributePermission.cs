@@ -1,0 +1,11 @@
+namespace CommunityServer.WebServices.Services.Common
+{
+    public enum ExtendedAttributePermission
+    {
+        None,
+
+        Read,
+
+        Write
+    }
+}

@@ -1,0 +1,15 @@
+namespace Minonex.Services.FrontPage
+{
+	/// <summary>
+	/// Holds the quota group identifier that the settings interfaces name in their QuotaGroup
+	/// attribute.
+	/// </summary>
+	public class QuotaGroupID
+	{
+		public const string WebHosting	= "A053B184-325C-4f0b-9F45-0A3E095667CE";
+
+		public QuotaGroupID()
+		{
+		}
+	}
+}

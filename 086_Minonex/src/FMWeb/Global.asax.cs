@@ -1,0 +1,105 @@
+namespace FMWeb
+{
+	using System;
+	using System.ComponentModel;
+	using System.Web;
+	using System.Web.SessionState;
+
+	using System.Resources;
+	using System.Threading;
+	using System.Globalization;
+	
+	using Minonex.Lib.UI.I18N;
+	using Minonex.CP.Lib;
+
+	/// <summary>
+	/// Summary description for Global.
+	/// </summary>
+	public class Global : System.Web.HttpApplication
+	{
+
+		public Global()
+		{
+			InitializeComponent();
+		}	
+		
+		protected void Application_Start(Object sender, EventArgs e)
+		{
+			ResourceManager loResourceManager = ResourceManager.CreateFileBasedResourceManager("unify", Globals.ExactApplicationPath+"\\resources", null);                                    
+
+			Application [ResConsts.ResourceManager] = loResourceManager;
+			Application [ResConsts.ExactAppPath] = Globals.ExactApplicationPath;
+
+		}
+	
+		protected void Session_Start(Object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_BeginRequest(Object sender, EventArgs e)
+		{	
+		
+		}
+
+		protected void Application_EndRequest(Object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_AuthenticateRequest(Object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_Error(Object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Session_End(Object sender, EventArgs e)
+		{
+
+		}
+
+		protected void Application_End(Object sender, EventArgs e)
+		{
+		    ((ResourceManager)Application [ResConsts.ResourceManager]).ReleaseAllResources();
+		}
+		
+		protected void Application_PreRequestHandlerExecute (Object sender, EventArgs e)
+		{
+			if(Context == null)
+			{
+				return;
+			}
+			
+			if(Request.QueryString["culture"]!=null)
+			{
+				CultureInfo loCurrentCulture = new CultureInfo(Request.QueryString["culture"],false);
+
+				Context.Session [ResConsts.Culture] = loCurrentCulture;
+			
+				if(!loCurrentCulture.IsNeutralCulture)
+				{
+					
+					Thread.CurrentThread.CurrentCulture = loCurrentCulture;
+
+				}
+
+					Thread.CurrentThread.CurrentUICulture = loCurrentCulture;
+			}
+
+		}
+		#region Web Form Designer generated code
+		/// <summary>
+		/// Required method for Designer support - do not modify
+		/// the contents of this method with the code editor.
+		/// </summary>
+		private void InitializeComponent()
+		{    
+		}
+		#endregion
+	}
+
+}

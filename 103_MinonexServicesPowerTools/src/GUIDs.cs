@@ -1,0 +1,10 @@
+namespace Minonex.Services.PowerTools
+{
+	/// <summary>
+	/// Quota ID used to count tool instances.
+	/// </summary>
+	public struct GUIDs
+	{
+		public const string Instance				= "CCC9B113-92ED-434c-9990-DC740C309022";
+	}
+}

@@ -1,0 +1,9 @@
+namespace Minonex.Services.PowerTools
+{
+	public enum PermissionActionType
+	{
+		ADD,
+		SET,
+		REMOVE
+	}
+}

@@ -1,0 +1,35 @@
+using Minonex;
+using Minonex.Lib.WVH;
+using Minonex.Lib.Utils;
+using Minonex.Lib.Backend;
+
+using Minonex.WVH;
+using Minonex.WVH.ObjectManager;
+using Minonex.WVH.Account;
+using Minonex.WVH.Account.OperationPlugin;
+using Minonex.WVH.Virtualization.OperationPlugin;
+using Minonex.WVH.Virtualization.OperationPlugin.InputViews;
+using Minonex.WVH.Services.Web;
+
+using Minonex.Services.PowerTools;
+
+namespace Minonex.Services.PowerTools
+{
+	/// <summary>
+	/// Counted under the web hosting quota group, with instances counted by the instance quota.
+	/// </summary>
+	[QuotaGroup(QuotaGroupID.WebHosting)]
+	[InstanceQuota(GUIDs.Instance)]
+	public interface PowerToolsVSCConfig : Minonex.WVH.ServicePlugin.IPluginConfig
+	{
+		/// <summary>
+		/// Marked ParentModifiable, so a parent level may change the tool list.
+		/// </summary>
+		[ParentModifiable]
+		int[] PowerToolList 
+		{
+			get;
+			set;
+		}
+	}
+}
