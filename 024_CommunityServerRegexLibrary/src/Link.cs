@@ -3,6 +3,10 @@ namespace CommunityServer.RegexLibrary
     using System.Security.Permissions;
     using System.Text.RegularExpressions;
     
+    // Matches with Link's own pattern and options through the interpreter.
+    internal class LinkRunner6 : InterpretedRegexRunner {
+    }
+    
     internal class LinkFactory6 : RegexRunnerFactory {
         
         protected override RegexRunner CreateInstance() {

@@ -3,6 +3,10 @@ namespace CommunityServer.RegexLibrary
     using System.Security.Permissions;
     using System.Text.RegularExpressions;
     
+    // Matches with PostFormattedBody's own pattern and options through the interpreter.
+    internal class PostFormattedBodyRunner5 : InterpretedRegexRunner {
+    }
+    
     internal class PostFormattedBodyFactory5 : RegexRunnerFactory {
         
         protected override RegexRunner CreateInstance() {

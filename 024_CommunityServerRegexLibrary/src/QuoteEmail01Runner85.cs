@@ -6,6 +6,9 @@ namespace CommunityServer.RegexLibrary {
     internal class QuoteEmail01Runner85 : RegexRunner {
         private const string SpaceClass = "\u0000\u0000\u0001d";
         private const string DigitClass = "\u0000\u0000\u0001\t";
+        private const string WordClass = "\u0000\u0000\n\u0000\u0002\u0004\u0005\u0003\u0001\u0006\t\u0013\u0000";
+        private const string SpaceWordClass = "\u0000\u0000\u000bd\u0000\u0002\u0004\u0005\u0003\u0001\u0006\t\u0013\u0000";
+        private const string AddressClass = "\u0000\u0006\n.0:;@A\u0000\u0002\u0004\u0005\u0003\u0001\u0006\t\u0013\u0000";
 
         private enum Step {
             Start,
@@ -68,8 +71,8 @@ namespace CommunityServer.RegexLibrary {
                     case Step.DayName: {
                         if (pos >= textEnd || !InClass(text[pos++], SpaceClass) || 1 > textEnd - pos) { step = Step.Backtrack; break; }
                         pos++;
-                        if (!RunInClass(text, pos, 1, "")) { step = Step.Backtrack; break; }
-                        ScanGreedy(text, textEnd, ref pos, int.MaxValue, "", track, ref trackPos, 3);
+                        if (!RunInClass(text, pos, 1, WordClass)) { step = Step.Backtrack; break; }
+                        ScanGreedy(text, textEnd, ref pos, int.MaxValue, WordClass, track, ref trackPos, 3);
                         step = Step.DayComma;
                         break;
                     }
@@ -89,8 +92,8 @@ namespace CommunityServer.RegexLibrary {
                     case Step.Month: {
                         if (pos >= textEnd || !InClass(text[pos++], SpaceClass) || 1 > textEnd - pos) { step = Step.Backtrack; break; }
                         pos++;
-                        if (!RunInClass(text, pos, 1, "")) { step = Step.Backtrack; break; }
-                        ScanGreedy(text, textEnd, ref pos, int.MaxValue, "", track, ref trackPos, 7);
+                        if (!RunInClass(text, pos, 1, WordClass)) { step = Step.Backtrack; break; }
+                        ScanGreedy(text, textEnd, ref pos, int.MaxValue, WordClass, track, ref trackPos, 7);
                         step = Step.Day;
                         break;
                     }
@@ -204,8 +207,8 @@ namespace CommunityServer.RegexLibrary {
                     case Step.Name: {
                         if (pos >= textEnd || Lower(text[pos++]) != ',' || pos >= textEnd || !InClass(text[pos++], SpaceClass) || 1 > textEnd - pos) { step = Step.Backtrack; break; }
                         pos++;
-                        if (!RunInClass(text, pos, 1, "")) { step = Step.Backtrack; break; }
-                        ScanGreedy(text, textEnd, ref pos, int.MaxValue, "", track, ref trackPos, 18);
+                        if (!RunInClass(text, pos, 1, SpaceWordClass)) { step = Step.Backtrack; break; }
+                        ScanGreedy(text, textEnd, ref pos, int.MaxValue, SpaceWordClass, track, ref trackPos, 18);
                         step = Step.AddressGroup;
                         break;
                     }
@@ -235,8 +238,8 @@ namespace CommunityServer.RegexLibrary {
                         pos += 6;
                         if (1 > textEnd - pos) { step = Step.Backtrack; break; }
                         pos++;
-                        if (!RunInClass(text, pos, 1, "")) { step = Step.Backtrack; break; }
-                        ScanGreedy(text, textEnd, ref pos, int.MaxValue, "", track, ref trackPos, 20);
+                        if (!RunInClass(text, pos, 1, AddressClass)) { step = Step.Backtrack; break; }
+                        ScanGreedy(text, textEnd, ref pos, int.MaxValue, AddressClass, track, ref trackPos, 20);
                         step = Step.AnchorClose;
                         break;
                     }
@@ -251,8 +254,8 @@ namespace CommunityServer.RegexLibrary {
                     case Step.Address: {
                         if (1 > textEnd - pos) { step = Step.Backtrack; break; }
                         pos++;
-                        if (!RunInClass(text, pos, 1, "")) { step = Step.Backtrack; break; }
-                        ScanGreedy(text, textEnd, ref pos, int.MaxValue, "", track, ref trackPos, 21);
+                        if (!RunInClass(text, pos, 1, AddressClass)) { step = Step.Backtrack; break; }
+                        ScanGreedy(text, textEnd, ref pos, int.MaxValue, AddressClass, track, ref trackPos, 21);
                         step = Step.AddressEnd;
                         break;
                     }

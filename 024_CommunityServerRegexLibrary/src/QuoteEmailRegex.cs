@@ -4,6 +4,10 @@ namespace CommunityServer.RegexLibrary
 	using System.Globalization;
 	using System.Text.RegularExpressions;
 
+	// Matches with QuoteEmail02's own pattern and options through the interpreter.
+	sealed class QuoteEmail02Runner86 : InterpretedRegexRunner {
+	}
+
 	/// <summary>
 	/// Produces the runner for QuoteEmail02; Regex uses the factory to get a fresh runner for each
 	/// match attempt.

@@ -17,8 +17,8 @@ namespace CommunityServer.RegexLibrary
     {
         /// <summary>
         /// Matches hex entities like "&amp;#xA", "&amp;#x0D;" or "&amp;#x2028" with the semicolon
-        /// optional; IgnoreCase also accepts "&amp;#XA". Alternation order means "&amp;#x20" stops
-        /// after "2", leaving "028".
+        /// optional; IgnoreCase also accepts "&amp;#XA". Alternation order means "&amp;#x2028" stops
+        /// after "20", leaving "28".
         /// </summary>
         public XmlLineBreak()
             : base("&#x([DA9]|20|85|2028|0A|0D)(;)?", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Multiline)

@@ -6,6 +6,7 @@ namespace CommunityServer.RegexLibrary {
 	internal class SpringWidgetsRunner60 : RegexRunner {
 		private const string NotGreaterThanClass = "\u0001\u0002\0>?";
 		private const string NotAngleBracketsClass = "\u0001\u0004\0<=>?";
+		private const string NonWordClass = "\u0001\u0000\n\u0000\u0002\u0004\u0005\u0003\u0001\u0006\t\u0013\u0000";
 
 		private enum Step {
 			Backtrack,
@@ -50,7 +51,7 @@ namespace CommunityServer.RegexLibrary {
 
 			Step step = Step.Backtrack;
 			if (runtextpos <= runtextbeg) {
-				GreedySet("", 2);
+				GreedySet(NonWordClass, 2);
 				step = Step.ObjectTag;
 			}
 
@@ -109,7 +110,7 @@ namespace CommunityServer.RegexLibrary {
 					step = CheckOptional(Step.EmbedClose, Step.ObjectLoop, 13, 14);
 					break;
 				case Step.Other:
-					GreedySet("", 16);
+					GreedySet(NonWordClass, 16);
 					step = Step.ObjectLoop;
 					break;
 				case Step.ObjectLoop: {
@@ -130,7 +131,7 @@ namespace CommunityServer.RegexLibrary {
 					else step = Step.Backtrack;
 					break;
 				case Step.Widget:
-					GreedySet("", 20);
+					GreedySet(NonWordClass, 20);
 					step = Step.Div;
 					break;
 				case Step.Div:
@@ -138,7 +139,7 @@ namespace CommunityServer.RegexLibrary {
 					else step = Step.Backtrack;
 					break;
 				case Step.DivTagEnd:
-					if (MatchChar('>')) { GreedySet("", 22); step = Step.Anchor; }
+					if (MatchChar('>')) { GreedySet(NonWordClass, 22); step = Step.Anchor; }
 					else step = Step.Backtrack;
 					break;
 				case Step.Anchor:
@@ -168,7 +169,7 @@ namespace CommunityServer.RegexLibrary {
 					else step = Step.Backtrack;
 					break;
 				case Step.AnchorClose:
-					if (MatchLiteral("</a>")) { GreedySet("", 29); step = Step.DivClose; }
+					if (MatchLiteral("</a>")) { GreedySet(NonWordClass, 29); step = Step.DivClose; }
 					else step = Step.Backtrack;
 					break;
 				case Step.DivClose:
@@ -178,7 +179,7 @@ namespace CommunityServer.RegexLibrary {
 					step = CheckOptional(Step.Widget, Step.Tail, 30, 31);
 					break;
 				case Step.Tail:
-					GreedySet("", 32);
+					GreedySet(NonWordClass, 32);
 					step = Step.End;
 					break;
 				case Step.End: {

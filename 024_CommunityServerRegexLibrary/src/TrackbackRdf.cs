@@ -69,7 +69,7 @@ namespace CommunityServer.RegexLibrary
     {
         private const string OpeningPrefix = "<rdf:";
         private const string ClosingTag = "</rdf:rdf>";
-        private const string WordClass = "";
+        private const string WordClass = "\u0000\u0000\n\u0000\u0002\u0004\u0005\u0003\u0001\u0006\t\u0013\u0000";
         private const string SpaceClass = "\u0000\u0000\u0001d";
         private const string NotGreaterThanClass = "\u0001\u0002\u0000>?";
 

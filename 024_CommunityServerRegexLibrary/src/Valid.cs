@@ -3,6 +3,10 @@ namespace CommunityServer.RegexLibrary
     using System.Security.Permissions;
     using System.Text.RegularExpressions;
     
+    // Matches with Valid's own pattern and options through the interpreter.
+    internal class ValidRunner8 : InterpretedRegexRunner {
+    }
+    
     internal class ValidFactory8 : RegexRunnerFactory {
         
         protected override RegexRunner CreateInstance() {

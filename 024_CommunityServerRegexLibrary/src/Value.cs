@@ -3,6 +3,10 @@ namespace CommunityServer.RegexLibrary
     using System.Security.Permissions;
     using System.Text.RegularExpressions;
     
+    // Matches with Value's own pattern and options through the interpreter.
+    internal class ValueRunner7 : InterpretedRegexRunner {
+    }
+    
     internal class ValueFactory7 : RegexRunnerFactory {
         
         protected override RegexRunner CreateInstance() {

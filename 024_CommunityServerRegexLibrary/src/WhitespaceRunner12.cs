@@ -23,7 +23,7 @@ namespace CommunityServer.RegexLibrary
             track[--trackPos]=0;
             stack[--stackPos]=pos;
             track[--trackPos]=1;
-            if(pos>=runtextCount||!RegexRunner.CharInClass(text[pos++],""))
+            if(pos>=runtextCount||!RegexRunner.CharInClass(text[pos++],"\u0001\u0006\n#$&';<\u0000\u0002\u0004\u0005\u0003\u0001\u0006\t\u0013\u0000"))
             {
                 goto L1;
             }
@@ -71,7 +71,7 @@ namespace CommunityServer.RegexLibrary
             int remaining = runtextend-position;
             if(remaining>0)
             {
-                while(!RegexRunner.CharInClass(text[position++],""))
+                while(!RegexRunner.CharInClass(text[position++],"\u0001\u0006\n#$&';<\u0000\u0002\u0004\u0005\u0003\u0001\u0006\t\u0013\u0000"))
                 {
                     if(--remaining<=0)
                     {

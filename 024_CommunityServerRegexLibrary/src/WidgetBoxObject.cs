@@ -335,7 +335,7 @@ namespace CommunityServer.RegexLibrary {
 			return true;
 		}
 		private static int SkipNonWord(string text, int pos, int end) {
-			while (pos < end && CharInClass(Char.ToLower(text[pos], CultureInfo.CurrentCulture), "")) {
+			while (pos < end && CharInClass(Char.ToLower(text[pos], CultureInfo.CurrentCulture), "\u0001\u0000\n\u0000\u0002\u0004\u0005\u0003\u0001\u0006\t\u0013\u0000")) {
 				pos++;
 			}
 			return pos;

@@ -1,5 +1,8 @@
 namespace CommunityServer.RegexLibrary {
 	using System.Text.RegularExpressions;
+	// Matches with WidgetBoxScript's own pattern and options through the interpreter.
+	internal class WidgetBoxScriptRunner61 : InterpretedRegexRunner {
+	}
 	internal class WidgetBoxScriptFactory61 : RegexRunnerFactory {
 		protected override RegexRunner CreateInstance() {
 			return new WidgetBoxScriptRunner61();

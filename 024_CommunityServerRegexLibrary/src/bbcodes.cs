@@ -4,6 +4,10 @@ using System.Text.RegularExpressions;
 
 namespace CommunityServer.RegexLibrary
 {
+	// Matches with BBCodes' own pattern and options through the interpreter.
+	internal class BBCodesRunner30 : InterpretedRegexRunner {
+	}
+
 	/// <summary>
 	/// Supplies runners for BBCodes; each match operation gets its own BBCodesRunner30 instance
 	/// from CreateInstance.
