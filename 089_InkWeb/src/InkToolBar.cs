@@ -7,17 +7,6 @@ using Microsoft.Ink;
 namespace InkWeb
 {
     /// <summary>
-    /// Background Image Position
-    /// </summary>
-    public enum BackgroundImageStyle
-    {
-        Tile = 1,
-        Stretch,
-        Center,
-        TopLeft,
-    }
-
-    /// <summary>
     /// Implements a toolbar that enables various inking functions with InkOverlay
     /// </summary>
     public class InkToolBar : ToolBar

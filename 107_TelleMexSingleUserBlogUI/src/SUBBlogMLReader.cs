@@ -41,7 +41,7 @@ namespace TelleMex.SingleUserBlog.UI
 
 
 
-                category.CategoryType = CategoryType.PostCategory;
+                category.CategoryType = CategoryType.Content;
                 category = DataLayer.Instance.SaveCategory(category);
                 // Maps each file category id to the id the data layer saved, so post category
                 // references resolve to stored categories. A category with an empty id is saved

@@ -122,9 +122,9 @@ new WATabSet('{0}', '{1}-container', '{1}-selection', '{2}', '{3}', {4}, {5}, {6
 	this.ClientID,
 	this.ClientID + "-state",
 	WebControlUtils.EncodeForJavaScript(this.CssClass),
-	WebControlUtils.FormatCssClasses(this.TabCssClasses),
-	WebControlUtils.FormatCssClasses(this.TabSelectedCssClasses),
-	WebControlUtils.FormatCssClasses(this.TabHoverCssClasses),
+	WebControlUtils.StringCollectionToJsArray(this.TabCssClasses),
+	WebControlUtils.StringCollectionToJsArray(this.TabSelectedCssClasses),
+	WebControlUtils.StringCollectionToJsArray(this.TabHoverCssClasses),
 	this.OnResizeClientFunction == string.Empty ? "null" : this.OnResizeClientFunction,
 	this.EnableResizing.ToString().ToLower(),
 	this.GetTabsScript(this.Tabs)));

@@ -7,6 +7,7 @@ namespace Minonex.WinPro.CLI
 	/// </summary>
 	public enum ObjectType
 	{
+		Unknown=0,
 		OrganizationObject=1,
 		ResObject,
 		UserObject,

@@ -259,7 +259,7 @@ namespace TelleMex.SingleUserBlog.Common
         {
             try
             {
-                int lastBackslashIndex = fullPath.LastIndexOf("\\");
+                int lastBackslashIndex = fullPath.LastIndexOf(Path.DirectorySeparatorChar);
                 if (lastBackslashIndex < 1)
                 {
                     return false;

@@ -320,7 +320,7 @@ namespace TelleMex.SingleUserBlog.Common
         private static string blogPostDataFolderPath = null;
         private static string userPassword = null;
         private static string userLoginName = null;
-        private static long cacheTimeoutSeconds = -1;
+        private static long cacheTimeoutSeconds = defaultCacheTimeoutSeconds;
         private static string smtpMailServer = null;
         private static string userDataCookieName = null;
         private static string urlBasePage = null;

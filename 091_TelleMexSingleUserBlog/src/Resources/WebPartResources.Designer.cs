@@ -1,4 +1,4 @@
-namespace Resources {
+namespace TelleMex.SingleUserBlog.Resources {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
@@ -26,7 +26,7 @@ namespace Resources {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Resources.WebPartResources", global::System.Reflection.Assembly.Load("App_GlobalResources"));
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("TelleMex.SingleUserBlog.Resources.WebPartResources", typeof(WebPartResources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -233,13 +233,14 @@ namespace TelleMex.SingleUserBlog.Services
 
                 //invalid any per post data caches
                 string cacheKey = "Post_" + postId;
-                // These keys lack the "_True"/"_False" suffix that LoadPost and ListPostsByAll
-                // use, so the variants keyed by owner status are not cleared by these calls.
-                CacheHelper.InvalidateCache(cacheKey);
+                // LoadPost and ListPostsByAll key their entries by owner status ("_True"/"_False").
+                CacheHelper.InvalidateCache(cacheKey + "_True");
+                CacheHelper.InvalidateCache(cacheKey + "_False");
 
                 //also invalidate any collection caches
                 cacheKey = "PostsByAll";
-                CacheHelper.InvalidateCache(cacheKey);
+                CacheHelper.InvalidateCache(cacheKey + "_True");
+                CacheHelper.InvalidateCache(cacheKey + "_False");
             }
         }
 

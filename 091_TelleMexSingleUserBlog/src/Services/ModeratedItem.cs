@@ -54,7 +54,7 @@ namespace TelleMex.SingleUserBlog.Services
 		{
 			base.Fill (node);
 
-			IsApproved = node.Attributes["isApproved"] == null ? Globals.ModerationRequired : Convert.ToBoolean(node.Attributes["isApproved"].Value);
+			IsApproved = node.Attributes["isApproved"] == null ? !Globals.ModerationRequired : Convert.ToBoolean(node.Attributes["isApproved"].Value);
 		}
 
 		public override void Persist(XmlNode node)

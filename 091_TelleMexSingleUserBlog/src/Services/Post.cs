@@ -1,9 +1,7 @@
 using System;
 using System.Xml.Serialization;
 
-using TelleMex.DataAccess;
 using TelleMex.SingleUserBlog.Common;
-using TelleMex.SingleUserBlog.DataAccess;
 using TelleMex.SingleUserBlog.UI.WebParts;
 
 namespace TelleMex.SingleUserBlog.Services

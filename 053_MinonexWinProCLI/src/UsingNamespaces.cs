@@ -1,0 +1,4 @@
+// Build glue (not of the original sources): the using lines of this program name these namespaces,
+// but use no type from them, and no assembly declares them; declaring them here lets those lines stand.
+namespace Minonex.CLI {}
+namespace Minonex.WinPro.Core.Mail {}

@@ -1,0 +1,44 @@
+using Minonex.Lib.WVH;
+using Minonex.ResourceManager;
+
+namespace Minonex.WVH
+{
+	/// <summary>A service a reseller may sell, with its quotas and those of its components.</summary>
+	public class ResellerServiceInfo
+	{
+		public string Name;
+		public string Version;
+		public ResellerServiceData Data;
+		public QuotaData[] Quotas;
+		public ResellerServiceComponentData[] ServiceComponents;
+	}
+
+	public class ResellerServiceData
+	{
+		public ServiceKey ServiceID;
+		public EDictionary config;
+	}
+
+	public class ResellerServiceComponentData
+	{
+		public string UID;
+		public ServiceComponentKey ServiceComponentID;
+		public EDictionary config;
+		public QuotaData[] Quotas;
+	}
+
+	/// <summary>A service given to a reseller when it is created or updated.</summary>
+	public class CreateResellerServiceInfo
+	{
+		public ServiceKey ServiceID;
+		public EDictionary config;
+	}
+
+	/// <summary>A service the engine offers, with the quota groups (and their quota types) it has.</summary>
+	public class ServiceInfo
+	{
+		public string Name;
+		public string Version;
+		public QuotaGroupDetails[] QuotaGroups;
+	}
+}

@@ -1,0 +1,82 @@
+using System.Xml.Serialization;
+using Minonex.Lib.WVH;
+
+namespace Minonex.WVH
+{
+	/// <summary>A service as a site has it, with the components the site uses.</summary>
+	public class VirtualServiceInfo
+	{
+		public VirtualServiceData VirtualService;
+		public VirtualServiceComponentData[] VirtualServiceComponents;
+
+		[XmlIgnore] public VirtualServiceData Data { get { return VirtualService; } }
+		[XmlIgnore] public string Name { get { return VirtualService.ServiceName; } }
+		[XmlIgnore] public ServiceKey ServiceID { get { return VirtualService.ServiceID; } }
+		[XmlIgnore] public VirtualServiceComponentData[] ComponentList { get { return VirtualServiceComponents; } }
+	}
+
+	/// <summary>The site's instance of a service: which service, whether it runs, its config (ConfigData).</summary>
+	public class VirtualServiceData : ConfigData
+	{
+		public VirtualServiceKey VirtualServiceID;
+		public ServiceKey ServiceID;
+		public string ServiceName;
+		public string ServiceVersion;
+		public bool Status;
+	}
+
+	/// <summary>A component of a service as a site has it.</summary>
+	public class VirtualServiceComponentData : ConfigData
+	{
+		public VirtualServiceComponentKey VirtualServiceComponentID;
+		public VirtualServiceKey VirtualServiceID;
+		public ServiceComponentKey ServiceComponentID;
+		public ServiceKey ServiceID;
+		public string ServiceName;
+		public string ServiceVersion;
+		public string Name;
+		public string Version;
+		public string DisplayName;
+
+		[XmlIgnore] public string ComponentName { get { return Name; } }
+		[XmlIgnore] public string ComponentVersion { get { return Version; } }
+		[XmlIgnore] public ServiceComponentKey ComponentID { get { return ServiceComponentID; } }
+	}
+
+	/// <summary>A service as a user has it, with the user's components.</summary>
+	public class VirtualServiceUserInfo
+	{
+		public VirtualServiceUserData Service;
+		public VirtualServiceComponentUserData[] Components;
+
+		public VirtualServiceUserInfo() {}
+
+		public VirtualServiceUserInfo(VirtualServiceUserData service, VirtualServiceComponentUserData[] components)
+		{
+			Service = service;
+			Components = components;
+		}
+
+		[XmlIgnore] public string Name { get { return Service.ServiceName; } }
+	}
+
+	public class VirtualServiceUserData
+	{
+		public VirtualServiceKey VirtualServiceID;
+		public string ServiceName;
+		public string ServiceVersion;
+		public EDictionary config;
+	}
+
+	public class VirtualServiceComponentUserData
+	{
+		public VirtualServiceComponentKey VirtualServiceComponentID;
+		public VirtualServiceKey VirtualServiceID;
+		public ServiceComponentKey ServiceComponentID;
+		public ServiceKey ServiceID;
+		public string Name;
+		public string Version;
+		public string DisplayName;
+		public EDictionary config;
+	}
+}
