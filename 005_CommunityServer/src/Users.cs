@@ -8,11 +8,10 @@ using System.Web;
 using System.Web.Security;
 using CommunityServer.Components;
 using CommunityServer.Configuration;
-using Valbeto.Configuration;
 using Valbeto.Common;
 using System.Linq;
 
-namespace CommunityServer
+namespace CommunityServer.Components
 {
     /// <summary>
     /// Utility class that contains methods for dealing with users.

@@ -9,6 +9,7 @@ using Minonex.Lib.WVH;
 
 
 using I18N=Minonex.Lib.UI.I18N;
+using FormTable=Minonex.Lib.UI.FormTable;
 
 namespace Minonex.Services.DNS
 {

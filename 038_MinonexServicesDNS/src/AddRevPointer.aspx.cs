@@ -7,6 +7,7 @@ using Minonex.WVH;
 using Minonex.Lib.UI;
 using Minonex.Lib.WVH;
 using I18N=Minonex.Lib.UI.I18N;
+using FormTable=Minonex.Lib.UI.FormTable;
 
 namespace Minonex.Services.DNS
 {

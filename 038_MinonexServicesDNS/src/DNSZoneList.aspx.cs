@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
+using Minonex.Lib.UI;
 using Minonex.Lib.UI.Fliplist;
 using I18N=Minonex.Lib.UI.I18N;
 

@@ -49,9 +49,9 @@ namespace Minonex.Services.DNS
 		{
 
 			try { 
-				// The command argument is a row index into the zone list, stored as the selected
-				// zone before either action runs, so later pages see it.
-				Context.Session["SelectedZone"] = dataSource.Data[Convert.ToInt32(e.CommandArgument)];
+				// The command argument is the row's zone (the list's key column), stored as the
+				// selected zone before either action runs, so later pages see it.
+				Context.Session["SelectedZone"] = (string)e.CommandArgument;
 			} catch (Exception ex) {
 				throw new Exception( string.Format( _("MSGID_DNS_4F2220E"), ex.Message));
 			}

@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Minonex.Lib.UI;
 using I18N=Minonex.Lib.UI.I18N;
+using FormTable=Minonex.Lib.UI.FormTable;
 
 namespace Minonex.Services.DNS
 {

@@ -9,10 +9,12 @@ using MinonexBackendLib;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using Minonex.ResourceManager;
+using ServicePlugin = Minonex.WVH.ServicePlugin;
+using ServiceBackendPlugin = Minonex.WVH.ServiceBackendPlugin;
 
 namespace Minonex.Services.DNS.Backend
 {
-	public class DNSVirtualServiceComponent: Minonex.WVH.ServiceBackendPlugin.VirtualServiceComponent
+	public partial class DNSVirtualServiceComponent: Minonex.WVH.ServiceBackendPlugin.VirtualServiceComponent
 	{
 
 		#region MemberVariables

@@ -1,5 +1,5 @@
 using System;
-using Minonex.Services.Common;
+// using Minonex.Services.Common; (nothing of it is used here)
 
 namespace Minonex.Services.DNS.Backend
 {

@@ -1,7 +1,4 @@
 using Minonex.WVH;
-using Minonex.WVH.QuotaMan;
-using Minonex.WVH.Module;
-using Minonex.WVH.QuotaMan.Qualifiers;
 using Minonex.WVH.ServicePlugin;
 
 namespace Minonex.Services.WebHosting

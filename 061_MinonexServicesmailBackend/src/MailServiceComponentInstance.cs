@@ -1,10 +1,10 @@
 using System;
 using System.Security.Principal;
-using Minonex.Lib.DataTypes;
+// using Minonex.Lib.DataTypes; (nothing of it is used here)
 using Minonex.WVH;
 using Minonex.WVH.ServicePlugin;
 using Minonex.WVH.ServiceBackendPlugin;
-using Minonex.WVH.DbInterface;
+// using Minonex.WVH.DbInterface; (nothing of it is used here)
 using Minonex.Lib.Backend;
 using Minonex.Services.mail;
 using Minonex.Services.mail.Backend;

@@ -10,7 +10,7 @@ using Minonex.Lib.UI.Validation;
 using Minonex.Lib.UI.FormTable;
 using Minonex.WVH;
 using Minonex.WVH.ServiceFrontendPlugin;
-using Minonex.WVH.ServiceFrontendPlugin.ContextObject;
+using static Minonex.WVH.ServiceFrontendPlugin.ContextObject;
 
 namespace Minonex.Services.mail
 {

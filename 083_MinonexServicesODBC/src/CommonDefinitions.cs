@@ -1,6 +1,5 @@
 using Minonex.Lib.WVH;
 using Minonex.WVH;
-using MinonexLib.Framework;
 using Minonex.Lib.UI.I18N;
 
 namespace Minonex.Services.ODBC

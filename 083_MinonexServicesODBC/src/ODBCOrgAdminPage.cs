@@ -9,7 +9,6 @@ using Minonex.Lib.UI.FormTable;
 using Minonex.CP.Lib;
 using Minonex.CP.siteadmin;
 using Minonex.Lib.WVH;
-using MinonexLib.Framework;
 using ErrorHandler = Minonex.Lib.UI.ErrorHandler;
 namespace Minonex.Services.ODBC {
 	/// <summary>

@@ -1,4 +1,3 @@
-using MinonexLib.Framework;
 
 using Minonex.WVH.ServiceFrontendPlugin;
 using Minonex.Lib.WVH;

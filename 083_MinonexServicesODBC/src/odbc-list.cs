@@ -10,7 +10,6 @@ using Minonex.CP.siteadmin;
 using Minonex.Lib.WVH;
 using System.Collections;
 using System.Data;
-using MinonexLib.Framework;
 using ErrorHandler = Minonex.Lib.UI.ErrorHandler;
 
 namespace Minonex.Services.ODBC {

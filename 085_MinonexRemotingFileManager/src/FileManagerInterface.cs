@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.DirectoryServices;
-using Minonex.Tools;
+// using Minonex.Tools; (nothing of that namespace is used here; it belongs to the RegLangPack program, 052)
 
 namespace Minonex.Remoting.FileManager
 {	public enum FileManagerAction{FOLDEROP=0,PERMISSION,FILEOP,HELP,SEARCH}

@@ -5,7 +5,7 @@ using System.Security.Principal;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using Minonex.WVH;
-using Minonex.Tools;
+// using Minonex.Tools; (nothing of that namespace is used here; it belongs to the RegLangPack program, 052)
 using System.Security.Permissions;
 
 namespace Minonex.Remoting.FileManager

@@ -1,14 +1,7 @@
 using Minonex.CP;
 using Minonex.CP.Lib;
 using Minonex.WVH;
-using Minonex.WVH.UI;
 using Minonex.WVH.ServiceFrontendPlugin;
-using Minonex.CP.Lib.Components;
-using Minonex.CP.Lib.Widgets;
-using Minonex.WVH.Web;
-using Minonex.WVH.Web.Widgets;
-using Minonex.WVH.Web.Forms;
-using Minonex.WVH.Web.Components;
 
 namespace Minonex.Services.MSSQL
 {

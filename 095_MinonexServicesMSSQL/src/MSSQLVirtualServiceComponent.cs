@@ -6,13 +6,6 @@ using Minonex.CP.Lib;
 using Minonex.WVH;
 using Minonex.WVH.ServiceFrontendPlugin;
 
-using Minonex.WVH.UI;
-using Minonex.CP.Lib.Components;
-using Minonex.CP.Lib.Widgets;
-using Minonex.WVH.Web;
-using Minonex.WVH.Web.Widgets;
-using Minonex.WVH.Web.Forms;
-using Minonex.WVH.Web.Components;
 
 namespace Minonex.Services.MSSQL
 {

@@ -3,6 +3,7 @@ using Minonex.Lib;
 using Minonex.Lib.UI;
 using Minonex.WVH.ServiceFrontendPlugin;
 using Minonex.Lib.UI.Fliplist;
+using Action = Minonex.Lib.UI.Fliplist.Action;
 using System.Data;
 using System.Web.UI.WebControls;
 using Minonex.Lib.DataBase;

@@ -7,13 +7,10 @@ using Minonex.CP;
 using Minonex.Lib;
 using Minonex.Lib.DataBase;
 using Minonex.Lib.UI.FormTable;
-using Minonex.Lib.InputValidation;
-using Minonex.Lib.ServiceUtils;
-using Minonex.Lib.SoapUtils;
 
 using Minonex.WVH;
 using Minonex.WVH.ServiceFrontendPlugin;
-using Minonex.WVH.ServiceFrontendPlugin.ContextObject;
+using static Minonex.WVH.ServiceFrontendPlugin.ContextObject;
 
 namespace Minonex.Services.MySQL
 {

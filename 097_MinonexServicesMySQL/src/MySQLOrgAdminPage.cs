@@ -1,8 +1,5 @@
-using Minonex.CP.lib;
-using Minonex.CP.CPProvEngine;
 using Minonex.CP.siteadmin;
 using Minonex.CP.Lib.Pages;
-using Minonex.CP.lib.CPProvEngine;
 using Minonex.WVH.ServiceFrontendPlugin;
 
 namespace Minonex.Services.MySQL

@@ -2,7 +2,6 @@ using System.Web;
 using System.Collections;
 
 using Minonex.WVH;
-using Minonex.Lib.Xml;
 using Minonex.Lib.WVH;
 using Minonex.WVH.ServiceFrontendPlugin;
 

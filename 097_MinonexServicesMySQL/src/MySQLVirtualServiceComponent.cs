@@ -1,13 +1,8 @@
-using Minonex.CP.Lib.Utility;
-using Minonex.CP.lib;
-using Minonex.CP.lib.CPProvEngine;
 using Minonex.Lib.WVH;
 using Minonex.WVH.ServiceFrontendPlugin;
 using Minonex.WVH;
 using Minonex.CP.siteadmin;
-using Minonex.CP.CPProvEngine;
 using Minonex.CP.Lib;
-using Minonex.CP.siteadmin.webhosting;
 
 namespace Minonex.Services.MySQL
 {

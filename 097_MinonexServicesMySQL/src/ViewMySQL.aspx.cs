@@ -8,10 +8,7 @@ using System.Web.UI.HtmlControls;
 
 using Minonex.CP;
 using Minonex.CP.Lib.Pages;
-using Minonex.CP.lib;
-using Minonex.CP.lib.CPProvEngine;
 using Minonex.CP.siteadmin;
-using Minonex.CP.CPProvEngine;
 using Minonex.WVH;
 using Minonex.Lib.DataBase;
 using Minonex.Lib.UI;

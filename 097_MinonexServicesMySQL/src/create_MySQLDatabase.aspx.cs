@@ -8,9 +8,7 @@ using System.Web.UI.HtmlControls;
 
 using Minonex.CP.Lib;
 using Minonex.CP.Lib.Pages;
-using Minonex.CP.lib;
 using Minonex.CP.siteadmin;
-using Minonex.CP.CPProvEngine;
 using Minonex.WVH.ServiceFrontendPlugin;
 
 using Minonex.Lib.UI;

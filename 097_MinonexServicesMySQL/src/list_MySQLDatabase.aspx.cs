@@ -7,13 +7,12 @@ using System.Web.UI.HtmlControls;
 
 using Minonex.CP.Lib;
 using Minonex.CP.Lib.Pages;
-using Minonex.CP.lib;
 using Minonex.CP.siteadmin;
-using Minonex.CP.CPProvEngine;
 using Minonex.WVH.ServiceFrontendPlugin;
 
 using Minonex.Lib;
 using Minonex.Lib.UI.Fliplist;
+using Action = Minonex.Lib.UI.Fliplist.Action;
 using Minonex.Lib.UI;
 
 

@@ -8,12 +8,10 @@ using System.Web.UI.HtmlControls;
 using Minonex.CP.Lib.Pages;
 using Minonex.CP.Lib;
 using Minonex.CP.siteadmin;
-using Minonex.CP.CPProvEngine;
 using Minonex.WVH;
 using Minonex.Lib;
 using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.UI;
-using Minonex.CP.Lib.Utility;
 using Minonex.Lib.DataBase;
 using Minonex.Services.MySQL;
 

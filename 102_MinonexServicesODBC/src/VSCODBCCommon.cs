@@ -1,6 +1,7 @@
 #region tools
 using System;
 using Minonex.WVH;
+using ServicePlugin = Minonex.WVH.ServicePlugin;
 #endregion
 
 namespace Minonex.Services.ODBC

@@ -26,7 +26,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="Boolean"/> value of the specified field.</returns>
-        public static bool GetBoolean(IDataRecord dr, string name)
+        public static bool GetBoolean(this IDataRecord dr, string name)
         {
             return GetBoolean(dr, dr.GetOrdinal(name));
         }
@@ -50,7 +50,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="Boolean"/> value of the specified field.</returns>
-        public static bool GetBoolean(IDataRecord dr, string name, bool defaultValue)
+        public static bool GetBoolean(this IDataRecord dr, string name, bool defaultValue)
         {
             return GetBoolean(dr, dr.GetOrdinal(name), defaultValue);
         }
@@ -72,7 +72,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="Byte"/> value of the specified field.</returns>
-        public static byte GetByte(IDataRecord dr, string name)
+        public static byte GetByte(this IDataRecord dr, string name)
         {
             return GetByte(dr, dr.GetOrdinal(name));
         }
@@ -96,7 +96,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="Byte"/> value of the specified field.</returns>
-        public static byte GetByte(IDataRecord dr, string name, byte defaultValue)
+        public static byte GetByte(this IDataRecord dr, string name, byte defaultValue)
         {
             return GetByte(dr, dr.GetOrdinal(name), defaultValue);
         }
@@ -126,7 +126,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="Byte"/> array value of the specified field.</returns>
-        public static byte[] GetByteArray(IDataRecord dr, string name)
+        public static byte[] GetByteArray(this IDataRecord dr, string name)
         {
             return GetByteArray(dr, dr.GetOrdinal(name));
         }
@@ -158,7 +158,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="Byte"/> array value of the specified field.</returns>
-        public static byte[] GetByteArray(IDataRecord dr, string name, byte[] defaultValue)
+        public static byte[] GetByteArray(this IDataRecord dr, string name, byte[] defaultValue)
         {
             return GetByteArray(dr, dr.GetOrdinal(name), defaultValue);
         }
@@ -180,7 +180,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="Char"/> value of the specified field.</returns>
-        public static char GetChar(IDataRecord dr, string name)
+        public static char GetChar(this IDataRecord dr, string name)
         {
             return GetChar(dr, dr.GetOrdinal(name));
         }
@@ -204,7 +204,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="Char"/> value of the specified field.</returns>
-        public static char GetChar(IDataRecord dr, string name, char defaultValue)
+        public static char GetChar(this IDataRecord dr, string name, char defaultValue)
         {
             return GetChar(dr, dr.GetOrdinal(name), defaultValue);
         }
@@ -226,7 +226,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="DateTime"/> value of the specified field.</returns>
-        public static DateTime GetDateTime(IDataRecord dr, string name)
+        public static DateTime GetDateTime(this IDataRecord dr, string name)
         {
             return GetDateTime(dr, dr.GetOrdinal(name));
         }
@@ -250,7 +250,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="DateTime"/> value of the specified field.</returns>
-        public static DateTime GetDateTime(IDataRecord dr, string name, DateTime defaultValue)
+        public static DateTime GetDateTime(this IDataRecord dr, string name, DateTime defaultValue)
         {
             return GetDateTime(dr, dr.GetOrdinal(name), defaultValue);
         }
@@ -272,7 +272,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="Decimal"/> value of the specified field.</returns>
-        public static decimal GetDecimal(IDataRecord dr, string name)
+        public static decimal GetDecimal(this IDataRecord dr, string name)
         {
             return GetDecimal(dr, dr.GetOrdinal(name));
         }
@@ -296,7 +296,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="Decimal"/> value of the specified field.</returns>
-        public static decimal GetDecimal(IDataRecord dr, string name, decimal defaultValue)
+        public static decimal GetDecimal(this IDataRecord dr, string name, decimal defaultValue)
         {
             return GetDecimal(dr, dr.GetOrdinal(name), defaultValue);
         }
@@ -318,7 +318,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="Double"/> value of the specified field.</returns>
-        public static double GetDouble(IDataRecord dr, string name)
+        public static double GetDouble(this IDataRecord dr, string name)
         {
             return GetDouble(dr, dr.GetOrdinal(name));
         }
@@ -342,7 +342,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="Double"/> value of the specified field.</returns>
-        public static double GetDouble(IDataRecord dr, string name, double defaultValue)
+        public static double GetDouble(this IDataRecord dr, string name, double defaultValue)
         {
             return GetDouble(dr, dr.GetOrdinal(name), defaultValue);
         }
@@ -364,7 +364,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="Single"/> value of the specified field.</returns>
-        public static float GetFloat(IDataRecord dr, string name)
+        public static float GetFloat(this IDataRecord dr, string name)
         {
             return GetFloat(dr, dr.GetOrdinal(name));
         }
@@ -388,7 +388,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="Single"/> value of the specified field.</returns>
-        public static float GetFloat(IDataRecord dr, string name, float defaultValue)
+        public static float GetFloat(this IDataRecord dr, string name, float defaultValue)
         {
             return GetFloat(dr, dr.GetOrdinal(name), defaultValue);
         }
@@ -410,7 +410,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="Guid"/> value of the specified field.</returns>
-        public static Guid GetGuid(IDataRecord dr, string name)
+        public static Guid GetGuid(this IDataRecord dr, string name)
         {
             return GetGuid(dr, dr.GetOrdinal(name));
         }
@@ -434,7 +434,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="Guid"/> value of the specified field.</returns>
-        public static Guid GetGuid(IDataRecord dr, string name, Guid defaultValue)
+        public static Guid GetGuid(this IDataRecord dr, string name, Guid defaultValue)
         {
             return GetGuid(dr, dr.GetOrdinal(name), defaultValue);
         }
@@ -456,7 +456,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="Int16"/> value of the specified field.</returns>
-        public static short GetInt16(IDataRecord dr, string name)
+        public static short GetInt16(this IDataRecord dr, string name)
         {
             return GetInt16(dr, dr.GetOrdinal(name));
         }
@@ -480,7 +480,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="Int16"/> value of the specified field.</returns>
-        public static short GetInt16(IDataRecord dr, string name, short defaultValue)
+        public static short GetInt16(this IDataRecord dr, string name, short defaultValue)
         {
             return GetInt16(dr, dr.GetOrdinal(name), defaultValue);
         }
@@ -502,7 +502,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="Int32"/> value of the specified field.</returns>
-        public static int GetInt32(IDataRecord dr, string name)
+        public static int GetInt32(this IDataRecord dr, string name)
         {
             return GetInt32(dr, dr.GetOrdinal(name));
         }
@@ -526,7 +526,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="Int32"/> value of the specified field.</returns>
-        public static int GetInt32(IDataRecord dr, string name, int defaultValue)
+        public static int GetInt32(this IDataRecord dr, string name, int defaultValue)
         {
             return GetInt32(dr, dr.GetOrdinal(name), defaultValue);
         }
@@ -548,7 +548,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="Int64"/> value of the specified field.</returns>
-        public static long GetInt64(IDataRecord dr, string name)
+        public static long GetInt64(this IDataRecord dr, string name)
         {
             return GetInt64(dr, dr.GetOrdinal(name));
         }
@@ -572,7 +572,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="Int64"/> value of the specified field.</returns>
-        public static long GetInt64(IDataRecord dr, string name, long defaultValue)
+        public static long GetInt64(this IDataRecord dr, string name, long defaultValue)
         {
             return GetInt64(dr, dr.GetOrdinal(name), defaultValue);
         }
@@ -594,7 +594,7 @@ namespace Valbeto.Common
         /// </summary>
         /// <param name="name">The name of the column.</param>
         /// <returns>The <see cref="String"/> value of the specified field.</returns>
-        public static string GetString(IDataRecord dr, string name)
+        public static string GetString(this IDataRecord dr, string name)
         {
             return GetString(dr, dr.GetOrdinal(name));
         }
@@ -618,7 +618,7 @@ namespace Valbeto.Common
         /// <param name="name">The name of the column.</param>
         /// <param name="defaultValue">The default value if the value of the field is DBNull.</param>
         /// <returns>The <see cref="String"/> value of the specified field.</returns>
-        public static string GetString(IDataRecord dr, string name, string defaultValue)
+        public static string GetString(this IDataRecord dr, string name, string defaultValue)
         {
             return GetString(dr, dr.GetOrdinal(name), defaultValue);
         }

@@ -5,6 +5,7 @@ namespace Minonex.Services.w3svc
         using Minonex.Lib;
         using Minonex.Lib.UI;
         using Minonex.Lib.UI.FormTable;
+        using FormTable = Minonex.Lib.UI.FormTable;
         using System.Collections;
         using Minonex.Lib.WVH;
         using Minonex.WVH;
@@ -13,7 +14,7 @@ namespace Minonex.Services.w3svc
         /// Form for a single custom error page: the error code, the message type and the message or
         /// file path.
         /// </summary>
-        internal class ErrorPageForm : FormTable
+        internal class ErrorPageForm : FormTable.FormTable
         {
                 protected override void OnInit (EventArgs e)
                 {

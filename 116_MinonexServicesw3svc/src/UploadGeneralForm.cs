@@ -3,6 +3,7 @@ namespace Minonex.Services.w3svc
         using Minonex.Lib;
         using Minonex.Lib.UI;
         using Minonex.Lib.UI.FormTable;
+        using FormTable = Minonex.Lib.UI.FormTable;
         using Minonex.CP;
         using Minonex.CP.Lib;
 

@@ -7,6 +7,7 @@ namespace Minonex.Services.w3svc
         using Minonex.Lib.Collections;
         using Minonex.Lib.UI;
         using Minonex.Lib.UI.FormTable;
+        using FormTable = Minonex.Lib.UI.FormTable;
         using System.Collections;
         using Minonex.Lib.WVH;
         using Minonex.WVH;
@@ -17,12 +18,12 @@ namespace Minonex.Services.w3svc
     /// Form for a site's web server settings; the constructor reads which optional sections apply,
     /// and OnInit builds rows from those flags, so the flags must be set before OnInit runs.
     /// </summary>
-    public class W3SVCForm : FormTable
+    public class W3SVCForm : FormTable.FormTable
         {
-                private FormTable.TextBoxRow defaultdoc;
-                private FormTable.TextBoxRow defaultfooter;
-                private FormTable.CheckBoxRow enabledefaultdoc;
-                private FormTable.CheckBoxRow enabledefaultfooter;
+                private TextBoxRow defaultdoc;
+                private TextBoxRow defaultfooter;
+                private CheckBoxRow enabledefaultdoc;
+                private CheckBoxRow enabledefaultfooter;
                 private bool bSiteLogs = true;
                 private bool bChangeLogFormat;
                 /// <summary>

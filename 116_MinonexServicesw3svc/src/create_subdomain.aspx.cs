@@ -1,4 +1,5 @@
 using System;
+using System.Web.UI.WebControls;
 using Minonex.WVH.Service.frontend;
 using Minonex.WVH;
 using Minonex.CP.Lib;

@@ -1,4 +1,5 @@
 using System;
+using System.Web.UI.WebControls;
 using Minonex.Lib;
 using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.WVH;

@@ -1,4 +1,5 @@
 using System;
+using System.Web.UI.WebControls;
 using System.Collections;
 using Minonex.Lib.UI;
 using Minonex.WVH;

@@ -93,7 +93,7 @@ namespace Minonex.Services.w3svc
 
 		public override void RenderForm()
 		{
-			this.SetDiveInToolbar(new Minonex.WVH.Service.gui.SSLSingularToolbar());
+			this.SetDiveInToolbar(new SSLSingularToolbar());
 			Html html = new Html();
 
 			m_SSLForm = new SSLForm();

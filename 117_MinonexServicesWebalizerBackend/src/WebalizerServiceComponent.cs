@@ -1,10 +1,10 @@
 using System.Runtime.Remoting;
-using Minonex.IIS;
+// using Minonex.IIS; (nothing of it is used here)
 using Minonex.Lib.WVH;
 using Minonex.Lib.Backend;
 using Minonex.WVH;
 using Minonex.WVH.ServiceBackendPlugin;
-using MinonexInterfaces;
+// using MinonexInterfaces; (nothing of it is used here)
 using MinonexBackendLib;
 
 

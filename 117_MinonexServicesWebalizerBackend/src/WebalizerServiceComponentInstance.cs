@@ -1,7 +1,7 @@
 using Minonex.WVH.ServiceBackendPlugin;
 using Minonex.WVH;
 using Minonex.Lib.WVH;
-using Minonex.IIS;
+// using Minonex.IIS; (nothing of it is used here)
 using Minonex.Services.Webalizer.Backend;
 
 namespace Minonex.Services.Webalizer.Backend {

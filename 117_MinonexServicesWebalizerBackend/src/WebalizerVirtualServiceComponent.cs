@@ -4,13 +4,13 @@ using System.Collections;
 using Minonex.WVH;
 using Minonex.WVH.ServicePlugin;
 using Minonex.WVH.ServiceBackendPlugin;
-using Minonex.WVH.ServiceBackenPlugin;
-using Minonex.WVH.ServiceBackend;
+// using Minonex.WVH.ServiceBackenPlugin; (nothing of it is used here)
+// using Minonex.WVH.ServiceBackend; (nothing of it is used here)
 using Minonex.Lib.WVH;
 using Minonex.Lib.Backend;
-using Minonex.IIS;
+// using Minonex.IIS; (nothing of it is used here)
 using Minonex.Services.Webalizer.Backend;
-using MinonexInterfaces;
+// using MinonexInterfaces; (nothing of it is used here)
 
 using MinonexBackendLib;
 

@@ -32,6 +32,16 @@ namespace Tests.Minonex
             return sw.ToString();
         }
 
+        // The panel's registry key (HKLM\SOFTWARE\Minonex\WEBppliance); its presence makes the
+        // framework run as the appliance (Constants.APPLIANCE_MODE), so tests write it before
+        // anything reads Constants.
+        public static void Appliance(params string[] nameValues)
+        {
+            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Minonex\WEBppliance"))
+                for (int i = 0; i + 1 < nameValues.Length; i += 2)
+                    k.SetValue(nameValues[i], nameValues[i + 1]);
+        }
+
         public static string TempDir()
         {
             string dir = Path.Combine(Path.GetTempPath(), "minonex-" + Guid.NewGuid().ToString("N"));

@@ -74,6 +74,8 @@ namespace Tests.SingleUserBlog
         public void Dispose()
         {
             HttpContext.Current = null;
+            foreach (string name in new[] { ".appPath", ".appVPath", ".appId" })
+                AppDomain.CurrentDomain.SetData(name, null);
             ClearCache();
             try { Directory.Delete(Root, true); } catch (IOException) { }
         }

@@ -9,7 +9,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Text;
 using CommunityServer;
-using CommunityServer.UI;
 using CommunityServer.Components;
 using CommunityServer.Configuration;
 
@@ -94,6 +93,7 @@ namespace CommunityServer.Components
 			string id = prefix + Guid.NewGuid().ToString();
 
 			var html = new StringBuilder();
+			var extri = new StringBuilder();
 			if(page == null)
 			{
 				html.AppendFormat("<div id=\"{0}\">", id);
@@ -111,7 +111,6 @@ namespace CommunityServer.Components
 
 				html.AppendFormat("<div id=\"{0}\">", id);
 				var player = new StringBuilder();
-				var extri = new StringBuilder();
 
 				bool isMac;
 				// UserAgent can be null, which makes Contains throw; the catch treats that as not

@@ -34,7 +34,7 @@ namespace CommunityServer.Components
                     {
                         // Any failure here is swallowed so that a broken audit never stops the
                         // delete itself.
-                        Data.CommonDataProvider.Instance().AuditDeletedPostContent(post);
+                        CommonDataProvider.Instance().AuditDeletedPostContent(post);
                     }
                     catch (Exception)
                     {

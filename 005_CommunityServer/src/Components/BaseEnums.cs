@@ -202,6 +202,7 @@ namespace CommunityServer.Components
 		Text = 0,
 		HTML,
         Xml,
+		Comment,
 		/// <summary>
 		/// All is outside the 0 to 2 range of real content types and works as a filter value.
 		/// </summary>

@@ -29,7 +29,7 @@ namespace CommunityServer.Components
 
         public static void RetaskProvider(string name, string type)
         {
-            RetaskProvider(name, type);
+            CacheStore.RetaskProvider(name, type);
         }
         #endregion
 

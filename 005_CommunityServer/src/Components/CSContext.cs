@@ -405,9 +405,9 @@ namespace CommunityServer.Components
 					// Enum.Parse throws on a value that is not an IndexableOption name. Parsing
 					// here is case-sensitive.
 					CommunityServer.Urls.IndexableOption ixable = (CommunityServer.Urls.IndexableOption)Enum.Parse (typeof (CommunityServer.Urls.IndexableOption), this.Context.Items ["ReWritteUrlIndexableKey"].ToString ());
-					// NotOnFirstPage keeps only the first page indexable: PageIndex is zero-based,
+					// FirstPageOnly keeps only the first page indexable: PageIndex is zero-based,
 					// so page 2 (PageIndex 1) is not indexable.
-					if (ixable == CommunityServer.Urls.IndexableOption.NotOnFirstPage && this.PageIndex > 0)
+					if (ixable == CommunityServer.Urls.IndexableOption.FirstPageOnly && this.PageIndex > 0)
 					{
 						indexable = false;
 					}

@@ -11,9 +11,18 @@ namespace CommunityServer.Components
         /// Meaningful only when HasDefaultValue is true, so an explicit null default can be told
         /// apart from no default.
         /// </summary>
-        public readonly object DefaultValue;
-        public readonly bool HasDefaultValue;
+        public object DefaultValue;
+        public bool HasDefaultValue;
         public readonly bool Ignored;
+
+        /// <summary>
+        /// Named-argument form of the default value: [CacheKey("X", Default = v)].
+        /// </summary>
+        public object Default
+        {
+            get { return DefaultValue; }
+            set { DefaultValue = value; HasDefaultValue = true; }
+        }
 
         public CacheKeyAttribute(string keyName)
         {

@@ -24,7 +24,7 @@ namespace CommunityServer.Components
         {
             // Runs only after a successful update made by a non-administrator. It adds an approved
             // friendship from each configured user to the updated user.
-            if (e.State == CSEventState.Success && !CSContext.Current.User.IsAdministrator)
+            if (e.State == ObjectState.Update && !CSContext.Current.User.IsAdministrator)
             {
                 foreach (int userId in _defaultFriendships)
                     Friendships.InsertFriendship(userId, user.UserID, string.Empty, FriendshipState.Approved);

@@ -6,6 +6,10 @@ namespace CommunityServer.Components
 		/// Preview is 0 and View is 1.
 		/// </summary>
 		Preview = 0,
-		View = 1
+		View = 1,
+		/// <summary>
+		/// Download: rendered without the viewing access check (see FileViewers.Render).
+		/// </summary>
+		Download = 2
     }
 }

@@ -4,7 +4,6 @@ using System.Web;
 using CommunityServer;
 using CommunityServer.Components;
 using Valbeto.Common.Caching;
-using Valbeto.Common.Configuration;
 
 namespace CommunityServer.Components
 {

@@ -21,7 +21,7 @@ namespace CommunityServer.Components
             }
         }
 
-        void csa_PreRenderPost(Valbeto.Components.IContent content, CSPostEventArgs e)
+        void csa_PreRenderPost(IContent content, CSPostEventArgs e)
         {
             //we will let the blogs module handle the emoticon conversion for all blog posts
             if (!(content is Post)

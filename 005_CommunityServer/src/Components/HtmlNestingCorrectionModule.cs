@@ -52,7 +52,7 @@ namespace CommunityServer.Components
         {
             Post post = content as Post;
             // Comments are skipped, and only creates and updates are corrected.
-            if (post == null || post.PostType == PostType.Comment || (e.State != ObjectState.Create && e.State != ObjectState.Update))
+            if (post == null || post.PostType == PostContentType.Comment || (e.State != ObjectState.Create && e.State != ObjectState.Update))
                 return;
 
             post.FormattedBody = CorrectNesting(post.FormattedBody);

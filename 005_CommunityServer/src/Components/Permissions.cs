@@ -47,7 +47,7 @@ namespace CommunityServer.Components
 
 		public static bool ValidatePermissions(Section section, Permission permission, User user, Post p)
 		{	
-			return ((HasValidPermissionsDelegate)section.ValidatePermissions)(section, permission, user, p);
+			return ((ValidatePermissionsDelegate)section.ValidatePermissions)(section, permission, user, p);
 		}
 
 		public static void AccessCheck(Section section, Permission permission, User user)

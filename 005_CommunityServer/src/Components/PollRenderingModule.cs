@@ -59,7 +59,7 @@ namespace CommunityServer.Components
 		{
 			// Full interactive markup is built only for web or untargeted output. Quotes and other
 			// targets get a short notice instead.
-			if (target == PostTarget.Web || target == PostTarget.None)
+			if (target == PostTarget.Web || target == PostTarget.Unknown)
 			{
 				StringBuilder pollBody = new StringBuilder();
 				PollSummary poll = Polls.GetPoll(post);

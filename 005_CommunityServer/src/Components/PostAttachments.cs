@@ -1,4 +1,5 @@
 using System;
+using Valbeto.CommunityServer.MetadataExtractor.Imaging.Jpeg;
 
 namespace CommunityServer.Components
 {

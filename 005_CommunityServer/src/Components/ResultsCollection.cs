@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CommunityServer.Components.Messages;
 namespace CommunityServer.Components
 {
 	/// <summary>

@@ -10,7 +10,6 @@ using System.Text.RegularExpressions;
 using System.IO;
 using CommunityServer.Configuration;
 using System.Web.Caching;
-using CommunityServer.Data;
 using CommunityServer;
 
 using Valbeto.Common.Components;
@@ -223,7 +222,7 @@ namespace CommunityServer.Components
             if (fromCache && cached != null)
                 return cached;
 
-            CommunityServer.Data.CommonDataProvider provider = CommonDataProvider.Instance();
+            CommonDataProvider provider = CommonDataProvider.Instance();
             UserQuery query = new UserQuery();
             query.PageIndex = pageIndex;
             query.PageSize = pageSize;

@@ -18,7 +18,7 @@ namespace CommunityServer.Components
 		/// <summary>
 		/// The role to search for
 		/// </summary>
-		public SectionMembershipType MembershipType = SectionMembershipType.Moderator;
+		public SectionMembershipType MembershipType = SectionMembershipType.Manager;
 
 		/// <summary>
 		/// Find only users with this userid.  This effectively lets us use the SectionMembershipQuery

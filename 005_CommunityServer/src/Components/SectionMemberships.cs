@@ -141,7 +141,7 @@ namespace CommunityServer.Components
 
 		public static void DeleteSectionMembership(int userID)
 		{
-			CommonDataProvider.Instance().DeleteSectionMembers(userID);
+			CommonDataProvider.Instance().DeleteSectionMembership(userID);
 
 			CSEvents.SectionMembershipRemoved(-1, userID, ApplicationType.Unknown, SectionMembershipType.None);
 

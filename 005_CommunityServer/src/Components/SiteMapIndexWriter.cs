@@ -51,5 +51,10 @@ namespace CommunityServer.Components
             base.WriteString(FormatDate(item.lastmod));
             base.WriteEndElement();
         }
+
+        protected override string EnclosureUrl(PostAttachment pa)
+        {
+            return null;
+        }
     }
 }

@@ -812,11 +812,11 @@ namespace CommunityServer.Components
 			// settings.
 			get {return CSContext.Current.AuthenticationType;}
 		}
-		private AccountActivation	_AccountActivation = AccountActivation.None;
+		private AccountActivation	_AccountActivation = AccountActivation.Automatic;
 		private PasswordRecovery	_PasswordRecovery = PasswordRecovery.SecureLink;
 		private bool				_AllowUserSignatures = true;
 		private bool				_AllowNewUserRegistration = true;
-		private ModerationLevel 	_ModerationLevel = ModerationLevel.AllPostsModerated;
+		private ModerationLevel 	_ModerationLevel = ModerationLevel.Moderated;
 
 		private bool	_AllowLogin = true;
 		private bool	_EnableUserSignatures = true;

@@ -17,7 +17,7 @@ namespace CommunityServer.Components
 		{
 			// Only a newly created user gets default friends; updates to existing users are
 			// ignored.
-			if(e.State != UserEventState.Created || null == user)
+			if(e.State != ObjectState.Create || null == user)
 				return;
 
 			CSContext csContext = CSContext.Current;

@@ -11,7 +11,6 @@ using CommunityServer.Configuration;
 using System.Web.Security;
 using Valbeto.Glow;
 using Valbeto.Common.Caching;
-using Valbeto.Glow.Generated;
 using Valbeto.Common.Components;
 using p = CommunityServer.Components.Providers;
 

@@ -1,6 +1,5 @@
 using System.Xml;
 using CommunityServer.Configuration;
-using CommunityServer.Controls;
 using CommunityServer.Components;
 using Valbeto.Tasks;
 

@@ -5,9 +5,9 @@ using CommunityServer.Configuration;
 namespace CommunityServer.Components
 {
     /// <summary>
-	/// Implements <see cref="IJob"/>
+	/// Implements <see cref="Valbeto.Tasks.ITask"/>
 	/// </summary>
-	public class VisitorsJob : IJob
+	public class VisitorsJob : Valbeto.Tasks.ITask
     {
        
 		/// <summary>

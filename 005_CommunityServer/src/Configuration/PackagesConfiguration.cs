@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using CommunityServer.Components;
 using CommunityServer.Configuration;
-using Valbeto.Registration.Licensing;
+using static Valbeto.Registration.Licensing;
 
 namespace CommunityServer.Configuration
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Web.Configuration;
 using System.Web.SessionState;
-using Valbeto.Glow.ComponentModel;
 using CommunityServer.Components;
 using Valbeto.Components;
 using CommunityServer.Hubs.Components;

@@ -26,7 +26,7 @@ namespace CommunityServer.Hubs.Components
 			CSContext csContext = CSContext.Current;
 			ThemePage theme = new ThemePage();
 
-			HubsContext hubContext = (HubsContext)csContext.ApplicationContexts[ApplicationType.Hub];
+			HubsContext hubContext = (HubsContext)csContext.ApplicationContexts[HubsContext.ApplicationType];
 			// The hub's theme is looked up only when the hub context has none yet, and is then
 			// kept there.
 			if (String.IsNullOrEmpty(hubContext.HubTheme))

@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Collections;
 
-using CommunityServer.Services;
 using CommunityServer.Components;
 
 namespace CommunityServer.IPBanning.Components

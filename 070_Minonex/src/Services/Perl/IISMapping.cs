@@ -1,7 +1,7 @@
 using System;
 using System.DirectoryServices;
-using Minonex.Backend;
-using Minonex.EventLog;
+// using Minonex.Backend; (nothing of it is used here)
+// using Minonex.EventLog; (nothing of it is used here)
 
 namespace Minonex.Services.Perl
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using Microsoft.Win32;
 
-using Minonex.IFrame;
+// using Minonex.IFrame; (nothing of it is used here)
 using Minonex.WVH;
 using Minonex.WVH.ServiceBackendPlugin;
 

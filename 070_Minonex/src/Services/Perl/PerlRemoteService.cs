@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 
-using Minonex.Backend;
-using Minonex.EventLog;
+// using Minonex.Backend; (nothing of it is used here)
+// using Minonex.EventLog; (nothing of it is used here)
 using Minonex.WVH;
 using Minonex.WVH.ServiceBackendPlugin;
 using Minonex.Remoting.Perl;

@@ -18,6 +18,7 @@ using Minonex.Lib;
 using Minonex.WVH.ServiceFrontendPlugin;
 using Minonex.Lib.UI.I18N;
 using Minonex.Lib.UI.Fliplist;
+using Action = Minonex.Lib.UI.Fliplist.Action;
 
 namespace Minonex.Services.msftpsvc
 {

@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Minonex.Lib.UI;
 using Minonex.Lib.WVH;
+using FormTable=Minonex.Lib.UI.FormTable;
 
 namespace Minonex.Services.msftpsvc
 {

@@ -10,6 +10,7 @@ using Minonex.ServiceComponentInstantiation;
 using Minonex.Lib.WVH;
 using Minonex.Lib;
 using Minonex.WVH.ServiceFrontendPlugin;
+using FormTable=Minonex.Lib.UI.FormTable;
 
 namespace Minonex.Services.msftpsvc
 {

@@ -6,6 +6,7 @@ using System.Web.UI.HtmlControls;
 using Minonex.Lib.UI;
 using Minonex.ServiceComponentInstantiation.ServiceFrontend;
 using Minonex.WVH.ServiceFrontendPlugin;
+using FormTable=Minonex.Lib.UI.FormTable;
 
 namespace Minonex.Services.msftpsvc
 {

@@ -38,6 +38,7 @@ namespace Minonex.ResourceManager
 	public class PoolData
 	{
 		public int id;
+		public string name;
 
 		public PoolData() {}
 		public PoolData(int id) { this.id = id; }

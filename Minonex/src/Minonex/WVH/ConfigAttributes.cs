@@ -3,7 +3,6 @@ using System;
 namespace Minonex.WVH
 {
 	/// <summary>Default value of a service configuration property (IPluginConfig interfaces).</summary>
-	[AttributeUsage(AttributeTargets.Property)]
 	public class DefaultAttribute : Attribute
 	{
 		private object value;
@@ -12,27 +11,21 @@ namespace Minonex.WVH
 	}
 
 	/// <summary>The parent level (ISP/reseller) may change the property for the levels below.</summary>
-	[AttributeUsage(AttributeTargets.Property)]
 	public class ParentModifiableAttribute : Attribute { }
 
 	/// <summary>The property is filled by the system, not entered by users.</summary>
-	[AttributeUsage(AttributeTargets.Property)]
 	public class SystemGeneratedAttribute : Attribute { }
 
 	/// <summary>The property may be changed at any level, the organization included.</summary>
-	[AttributeUsage(AttributeTargets.Property)]
 	public class OUModifiableAttribute : Attribute { }
 
 	/// <summary>The property may be changed by the user it belongs to.</summary>
-	[AttributeUsage(AttributeTargets.Property)]
 	public class UserModifiableAttribute : Attribute { }
 
 	/// <summary>An empty value is accepted for the property.</summary>
-	[AttributeUsage(AttributeTargets.Property)]
 	public class OptionalAttribute : Attribute { }
 
 	/// <summary>Text that describes the property.</summary>
-	[AttributeUsage(AttributeTargets.Property)]
 	public class DescriptionAttribute : Attribute
 	{
 		private string description;
@@ -59,7 +52,6 @@ namespace Minonex.WVH
 	}
 
 	/// <summary>Marks a property as the limit of a quota (GUID string), optionally naming its quota group.</summary>
-	[AttributeUsage(AttributeTargets.Property)]
 	public class QuotaAttribute : Attribute
 	{
 		private string quotaID;
@@ -71,7 +63,6 @@ namespace Minonex.WVH
 	}
 
 	/// <summary>Lower bound of a property: a number, or the name of the property whose value is the bound.</summary>
-	[AttributeUsage(AttributeTargets.Property)]
 	public class MinLimitAttribute : Attribute
 	{
 		private object limit;

@@ -15,6 +15,12 @@ namespace Minonex.WVH
 		/// </summary>
 		public static readonly bool APPLIANCE_MODE = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Minonex\WEBppliance") != null;
 
+		/// <summary>
+		/// The panel's other setup (Minonex Unify): services on their own servers, reached by .NET
+		/// Remoting at the component's server.
+		/// </summary>
+		public static readonly bool UNIFY_MODE = !APPLIANCE_MODE;
+
 		/// <summary>The panel's own registry key under HKEY_LOCAL_MACHINE (InstallPath, ServerIP, ServerFQDN, ...).</summary>
 		public static readonly string SDPKEY = APPLIANCE_MODE ? @"SOFTWARE\Minonex\WEBppliance" : @"SOFTWARE\Minonex\Minonex Unify";
 

@@ -1,12 +1,17 @@
 namespace Minonex.WVH
 {
+	/// <summary>The numeric id every key of an engine object carries.</summary>
+	public class Key
+	{
+		public int ID;
+	}
+
 	/// <summary>
 	/// Identifies an organisation unit (site or reseller) either by its numeric id or by its
 	/// short name; the engine resolves whichever is set.
 	/// </summary>
-	public class OUKey
+	public class OUKey : Key
 	{
-		public int ID;
 		public string ShortName;
 
 		public OUKey() {}
@@ -15,9 +20,8 @@ namespace Minonex.WVH
 	}
 
 	/// <summary>Identifies a user by id or by login name (name@site).</summary>
-	public class UserKey
+	public class UserKey : Key
 	{
-		public int ID;
 		public string UserName;
 
 		public UserKey() {}
@@ -28,9 +32,8 @@ namespace Minonex.WVH
 	/// Identifies a template (plan definition) by id, or by its name together with its kind
 	/// ("User", "Site" or "Reseller").
 	/// </summary>
-	public class PlanDefKey
+	public class PlanDefKey : Key
 	{
-		public int ID;
 		public string Name;
 		public string PlanType;
 
@@ -38,24 +41,20 @@ namespace Minonex.WVH
 		public PlanDefKey(string name, string planType) { Name = name; PlanType = planType; }
 	}
 
-	public class ServiceKey { public int ID; }
-	public class ServiceComponentKey { public int ID; }
-	public class VirtualServiceKey { public int ID; }
-	public class ResellerServiceKey { public int ID; }
-	public class SkinsKey { public int ID; }
-	public class DatabaseToolsKey
+	public class ServiceKey : Key {}
+	public class ServiceComponentKey : Key {}
+	public class VirtualServiceKey : Key {}
+	public class ResellerServiceKey : Key {}
+	public class SkinsKey : Key {}
+	public class DatabaseToolsKey : Key
 	{
-		public int ID;
-
 		public DatabaseToolsKey() {}
 		public DatabaseToolsKey(int id) { ID = id; }
 	}
-	public class PowertoolsTypeKey { public int ID; }
+	public class PowertoolsTypeKey : Key {}
 
-	public class VirtualServiceComponentKey
+	public class VirtualServiceComponentKey : Key
 	{
-		public int ID;
-
 		public VirtualServiceComponentKey() {}
 		public VirtualServiceComponentKey(int id) { ID = id; }
 	}

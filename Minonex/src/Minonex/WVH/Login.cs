@@ -4,9 +4,10 @@ namespace Minonex.WVH
 {
 	/// <summary>
 	/// The role the provisioning engine gives a login. There are three levels: the service
-	/// provider (Administrator), the reseller and the site (customer) administrator. The short
-	/// names the tools use (AD/RD/CD, SPRole/RSRole/SARole, Admin) are other names for the same
-	/// three levels, so a check for any of them matches the role the engine returns.
+	/// provider (Administrator), the reseller and the site (customer) administrator. The other
+	/// names the tools and web services use (AD/RD/CD, SPRole/RSRole/SARole, Admin/Reseller/Site,
+	/// Super, ServerAdmin/SiteAdmin/UserAdmin) stand for the same three levels, so a check for
+	/// any of them matches the role the engine returns.
 	/// </summary>
 	public enum LoginRole
 	{
@@ -19,7 +20,13 @@ namespace Minonex.WVH
 		Admin = Administrator,
 		RD = RSRole,
 		CD = Customer,
-		SARole = Customer
+		SARole = Customer,
+		Super = Administrator,
+		ServerAdmin = Administrator,
+		Reseller = RSRole,
+		SiteAdmin = RSRole,
+		Site = Customer,
+		UserAdmin = Customer
 	}
 
 	/// <summary>

@@ -33,6 +33,9 @@ namespace Minonex.WVH
 
 	public class SiteData : OUData
 	{
+		/// <summary>The login of the site's administrator (user@site).</summary>
+		public string AdminUserName;
+
 		public SiteData() {}
 		public SiteData(EXMLNode node) : base(node) {}
 	}

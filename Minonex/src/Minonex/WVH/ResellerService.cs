@@ -1,3 +1,4 @@
+using System.Xml.Serialization;
 using Minonex.Lib.WVH;
 using Minonex.ResourceManager;
 
@@ -6,16 +7,20 @@ namespace Minonex.WVH
 	/// <summary>A service a reseller may sell, with its quotas and those of its components.</summary>
 	public class ResellerServiceInfo
 	{
-		public string Name;
-		public string Version;
 		public ResellerServiceData Data;
 		public QuotaData[] Quotas;
 		public ResellerServiceComponentData[] ServiceComponents;
+
+		[XmlIgnore] public ResellerServiceData Service { get { return Data; } }
+		[XmlIgnore] public string Name { get { return Data.ServiceName; } }
+		[XmlIgnore] public string Version { get { return Data.ServiceVersion; } }
 	}
 
 	public class ResellerServiceData
 	{
 		public ServiceKey ServiceID;
+		public string ServiceName;
+		public string ServiceVersion;
 		public EDictionary config;
 	}
 
@@ -37,6 +42,7 @@ namespace Minonex.WVH
 	/// <summary>A service the engine offers, with the quota groups (and their quota types) it has.</summary>
 	public class ServiceInfo
 	{
+		public ServiceKey ServiceID;
 		public string Name;
 		public string Version;
 		public QuotaGroupDetails[] QuotaGroups;

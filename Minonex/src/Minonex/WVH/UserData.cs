@@ -11,6 +11,8 @@ namespace Minonex.WVH
 	public class UserData
 	{
 		public string UserName;
+		/// <summary>Short name of the user's site (organisation unit).</summary>
+		public string OUName;
 		public string Password;
 		public string EPassword;
 		public string FirstName;

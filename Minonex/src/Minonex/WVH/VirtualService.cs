@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using Minonex.Lib.WVH;
 
 namespace Minonex.WVH
 {
@@ -25,7 +24,7 @@ namespace Minonex.WVH
 		public bool Status;
 	}
 
-	/// <summary>A component of a service as a site has it.</summary>
+	/// <summary>A component of a service as a site has it: which site, on which server, what it supports.</summary>
 	public class VirtualServiceComponentData : ConfigData
 	{
 		public VirtualServiceComponentKey VirtualServiceComponentID;
@@ -37,6 +36,13 @@ namespace Minonex.WVH
 		public string Name;
 		public string Version;
 		public string DisplayName;
+		public string ServerName;
+		public string SiteName;
+		public string SiteShortName;
+		public OUKey OUID;
+		public bool IsStartable;
+		public bool IsConfigurable;
+		public bool IsRemotelyManagable;
 
 		[XmlIgnore] public string ComponentName { get { return Name; } }
 		[XmlIgnore] public string ComponentVersion { get { return Version; } }
@@ -60,16 +66,19 @@ namespace Minonex.WVH
 		[XmlIgnore] public string Name { get { return Service.ServiceName; } }
 	}
 
-	public class VirtualServiceUserData
+	public class VirtualServiceUserData : ConfigData
 	{
 		public VirtualServiceKey VirtualServiceID;
 		public string ServiceName;
 		public string ServiceVersion;
-		public EDictionary config;
 	}
 
-	public class VirtualServiceComponentUserData
+	public class VirtualServiceComponentUserData : ConfigData
 	{
+		public string UserName;
+		public string SiteName;
+		public string ServerName;
+		public bool Enabled;
 		public VirtualServiceComponentKey VirtualServiceComponentID;
 		public VirtualServiceKey VirtualServiceID;
 		public ServiceComponentKey ServiceComponentID;
@@ -77,6 +86,5 @@ namespace Minonex.WVH
 		public string Name;
 		public string Version;
 		public string DisplayName;
-		public EDictionary config;
 	}
 }

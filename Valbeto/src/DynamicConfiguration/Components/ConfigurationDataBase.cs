@@ -79,6 +79,12 @@ namespace Valbeto.DynamicConfiguration.Components
             return value == null ? defaultValue : DecodeStringValue(value);
         }
 
+        /// <summary>The text value of the property, its default value when none is stored.</summary>
+        public string GetStringValue(Property property)
+        {
+            return GetStringValue(property.ID, property.DefaultValue);
+        }
+
         public void SetStringValue(string propertyName, string value)
         {
             SetValueInternal(propertyName, value == null ? null : EncodeStringValue(value));

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using Minonex.WVH;
 
 namespace Minonex.Lib.Backend
 {
@@ -24,6 +25,19 @@ namespace Minonex.Lib.Backend
 		public static string SimpleDecrypt(string text, string key)
 		{
 			return Encoding.UTF8.GetString(Xor(Convert.FromBase64String(text), key));
+		}
+
+		/// <summary>The services of a reseller as AddReseller/SetResellerInfo take them: one per service, in order.</summary>
+		public static CreateResellerServiceInfo[] ResellerServiceInfoToCreateResellerServiceInfo(ResellerServiceInfo[] services)
+		{
+			CreateResellerServiceInfo[] result = new CreateResellerServiceInfo[services.Length];
+			for (int i = 0; i < services.Length; i++)
+			{
+				result[i] = new CreateResellerServiceInfo();
+				result[i].ServiceID = services[i].Data.ServiceID;
+				result[i].config = services[i].Data.config;
+			}
+			return result;
 		}
 
 		private static byte[] Xor(byte[] data, string key)

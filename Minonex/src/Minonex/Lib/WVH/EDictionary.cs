@@ -51,6 +51,12 @@ namespace Minonex.Lib.WVH
 			}
 		}
 
+		/// <summary>A typed view of this table through a plugin's config interface.</summary>
+		public Minonex.WVH.ServicePlugin.IPluginConfig GetMapper(Type configInterface)
+		{
+			return Minonex.WVH.ServicePlugin.PluginConfig.Create(this, configInterface);
+		}
+
 		/// <summary>Copies the public fields and readable properties of an object into a new table.</summary>
 		public static EDictionary Class2EDictionary(object o)
 		{

@@ -6,10 +6,10 @@ using System.DirectoryServices;
 using Minonex;
 using Minonex.Remoting;
 using Minonex.WVH;
-using Minonex.WVH.Locale;
+// using Minonex.WVH.Locale; (nothing of it is used here)
 using Minonex.WVH.ServicePlugin;
 using Minonex.Remoting.PHP;
-using Minonex.ControlPanel;
+// using Minonex.ControlPanel; (nothing of it is used here)
 using Minonex.Lib.Backend;
 using Minonex.WVH.ServiceBackendPlugin;
 

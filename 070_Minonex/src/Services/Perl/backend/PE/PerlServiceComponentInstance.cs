@@ -1,13 +1,13 @@
 using Minonex;
-using Minonex.InterAppComm;
-using Minonex.Common.ChannelFactory;
-using Minonex.SysLib.Net.Dns;
-using Minonex.Utils;
+// using Minonex.InterAppComm; (nothing of it is used here)
+// using Minonex.Common.ChannelFactory; (nothing of it is used here)
+// using Minonex.SysLib.Net.Dns; (nothing of it is used here)
+// using Minonex.Utils; (nothing of it is used here)
 using Minonex.WVH;
 using Minonex.WVH.ServicePlugin;
 using Minonex.WVH.ServiceBackendPlugin;
-using Minonex.Backend;
-using Minonex.EventLog;
+// using Minonex.Backend; (nothing of it is used here)
+// using Minonex.EventLog; (nothing of it is used here)
 
 namespace Minonex.Services.Perl.backend.PE
 {

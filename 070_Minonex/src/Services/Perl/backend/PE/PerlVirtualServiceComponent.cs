@@ -3,14 +3,14 @@ using System.Collections;
 using System.Runtime.Remoting.Channels;
 
 using Minonex;
-using Minonex.InterAppComm;
-using Minonex.Common.ChannelFactory;
-using Minonex.SysLib.Net.Dns;
-using Minonex.Utils;
+// using Minonex.InterAppComm; (nothing of it is used here)
+// using Minonex.Common.ChannelFactory; (nothing of it is used here)
+// using Minonex.SysLib.Net.Dns; (nothing of it is used here)
+// using Minonex.Utils; (nothing of it is used here)
 using Minonex.WVH;
 using Minonex.WVH.ServicePlugin;
 using Minonex.WVH.ServiceBackendPlugin;
-using Minonex.EventLog;
+// using Minonex.EventLog; (nothing of it is used here)
 using Minonex.Lib.Backend;
 using Minonex.Remoting.Perl;
 

@@ -1,0 +1,177 @@
+using System;
+using System.Text.RegularExpressions;
+
+namespace CommunityServer.Components
+{
+	/// <summary>
+	/// Text formatting helpers for display.
+	/// </summary>
+	public sealed class Formatter
+	{
+		private static readonly Regex tagRegex = new Regex("<[^>]*>", RegexOptions.Compiled | RegexOptions.Singleline);
+		private static readonly Regex blockRegex = new Regex("<(script|style)[^>]*>.*?</\\1\\s*>", RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
+		private static readonly Regex spaceRegex = new Regex("\\s+", RegexOptions.Compiled);
+
+		private Formatter()
+		{
+		}
+
+		/// <summary>
+		/// The text without markup (scripts and styles with their content), white space collapsed.
+		/// </summary>
+		public static string RemoveHtml(string html)
+		{
+			if (html == null)
+				return string.Empty;
+			string text = blockRegex.Replace(html, " ");
+			text = tagRegex.Replace(text, " ");
+			return spaceRegex.Replace(text, " ").Trim();
+		}
+
+		/// <summary>
+		/// As RemoveHtml, cut to at most maxLength characters (at the last word boundary when there is
+		/// one); a maxLength of 0 or less does not cut.
+		/// </summary>
+		public static string RemoveHtml(string html, int maxLength)
+		{
+			string text = RemoveHtml(html);
+			if (maxLength <= 0 || text.Length <= maxLength)
+				return text;
+
+			string cut = text.Substring(0, maxLength);
+			int space = cut.LastIndexOf(' ');
+			return space > 0 ? cut.Substring(0, space) : cut;
+		}
+
+		/// <summary>
+		/// The text cut to at most length characters, ending in "..." when it was cut.
+		/// </summary>
+		public static string MaxLength(string text, int length)
+		{
+			if (text == null || length <= 0 || text.Length <= length)
+				return text;
+			if (length <= 3)
+				return text.Substring(0, length);
+			return text.Substring(0, length - 3) + "...";
+		}
+
+		/// <summary>
+		/// As MaxLength, for titles: the cut is measured on the text without markup.
+		/// </summary>
+		public static string CheckStringLength(string text, int length)
+		{
+			return MaxLength(RemoveHtml(text), length);
+		}
+
+		/// <summary>
+		/// A byte count as B, KB, MB or GB with one decimal for the larger units.
+		/// </summary>
+		public static string FormatDataSize(long bytes)
+		{
+			if (bytes < 1024)
+				return bytes.ToString() + " B";
+			double size = bytes / 1024.0;
+			if (size < 1024)
+				return size.ToString("0.0") + " KB";
+			size /= 1024;
+			if (size < 1024)
+				return size.ToString("0.0") + " MB";
+			return (size / 1024).ToString("0.0") + " GB";
+		}
+
+		public static string FormatNumber(int number)
+		{
+			return number.ToString("N0");
+		}
+
+		/// <summary>
+		/// "Yes" or "No" in the user's language.
+		/// </summary>
+		public static string FormatBoolean(bool value)
+		{
+			string text = ResourceManager.GetString(value ? "Yes" : "No");
+			return Globals.IsNullorEmpty(text) ? (value ? "Yes" : "No") : text;
+		}
+
+		/// <summary>
+		/// The image of the emoticon with the id (see Smilies), or an empty string when there is none.
+		/// </summary>
+		public static string GetEmotionMarkup(int emoticonID)
+		{
+			if (emoticonID <= 0)
+				return string.Empty;
+			Smiley smiley = Smilies.GetSmiley(emoticonID);
+			if (smiley == null)
+				return string.Empty;
+			return string.Format("<img src=\"{0}/{1}\" alt=\"{2}\" title=\"{2}\" border=\"0\" />", Globals.ApplicationPath, Globals.HtmlEncode(smiley.SmileyUrl), Globals.HtmlEncode(smiley.SmileyText));
+		}
+
+		/// <summary>
+		/// Makes the site-relative links and images of the text (href="/..." and src="/...")
+		/// absolute with the host path (e.g. "http://example.com").
+		/// </summary>
+		public static string ConvertLocalUrls(string text, string hostPath)
+		{
+			if (Globals.IsNullorEmpty(text))
+				return text;
+			hostPath = (hostPath ?? string.Empty).TrimEnd('/');
+			text = CSRegex.ConvertLocalHrefRegex().Replace(text, "href=\"" + hostPath + "/");
+			return CSRegex.ConvertLocalSrcRegex().Replace(text, "src=\"" + hostPath + "/");
+		}
+
+		/// <summary>
+		/// IRC style "/me" lines of a formatted body (after "&gt;" or at a line start) become
+		/// "* username ..." in an IrcMe span.
+		/// </summary>
+		public static string FormatIrcCommands(string formattedBody, string username)
+		{
+			if (Globals.IsNullorEmpty(formattedBody))
+				return formattedBody;
+
+			string name = Globals.HtmlEncode(username);
+			formattedBody = CSRegex.FormatIRC01Regex().Replace(formattedBody, delegate(Match m)
+			{
+				string opening = m.Groups[1].Value.Substring(0, m.Groups[1].Value.Length - 3);
+				return opening + "<span class=\"IrcMe\">* " + name + m.Groups[2].Value + "</span>" + m.Groups[3].Value;
+			});
+			return CSRegex.FormatIRC02Regex().Replace(formattedBody, delegate(Match m)
+			{
+				return "\n<span class=\"IrcMe\">* " + name + m.Groups[2].Value + "</span>" + m.Groups[3].Value;
+			});
+		}
+
+		public static string FormatDate(DateTime date, bool showTime)
+		{
+			return FormatDate(date, showTime, true);
+		}
+
+		/// <summary>
+		/// The date in the user's date format (else the site's), with the site's time format when
+		/// showTime; with convertToUserTime it is first moved into the user's time zone (pass false
+		/// for values that already are user time).
+		/// </summary>
+		public static string FormatDate(DateTime date, bool showTime, bool convertToUserTime)
+		{
+			CSContext context = CSContext.Current;
+			User user = context.User;
+			if (convertToUserTime && user != null)
+				date = user.GetTimezone(date);
+
+			string format = (user != null && !Globals.IsNullorEmpty(user.Profile.DateFormat)) ? user.Profile.DateFormat : context.SiteSettings.DateFormat;
+			if (showTime)
+				format += " " + context.SiteSettings.TimeFormat;
+			return date.ToString(format);
+		}
+
+		/// <summary>
+		/// The time of day in the site's time format, in the user's time zone.
+		/// </summary>
+		public static string FormatTime(DateTime date)
+		{
+			CSContext context = CSContext.Current;
+			if (context.User != null)
+				date = context.User.GetTimezone(date);
+			return date.ToString(context.SiteSettings.TimeFormat);
+		}
+	}
+}

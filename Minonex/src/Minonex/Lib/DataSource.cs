@@ -1,0 +1,74 @@
+using System;
+using System.Data;
+using System.Web;
+using Minonex.Lib.UI;
+using Minonex.Lib.UI.I18N;
+
+namespace Minonex.Lib
+{
+	/// <summary>
+	/// Where a list (Fliplist) gets its rows: a source either gives all its rows (GetData) and is paged
+	/// here, or serves pages itself (GetPage, ItemCount).
+	/// </summary>
+	public abstract class DataSource
+	{
+		/// <summary>Rows per page the list asks for; 0 or less means all rows on one page.</summary>
+		protected int m_PageSize;
+
+		/// <summary>The source's raw data (an array of rows) for sources that keep it as given.</summary>
+		protected object m_DataSource;
+
+		/// <summary>What went wrong while the source got its data (also left for the page in the session's "errorMessage").</summary>
+		public string ErrorMessage;
+
+		public string _(string str)
+		{
+			return GlobalStrings.GetString(str);
+		}
+
+		/// <summary>Called by the list before it asks for rows: a source turns its raw data (m_DataSource) into what it serves.</summary>
+		public virtual void SetActualDataSource()
+		{
+		}
+
+		/// <summary>Keeps the message of a failure to get the data, for the page to show.</summary>
+		protected void SetErrorMessage(string message, Exception exception)
+		{
+			ErrorMessage = new ErrorHandler(Severity.ERROR, message, exception).getMessage();
+			HttpContext context = HttpContext.Current;
+			if (context != null && context.Session != null)
+				context.Session["errorMessage"] = ErrorMessage;
+		}
+
+		public int PageSize
+		{
+			get { return m_PageSize; }
+			set { m_PageSize = value; }
+		}
+
+		/// <summary>All rows of the source. A source that serves pages itself leaves this empty.</summary>
+		protected internal virtual DataView GetData()
+		{
+			return new DataTable("Fliplist Data Table").DefaultView;
+		}
+
+		/// <summary>Number of rows of the whole source.</summary>
+		public virtual int ItemCount
+		{
+			get { return GetData().Count; }
+		}
+
+		/// <summary>The rows of one page (counted from 0), in the order of the source.</summary>
+		public virtual DataView GetPage(int page)
+		{
+			DataView all = GetData();
+			if (m_PageSize <= 0)
+				return all;
+			DataTable table = all.Table.Clone();
+			int start = page * m_PageSize;
+			for (int i = start; i < start + m_PageSize && i < all.Count; i++)
+				table.ImportRow(all[i].Row);
+			return table.DefaultView;
+		}
+	}
+}

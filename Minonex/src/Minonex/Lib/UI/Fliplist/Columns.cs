@@ -1,0 +1,91 @@
+using System;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace Minonex.Lib.UI.Fliplist
+{
+	/// <summary>
+	/// A column of row actions. KeyField names the data column whose value identifies the row: links get
+	/// it in their address, commands hand it to the Command handler as CommandArgument.
+	/// </summary>
+	public class ActionsColumn : DataGridColumn
+	{
+		public string KeyField;
+		public ActionCollection Actions = new ActionCollection();
+
+		public event CommandEventHandler Command;
+
+		public ActionsColumn(string keyField) : this(keyField, "") { }
+
+		public ActionsColumn(string keyField, string headerText)
+		{
+			KeyField = keyField;
+			HeaderText = headerText;
+		}
+
+		public override void InitializeCell(TableCell cell, int columnIndex, ListItemType itemType)
+		{
+			base.InitializeCell(cell, columnIndex, itemType);
+			if (itemType != ListItemType.Item && itemType != ListItemType.AlternatingItem
+				&& itemType != ListItemType.SelectedItem && itemType != ListItemType.EditItem)
+				return;
+			for (int i = 0; i < Actions.Count; i++)
+			{
+				Action action = Actions[i];
+				if (i > 0)
+					cell.Controls.Add(new LiteralControl(" "));
+				if (action.IsSeparator)
+				{
+					cell.Controls.Add(new LiteralControl("|"));
+				}
+				else if (action is ActionLink)
+				{
+					HyperLink link = new HyperLink();
+					link.Text = action.Text;
+					link.DataBinding += new EventHandler(Link_DataBinding);
+					link.Attributes["data-action"] = i.ToString();
+					cell.Controls.Add(link);
+				}
+				else
+				{
+					LinkButton button = new LinkButton();
+					button.Text = action.Text;
+					button.CommandName = action.CommandName;
+					// The list finds the column (and so the row key) from this.
+					button.CommandArgument = columnIndex.ToString();
+					button.CausesValidation = false;
+					if (action.Confirm)
+						button.OnClientClick = "return confirm('" + action.Text + "?');";
+					cell.Controls.Add(button);
+				}
+			}
+		}
+
+		private void Link_DataBinding(object sender, EventArgs e)
+		{
+			HyperLink link = (HyperLink)sender;
+			DataGridItem item = (DataGridItem)link.NamingContainer;
+			ActionLink action = (ActionLink)Actions[Int32.Parse(link.Attributes["data-action"])];
+			link.Attributes.Remove("data-action");
+			link.NavigateUrl = action.GetUrl(DataBinder.Eval(item.DataItem, KeyField));
+		}
+
+		/// <summary>Raises Command (the list calls it with the row's key as argument).</summary>
+		public virtual void OnCommand(CommandEventArgs e)
+		{
+			if (Command != null)
+				Command(this, e);
+		}
+	}
+
+	/// <summary>A column showing a data field as a link (DataNavigateUrlField/FormatString give the address).</summary>
+	public class HLinkColumn : HyperLinkColumn
+	{
+		public HLinkColumn(string dataField, string headerText)
+		{
+			DataTextField = dataField;
+			HeaderText = headerText;
+			SortExpression = dataField;
+		}
+	}
+}

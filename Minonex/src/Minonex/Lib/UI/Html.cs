@@ -1,0 +1,36 @@
+using System;
+using System.Web.UI;
+
+namespace Minonex.Lib.UI
+{
+	/// <summary>
+	/// The content a panel page builds in RenderForm: controls (and text) added in order with Add or +=,
+	/// then handed to the page with SetHtml.
+	/// </summary>
+	public class Html : Control
+	{
+		public Html() { }
+
+		public Html(string text)
+		{
+			Add(new LiteralControl(text));
+		}
+
+		public void Add(Control control)
+		{
+			Controls.Add(control);
+		}
+
+		public static Html operator +(Html html, Control control)
+		{
+			html.Add(control);
+			return html;
+		}
+
+		public static Html operator +(Html html, string text)
+		{
+			html.Add(new LiteralControl(text));
+			return html;
+		}
+	}
+}

@@ -1,0 +1,52 @@
+using Minonex.WVH;
+
+namespace Minonex.ResourceManager
+{
+	/// <summary>
+	/// A resource (server) of a pool: its id and name, the pool it belongs to, how many
+	/// allocations it serves, and the child resource it is dedicated to (none: childId null).
+	/// </summary>
+	public class ResourceData
+	{
+		public int id;
+		public string name;
+		public int poolId;
+		public PoolData poolData;
+		public int numAllocations;
+		public int? childId;
+		public string childName;
+
+		public ResourceData() {}
+		public ResourceData(int id) { this.id = id; }
+	}
+
+	/// <summary>A resource with the service it runs.</summary>
+	public class ResourceDetails
+	{
+		public ResourceData Resource;
+		public ServiceInfo Service;
+	}
+
+	/// <summary>One page of a resource listing; totalCount is the number of items.</summary>
+	public class ResourceDetailsList
+	{
+		public ResourceDetails[] items = new ResourceDetails[0];
+		public int totalCount;
+	}
+
+	/// <summary>The role of an organisation unit capacity is handed to (or revoked from).</summary>
+	public class RoleData
+	{
+		public int id;
+
+		public RoleData() {}
+		public RoleData(int id) { this.id = id; }
+	}
+
+	/// <summary>Capacity delegated from a pool: the pool and, for a dedicated resource, its id.</summary>
+	public class CapacityData
+	{
+		public PoolData poolData;
+		public int? resourceId;
+	}
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Collections;
+using System.Data;
+using Minonex.Lib.DataBase;
+
+namespace Minonex.WVH
+{
+	/// <summary>
+	/// The provisioning engine as the panel and its plug-ins call it (the connection class the panel loads,
+	/// Minonex.PEConnection.ProvEngineConn, implements it); only the calls made so far are listed.
+	/// </summary>
+	public interface IProvEngineConn
+	{
+		DataTable GetDBToolsList(string tooltype, SearchObject search);
+		License GetLicenseInformation();
+		SiteDataList GetSiteDataList(SearchObject search);
+		/// <summary>Sites matching the search (all when null), with their services when withServices.</summary>
+		SiteInfoList GetSiteInfoList(SearchObject search, bool withServices);
+
+		/// <summary>A site's service component with its configuration.</summary>
+		VirtualServiceComponentData GetVirtualServiceComponent(VirtualServiceComponentKey vscKey);
+		void SetVirtualServiceComponent(VirtualServiceComponentKey vscKey, Minonex.Lib.WVH.EDictionary config);
+		/// <summary>A service component with its (server-wide) configuration.</summary>
+		ServiceComponentData GetServiceComponentConfig(ServiceComponentKey serviceComponent);
+		void SetServiceComponentConfig(ServiceComponentKey serviceComponent, Minonex.Lib.WVH.EDictionary config);
+
+		/// <summary>Runs a back-end method of a site's service component.</summary>
+		object InvokeSvcMethodOnSite(VirtualServiceComponentKey vsc, string method, object[] args);
+		/// <summary>Runs a back-end method of a site user's service component.</summary>
+		object InvokeSvcMethodOnVirtualServiceComponentUser(VirtualServiceComponentUserKey vscuKey, string method, object[] args);
+		/// <summary>Runs a back-end method of a service component (instance on a server).</summary>
+		object InvokeSvcMethodOnServiceComponent(ServiceComponentKey scKey, string method, object[] args);
+		/// <summary>Runs a back-end method of a service.</summary>
+		object InvokeSvcMethodOnService(ServiceKey sKey, string method, object[] args);
+	}
+
+	/// <summary>The licence the engine reports: grace period and the add-ons it allows (name -> bool).</summary>
+	[Serializable]
+	public class License
+	{
+		public bool IsGracePeriod;
+		public Hashtable Addons = new Hashtable();
+	}
+}

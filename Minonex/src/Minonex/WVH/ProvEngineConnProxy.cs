@@ -1,0 +1,21 @@
+namespace Minonex.WVH
+{
+	/// <summary>
+	/// The login side of an engine connection: the credentials it sends (and the child
+	/// organisation unit to act as), and what the engine said of them (role and OU).
+	/// </summary>
+	public interface ILogin
+	{
+		void SetLoginInfo(string username, string password, string childName, bool verify);
+		LoginInfo Login { get; }
+	}
+
+	/// <summary>
+	/// An engine connection the web services forward their calls through: the engine operation
+	/// named by method, with its arguments in order; returns what the operation returns.
+	/// </summary>
+	public interface IProvEngineConnProxy : ILogin
+	{
+		object InvokeMethod(string method, params object[] args);
+	}
+}

@@ -1,0 +1,33 @@
+using System.Collections;
+
+namespace Minonex.WVH.ServiceBackendPlugin
+{
+	/// <summary>The site administrator's user record of an organisation unit (exported by the configuration manager).</summary>
+	public delegate UserData ConfigGetMainAdminData(OUKey ou);
+
+	/// <summary>The users' parts of a service component that the search finds, across sites (exported by the configuration manager).</summary>
+	public delegate VirtualServiceComponentUserData[] ConfigListGlobalVirtualServiceComponentUserData(Minonex.Lib.DataBase.SearchObject search, ServiceComponentKey serviceComponent);
+
+	/// <summary>
+	/// The engine's maker of a site's plug-in objects: it hands a plug-in the users of a site's
+	/// service (VirtualServiceUser by user name).
+	/// </summary>
+	public interface VSCInstantiator
+	{
+		IDictionary GetUsers(IVirtualService service);
+	}
+
+	/// <summary>
+	/// A user of a site's service, with the user's part of each component of the service (by
+	/// component name).
+	/// </summary>
+	public class VirtualServiceUser : IVirtualServiceUser
+	{
+		private Hashtable components = new Hashtable();
+
+		public VirtualServiceComponentUser GetComponent(string name)
+		{
+			return (VirtualServiceComponentUser)components[name];
+		}
+	}
+}
