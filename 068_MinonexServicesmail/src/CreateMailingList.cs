@@ -2,6 +2,7 @@ using System;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.UI.I18N;
+using I18N = Minonex.Lib.UI.I18N;
 
 namespace Minonex.Services.mail
 {

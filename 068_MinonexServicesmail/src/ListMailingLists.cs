@@ -3,6 +3,7 @@ using System.Web.UI.WebControls;
 using Minonex.CP.Lib;
 using Minonex.Lib;
 using Minonex.Lib.UI.I18N;
+using I18N = Minonex.Lib.UI.I18N;
 using Minonex.Lib.UI;
 
 namespace Minonex.Services.mail

@@ -110,3 +110,43 @@ namespace Minonex.Services.mail
 		public string AutoResponderMessage;
 	}
 }
+
+namespace Minonex.Services.mail
+{
+	/// <summary>
+	/// Checks of names users type on the mail pages (the mail counterpart of the DNS plug-in's
+	/// DNSGeneraicValidator); named by the user alias page (Service.cs), declared nowhere.
+	/// </summary>
+	public class MailGeneraicValidator
+	{
+		/// <summary>
+		/// A user alias is the part before the '@': letters, digits, '.', '-' and '_', not starting
+		/// with '.' or '-', at most 64 characters.
+		/// </summary>
+		public static bool UserAliasNameValidate(string data, ref string ErrorMessage)
+		{
+			if (data == null || data.Trim() == "")
+			{
+				ErrorMessage = "Empty user alias";
+				return false;
+			}
+			if (data.StartsWith("-") || data.StartsWith("."))
+			{
+				ErrorMessage = "Invalid character at the begining";
+				return false;
+			}
+			if (System.Text.RegularExpressions.Regex.Match(data, "[a-zA-Z0-9._-]+").ToString() != data)
+			{
+				ErrorMessage = "Input contains invalid characters";
+				return false;
+			}
+			if (data.Length > 64)
+			{
+				ErrorMessage = "Input should be at most 64 characters";
+				return false;
+			}
+			ErrorMessage = "";
+			return true;
+		}
+	}
+}

@@ -6,7 +6,7 @@ using Minonex.WVH;
 using Minonex.CP.Lib;
 using Minonex.Lib.UI;
 using Minonex.WVH.ServiceFrontendPlugin;
-using Minonex.WVH.ServiceFrontendPlugin.ContextObject;
+using static Minonex.WVH.ServiceFrontendPlugin.ContextObject;
 using Minonex.CP;
 
 namespace Minonex.Services.Webalizer

@@ -2,7 +2,6 @@ using System;
 using System.Web.UI.WebControls;
 using Minonex.CP.Lib;
 using Minonex.Lib.UI;
-using Minonex.Lib.UI.Table;
 using Minonex.Lib.UI.FormTable;
 using Minonex.CP.Lib.Pages;
 

@@ -5,8 +5,8 @@ using Minonex.Lib.Backend;
 using Minonex.Lib.WVH;
 using Minonex.WVH;
 using Minonex.WVH.ServiceBackendPlugin;
-using Minonex.WVH.SCI;
-using MinonexInterfaces;
+// using Minonex.WVH.SCI; (nothing of it is used here)
+// using MinonexInterfaces; (nothing of it is used here)
 using System.IO;
 using ServicePlugin = Minonex.WVH.ServicePlugin;
 using Microsoft.Win32;

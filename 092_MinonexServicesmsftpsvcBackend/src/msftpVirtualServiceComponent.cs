@@ -4,14 +4,14 @@ using System.IO;
 using System.Collections;
 using System.Runtime.Remoting;
 
-using MinonexLib;
+// using MinonexLib; (nothing of it is used here)
 using Minonex;
 using Minonex.Lib;
 using Minonex.Lib.WVH;
 using Minonex.Lib.DataBase;
 using Minonex.Lib.Backend;
-using Minonex.Db.DataAccessLayer;
-using Minonex.Backend.Lib;
+// using Minonex.Db.DataAccessLayer; (nothing of it is used here)
+// using Minonex.Backend.Lib; (nothing of it is used here)
 using Minonex.WVH;
 using Minonex.WVH.ServiceBackendPlugin;
 using Minonex.WVH.ServicePlugin;
@@ -23,7 +23,7 @@ namespace Minonex.Services.msftpsvc.Backend
     //MSGCAT OFF SourceData
 
 
-	public class msftpVirtualServiceComponent : VirtualServiceComponent
+	public partial class msftpVirtualServiceComponent : VirtualServiceComponent
 	{
 		// folders that are part of the site backup
 		const string			c_vd_xml = "vdlist.xml";

@@ -2,6 +2,7 @@ namespace Minonex.Services.w3svc
 {
 	using System;
 	using Minonex.Lib.UI.Fliplist;
+	using Action = Minonex.Lib.UI.Fliplist.Action;
 	using Minonex.Lib.WVH;
 	using Minonex.Lib.UI;
 	using Minonex.Lib;

@@ -20,10 +20,10 @@ namespace Minonex.Services.w3svc
     /// </summary>
     public class W3SVCForm : FormTable.FormTable
         {
-                private TextBoxRow defaultdoc;
-                private TextBoxRow defaultfooter;
-                private CheckBoxRow enabledefaultdoc;
-                private CheckBoxRow enabledefaultfooter;
+                private FormTable.TextBoxRow defaultdoc;
+                private FormTable.TextBoxRow defaultfooter;
+                private FormTable.CheckBoxRow enabledefaultdoc;
+                private FormTable.CheckBoxRow enabledefaultfooter;
                 private bool bSiteLogs = true;
                 private bool bChangeLogFormat;
                 /// <summary>

@@ -505,3 +505,15 @@ namespace Minonex.Services.w3svc
 		}
 	}
 }
+
+namespace Minonex.Services.w3svc
+{
+	/// <summary>A host name is already bound to a site (parked domains, host headers); its message is shown to the user.</summary>
+	[Serializable]
+	public class DuplicateHostHeaderException : Minonex.WVH.SDPException
+	{
+		public DuplicateHostHeaderException(string message) : base(message, "") {}
+
+		protected DuplicateHostHeaderException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) {}
+	}
+}

@@ -8,6 +8,7 @@ using Minonex.Lib.WVH;
 using Minonex.CP.Lib;
 using Minonex.CP.siteadmin;
 using Minonex.WVH.ServiceFrontendPlugin;
+using FormTable=Minonex.Lib.UI.FormTable;
 
 namespace Minonex.Services.w3svc
 {

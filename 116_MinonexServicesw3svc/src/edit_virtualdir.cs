@@ -8,6 +8,7 @@ using System.Web.UI.HtmlControls;
 using Minonex.Lib.UI;
 using Minonex.Lib;
 using Minonex.Lib.WVH;
+using FormTable=Minonex.Lib.UI.FormTable;
 
 namespace Minonex.Services.w3svc
 {

@@ -240,13 +240,13 @@ namespace Minonex.Services.w3svc
 				// For any other message type the "type" cell is left empty.
 				switch(ce.m_MessageType)
 				{
-					case ErrorMessageType.File:
+					case ErrorMessageType.FILE:
 						dr["type"] = _("MSGID_WVH_39C1AD5C");
 						break;
 					case ErrorMessageType.URL:
 						dr["type"] = _("MSGID_WVH_1D32CB84");
 						break;
-					case ErrorMessageType.ASP:
+					case ErrorMessageType.Default:
 						dr["type"] = _("MSGID_WVH_3806D553");
 						break;
 				}

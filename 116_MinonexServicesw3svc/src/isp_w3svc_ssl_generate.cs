@@ -6,6 +6,7 @@ using Minonex.CP.ispadmin;
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using FormTable=Minonex.Lib.UI.FormTable;
 
 namespace Minonex.Services.w3svc
 {

@@ -11,6 +11,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI;
 using Minonex.Lib.WVH.UI.MasterDetail;
 using Minonex.Lib.UI.I18N;
+using I18N = Minonex.Lib.UI.I18N;
 
 
 namespace Minonex.Services.w3svc

@@ -1,5 +1,6 @@
 using System;
 using Minonex.Lib.UI;
+using Minonex.Lib.UI.FormTable;
 using Minonex.WVH;
 using Minonex.Lib;
 

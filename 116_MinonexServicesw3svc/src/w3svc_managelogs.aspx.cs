@@ -2,6 +2,7 @@ using System;
 using System.Web.UI.WebControls;
 using System.Collections;
 using Minonex.Lib.UI;
+using Minonex.Lib.UI.FormTable;
 using Minonex.WVH;
 
 namespace Minonex.Services.w3svc

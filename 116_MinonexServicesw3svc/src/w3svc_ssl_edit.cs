@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Minonex.Lib.UI;
+using FormTable=Minonex.Lib.UI.FormTable;
 
 namespace Minonex.Services.w3svc
 {

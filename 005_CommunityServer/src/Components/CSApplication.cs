@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Xml;
 using CommunityServer.Configuration;
 
@@ -186,10 +187,15 @@ namespace CommunityServer.Components
 				PreRenderPost(content, new CSPostEventArgs(content, ObjectState.None, appType, target));
 		}
 
-		internal void ExecutePrePostAttachmentUpdate(PostAttachment attachment, ObjectState state, ApplicationType appType)
+		/// <summary>
+		/// Handlers may replace e.ContentStream; the stream to store is returned.
+		/// </summary>
+		internal Stream ExecutePrePostAttachmentUpdate(PostAttachment attachment, Stream contentStream, ObjectState state, ApplicationType appType)
 		{
+			CSPostAttachmentEventArgs e = new CSPostAttachmentEventArgs(null, contentStream, state, appType);
 			if (PrePostAttachmentUpdate != null)
-				PrePostAttachmentUpdate(attachment, new CSPostAttachmentEventArgs(null, state, appType));
+				PrePostAttachmentUpdate(attachment, e);
+			return e.ContentStream;
 		}
 
 		internal void ExecutePostPostAttachmentUpdate(PostAttachment attachment, ObjectState state, ApplicationType appType)

@@ -78,12 +78,12 @@ namespace CommunityServer.Components
 		}
 
 		/// <summary>
-		/// Raised before an attachment is stored; returns the content to store (null on delete).
+		/// Raised before an attachment is stored; returns the content to store (null on delete),
+		/// which the handlers may have replaced.
 		/// </summary>
 		public static Stream BeforePostAttachment(PostAttachment attachment, Stream contentStream, ObjectState state, ApplicationType appType)
 		{
-			App.ExecutePrePostAttachmentUpdate(attachment, state, appType);
-			return contentStream;
+			return App.ExecutePrePostAttachmentUpdate(attachment, contentStream, state, appType);
 		}
 
 		public static void AfterPostAttachment(PostAttachment attachment, ObjectState state, ApplicationType appType)

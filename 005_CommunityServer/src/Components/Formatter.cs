@@ -173,5 +173,63 @@ namespace CommunityServer.Components
 				date = context.User.GetTimezone(date);
 			return date.ToString(context.SiteSettings.TimeFormat);
 		}
+
+		/// <summary>
+		/// Edit notes as they are shown: the text encoded, line breaks kept.
+		/// </summary>
+		public static string EditNotes(string notes)
+		{
+			if (notes == null)
+				return string.Empty;
+			return Globals.HtmlEncode(notes).Replace("\r\n", "\n").Replace("\n", "<br />");
+		}
+
+		/// <summary>
+		/// The post's points when the site shows them to the current user (point system on and
+		/// PointsPostDisplayLevel: everyone, or administrators and moderators); else empty.
+		/// ignorePermissions shows them whatever the settings.
+		/// </summary>
+		public static string PostPoints(Post post, bool ignorePermissions)
+		{
+			if (!ignorePermissions)
+			{
+				CSContext context = CSContext.Current;
+				SiteSettings settings = context.SiteSettings;
+				if (!settings.EnablePointSystem || !IsShown(settings.PointsPostDisplayLevel, context.User))
+					return string.Empty;
+			}
+			return post.Points.ToString();
+		}
+
+		/// <summary>
+		/// The address the post was made from when the site shows it (DisplayPostIP, and to
+		/// administrators and moderators only when DisplayPostIPAdminsModeratorsOnly); else empty.
+		/// </summary>
+		public static string PostIPAddress(Post post, bool ignorePermissions)
+		{
+			if (!ignorePermissions)
+			{
+				CSContext context = CSContext.Current;
+				SiteSettings settings = context.SiteSettings;
+				if (!settings.DisplayPostIP)
+					return string.Empty;
+				if (settings.DisplayPostIPAdminsModeratorsOnly && !IsShown(DisplayLevel.AdministratorsAndModerators, context.User))
+					return string.Empty;
+			}
+			return post.UserHostAddress ?? string.Empty;
+		}
+
+		private static bool IsShown(DisplayLevel level, User user)
+		{
+			switch (level)
+			{
+				case DisplayLevel.Everyone:
+					return true;
+				case DisplayLevel.AdministratorsAndModerators:
+					return user != null && (user.IsAdministrator || user.IsModerator);
+				default:
+					return false;
+			}
+		}
 	}
 }

@@ -139,6 +139,14 @@ namespace CommunityServer.Components
 			return Formatter.RemoveHtml(text);
 		}
 
+		/// <summary>
+		/// The body as plain text for previews.
+		/// </summary>
+		public static string StripForPreview(string body)
+		{
+			return Formatter.RemoveHtml(body);
+		}
+
 		#endregion
 
 		#region BBCode

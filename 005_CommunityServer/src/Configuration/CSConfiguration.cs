@@ -23,6 +23,7 @@ namespace CommunityServer.Configuration
 		private Hashtable providers = new Hashtable(StringComparer.OrdinalIgnoreCase);
 		private RolesConfiguration rolesConfiguration;
 		private List<SelectableEditor> editors = new List<SelectableEditor>();
+		private List<FilterLanguage> filterLanguages = new List<FilterLanguage>();
 		private SelectableEditor defaultEditor;
 		private string[] defaultRoles = new string[0];
 
@@ -149,6 +150,10 @@ namespace CommunityServer.Configuration
 					case "editors":
 						GetEditors(child);
 						break;
+					case "filterLanguages":
+						foreach (XmlNode language in child.SelectNodes("add"))
+							filterLanguages.Add(new FilterLanguage(language.Attributes["key"].Value, ReadString(language.Attributes, "name", language.Attributes["key"].Value)));
+						break;
 				}
 			}
 		}
@@ -233,6 +238,11 @@ namespace CommunityServer.Configuration
 		public List<SelectableEditor> Editors { get { return editors; } }
 
 		public SelectableEditor DefaultEditor { get { return defaultEditor; } }
+
+		/// <summary>
+		/// The content languages users can filter out.
+		/// </summary>
+		public List<FilterLanguage> FilterLanguages { get { return filterLanguages; } }
 
 		/// <summary>
 		/// Roles every new user is added to (attribute defaultRoles, separated by ';').

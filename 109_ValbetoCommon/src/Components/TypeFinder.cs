@@ -50,7 +50,7 @@ namespace Valbeto.Common.Components
         private static ArrayList GetAssemblies()
         {
             ArrayList assemblies = new ArrayList(AppDomain.CurrentDomain.GetAssemblies());
-            string bin = HttpRuntime.AppDomainAppId != null ? HttpRuntime.BinDirectory : AppDomain.CurrentDomain.BaseDirectory;
+            string bin = System.Web.Hosting.HostingEnvironment.IsHosted ? HttpRuntime.BinDirectory : AppDomain.CurrentDomain.BaseDirectory;
             if (!string.IsNullOrEmpty(bin) && Directory.Exists(bin))
             {
                 foreach (string file in Directory.GetFiles(bin, "*.dll"))

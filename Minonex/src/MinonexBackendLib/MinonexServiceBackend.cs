@@ -44,7 +44,7 @@ namespace MinonexBackendLib
 	/// paths) and Windows service work its plug-ins ask for. Runs in the plug-in's process in
 	/// appliance mode, else on the service's server behind .NET Remoting.
 	/// </summary>
-	public class MinonexServiceBackend : MarshalByRefObject, ServiceBackendInterface
+	public partial class MinonexServiceBackend : MarshalByRefObject, ServiceBackendInterface
 	{
 		/// <summary>The panel's install folder (InstallPath of the panel's registry key), ending with a backslash.</summary>
 		public string GetWebhostingInstallPath()
@@ -88,6 +88,17 @@ namespace MinonexBackendLib
 		public bool ExistsFile(string path)
 		{
 			return File.Exists(path);
+		}
+
+		/// <summary>The bytes of all files in the folder tree (0 for a folder that is not there).</summary>
+		public long GetDirectoryDiskUsage(string path)
+		{
+			if (!Directory.Exists(path))
+				return 0;
+			long total = 0;
+			foreach (string f in Directory.GetFiles(path, "*", SearchOption.AllDirectories))
+				total += new FileInfo(f).Length;
+			return total;
 		}
 
 		/// <summary>Writes the lines as the file's whole content.</summary>

@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 
 using Minonex.Lib.UI;
+using Minonex.Lib.UI.I18N;
 using Minonex.ServiceComponentInstantiation.ServiceFrontend;
 using Minonex.ServiceComponentInstantiation;
 using Minonex.Lib.WVH;

@@ -19,6 +19,12 @@ namespace Minonex.Lib
 			Write("Info", message);
 		}
 
+		/// <summary>The message with {0}, {1}, ... filled from the arguments.</summary>
+		public static void Info(string message, params object[] args)
+		{
+			Write("Info", string.Format(message, args));
+		}
+
 		public static void Warning(string message)
 		{
 			Write("Warning", message);

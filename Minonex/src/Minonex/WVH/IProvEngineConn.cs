@@ -6,10 +6,10 @@ using Minonex.Lib.DataBase;
 namespace Minonex.WVH
 {
 	/// <summary>
-	/// The provisioning engine as the panel and its plug-ins call it (the connection class the panel loads,
-	/// Minonex.PEConnection.ProvEngineConn, implements it); only the calls made so far are listed.
+	/// The provisioning engine's calls as the panel and its plug-ins make them; only the calls made so
+	/// far are listed.
 	/// </summary>
-	public interface IProvEngineConn
+	public interface IProvEngine
 	{
 		DataTable GetDBToolsList(string tooltype, SearchObject search);
 		License GetLicenseInformation();
@@ -26,12 +26,24 @@ namespace Minonex.WVH
 
 		/// <summary>Runs a back-end method of a site's service component.</summary>
 		object InvokeSvcMethodOnSite(VirtualServiceComponentKey vsc, string method, object[] args);
+		/// <summary>Runs a back-end method of a site's service.</summary>
+		object InvokeSvcMethodOnVirtualService(VirtualServiceKey vsKey, string method, object[] args);
+		/// <summary>Resellers (data only) matching the search (all when null).</summary>
+		ResellerDataList GetResellerDataList(SearchObject search);
 		/// <summary>Runs a back-end method of a site user's service component.</summary>
 		object InvokeSvcMethodOnVirtualServiceComponentUser(VirtualServiceComponentUserKey vscuKey, string method, object[] args);
 		/// <summary>Runs a back-end method of a service component (instance on a server).</summary>
 		object InvokeSvcMethodOnServiceComponent(ServiceComponentKey scKey, string method, object[] args);
 		/// <summary>Runs a back-end method of a service.</summary>
 		object InvokeSvcMethodOnService(ServiceKey sKey, string method, object[] args);
+	}
+
+	/// <summary>
+	/// The session's connection to the provisioning engine (the connection class the panel loads,
+	/// Minonex.PEConnection.ProvEngineConn, implements it).
+	/// </summary>
+	public interface IProvEngineConn : IProvEngine
+	{
 	}
 
 	/// <summary>The licence the engine reports: grace period and the add-ons it allows (name -> bool).</summary>

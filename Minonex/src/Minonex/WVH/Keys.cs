@@ -15,6 +15,7 @@ namespace Minonex.WVH
 		public string ShortName;
 
 		public OUKey() {}
+		public OUKey(int id) { ID = id; }
 		public OUKey(string shortName) { ShortName = shortName; }
 		public OUKey(OUKey key) { ID = key.ID; ShortName = key.ShortName; }
 	}
@@ -42,7 +43,24 @@ namespace Minonex.WVH
 	}
 
 	public class ServiceKey : Key {}
-	public class ServiceComponentKey : Key {}
+	/// <summary>Identifies a service component by id, or by its name and version with its service's.</summary>
+	public class ServiceComponentKey : Key
+	{
+		public string ComponentName;
+		public string ComponentVersion;
+		public string ServiceName;
+		public string ServiceVersion;
+
+		public ServiceComponentKey() {}
+
+		public ServiceComponentKey(string componentName, string componentVersion, string serviceName, string serviceVersion)
+		{
+			ComponentName = componentName;
+			ComponentVersion = componentVersion;
+			ServiceName = serviceName;
+			ServiceVersion = serviceVersion;
+		}
+	}
 	public class VirtualServiceKey : Key {}
 	public class ResellerServiceKey : Key {}
 	public class SkinsKey : Key {}

@@ -43,8 +43,17 @@ namespace Minonex.WVH
 	public class ServiceInfo
 	{
 		public ServiceKey ServiceID;
+		public ServiceData Service;
+		public QuotaGroupDetails[] QuotaGroups;
+
+		[XmlIgnore] public string Name { get { return Service.Name; } }
+		[XmlIgnore] public string Version { get { return Service.Version; } }
+	}
+
+	/// <summary>A service's name and version.</summary>
+	public class ServiceData
+	{
 		public string Name;
 		public string Version;
-		public QuotaGroupDetails[] QuotaGroups;
 	}
 }

@@ -1,22 +1,31 @@
 using System;
-using System.Collections;
-using System.Runtime.Serialization;
 
 namespace Minonex.WVH
 {
-	/// <summary>Statistic values of one organisation, by statistic name.</summary>
-	[Serializable]
-	public class StatisticMap : Hashtable
+	/// <summary>
+	/// Spans of usage statistics the engine reports (bandwidth history): a chart's whole range (Hour, Day,
+	/// Month, Year) or the length of one step (OneHour, OneDay, OneMonth).
+	/// </summary>
+	public enum StatisticInterval
 	{
-		public StatisticMap() {}
-		protected StatisticMap(SerializationInfo info, StreamingContext context) : base(info, context) {}
+		Hour, Day, Month, Year,
+		OneHour, OneDay, OneMonth
 	}
 
-	/// <summary>The statistics a service collected, by organisation name (each a StatisticMap).</summary>
+	/// <summary>One value of a usage history: the value counted from one time to the next (-1: none counted).</summary>
 	[Serializable]
-	public class OrgStatisticMap : Hashtable
+	public class HistoricalStatisticItem
 	{
-		public OrgStatisticMap() {}
-		protected OrgStatisticMap(SerializationInfo info, StreamingContext context) : base(info, context) {}
+		public DateTime from;
+		public DateTime to;
+		public long StatisticValue;
+	}
+
+	/// <summary>Resellers (their data only) as the engine lists them.</summary>
+	[Serializable]
+	public class ResellerDataList
+	{
+		public ResellerData[] resellers;
+		public int totalCount;
 	}
 }

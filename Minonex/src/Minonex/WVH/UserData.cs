@@ -13,6 +13,8 @@ namespace Minonex.WVH
 		public string UserName;
 		/// <summary>Short name of the user's site (organisation unit).</summary>
 		public string OUName;
+		/// <summary>The user's Windows account name.</summary>
+		public string sAMAccountName;
 		public string Password;
 		public string EPassword;
 		public string FirstName;
@@ -49,6 +51,13 @@ namespace Minonex.WVH
 		{
 			EDictionary.EDictionary2Class(new EDictionary(node), this);
 		}
+	}
+
+	/// <summary>The users a search found: the first totalcount entries of users.</summary>
+	public class UserInfoList
+	{
+		public int totalcount;
+		public UserInfo[] users;
 	}
 
 	/// <summary>A user with the services it has.</summary>

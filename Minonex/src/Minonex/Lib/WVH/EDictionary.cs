@@ -78,9 +78,9 @@ namespace Minonex.Lib.WVH
 		/// <summary>
 		/// Sets each public field or writable property of the object whose name matches a key
 		/// (ignoring case); values of another type are converted to the member's type. Keys that
-		/// match no member are skipped.
+		/// match no member are skipped. Returns the object.
 		/// </summary>
-		public static void EDictionary2Class(EDictionary d, object o)
+		public static object EDictionary2Class(EDictionary d, object o)
 		{
 			BindingFlags flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase;
 			foreach (DictionaryEntry e in d)
@@ -98,6 +98,7 @@ namespace Minonex.Lib.WVH
 					p.SetValue(o, ConvertTo(e.Value, p.PropertyType), null);
 				}
 			}
+			return o;
 		}
 
 		private static object ConvertTo(object value, Type type)

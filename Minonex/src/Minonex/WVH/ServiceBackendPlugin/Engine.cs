@@ -31,3 +31,13 @@ namespace Minonex.WVH.ServiceBackendPlugin
 		}
 	}
 }
+
+namespace Minonex.WVH.ServiceBackendPlugin
+{
+	/// <summary>The state a health check (ServiceComponentInstance.Monitor) reports for a service.</summary>
+	public enum SC_STATUS
+	{
+		DOWN = 0,
+		UP = 1
+	}
+}

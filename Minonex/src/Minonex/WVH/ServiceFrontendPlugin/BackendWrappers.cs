@@ -159,4 +159,23 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 			return engine.InvokeSvcMethodOnService(key, method, args);
 		}
 	}
+
+	/// <summary>Back end of the site's service selected in the panel (the service, not one of its components).</summary>
+	public class VirtualServiceBackendWrapper : BackendWrapper
+	{
+		protected override bool HasSelection()
+		{
+			return Globals.LoginLevelData["SelectedVirtualService"] != null;
+		}
+
+		protected override object InvokeOn(IProvEngineConn engine, string method, object[] args)
+		{
+			return engine.InvokeSvcMethodOnVirtualService(Selected<VirtualServiceKey>("SelectedVirtualService"), method, args);
+		}
+	}
+
+	/// <summary>Back end of the service selected in the panel (ISP level).</summary>
+	public class ServiceBackendWrapper : ServiceComponentBackendWrapper
+	{
+	}
 }

@@ -124,4 +124,17 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 
 	/// <summary>A service's plug-in at the level of one user of a site.</summary>
 	public abstract class VirtualServiceComponentUser : FrontendPluginComponent { }
+
+	/// <summary>A whole service's plug-in at the level of the ISP (the service on all its servers).</summary>
+	public abstract class Service : FrontendPluginComponent { }
+
+	/// <summary>A whole service's plug-in at the level of one site (the service that holds the components).</summary>
+	public abstract class VirtualService : FrontendPluginComponent { }
+
+	/// <summary>A whole service's plug-in at the level of one user of a site.</summary>
+	public abstract class VirtualServiceUser : FrontendPluginComponent { }
+
+	/// <summary>The service cannot be moved to another server once a site has it.</summary>
+	[AttributeUsage(AttributeTargets.Class)]
+	public class ImmovableAttribute : Attribute { }
 }

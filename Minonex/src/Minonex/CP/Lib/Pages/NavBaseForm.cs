@@ -21,7 +21,7 @@ namespace Minonex.CP.Lib.Pages
 
 		public string HelpId;
 
-		public static string _(string str)
+		public string _(string str)
 		{
 			return GlobalStrings.GetString(str);
 		}

@@ -37,6 +37,20 @@ namespace Minonex.Lib.UI.Fliplist
 			Confirm = confirm || type == ActionType.DeleteJavaScript || type == ActionType.ConfirmDeleteAction;
 		}
 
+		/// <summary>A remove action (pages give it to a column as its only action: Actions = Action.DELETE).</summary>
+		public static Action DELETE
+		{
+			get { return new Action(ActionType.DELETE); }
+		}
+
+		/// <summary>One action as a column's whole set of actions.</summary>
+		public static implicit operator ActionCollection(Action action)
+		{
+			ActionCollection actions = new ActionCollection();
+			actions.Add(action);
+			return actions;
+		}
+
 		public bool IsSeparator
 		{
 			get { return Type == ActionType.Separator; }

@@ -63,12 +63,60 @@ namespace Minonex.Lib.UI.FormTable
 	/// </summary>
 	public class FormTable : WebControl, INamingContainer
 	{
+		/// <summary>
+		/// The modes under the form's own name as well (FormTable.FormTableMode.Edit), for the forms and pages
+		/// that name them so; each is the FormTableMode of that name.
+		/// </summary>
+		public static class FormTableMode
+		{
+			public const Minonex.Lib.UI.FormTable.FormTableMode Add = Minonex.Lib.UI.FormTable.FormTableMode.Add;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Edit = Minonex.Lib.UI.FormTable.FormTableMode.Edit;
+			public const Minonex.Lib.UI.FormTable.FormTableMode View = Minonex.Lib.UI.FormTable.FormTableMode.View;
+			public const Minonex.Lib.UI.FormTable.FormTableMode ADD = Minonex.Lib.UI.FormTable.FormTableMode.ADD;
+			public const Minonex.Lib.UI.FormTable.FormTableMode AddMode = Minonex.Lib.UI.FormTable.FormTableMode.AddMode;
+			public const Minonex.Lib.UI.FormTable.FormTableMode AddNew = Minonex.Lib.UI.FormTable.FormTableMode.AddNew;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Create = Minonex.Lib.UI.FormTable.FormTableMode.Create;
+			public const Minonex.Lib.UI.FormTable.FormTableMode create = Minonex.Lib.UI.FormTable.FormTableMode.create;
+			public const Minonex.Lib.UI.FormTable.FormTableMode New = Minonex.Lib.UI.FormTable.FormTableMode.New;
+			public const Minonex.Lib.UI.FormTable.FormTableMode NEW = Minonex.Lib.UI.FormTable.FormTableMode.NEW;
+			public const Minonex.Lib.UI.FormTable.FormTableMode EditNew = Minonex.Lib.UI.FormTable.FormTableMode.EditNew;
+			public const Minonex.Lib.UI.FormTable.FormTableMode FORM_FORCE_ADD = Minonex.Lib.UI.FormTable.FormTableMode.FORM_FORCE_ADD;
+			public const Minonex.Lib.UI.FormTable.FormTableMode EDIT = Minonex.Lib.UI.FormTable.FormTableMode.EDIT;
+			public const Minonex.Lib.UI.FormTable.FormTableMode EditMode = Minonex.Lib.UI.FormTable.FormTableMode.EditMode;
+			public const Minonex.Lib.UI.FormTable.FormTableMode ExpandedEdit = Minonex.Lib.UI.FormTable.FormTableMode.ExpandedEdit;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Modify = Minonex.Lib.UI.FormTable.FormTableMode.Modify;
+			public const Minonex.Lib.UI.FormTable.FormTableMode ModifyRecord = Minonex.Lib.UI.FormTable.FormTableMode.ModifyRecord;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Update = Minonex.Lib.UI.FormTable.FormTableMode.Update;
+			public const Minonex.Lib.UI.FormTable.FormTableMode update = Minonex.Lib.UI.FormTable.FormTableMode.update;
+			public const Minonex.Lib.UI.FormTable.FormTableMode TransactionalUpdate = Minonex.Lib.UI.FormTable.FormTableMode.TransactionalUpdate;
+			public const Minonex.Lib.UI.FormTable.FormTableMode ReadWrite = Minonex.Lib.UI.FormTable.FormTableMode.ReadWrite;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Configure = Minonex.Lib.UI.FormTable.FormTableMode.Configure;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Normal = Minonex.Lib.UI.FormTable.FormTableMode.Normal;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Search = Minonex.Lib.UI.FormTable.FormTableMode.Search;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Select = Minonex.Lib.UI.FormTable.FormTableMode.Select;
+			public const Minonex.Lib.UI.FormTable.FormTableMode VIEW = Minonex.Lib.UI.FormTable.FormTableMode.VIEW;
+			public const Minonex.Lib.UI.FormTable.FormTableMode view = Minonex.Lib.UI.FormTable.FormTableMode.view;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Overview = Minonex.Lib.UI.FormTable.FormTableMode.Overview;
+			public const Minonex.Lib.UI.FormTable.FormTableMode OverviewMode = Minonex.Lib.UI.FormTable.FormTableMode.OverviewMode;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Readonly = Minonex.Lib.UI.FormTable.FormTableMode.Readonly;
+			public const Minonex.Lib.UI.FormTable.FormTableMode ReadOnly = Minonex.Lib.UI.FormTable.FormTableMode.ReadOnly;
+			public const Minonex.Lib.UI.FormTable.FormTableMode READONLY = Minonex.Lib.UI.FormTable.FormTableMode.READONLY;
+			public const Minonex.Lib.UI.FormTable.FormTableMode ReadOnlyForm = Minonex.Lib.UI.FormTable.FormTableMode.ReadOnlyForm;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Display = Minonex.Lib.UI.FormTable.FormTableMode.Display;
+			public const Minonex.Lib.UI.FormTable.FormTableMode DisplayOnly = Minonex.Lib.UI.FormTable.FormTableMode.DisplayOnly;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Read = Minonex.Lib.UI.FormTable.FormTableMode.Read;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Inform = Minonex.Lib.UI.FormTable.FormTableMode.Inform;
+			public const Minonex.Lib.UI.FormTable.FormTableMode Summary = Minonex.Lib.UI.FormTable.FormTableMode.Summary;
+			public const Minonex.Lib.UI.FormTable.FormTableMode SearchResult = Minonex.Lib.UI.FormTable.FormTableMode.SearchResult;
+			public const Minonex.Lib.UI.FormTable.FormTableMode DISABLED = Minonex.Lib.UI.FormTable.FormTableMode.DISABLED;
+		}
+
 		public string Title;
 		public bool HasButtons = true;
 		public ContextHelp Help;
 		public event CommandEventHandler Command;
 
-		private FormTableMode mode = FormTableMode.Edit;
+		private Minonex.Lib.UI.FormTable.FormTableMode mode = Minonex.Lib.UI.FormTable.FormTableMode.Edit;
 		private ArrayList buttons = new ArrayList();
 		private FormTableRowCollection rows;
 
@@ -82,7 +130,7 @@ namespace Minonex.Lib.UI.FormTable
 			return GlobalStrings.GetString(str);
 		}
 
-		public FormTableMode Mode
+		public Minonex.Lib.UI.FormTable.FormTableMode Mode
 		{
 			get { return mode; }
 			set { mode = value; }

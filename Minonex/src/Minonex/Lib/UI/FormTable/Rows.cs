@@ -401,16 +401,21 @@ namespace Minonex.Lib.UI.FormTable
 			}
 		}
 
-		protected override void CreateRightCellControls(TableCell cell)
+		private void AddUnit(TableCell cell)
 		{
 			if (Unit != Units.None)
 				cell.Controls.Add(new LiteralControl(" " + UnitText(Unit)));
 		}
 
+		protected override void CreateRightCellControls(TableCell cell)
+		{
+			AddUnit(cell);
+		}
+
 		public override void CreateRightOverviewColumn(TableCell cell)
 		{
 			base.CreateRightOverviewColumn(cell);
-			CreateRightCellControls(cell);
+			AddUnit(cell);
 		}
 
 		/// <summary>The number in the field; an empty field reads 0.</summary>
@@ -597,6 +602,12 @@ namespace Minonex.Lib.UI.FormTable
 		public void AddItem(string value, string text)
 		{
 			m_items.Add(new ListItem(text, value));
+		}
+
+		/// <summary>An item whose value is its text.</summary>
+		public void AddItem(string text)
+		{
+			AddItem(text, text);
 		}
 
 		public override void CreateRightEditColumn(TableCell cell)

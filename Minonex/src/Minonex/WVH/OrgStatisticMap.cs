@@ -1,0 +1,22 @@
+using System;
+using System.Collections;
+using System.Runtime.Serialization;
+
+namespace Minonex.WVH
+{
+	/// <summary>Statistic values of one organisation, by statistic name.</summary>
+	[Serializable]
+	public class StatisticMap : Hashtable
+	{
+		public StatisticMap() {}
+		protected StatisticMap(SerializationInfo info, StreamingContext context) : base(info, context) {}
+	}
+
+	/// <summary>The statistics a service collected, by organisation name (each a StatisticMap).</summary>
+	[Serializable]
+	public class OrgStatisticMap : Hashtable
+	{
+		public OrgStatisticMap() {}
+		protected OrgStatisticMap(SerializationInfo info, StreamingContext context) : base(info, context) {}
+	}
+}
