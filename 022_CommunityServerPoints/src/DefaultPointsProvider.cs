@@ -3,7 +3,7 @@ using System.Data.SqlClient;
 using System.Data;
 using System.Configuration;
 using CommunityServer.Components;
-using Valbeto.Registration.Licensing;
+using static Valbeto.Registration.Licensing;
 
 namespace CommunityServer.Points
 {

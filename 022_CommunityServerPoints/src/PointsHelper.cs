@@ -1,4 +1,4 @@
-using Valbeto.Registration.Licensing;
+using static Valbeto.Registration.Licensing;
 
 namespace CommunityServer.Points
 {

@@ -2,7 +2,7 @@ using System.Xml;
 using System.Web;
 using System.Security.Permissions;
 using CommunityServer.Components;
-using Valbeto.Registration.Licensing;
+using static Valbeto.Registration.Licensing;
 
 namespace CommunityServer.Points
 {

@@ -1,7 +1,7 @@
 using System.Data.SqlClient;
 using System.Web;
 using CommunityServer.Components;
-using Valbeto.Registration.Licensing;
+using static Valbeto.Registration.Licensing;
 
 namespace CommunityServer.Points
 {

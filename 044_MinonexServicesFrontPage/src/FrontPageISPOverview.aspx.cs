@@ -7,8 +7,6 @@ using Minonex.Lib.UI;
 using Minonex.Lib.UI.I18N;
 using Minonex.WVH;
 using Minonex.Lib.UI.FormTable;
-using MinonexLib.UI.Minonex50;
-using Minonex.Lib.UI.WebTable;
 using System.ComponentModel;
 using Minonex.CP.Lib;
 

@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using Minonex;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.I18N;
-using Minonex.Lib.UI.WebTable;
 using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.WVH;
 

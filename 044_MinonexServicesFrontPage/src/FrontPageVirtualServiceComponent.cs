@@ -4,7 +4,6 @@ using Minonex;
 using Minonex.CP.Lib;
 using Minonex.Lib.WVH;
 
-using Minonex.Lib.UI.WebTable;
 using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.UI.I18N;
 using Minonex.WVH.ServiceFrontendPlugin;

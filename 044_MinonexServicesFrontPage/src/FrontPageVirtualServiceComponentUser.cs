@@ -2,7 +2,6 @@ using System.Collections;
 using System.IO;
 
 using Minonex;
-using Minonex.Lib.UI.WebTable;
 using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.UI.I18N;
 using Minonex.WVH.ServiceFrontendPlugin;

@@ -11,7 +11,7 @@ using Minonex.Lib;
 using Minonex.Lib.Backend;
 using Minonex.Lib.WVH;
 using Minonex.WVH;
-using Minonex.WVH.LoadBalance;
+// using Minonex.WVH.LoadBalance; (nothing of it is used here)
 using Minonex.ResourceManager;
 using Minonex.Services.ODBC;
 
@@ -81,7 +81,7 @@ namespace Minonex.Services.ODBC.backend
 
 		public override void Provision()
 		{
-			ActionLog.Info(_("MSGID_WVH_8430897"), new string[] { data.SiteName } ); //Starting the ODBC provisioning for site '%s'. 
+			ActionLog.Info(_("MSGID_WVH_8430897"), new string[] { Data.SiteName } ); //Starting the ODBC provisioning for site '%s'. 
 
 			config.CurrentAccessDSNCount = 0;
 			config.CurrentSQLDSNCount = 0;

@@ -1290,7 +1290,7 @@ namespace Minonex.Services.FileManager
 				{
 					status=1;
 				}
-				else if (str.StartsWith(root.EndsWith("\\") ? root : root + "\\"))
+				else if (str.StartsWith(root.EndsWith(Path.DirectorySeparatorChar.ToString()) ? root : root + Path.DirectorySeparatorChar))
 				{
 					status=0;
 				}

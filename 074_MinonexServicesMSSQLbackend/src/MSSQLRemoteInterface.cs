@@ -4,13 +4,13 @@ namespace Minonex.Services.MSSQL.backend
     using System.Collections;
 
     using Minonex.Lib.Backend;
-    using Minonex.Security.Resource;
+    // using Minonex.Security.Resource; (nothing of it is used here)
     using Minonex.WVH;
-    using Minonex.WVH.Encryption;
-    using Minonex.Security.Resource.FileSystem;
-    using Minonex.WVH.Transaction;
-    using Minonex.Services.MSSQL.backend.MSSQLCommon;
-	using Minonex.Security.Impersonation;
+    // using Minonex.WVH.Encryption; (nothing of it is used here)
+    // using Minonex.Security.Resource.FileSystem; (nothing of it is used here)
+    // using Minonex.WVH.Transaction; (nothing of it is used here)
+    // using Minonex.Services.MSSQL.backend.MSSQLCommon; (nothing of it is used here)
+	// using Minonex.Security.Impersonation; (nothing of it is used here)
     /// <summary>
     /// Defines the MSSQL operations available remotely
     /// </summary>

@@ -8,7 +8,7 @@ using Minonex.WVH;
 using Minonex.Services.FrontPage;
 using Minonex.WVH.ServiceBackendPlugin;
 using Minonex.WVH.ServicePlugin;
-using Minonex.WVH.DatabaseBackend;
+// using Minonex.WVH.DatabaseBackend; (nothing of it is used here)
 using Minonex.Services.frontpage;
 
 

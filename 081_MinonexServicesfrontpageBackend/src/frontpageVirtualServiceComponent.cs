@@ -6,8 +6,8 @@ using Minonex.Services.FrontPage;
 using Minonex.WVH.ServiceBackendPlugin;
 using Minonex.WVH.ServicePlugin;
 using System.Management;
-using Minonex.WVH.DatabaseBackend;
-using Minonex.Services.FTPAccess;
+// using Minonex.WVH.DatabaseBackend; (nothing of it is used here)
+// using Minonex.Services.FTPAccess; (nothing of it is used here)
 using Minonex.Services.frontpage;
 
 

@@ -1,7 +1,6 @@
 using System;
 using Minonex.CP.Lib;
 using Minonex.Lib.UI.FormTable;
-using Minonex.Lib.UI.Base;
 using System.Collections;
 
 namespace Minonex.Services.FileManager

@@ -1,13 +1,10 @@
 using System;
 using Minonex.CP.Lib;
 using Minonex.CP.siteadmin;
-using Minonex.Lib.UI.Base;
 using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.WVH;
 using Minonex.WVH;
 using Minonex.WVH.ServiceFrontendPlugin;
-using Minonex.Unix;
-using Minonex.Lib.EMConf;
 
 namespace Minonex.Services.FileManager
 {

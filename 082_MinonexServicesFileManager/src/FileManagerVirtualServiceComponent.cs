@@ -1,7 +1,6 @@
 using Minonex.CP.Lib;
 using Minonex.WVH;
 using Minonex.WVH.ServiceFrontendPlugin;
-using Minonex.Unix;
 
 namespace Minonex.Services.FileManager
 {

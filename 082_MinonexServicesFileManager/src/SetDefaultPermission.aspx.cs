@@ -1,8 +1,6 @@
 using System;
-using FileManagerCommon;
 using Minonex.CP.Lib;
 using Minonex.Lib.UI;
-using Minonex.Lib.UI.Base;
 using Minonex.Lib.UI.FormTable;
 
 namespace Minonex.Services.FileManager

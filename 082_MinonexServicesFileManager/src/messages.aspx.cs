@@ -1,6 +1,4 @@
-using FileManagerCommon;
 using Minonex.CP.Lib;
-using Minonex.Lib.UI.Base;
 using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.UI.I18N;
 

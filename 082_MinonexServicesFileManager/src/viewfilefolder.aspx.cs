@@ -6,13 +6,10 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Minonex.WVH;
 using Minonex.Lib.WVH;
-using Minonex.Unix;
 using Minonex.Services.FileManager;
 using Minonex.Lib.UI;
-using Minonex.Lib.UI.Base;
 using Minonex.Lib.UI.FormTable;
 using Minonex.CP.Lib;
-using FileManagerCommon;
 
 namespace Minonex.Services.FileManager
 {

@@ -5,6 +5,7 @@ using Minonex.Lib;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.UI.Fliplist;
+using Action = Minonex.Lib.UI.Fliplist.Action;
 using Minonex.CP.Lib;
 using Minonex.CP.siteadmin;
 using Minonex.Lib.WVH;

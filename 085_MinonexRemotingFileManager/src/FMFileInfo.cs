@@ -72,3 +72,40 @@ namespace Minonex.Remoting.FileManager
 		}
 	}
 }
+
+namespace Minonex.Remoting.FileManager
+{
+	/// <summary>A folder that still has entries was to be deleted without deleting what it holds.</summary>
+	[Serializable]
+	public class NonEmptyFolderException : Exception{
+		public string folder;
+
+		public NonEmptyFolderException(string folder) : base(folder){
+			this.folder=folder;
+		}
+		public NonEmptyFolderException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base( info,context ){
+			this.folder = info.GetString( "folder" );
+		}
+		public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context){
+			base.GetObjectData( info, context );
+			info.AddValue( "folder", this.folder );
+		}
+	}
+
+	/// <summary>A path outside the site's folders (the file manager works inside them only).</summary>
+	[Serializable]
+	public class OutOfFileSystemException : Exception{
+		public string path;
+
+		public OutOfFileSystemException(string path) : base(path){
+			this.path=path;
+		}
+		public OutOfFileSystemException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base( info,context ){
+			this.path = info.GetString( "path" );
+		}
+		public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context){
+			base.GetObjectData( info, context );
+			info.AddValue( "path", this.path );
+		}
+	}
+}

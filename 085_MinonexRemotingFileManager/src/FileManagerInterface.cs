@@ -4,14 +4,14 @@ using System.DirectoryServices;
 // using Minonex.Tools; (nothing of that namespace is used here; it belongs to the RegLangPack program, 052)
 
 namespace Minonex.Remoting.FileManager
-{	public enum FileManagerAction{FOLDEROP=0,PERMISSION,FILEOP,HELP,SEARCH}
+{	public enum FileManagerAction{FOLDEROP=0,PERMISSION,FILEOP,HELP,SEARCH,EDIT}
 
 	/// <summary>
 	/// Both enums are stored in the remoted session struct, and FolderOperations.UPLOAD and
 	/// FileManagerAction.FILEOP are the session defaults. Reordering or renumbering members changes
 	/// their meaning for any client and server built separately.
 	/// </summary>
-	public enum FolderOperations{UPLOAD=0,NEWFILE,NEWFOLDER,DELETE,RENAME,EDIT,CLIPBOARD}
+	public enum FolderOperations{UPLOAD=0,NEWFILE,NEWFOLDER,DELETE,RENAME,EDIT,CLIPBOARD,None}
 
 	/// <summary>
 	///FileManager Remote interface which defines the exposed API. Read method documentation to know the possible exceptions.

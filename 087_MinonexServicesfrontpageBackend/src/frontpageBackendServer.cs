@@ -4,11 +4,11 @@ using System.Text;
 
 using System.Net.Sockets;
 
-using Minonex.HumanServer.Backend;
-using Minonex.Patterns.Factory;
+// using Minonex.HumanServer.Backend; (nothing of it is used here)
+// using Minonex.Patterns.Factory; (nothing of it is used here)
 
 using Minonex.Lib;
-using Minonex.Lib.NetToolKit;
+// using Minonex.Lib.NetToolKit; (nothing of it is used here)
 
 using System.Reflection;
 

@@ -31,13 +31,13 @@ public class FTPMessageTextBoxRow : TextBoxRow
     {
         TableCell labelCell = new TableCell();
         labelCell.CssClass = "tableContent-leftColumn-rightAlign";
-        labelCell.Width = Unit.Percentage(50);
+        labelCell.Width = System.Web.UI.WebControls.Unit.Percentage(50);
         labelCell.VerticalAlign = VerticalAlign.Top;
         row.Cells.Add(labelCell);
         this.CreateLeftColumn(labelCell);
 
         TableCell dataCell = new TableCell();
-        dataCell.Width = Unit.Percentage(50);
+        dataCell.Width = System.Web.UI.WebControls.Unit.Percentage(50);
         dataCell.VerticalAlign = VerticalAlign.Top;
         dataCell.CssClass = "tableContent-rightColumn";
         row.Cells.Add(dataCell);

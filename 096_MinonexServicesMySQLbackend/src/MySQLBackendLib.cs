@@ -3,7 +3,7 @@ using Microsoft.Win32;
 using System.IO;
 using System.ServiceProcess;
 using System.Text.RegularExpressions;
-using MinonexInterfaces;
+// using MinonexInterfaces; (nothing of it is used here)
 using Minonex.Lib.Backend;
 using Minonex.WVH;
 

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using MinonexInterfaces;
+// using MinonexInterfaces; (nothing of it is used here)
 using System.Collections;
 using Minonex.WVH;
 using Minonex.Lib.Backend;

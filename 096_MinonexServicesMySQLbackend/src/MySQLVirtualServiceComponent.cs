@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections;
 using Minonex.WVH;
-using Minonex.WVH.DataManager;
+// using Minonex.WVH.DataManager; (nothing of it is used here)
 using Minonex.ResourceManager;
 using Minonex.WVH.ServicePlugin;
 using Minonex.WVH.ServiceBackendPlugin;

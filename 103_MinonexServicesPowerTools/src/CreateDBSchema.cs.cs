@@ -4,8 +4,6 @@ using System.Text;
 using System.Data;
 using System.Data.SqlClient;
 using MinonexBackendLib;
-using MinonexLib;
-using MinonexLib.Managers;
 using Minonex.WVH;
 
 

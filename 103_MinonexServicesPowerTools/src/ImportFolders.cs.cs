@@ -1,7 +1,5 @@
 using System;
 using MinonexBackendLib;
-using MinonexLib;
-using MinonexLib.Managers;
 using Minonex.WVH;
 using Minonex.Lib.Backend;
 using Minonex.Services.MySQL.backend;

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using MinonexBackendLib;
-using MinonexLib;
 namespace Minonex.Services.PowerTools
 {
 	public class ImportMSSQLDB: BaseAction 

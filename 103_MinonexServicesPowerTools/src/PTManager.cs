@@ -11,7 +11,6 @@ using Microsoft.VisualBasic;
 using Minonex.Lib.Backend;
 using Minonex.Lib.WVH;
 using Minonex.WVH;
-using Minonex.WVH.Services.OUSharing;
 
 namespace Minonex.Services.PowerTools
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Data;
-using MinonexLib;
 using Minonex.WVH;
 using Minonex.Lib;
 using Minonex.Lib.WVH;

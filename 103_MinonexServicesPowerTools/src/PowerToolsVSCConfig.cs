@@ -1,15 +1,8 @@
 using Minonex;
 using Minonex.Lib.WVH;
-using Minonex.Lib.Utils;
 using Minonex.Lib.Backend;
 
 using Minonex.WVH;
-using Minonex.WVH.ObjectManager;
-using Minonex.WVH.Account;
-using Minonex.WVH.Account.OperationPlugin;
-using Minonex.WVH.Virtualization.OperationPlugin;
-using Minonex.WVH.Virtualization.OperationPlugin.InputViews;
-using Minonex.WVH.Services.Web;
 
 using Minonex.Services.PowerTools;
 

@@ -1,8 +1,6 @@
 using System;
 using MinonexBackendLib;
 using System.Collections;
-using MinonexLib;
-using MinonexLib.Managers;
 using Minonex.WVH;
 
 

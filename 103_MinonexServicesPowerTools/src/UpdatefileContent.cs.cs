@@ -2,8 +2,6 @@ using System;
 using System.Xml;
 using MinonexBackendLib;
 using System.Collections;
-using MinonexLib;
-using MinonexLib.Managers;
 using Minonex.WVH;
 using System.Xml;
 

@@ -102,6 +102,22 @@ namespace Tests.Core
         }
 
         [Fact]
+        public void FeedbackIsEncodedAndItsAddressesLinkedOnce()
+        {
+            Assert.Equal("see <a href=\"http://a.example/x\" rel=\"nofollow\" target=\"_blank\">http://a.example/x</a> &lt;b&gt;<br />ok",
+                Formatter.SafeFeedback("see http://a.example/x <b>\nok", true));
+            string linked = "<a href=\"http://b.example/\">http://b.example/</a>";
+            Assert.Equal(linked, Formatter.SafeFeedback(linked, false));
+        }
+
+        [Fact]
+        public void NestedQuotesBecomeNestedBlockquotes()
+        {
+            Assert.Equal("<blockquote class=\"BBQuote\"><div class=\"BBQuoteName\">ann:</div>A<blockquote class=\"BBQuote\">B</blockquote>C</blockquote>",
+                Transforms.BBQuoteCodeToHtml("[quote user=\"ann\"]A[quote]B[/quote]C[/quote]"));
+        }
+
+        [Fact]
         public void CensoredWordsAreReplacedWholeWordsOnly()
         {
             using (new CoreSite())

@@ -124,6 +124,39 @@ namespace Tests.HostingUI1
             Assert.Equal(5, rows.GetPage(0).Count);
         }
 
+        class Names : DataSource
+        {
+            protected override DataView GetData()
+            {
+                DataTable t = new DataTable("Fliplist Data Table");
+                t.Columns.Add("name", typeof(string));
+                t.Columns.Add("port", typeof(string));
+                t.Rows.Add("www.b.com", "80");
+                t.Rows.Add("a.com", "8080");
+                t.Rows.Add("shop.b.com", "443");
+                return t.DefaultView;
+            }
+        }
+
+        [Fact]
+        public void ListFiltersOnSearchableColumnsAndSorts()
+        {
+            Fliplist list = new Fliplist();
+            list.ShowAlwaysAllItems = true;
+            list.AddColumn("name", "Name", true, true, true);
+            list.AddColumn("port", "Port", false, false, false);
+            list.DataSource = new Names();
+            DataView view = list.CurrentView();
+            Assert.Equal("a.com", view[0]["name"]);
+
+            list.Filter = "b.com";
+            view = list.CurrentView();
+            Assert.Equal(2, view.Count);
+            Assert.Equal("shop.b.com", view[0]["name"]);
+            list.Filter = "80";
+            Assert.Equal(0, list.CurrentView().Count);
+        }
+
         [Fact]
         public void RowActionsNameTheirCommandAndAddress()
         {

@@ -6,6 +6,9 @@ using Xunit;
 
 namespace Tests.Minonex
 {
+    // Runs the program's Main with the console caught and writes the panel key: one at a time with
+    // the other tests in the PanelRegistry collection.
+    [Collection("PanelRegistry")]
     public class ConfigModifierTests
     {
         static string Soap(params DictionaryEntry[] entries)

@@ -25,6 +25,17 @@ namespace Tests.Minonex
         }
 
         [Fact]
+        public void KeyClausesAndColumnValuesMustAllHold()
+        {
+            DBManager.SearchString where = new DBManager.SearchString("UserName", "bob@site.example");
+            where.AddWhere("OUID = 3");
+            SqlCommand command = new SqlCommand();
+
+            Assert.Equal(" WHERE (OUID = 3) AND [UserName] = @p0", where.Where(command));
+            Assert.Equal("bob@site.example", command.Parameters["@p0"].Value);
+        }
+
+        [Fact]
         public void EmptySearchSelectsEverything()
         {
             Assert.Equal("", DBManager.Where(new SearchObject(), new SqlCommand()));

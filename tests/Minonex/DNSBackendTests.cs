@@ -13,6 +13,7 @@ namespace Tests.Minonex
         class SiteService : IVirtualService
         {
             public VirtualServiceData Data { get { return new VirtualServiceData(); } }
+            public VirtualServiceInfo Info { get { return new VirtualServiceInfo(); } }
         }
 
         static DNSVirtualServiceComponent Component(VirtualServiceComponentData data)

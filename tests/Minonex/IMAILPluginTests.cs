@@ -1,5 +1,4 @@
 using System.IO;
-using Microsoft.Win32;
 using Xunit;
 using Plugin = IMAILPlugin.IMAILPlugin;
 
@@ -12,11 +11,7 @@ namespace Tests.Minonex
         {
             name = System.Guid.NewGuid().ToString("N") + "." + name;
             string top = Program.TempDir();
-            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Ipswitch\IMail\Domains\" + name))
-            {
-                k.SetValue("TopDir", top);
-                k.CreateSubKey(@"Users\_aliases").Close();
-            }
+            Program.Key(@"SOFTWARE\Ipswitch\IMail\Domains\" + name, "TopDir", top);
             return top;
         }
 

@@ -1,18 +1,18 @@
 using System.IO;
 using System.Reflection;
-using Microsoft.Win32;
 using Xunit;
 
 namespace Tests.Minonex
 {
     // The site list and the ISP's archive settings come from SQL Server (not here); the archive
     // steps the program takes for each site run on a log folder the test fills.
+    // Writes the panel key's InstallPath, which the mail tests read: one at a time (PanelRegistry).
+    [Collection("PanelRegistry")]
     public class LogArchiveTests
     {
         static object Archiver(string installPath, long minSize, int keep)
         {
-            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Minonex\WEBppliance"))
-                k.SetValue("InstallPath", installPath + "/");
+            Program.Appliance("InstallPath", installPath + "/");
             System.Type t = Assembly.Load("LogArchiveUtility").GetType("LogArchiveUtility.LogArchive", true);
             object a = System.Activator.CreateInstance(t, true);
             Set(a, "ErrorLogPath", installPath + "/");

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Microsoft.Win32;
 using Minonex.Services.mail.Backend;
 using Xunit;
 
@@ -8,6 +7,8 @@ namespace Tests.Minonex
 {
     // The mail add-on's API scripts (here small shell scripts) under <InstallPath>mailapi run
     // through the vendor's interpreter named in the mailaddon key.
+    // Shares the panel key's InstallPath and mailaddon values with other tests: one at a time (PanelRegistry).
+    [Collection("PanelRegistry")]
     public class MailBackendTests
     {
         static string Install()
@@ -20,15 +21,8 @@ namespace Tests.Minonex
             File.WriteAllText(interpreter, "#!/bin/sh\nf=$(printf %s \"$1\" | tr '\\\\' /)\nshift\nexec /bin/sh \"$f\" \"$@\"\n");
             System.Diagnostics.Process.Start("chmod", "+x " + interpreter).WaitForExit();
             Program.Appliance("InstallPath", root + "/");
-            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Minonex\WEBppliance\mailaddon"))
-            {
-                k.SetValue("VendorName", "Vendor");
-                k.SetValue("MailServerName", "Mail");
-                k.SetValue("MailServerVersion", "1");
-                k.SetValue("MailAPIExtension", "sh");
-                k.SetValue("MailAPIInterpreter", interpreter);
-                k.SetValue("MailAPIInterpreterParams", "");
-            }
+            Program.Key(@"SOFTWARE\Minonex\WEBppliance\mailaddon", "VendorName", "Vendor", "MailServerName", "Mail", "MailServerVersion", "1",
+                "MailAPIExtension", "sh", "MailAPIInterpreter", interpreter, "MailAPIInterpreterParams", "");
             return root;
         }
 

@@ -1,4 +1,3 @@
-using Microsoft.Win32;
 using NetworkConfigurationLib;
 using Xunit;
 
@@ -6,16 +5,14 @@ namespace Tests.Minonex
 {
     // The change itself (WMI interfaces, DNS zones, IIS, SQL Server, the provisioning engine)
     // needs the Windows server; the CLI's checks before it run here.
+    // Runs the program's Main with the console caught and writes the panel key: one at a time with
+    // the other tests in the PanelRegistry collection.
+    [Collection("PanelRegistry")]
     public class NetworkConfigTests
     {
         static string Cli(params string[] args)
         {
-            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Minonex\WEBppliance"))
-            {
-                k.SetValue("ServerIP", "127.0.0.1");
-                k.SetValue("ServerFQDN", "panel.example.test");
-                k.SetValue("NamebasedIP", "127.0.0.1");
-            }
+            Program.Appliance("ServerIP", "127.0.0.1", "ServerFQDN", "panel.example.test", "NamebasedIP", "127.0.0.1");
             return Program.Main("Networkconfiguration", "Networkconfiguration.NetworkConfigCLI", args);
         }
 

@@ -22,14 +22,19 @@ namespace Tests.Minonex
             catch (TargetInvocationException e) { throw e.InnerException; }
         }
 
+        static readonly object console = new object();
+
         public static string Main(string assembly, string type, params string[] args)
         {
-            TextWriter old = Console.Out;
-            StringWriter sw = new StringWriter();
-            Console.SetOut(sw);
-            try { Call(assembly, type, "Main", new object[] { args }); }
-            finally { Console.SetOut(old); }
-            return sw.ToString();
+            lock (console)
+            {
+                TextWriter old = Console.Out;
+                StringWriter sw = new StringWriter();
+                Console.SetOut(sw);
+                try { Call(assembly, type, "Main", new object[] { args }); }
+                finally { Console.SetOut(old); }
+                return sw.ToString();
+            }
         }
 
         // The panel's registry key (HKLM\SOFTWARE\Minonex\WEBppliance); its presence makes the
@@ -37,9 +42,28 @@ namespace Tests.Minonex
         // anything reads Constants.
         public static void Appliance(params string[] nameValues)
         {
-            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Minonex\WEBppliance"))
-                for (int i = 0; i + 1 < nameValues.Length; i += 2)
-                    k.SetValue(nameValues[i], nameValues[i + 1]);
+            Key(@"SOFTWARE\Minonex\WEBppliance", nameValues);
+        }
+
+        // Writes values under HKLM\path. Mono's file-backed registry is shared with the other
+        // tests running at the same time; a key another test removes meanwhile is made again.
+        public static void Key(string path, params object[] nameValues)
+        {
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(path))
+                        for (int i = 0; i + 1 < nameValues.Length; i += 2)
+                            k.SetValue((string)nameValues[i], nameValues[i + 1]);
+                    return;
+                }
+                catch (IOException)
+                {
+                    if (attempt == 5)
+                        throw;
+                }
+            }
         }
 
         public static string TempDir()

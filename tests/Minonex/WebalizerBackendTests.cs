@@ -15,6 +15,7 @@ namespace Tests.Minonex
         class SiteService : IVirtualService
         {
             public VirtualServiceData Data { get { return new VirtualServiceData(); } }
+            public VirtualServiceInfo Info { get { return new VirtualServiceInfo(); } }
         }
 
         static WebalizerVirtualServiceComponent Component(string home)

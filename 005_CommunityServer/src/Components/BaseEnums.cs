@@ -212,7 +212,9 @@ namespace CommunityServer.Components
     public enum PostFilterType
 	{
 		SinglePost,
-		StalePoints
+		StalePoints,
+		Settings,
+		PostID = SinglePost
 	}
 
     /// <summary>
@@ -663,7 +665,10 @@ namespace CommunityServer.Components
 	public enum UserFilterType
 	{
 		SingleUser,
-		StalePoints
+		StalePoints,
+		Settings,
+		UserID = SingleUser,
+		User = SingleUser
 	}
 
 	public enum UserFolderSortBy

@@ -267,6 +267,19 @@ namespace CommunityServer.Components
 		public abstract void SaveSiteSettings(SiteSettings settings);
 		public abstract int[] GetSettingIDs();
 
+		// Groups and subscriptions (Groups, ThreadTracking)
+		public abstract int CreateUpdateDeleteGroup(Group group, DataProviderAction action);
+		public abstract void ReverseThreadTracking(int userID, int postID);
+		public abstract EmailSubscriptionType GetSectionSubscriptionType(int sectionID, int userID);
+		public abstract void SetSectionSubscriptionType(int sectionID, int userID, EmailSubscriptionType subscriptionType);
+
+		// Editable content parts of the site (Content; 007 content parts, 030 articles)
+		public abstract Content GetContent(int contentID);
+		public abstract Content GetContent(string name);
+		public abstract List<Content> GetAllContent();
+		public abstract int CreateContent(Content content);
+		public abstract void UpdateContent(Content content);
+
 		// Emoticons (Smilies): an ArrayList of Smiley
 		public abstract ArrayList GetSmilies();
 		public abstract int CreateUpdateDeleteSmiley(Smiley smiley, DataProviderAction action);

@@ -68,6 +68,31 @@ namespace CommunityServer.Components
         /// <summary>
         /// A spam user is defined as a user who has exactly the same last modification date and creation date.
         /// </summary>
-        SpamUser = 12
+        SpamUser = 12,
+
+        /// <summary>
+        /// The membership store failed or gave no user (002: provider errors, bad provider keys)
+        /// </summary>
+        DatabaseError,
+
+        /// <summary>
+        /// The password question or answer has the wrong form
+        /// </summary>
+        InvalidFormat,
+
+        /// <summary>
+        /// The membership provider rejected the user
+        /// </summary>
+        CreationAborted,
+
+        /// <summary>
+        /// The membership provider refused the user name
+        /// </summary>
+        InvalidUsername,
+
+        /// <summary>
+        /// The membership provider's name for DuplicateEmailAddress
+        /// </summary>
+        DuplicateEmail = DuplicateEmailAddress
     }
 }

@@ -224,6 +224,41 @@ namespace CommunityServer.Components
     }
 
     /// <summary>
+    /// Gets favorite posts of all applications.
+    /// </summary>
+    public static List<Post> GetPosts(int userID)
+    {
+      return Favorites.GetPosts(userID, ApplicationType.All, true);
+    }
+
+    /// <summary>
+    /// Gets the users the user has marked as favorites (those that still exist).
+    /// </summary>
+    public static List<User> GetUsers(int userID)
+    {
+      List<User> users = new List<User>();
+      List<Favorite> favorites = GetFavorites(FavoriteType.User, userID);
+      if (favorites != null)
+      {
+        foreach (Favorite favorite in favorites)
+        {
+          User user = Users.GetUser(favorite.ItemID, false);
+          if (user != null)
+            users.Add(user);
+        }
+      }
+      return users;
+    }
+
+    /// <summary>
+    /// Gets favorite sections of all applications.
+    /// </summary>
+    public static List<Section> GetSections(int userID)
+    {
+      return Favorites.GetSections(userID, ApplicationType.All, true);
+    }
+
+    /// <summary>
     /// Gets favorite sections.
     /// </summary>
     public static List<Section> GetSections(int userID, ApplicationType applicationType)

@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using System.Text.RegularExpressions;
 
 namespace CommunityServer.Components
@@ -82,6 +83,14 @@ namespace CommunityServer.Components
 		public static string FormatNumber(int number)
 		{
 			return number.ToString("N0");
+		}
+
+		/// <summary>
+		/// With up to two decimals (e.g. a rating average).
+		/// </summary>
+		public static string FormatNumber(double number)
+		{
+			return number.ToString("#,##0.##");
 		}
 
 		/// <summary>
@@ -230,6 +239,74 @@ namespace CommunityServer.Components
 				default:
 					return false;
 			}
+		}
+
+		/// <summary>
+		/// The rank whose post count range holds totalPosts: its icon (asPicture, when it has one)
+		/// or its name; empty when no rank fits.
+		/// </summary>
+		public static string FormatUserRank(int totalPosts, bool asPicture, System.Collections.ArrayList ranks)
+		{
+			if (ranks == null)
+				return string.Empty;
+
+			foreach (Rank rank in ranks)
+			{
+				if (totalPosts < rank.PostingCountMinimum || totalPosts > rank.PostingCountMaximum)
+					continue;
+
+				if (asPicture && !Globals.IsNullorEmpty(rank.RankIconUrl))
+					return string.Format("<img src=\"{0}\" alt=\"{1}\" title=\"{1}\" border=\"0\" />", Globals.HtmlEncode(Globals.GetApplicationEscapedUrl(rank.RankIconUrl)), Globals.HtmlEncode(rank.RankName));
+				return Globals.HtmlEncode(rank.RankName);
+			}
+			return string.Empty;
+		}
+
+		public static string SafeFeedback(string text, bool encode)
+		{
+			return SafeFeedback(text, encode, true);
+		}
+
+		/// <summary>
+		/// Feedback (comments and other short member text) made safe to show: with encode the text
+		/// is taken as plain text (markup encoded, line breaks kept); with linkUrls the web
+		/// addresses in it (CSRegex.SafeFeedbackRegex) become links marked nofollow, outside tags
+		/// and existing links.
+		/// </summary>
+		public static string SafeFeedback(string text, bool encode, bool linkUrls)
+		{
+			if (Globals.IsNullorEmpty(text))
+				return text;
+
+			if (encode)
+				text = Globals.HtmlEncode(text).Replace("\r\n", "\n").Replace("\n", "<br />");
+
+			if (!linkUrls)
+				return text;
+
+			StringBuilder sb = new StringBuilder();
+			bool inLink = false;
+			int position = 0;
+			foreach (Match tag in tagRegex.Matches(text))
+			{
+				sb.Append(LinkUrls(text.Substring(position, tag.Index - position), inLink));
+				string name = tag.Value.TrimStart('<').TrimStart();
+				if (name.StartsWith("a ", StringComparison.OrdinalIgnoreCase) || name.StartsWith("a>", StringComparison.OrdinalIgnoreCase))
+					inLink = true;
+				else if (name.StartsWith("/a", StringComparison.OrdinalIgnoreCase))
+					inLink = false;
+				sb.Append(tag.Value);
+				position = tag.Index + tag.Length;
+			}
+			sb.Append(LinkUrls(text.Substring(position), inLink));
+			return sb.ToString();
+		}
+
+		private static string LinkUrls(string text, bool inLink)
+		{
+			if (inLink || text.Length == 0)
+				return text;
+			return CSRegex.SafeFeedbackRegex().Replace(text, "<a href=\"$0\" rel=\"nofollow\" target=\"_blank\">$0</a>");
 		}
 	}
 }

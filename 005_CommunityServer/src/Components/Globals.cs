@@ -344,6 +344,24 @@ namespace CommunityServer.Components
 			return true;
 		}
 
+		/// <summary>
+		/// When the site's SSL setting covers requiredFor (All covers every page, Password the
+		/// pages that take passwords) and the request is not secure, the browser is sent to the same
+		/// url over https.
+		/// </summary>
+		public static void ValidateSecureConnection(SSLSettings requiredFor, HttpContext context)
+		{
+			SSLSettings setting = CommunityServer.Configuration.CSConfiguration.GetConfig().SSL;
+			bool required = setting == SSLSettings.All || (setting == SSLSettings.Password && requiredFor == SSLSettings.Password);
+			if (!required || requiredFor == SSLSettings.Ignore || context.Request.IsSecureConnection)
+				return;
+
+			UriBuilder secure = new UriBuilder(context.Request.Url);
+			secure.Scheme = Uri.UriSchemeHttps;
+			secure.Port = -1;
+			context.Response.Redirect(secure.Uri.ToString(), true);
+		}
+
 		public static void Return404(HttpContext context)
 		{
 			context.Response.StatusCode = 404;
@@ -373,6 +391,15 @@ namespace CommunityServer.Components
 				? string.Format("max-width:{0}px;max-height:{1}px;", width, height)
 				: string.Format("width:{0}px;height:{1}px;", width, height);
 			return string.Format("<img src=\"{0}\" style=\"{1}\" alt=\"\" border=\"0\" />", HtmlEncode(url), style);
+		}
+
+		/// <summary>
+		/// Keeps the image control within width x height (its proportions kept by the browser).
+		/// </summary>
+		public static void ResizeImageHtml(System.Web.UI.WebControls.Image image, int height, int width)
+		{
+			image.Style["max-width"] = width.ToString() + "px";
+			image.Style["max-height"] = height.ToString() + "px";
 		}
 
 		/// <summary>

@@ -323,5 +323,40 @@ namespace CommunityServer.Components
 		public DateTime EndDate;
 		
 		public SearchSort Sort = SearchSort.Relevance;
+
+		private const string FiltersKey = "CommunityServer.Components.SearchForm.Filters";
+
+		/// <summary>
+		/// The search filters offered on the current page (label, query string part), added by
+		/// the page context for the page's tags and user.
+		/// </summary>
+		public static System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>> GetSearchFilters(System.Web.HttpContext context)
+		{
+			var filters = context.Items[FiltersKey] as System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>;
+			if (filters == null)
+			{
+				filters = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>();
+				context.Items[FiltersKey] = filters;
+			}
+			return filters;
+		}
+
+		/// <summary>
+		/// Offers a search restricted to the tags.
+		/// </summary>
+		public static void AddTagsToSearch(string[] tags, string label, System.Web.HttpContext context)
+		{
+			if (tags != null && tags.Length > 0 && context != null)
+				GetSearchFilters(context).Add(new System.Collections.Generic.KeyValuePair<string, string>(label, "tag=" + Globals.UrlEncode(string.Join(",", tags))));
+		}
+
+		/// <summary>
+		/// Offers a search restricted to the user's content.
+		/// </summary>
+		public static void AddUsersToSearch(int userID, string label, System.Web.HttpContext context)
+		{
+			if (context != null)
+				GetSearchFilters(context).Add(new System.Collections.Generic.KeyValuePair<string, string>(label, "u=" + userID));
+		}
 	}
 }

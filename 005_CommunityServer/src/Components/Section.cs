@@ -313,6 +313,18 @@ namespace CommunityServer.Components
 		/// <summary>
 		/// Makes the given users the owners (the Owners list and the owner memberships).
 		/// </summary>
+		public void SetOwners(string usernames)
+		{
+			List<User> users = new List<User>();
+			foreach (string name in usernames.Split(new char[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				User user = Users.GetUser(0, name.Trim(), false, true);
+				if (user != null)
+					users.Add(user);
+			}
+			SetOwners(users);
+		}
+
 		public void SetOwners(List<User> users)
 		{
 			List<SectionMembership> memberships = new List<SectionMembership>();
@@ -377,6 +389,19 @@ namespace CommunityServer.Components
 			foreach (SectionMembership sm in SectionMembership)
 			{
 				if (sm.UserID == user.UserID && (sm.MembershipType & membershipType) == membershipType)
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Whether the user has any membership (owner, manager or member) of the section.
+		/// </summary>
+		public bool IsMember(int userID)
+		{
+			foreach (SectionMembership sm in SectionMembership)
+			{
+				if (sm.UserID == userID && sm.MembershipType != SectionMembershipType.None && (sm.MembershipType & SectionMembershipType.PendingMember) != SectionMembershipType.PendingMember)
 					return true;
 			}
 			return false;

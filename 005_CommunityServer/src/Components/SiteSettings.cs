@@ -1450,6 +1450,16 @@ namespace CommunityServer.Components
 			set { defaultEnableEmoticons = value; }
 		}
 
+		private bool _EnableInk = false;
+		/// <summary>
+		/// Site-wide switch for ink drawings in posts (each user also has EnableInk).
+		/// </summary>
+		public bool EnableInk
+		{
+			get { return _EnableInk; }
+			set { _EnableInk = value; }
+		}
+
 		public bool EnableAvatars
 		{
 			get { return defaultEnableAvatars; }

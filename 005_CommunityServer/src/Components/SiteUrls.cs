@@ -219,6 +219,14 @@ namespace CommunityServer.Components
 			return FormatUrl("adminfiles", Globals.UrlEncode(folder));
 		}
 
+		/// <summary>
+		/// The file of a file store scaled down to fit width x height.
+		/// </summary>
+		public virtual string ResizedImage(ICentralizedFile file, int width, int height)
+		{
+			return FormatUrl("resizedimage", Globals.UrlEncode(file.FileStoreKey), Globals.UrlEncode(file.Path), Globals.UrlEncode(file.FileName), width, height);
+		}
+
 		public virtual string RssStyleSheet()
 		{
 			return FormatUrl("rss_stylesheet");

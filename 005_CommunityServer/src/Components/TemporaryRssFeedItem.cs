@@ -14,6 +14,14 @@ namespace CommunityServer.Components
 
 		public string Link { get; set; }
 
+		/// <summary>
+		/// The item's url (its link).
+		/// </summary>
+		public string Url
+		{
+			get { return Link; }
+		}
+
 		public string Title { get; set; }
 
 		public string Description { get; set; }

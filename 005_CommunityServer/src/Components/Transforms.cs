@@ -182,6 +182,41 @@ namespace CommunityServer.Components
 		};
 
 		/// <summary>
+		/// Turns [quote]...[/quote] and [quote user="name"]...[/quote] into blockquotes, the name
+		/// (when given) as a heading; nested quotes are converted from the innermost outwards.
+		/// </summary>
+		public static string BBQuoteCodeToHtml(string text)
+		{
+			if (Globals.IsNullorEmpty(text))
+				return text;
+
+			Regex quote = CSRegex.QuoteBBCodesRegex();
+			string previous;
+			do
+			{
+				previous = text;
+				text = quote.Replace(text, delegate(Match m)
+				{
+					// The lazy match of an outer quote ends at the inner closing tag: convert the
+					// inner quote now and the outer one in the next pass.
+					int inner = m.Value.LastIndexOf("[quote", StringComparison.OrdinalIgnoreCase);
+					if (inner > 0)
+						return m.Value.Substring(0, inner) + quote.Replace(m.Value.Substring(inner), new MatchEvaluator(QuoteToHtml), 1);
+					return QuoteToHtml(m);
+				});
+			}
+			while (text != previous);
+			return text;
+		}
+
+		private static string QuoteToHtml(Match m)
+		{
+			string user = m.Groups["user"].Value;
+			string heading = Globals.IsNullorEmpty(user) ? string.Empty : "<div class=\"BBQuoteName\">" + user + ":</div>";
+			return "<blockquote class=\"BBQuote\">" + heading + m.Groups["contents"].Value + "</blockquote>";
+		}
+
+		/// <summary>
 		/// Turns BBCode ([b], [i], [u], [s], [url], [img], [quote], [code], [color]) into markup.
 		/// </summary>
 		public static string BBcodeToHtml(string text)

@@ -30,6 +30,14 @@ namespace CommunityServer.Components
 		private bool? isAnonymous;
 		private byte[] postRank = new byte[] { 0 };
 
+		/// <summary>
+		/// A user known by name only (not stored yet), e.g. one picked from a directory.
+		/// </summary>
+		public User(string username) : this()
+		{
+			Username = username;
+		}
+
 		public User()
 		{
 			AccountStatus = UserAccountStatus.Approved;

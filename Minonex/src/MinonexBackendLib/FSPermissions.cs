@@ -42,11 +42,13 @@ namespace MinonexBackendLib
 	[Serializable]
 	public class PermissionsInfo
 	{
-		public string Trustee;
-		public AccessMask Access;
+		public string trusteename;
+		public AccessMask accessmask;
 		public InheritanceFlags Inheritance;
 		/// <summary>The entry comes from the parent folder rather than the folder's own list.</summary>
 		public bool IsInherited;
+		/// <summary>An entry this library reads and writes (an allow entry); others (deny entries) are only reported.</summary>
+		public bool issupported = true;
 
 		/// <summary>All entries of the trustee, whatever they grant.</summary>
 		public PermissionsInfo(string trustee) : this(trustee, AccessMask.Inherited, InheritanceFlags.None, false) {}
@@ -55,8 +57,8 @@ namespace MinonexBackendLib
 
 		public PermissionsInfo(string trustee, AccessMask access, InheritanceFlags inheritance, bool isInherited)
 		{
-			Trustee = trustee;
-			Access = access;
+			trusteename = trustee;
+			accessmask = access;
 			Inheritance = inheritance;
 			IsInherited = isInherited;
 		}
@@ -82,7 +84,8 @@ namespace MinonexBackendLib
 			Apply(path, recursive, delegate(FileSystemSecurity acl)
 			{
 				foreach (PermissionsInfo p in perms)
-					acl.AddAccessRule(Rule(p));
+					if (p.issupported)
+						acl.AddAccessRule(Rule(p));
 			});
 		}
 
@@ -97,11 +100,13 @@ namespace MinonexBackendLib
 			{
 				foreach (PermissionsInfo p in perms)
 				{
-					if (p.Access == AccessMask.Inherited || p.IsInherited)
+					if (!p.issupported)
+						continue;
+					if (p.accessmask == AccessMask.Inherited || p.IsInherited)
 					{
 						if (p.IsInherited)
 							acl.SetAccessRuleProtection(true, true);
-						acl.PurgeAccessRules(new NTAccount(p.Trustee));
+						acl.PurgeAccessRules(new NTAccount(p.trusteename));
 					}
 					else
 					{
@@ -117,19 +122,21 @@ namespace MinonexBackendLib
 			Apply(path, recursive, delegate(FileSystemSecurity acl)
 			{
 				foreach (PermissionsInfo p in perms)
-					acl.SetAccessRule(Rule(p));
+					if (p.issupported)
+						acl.SetAccessRule(Rule(p));
 			});
 		}
 
-		/// <summary>The allow entries of the path's access list.</summary>
+		/// <summary>The entries of the path's access list (deny entries marked not supported).</summary>
 		public PermissionsInfo[] GetFSPermissions(string path)
 		{
 			FileSystemSecurity acl = Directory.Exists(path) ? (FileSystemSecurity)Directory.GetAccessControl(path) : File.GetAccessControl(path);
 			ArrayList list = new ArrayList();
 			foreach (FileSystemAccessRule r in acl.GetAccessRules(true, true, typeof(NTAccount)))
 			{
-				if (r.AccessControlType == AccessControlType.Allow)
-					list.Add(new PermissionsInfo(r.IdentityReference.Value, (AccessMask)(int)r.FileSystemRights, (InheritanceFlags)(int)r.InheritanceFlags, r.IsInherited));
+				PermissionsInfo p = new PermissionsInfo(r.IdentityReference.Value, (AccessMask)(int)r.FileSystemRights, (InheritanceFlags)(int)r.InheritanceFlags, r.IsInherited);
+				p.issupported = r.AccessControlType == AccessControlType.Allow;
+				list.Add(p);
 			}
 			return (PermissionsInfo[])list.ToArray(typeof(PermissionsInfo));
 		}
@@ -138,7 +145,7 @@ namespace MinonexBackendLib
 
 		private static FileSystemAccessRule Rule(PermissionsInfo p)
 		{
-			return new FileSystemAccessRule(new NTAccount(p.Trustee), (FileSystemRights)(int)p.Access,
+			return new FileSystemAccessRule(new NTAccount(p.trusteename), (FileSystemRights)(int)p.accessmask,
 				(System.Security.AccessControl.InheritanceFlags)(int)p.Inheritance, PropagationFlags.None, AccessControlType.Allow);
 		}
 

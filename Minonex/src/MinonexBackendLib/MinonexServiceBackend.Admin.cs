@@ -177,6 +177,17 @@ namespace MinonexBackendLib
 			return port;
 		}
 
+		/// <summary>Makes the virtual directory at the metabase path an application (its own process pool) named appName.</summary>
+		public void CreateApplication(string metabasePath, string appName)
+		{
+			using (DirectoryEntry vdir = new DirectoryEntry(metabasePath))
+			{
+				vdir.Invoke("AppCreate", new object[] { true });
+				vdir.Properties["AppFriendlyName"].Value = appName;
+				vdir.CommitChanges();
+			}
+		}
+
 		public void StartServiceInstance(string service, int index)
 		{
 			using (DirectoryEntry site = new DirectoryEntry("IIS://localhost/" + service + "/" + index))

@@ -26,7 +26,7 @@ namespace Valbeto.Registration
         {
             get
             {
-                string root = HttpRuntime.AppDomainAppId != null ? HttpRuntime.AppDomainAppPath : AppDomain.CurrentDomain.BaseDirectory;
+                string root = System.Web.Hosting.HostingEnvironment.IsHosted ? HttpRuntime.AppDomainAppPath : AppDomain.CurrentDomain.BaseDirectory;
                 return Path.Combine(root, "Licenses");
             }
         }

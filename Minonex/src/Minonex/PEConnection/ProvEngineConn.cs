@@ -1,21 +1,25 @@
 using System;
 using System.Data;
+using System.Reflection;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using Minonex.Client;
 using Minonex.Lib.DataBase;
+using Minonex.Lib.WVH;
 using Minonex.WVH;
 
 namespace Minonex.PEConnection
 {
 	/// <summary>
-	/// A program's own session with the provisioning engine (network configuration tools and the
-	/// like): the engine's web service with the login the program sets, and the engine calls
-	/// those tools make besides the command-line ones.
+	/// A program's own session with the provisioning engine (the control panel, the network
+	/// configuration tools, the web services): the engine's web service with the login the
+	/// program sets, and the engine calls those programs make besides the command-line ones.
 	/// </summary>
 	[WebServiceBinding(Name = "ProvEngineSoap", Namespace = NS)]
-	public class ProvEngineConn : ProvEngineSoap
+	public class ProvEngineConn : ProvEngineSoap, IProvEngineConn, IProvEngineConnProxy
 	{
+		private LoginInfo login;
+
 		/// <summary>
 		/// Sends the credentials (and the child organisation unit to act as, none for null) with
 		/// every later call; with verify set the engine checks them at once and a bad login throws.
@@ -27,14 +31,54 @@ namespace Minonex.PEConnection
 			header.password = password;
 			header.childName = childName == null ? "" : childName;
 			AuthInfoHeaderValue = header;
+			login = null;
 			if (verify)
-				VerifyLogin();
+				login = VerifyLogin();
 		}
+
+		/// <summary>What the engine's last login check answered (null before one).</summary>
+		public LoginInfo Login { get { return login; } }
 
 		/// <summary>Drops the credentials; later calls go without them.</summary>
 		public void Logout()
 		{
 			AuthInfoHeaderValue = null;
+			login = null;
+		}
+
+		/// <summary>
+		/// Runs the engine operation of that name with the arguments (a public engine call of this
+		/// connection with as many parameters); an unknown name throws.
+		/// </summary>
+		public object InvokeMethod(string method, params object[] args)
+		{
+			if (args == null)
+				args = new object[0];
+			foreach (MethodInfo m in GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (m.Name == method && Fits(m.GetParameters(), args))
+				{
+					object result;
+					try { result = m.Invoke(this, args); }
+					catch (TargetInvocationException e) { throw e.InnerException; }
+					if (result is LoginInfo)
+						login = (LoginInfo)result;
+					return result;
+				}
+			}
+			throw new MissingMethodException("ProvEngine", method);
+		}
+
+		private static bool Fits(ParameterInfo[] parameters, object[] args)
+		{
+			if (parameters.Length != args.Length)
+				return false;
+			for (int i = 0; i < args.Length; i++)
+			{
+				if (args[i] != null && !parameters[i].ParameterType.IsInstanceOfType(args[i]))
+					return false;
+			}
+			return true;
 		}
 
 		[SoapHeader("AuthInfoHeaderValue")]
@@ -45,6 +89,13 @@ namespace Minonex.PEConnection
 		}
 
 		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetSiteInfoList")]
+		public SiteInfoList GetSiteInfoList(SearchObject search, bool withServices)
+		{
+			return (SiteInfoList)Invoke("GetSiteInfoList", new object[] { search, withServices })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
 		[SoapDocumentMethod(NS + "GetResellerInfoList")]
 		public ResellerInfoList GetResellerInfoList(SearchObject search)
 		{
@@ -52,17 +103,132 @@ namespace Minonex.PEConnection
 		}
 
 		[SoapHeader("AuthInfoHeaderValue")]
-		[SoapDocumentMethod(NS + "GetVirtualServiceComponent")]
+		[SoapDocumentMethod(NS + "GetResellerDataList")]
+		public ResellerDataList GetResellerDataList(SearchObject search)
+		{
+			return (ResellerDataList)Invoke("GetResellerDataList", new object[] { search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetLicenseInformation")]
+		public License GetLicenseInformation()
+		{
+			return (License)Invoke("GetLicenseInformation", new object[0])[0];
+		}
+
+		/// <summary>The engine's record of a site's service component (the engine call GetVirtualServiceComponent).</summary>
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetVirtualServiceComponent", RequestElementName = "GetVirtualServiceComponent", ResponseElementName = "GetVirtualServiceComponentResponse")]
+		public VirtualServiceComponentData GetVirtualServiceComponentData(VirtualServiceComponentKey key)
+		{
+			return (VirtualServiceComponentData)Invoke("GetVirtualServiceComponentData", new object[] { key })[0];
+		}
+
+		VirtualServiceComponentData IProvEngine.GetVirtualServiceComponent(VirtualServiceComponentKey key)
+		{
+			return GetVirtualServiceComponentData(key);
+		}
+
+		/// <summary>A site's service component with its configuration, as the network tools read it.</summary>
 		public VirtualServiceComponentInfo GetVirtualServiceComponent(VirtualServiceComponentKey key)
 		{
-			return (VirtualServiceComponentInfo)Invoke("GetVirtualServiceComponent", new object[] { key })[0];
+			VirtualServiceComponentInfo info = new VirtualServiceComponentInfo();
+			info.VirtualServiceComponentID = key;
+			info.config = GetVirtualServiceComponentData(key);
+			return info;
 		}
 
 		[SoapHeader("AuthInfoHeaderValue")]
 		[SoapDocumentMethod(NS + "SetVirtualServiceComponent")]
-		public void SetVirtualServiceComponent(VirtualServiceComponentKey key, ConfigData config)
+		public void SetVirtualServiceComponent(VirtualServiceComponentKey key, EDictionary config)
 		{
 			Invoke("SetVirtualServiceComponent", new object[] { key, config });
+		}
+
+		/// <summary>Stores the component's configuration as changed on the data GetVirtualServiceComponent gave.</summary>
+		public void SetVirtualServiceComponent(VirtualServiceComponentKey key, ConfigData config)
+		{
+			SetVirtualServiceComponent(key, config.config);
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetServiceComponentConfig")]
+		public ServiceComponentData GetServiceComponentConfig(ServiceComponentKey serviceComponent)
+		{
+			return (ServiceComponentData)Invoke("GetServiceComponentConfig", new object[] { serviceComponent })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "SetServiceComponentConfig")]
+		public void SetServiceComponentConfig(ServiceComponentKey serviceComponent, EDictionary config)
+		{
+			Invoke("SetServiceComponentConfig", new object[] { serviceComponent, config });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "InvokeSvcMethodOnVirtualService")]
+		public object InvokeSvcMethodOnVirtualService(VirtualServiceKey vsKey, string method, object[] args)
+		{
+			return Invoke("InvokeSvcMethodOnVirtualService", new object[] { vsKey, method, args })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "InvokeSvcMethodOnVirtualServiceComponentUser")]
+		public object InvokeSvcMethodOnVirtualServiceComponentUser(VirtualServiceComponentUserKey vscuKey, string method, object[] args)
+		{
+			return Invoke("InvokeSvcMethodOnVirtualServiceComponentUser", new object[] { vscuKey, method, args })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "InvokeSvcMethodOnServiceComponent")]
+		public object InvokeSvcMethodOnServiceComponent(ServiceComponentKey scKey, string method, object[] args)
+		{
+			return Invoke("InvokeSvcMethodOnServiceComponent", new object[] { scKey, method, args })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "InvokeSvcMethodOnService")]
+		public object InvokeSvcMethodOnService(ServiceKey sKey, string method, object[] args)
+		{
+			return Invoke("InvokeSvcMethodOnService", new object[] { sKey, method, args })[0];
+		}
+
+		/// <summary>The configuration values of a section of an organisation unit (name: one value, null for all).</summary>
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetConfigDataFromKey")]
+		public EDictionary GetConfigDataFromKey(OUKey key, string section, string name)
+		{
+			return (EDictionary)Invoke("GetConfigDataFromKey", new object[] { key, section, name })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetUserInfoList")]
+		public UserInfoList GetUserInfoList(SearchObject search, bool fullDetail)
+		{
+			return (UserInfoList)Invoke("GetUserInfoList", new object[] { search, fullDetail })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetServiceInfo")]
+		public ServiceInfo GetServiceInfo(ServiceKey service)
+		{
+			return (ServiceInfo)Invoke("GetServiceInfo", new object[] { service })[0];
+		}
+
+		/// <summary>Calls a service method of a component on the named server.</summary>
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "InvokeSvcMethodOnServer")]
+		public object InvokeSvcMethodOnServer(string server, ServiceComponentKey scKey, string method, object[] args)
+		{
+			return Invoke("InvokeSvcMethodOnServer", new object[] { server, scKey, method, args })[0];
+		}
+
+		/// <summary>An organisation unit's bandwidth use between the dates, summed per aggregation step.</summary>
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetOUBandwidthData")]
+		public EDictionary GetOUBandwidthData(OUKey o, BandwidthAggregationType t, DateTime fromDate, DateTime toDate)
+		{
+			return (EDictionary)Invoke("GetOUBandwidthData", new object[] { o, t, fromDate, toDate })[0];
 		}
 
 		/// <summary>The database tools of a type ("" for all) that the search matches, one row each.</summary>

@@ -7,8 +7,8 @@ namespace Minonex.ResourceManager
 	/// </summary>
 	public class QuotaData
 	{
-		public int quotaTypeId;
-		public int quotaGroupId;
+		public string quotaTypeId;
+		public string quotaGroupId;
 		public QuotaTypeData quotaTypeData;
 		public object limit;
 		public object isFinite;
@@ -16,15 +16,17 @@ namespace Minonex.ResourceManager
 		public object subAllocated;
 	}
 
+	/// <summary>A kind of quota (disk space, bandwidth, ...); its id is a GUID string.</summary>
 	public class QuotaTypeData
 	{
-		public int id;
+		public string id;
 		public string name;
 	}
 
+	/// <summary>A group of quota types; its id is a GUID string.</summary>
 	public class QuotaGroupData
 	{
-		public int id;
+		public string id;
 	}
 
 	/// <summary>A quota group with the quota types it holds.</summary>

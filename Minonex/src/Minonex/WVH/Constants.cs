@@ -9,20 +9,30 @@ namespace Minonex.WVH
 	{
 		/// <summary>
 		/// The panel runs as the single-box appliance when its WEBppliance key is installed
-		/// (HKLM\SOFTWARE\Minonex\WEBppliance, the test 076's WVHConfig makes too): the back ends
-		/// then make their server objects in-process instead of asking for a .NET Remoting proxy
-		/// on the component's server.
+		/// (HKLM\SOFTWARE\Minonex\WEBppliance; 076's WVHConfig decides the same way, on every
+		/// read): the back ends then make their server objects in-process instead of asking for a
+		/// .NET Remoting proxy on the component's server.
 		/// </summary>
-		public static readonly bool APPLIANCE_MODE = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Minonex\WEBppliance") != null;
+		public static bool APPLIANCE_MODE
+		{
+			get
+			{
+				using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Minonex\WEBppliance"))
+					return key != null;
+			}
+		}
 
 		/// <summary>
 		/// The panel's other setup (Minonex Unify): services on their own servers, reached by .NET
 		/// Remoting at the component's server.
 		/// </summary>
-		public static readonly bool UNIFY_MODE = !APPLIANCE_MODE;
+		public static bool UNIFY_MODE { get { return !APPLIANCE_MODE; } }
 
 		/// <summary>The panel's own registry key under HKEY_LOCAL_MACHINE (InstallPath, ServerIP, ServerFQDN, ...).</summary>
-		public static readonly string SDPKEY = APPLIANCE_MODE ? @"SOFTWARE\Minonex\WEBppliance" : @"SOFTWARE\Minonex\Minonex Unify";
+		public static string SDPKEY { get { return APPLIANCE_MODE ? @"SOFTWARE\Minonex\WEBppliance" : @"SOFTWARE\Minonex\Minonex Unify"; } }
+
+		/// <summary>The key below the panel's key that holds each service component's settings (e.g. mysql\backend, powertools\tools).</summary>
+		public static string SVCCOMPKEY { get { return SDPKEY + @"\serviceComponents"; } }
 
 		/// <summary>The configuration database every part reads (OU, OUConfig, VirtualService, User, ...).</summary>
 		public const string WVHDB = "Minonex_WVH_Configuration";

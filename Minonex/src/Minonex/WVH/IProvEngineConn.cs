@@ -26,6 +26,12 @@ namespace Minonex.WVH
 
 		/// <summary>Runs a back-end method of a site's service component.</summary>
 		object InvokeSvcMethodOnSite(VirtualServiceComponentKey vsc, string method, object[] args);
+		/// <summary>A site with its services.</summary>
+		SiteInfo GetSiteInfo(OUKey site);
+		/// <summary>Resellers with their services matching the search.</summary>
+		ResellerInfoList GetResellerInfoList(SearchObject search);
+		/// <summary>What a reseller has been given of each service (quotas), from the pool (all pools when null).</summary>
+		ResellerServiceInfo[] GetResellerCapacity(OUKey ou, Minonex.ResourceManager.PoolData srcPool);
 		/// <summary>Runs a back-end method of a site's service.</summary>
 		object InvokeSvcMethodOnVirtualService(VirtualServiceKey vsKey, string method, object[] args);
 		/// <summary>Resellers (data only) matching the search (all when null).</summary>
@@ -36,6 +42,11 @@ namespace Minonex.WVH
 		object InvokeSvcMethodOnServiceComponent(ServiceComponentKey scKey, string method, object[] args);
 		/// <summary>Runs a back-end method of a service.</summary>
 		object InvokeSvcMethodOnService(ServiceKey sKey, string method, object[] args);
+		Minonex.Lib.WVH.EDictionary GetConfigDataFromKey(OUKey key, string section, string name);
+		UserInfoList GetUserInfoList(SearchObject search, bool fullDetail);
+		ServiceInfo GetServiceInfo(ServiceKey service);
+		object InvokeSvcMethodOnServer(string server, ServiceComponentKey scKey, string method, object[] args);
+		Minonex.Lib.WVH.EDictionary GetOUBandwidthData(OUKey o, BandwidthAggregationType t, DateTime fromDate, DateTime toDate);
 	}
 
 	/// <summary>
@@ -51,6 +62,6 @@ namespace Minonex.WVH
 	public class License
 	{
 		public bool IsGracePeriod;
-		public Hashtable Addons = new Hashtable();
+		public Minonex.Lib.WVH.EDictionary Addons = new Minonex.Lib.WVH.EDictionary();
 	}
 }

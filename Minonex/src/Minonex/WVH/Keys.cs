@@ -1,9 +1,25 @@
 namespace Minonex.WVH
 {
-	/// <summary>The numeric id every key of an engine object carries.</summary>
+	/// <summary>
+	/// The numeric id every key of an engine object carries. A key of a stored record also names
+	/// the record's table and key column (the base names none).
+	/// </summary>
 	public class Key
 	{
 		public int ID;
+
+		public Key() {}
+		public Key(int id) { ID = id; }
+		public Key(Key key) { ID = key.ID; }
+
+		public virtual string getPrimaryKey() { return null; }
+		public virtual string getTableName() { return null; }
+
+		/// <summary>The SQL condition that selects the record: key column = ID.</summary>
+		public string WhereClause
+		{
+			get { return getPrimaryKey() + " = " + ID; }
+		}
 	}
 
 	/// <summary>
@@ -18,6 +34,9 @@ namespace Minonex.WVH
 		public OUKey(int id) { ID = id; }
 		public OUKey(string shortName) { ShortName = shortName; }
 		public OUKey(OUKey key) { ID = key.ID; ShortName = key.ShortName; }
+
+		public override string getPrimaryKey() { return "OUID"; }
+		public override string getTableName() { return "OU"; }
 	}
 
 	/// <summary>Identifies a user by id or by login name (name@site).</summary>

@@ -9,6 +9,8 @@ namespace Minonex.WVH
 	public class OUData
 	{
 		public OUKey OUID;
+		/// <summary>The resource manager role of the organisation unit.</summary>
+		public int RoleID;
 		public string Name;
 		public string ShortName;
 		public string DisplayName;

@@ -12,6 +12,12 @@ namespace Minonex.WVH
 		OneHour, OneDay, OneMonth
 	}
 
+	/// <summary>How the engine sums bandwidth use: per protocol (HTTP) or per organization level (sites, resellers).</summary>
+	public enum BandwidthAggregationType
+	{
+		HTTP, WVHOU_SITE, WVHOU_RESELLER, WVHOU_CUSTOM_RESELLER
+	}
+
 	/// <summary>One value of a usage history: the value counted from one time to the next (-1: none counted).</summary>
 	[Serializable]
 	public class HistoricalStatisticItem

@@ -20,8 +20,11 @@ namespace Minonex.WVH
 		public VirtualServiceKey VirtualServiceID;
 		public ServiceKey ServiceID;
 		public string ServiceName;
+		public string ServiceDisplayName;
 		public string ServiceVersion;
 		public bool Status;
+		public string CurrentStatus;
+		public bool EnableServices;
 	}
 
 	/// <summary>A component of a service as a site has it: which site, on which server, what it supports.</summary>
@@ -36,6 +39,7 @@ namespace Minonex.WVH
 		public string Name;
 		public string Version;
 		public string DisplayName;
+		public string CurrentStatus;
 		public string ServerName;
 		public string SiteName;
 		public string SiteShortName;

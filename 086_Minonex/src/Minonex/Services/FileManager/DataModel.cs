@@ -12,11 +12,8 @@ namespace Minonex.Services.FileManager
 	public enum FileType { TEXTFILE, IMAGEFILE, BINARYFILE };
 	public enum ViewTarget { IMAGE, FILE, FOLDER };
 
-	public delegate void FileEditedEventHandler();
-	public delegate void FileOrFolderDeletedEventHandler();
 	public delegate void FileOrFolderRenamedEventHandler();
 	public delegate void NewFileUploadedEventHandler();
-	public delegate void NewFileAddedEventHandler();
 	public delegate void NewDirectoryAddedEventHandler();
 
 	#endregion

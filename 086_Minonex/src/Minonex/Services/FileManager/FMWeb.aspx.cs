@@ -24,8 +24,8 @@ namespace Minonex.Services.FileManager
 	{    
 		protected Minonex.Services.FileManager.PermissionTableControl PermissionTable;
 		protected Minonex.Services.FileManager.FolderOperationsControl FolderOperationsCtl;
-		protected Minonex.CP.Lib.GlobalStatusBarControl GlobalStatusBar1;
-		public Minonex.CP.Lib.GlobalToolBar GlobalToolBar1;
+		protected Minonex.Services.FileManager.GlobalStatusBarControl GlobalStatusBar1;
+		public Minonex.Services.FileManager.GlobalToolBar GlobalToolBar1;
 		protected System.Web.UI.WebControls.DropDownList DirNavList;
 		protected System.Web.UI.WebControls.Label lblFiles;
 		protected System.Web.UI.WebControls.LinkButton RootFolder;

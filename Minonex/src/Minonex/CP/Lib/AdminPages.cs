@@ -10,10 +10,24 @@ namespace Minonex.CP.Lib
 namespace Minonex.CP.siteadmin
 {
 	/// <summary>Pages of a site's (organization's) administrator.</summary>
-	public abstract class SiteAdminPage : NavBaseForm { }
+	public abstract class SiteAdminPage : NavBaseForm
+	{
+		/// <summary>Name (domain) of the site the page works on.</summary>
+		public string SiteName
+		{
+			get { return Minonex.CP.Lib.Globals.WorkingDomain; }
+		}
+	}
 
 	/// <summary>Site administrator's pages of one of the site's services.</summary>
-	public abstract class VirtualServicePage : SiteAdminPage { }
+	public abstract class VirtualServicePage : SiteAdminPage
+	{
+		/// <summary>The site the page works on, with its services.</summary>
+		public Minonex.WVH.SiteInfo SiteInfo
+		{
+			get { return Minonex.CP.Lib.Globals.WorkingSiteInfo(); }
+		}
+	}
 
 	/// <summary>Site administrator's pages of a service plug-in (its back end: the selected site service component).</summary>
 	public abstract class VirtualServiceComponentOrgAdminPage : VirtualServicePage { }
@@ -22,7 +36,32 @@ namespace Minonex.CP.siteadmin
 namespace Minonex.CP.ispadmin
 {
 	/// <summary>ISP administrator's pages of a service.</summary>
-	public abstract class ServicePage : Minonex.CP.Lib.ISPAdminPage { }
+	public abstract class ServicePage : Minonex.CP.Lib.ISPAdminPage
+	{
+		private Minonex.WVH.ServiceInfo serviceInfo;
+
+		/// <summary>The service selected in the panel (LoginLevelData "SelectedService": its number or key), read once per page.</summary>
+		public Minonex.WVH.ServiceInfo ServiceInfo
+		{
+			get
+			{
+				if (serviceInfo == null)
+				{
+					object selected = Minonex.CP.Lib.Globals.LoginLevelData["SelectedService"];
+					Minonex.WVH.ServiceKey key = selected as Minonex.WVH.ServiceKey;
+					if (key == null && selected is int)
+					{
+						key = new Minonex.WVH.ServiceKey();
+						key.ID = (int)selected;
+					}
+					if (key == null)
+						throw new Minonex.WVH.InternalErrorException("No service selected");
+					serviceInfo = ProvEngine.GetServiceInfo(key);
+				}
+				return serviceInfo;
+			}
+		}
+	}
 
 	/// <summary>ISP administrator's pages of a service plug-in on a server (the selected service component).</summary>
 	public abstract class ServiceComponentInstancePage : Minonex.CP.Lib.ISPAdminPage { }

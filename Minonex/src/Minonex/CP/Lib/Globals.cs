@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Web;
+using Microsoft.Win32;
 
 namespace Minonex.CP.Lib
 {
@@ -74,6 +75,42 @@ namespace Minonex.CP.Lib
 				Minonex.WVH.SiteInfo site = WorkingSiteInfo();
 				return site == null || site.Site == null ? "" : site.Site.Name;
 			}
+		}
+
+		/// <summary>
+		/// The panel runs as the appliance edition (one server) rather than the ISP edition: registry value
+		/// "Appliance" (1) under HKLM\SOFTWARE\Minonex\WEBppliance, where the product keeps its settings.
+		/// </summary>
+		public static bool IsAppliance
+		{
+			get
+			{
+				using (RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Minonex\\WEBppliance"))
+				{
+					return key != null && Convert.ToInt32(key.GetValue("Appliance", 0)) == 1;
+				}
+			}
+		}
+
+		public static bool IsNotAppliance
+		{
+			get { return !IsAppliance; }
+		}
+
+		/// <summary>The web application's address (its virtual path, without a trailing "/").</summary>
+		public static string ApplicationPath
+		{
+			get
+			{
+				string path = HttpRuntime.AppDomainAppVirtualPath;
+				return path == null ? "" : path.TrimEnd('/');
+			}
+		}
+
+		/// <summary>The panel page that shows the given address inside the panel's frames.</summary>
+		public static string GetFramePath(string url)
+		{
+			return ApplicationPath + "/siteadmin/frame.aspx?DestUrl=" + HttpUtility.UrlEncode(url);
 		}
 
 		/// <summary>The web application's folder on disk, without a trailing separator.</summary>

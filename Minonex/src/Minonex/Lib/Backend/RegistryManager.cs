@@ -1,3 +1,4 @@
+using System.Collections;
 using Microsoft.Win32;
 
 namespace Minonex.Lib.Backend
@@ -14,6 +15,25 @@ namespace Minonex.Lib.Backend
 					return null;
 				object value = key.GetValue(name);
 				return value == null ? null : value.ToString();
+			}
+		}
+	
+		/// <summary>
+		/// The values of the key by name, each subkey as a nested table of its own; null when the
+		/// key is missing.
+		/// </summary>
+		public static Hashtable Registry2Hashtable(RegistryKey root, string keyPath)
+		{
+			using (RegistryKey key = root.OpenSubKey(keyPath, false))
+			{
+				if (key == null)
+					return null;
+				Hashtable ht = new Hashtable();
+				foreach (string name in key.GetValueNames())
+					ht.Add(name, key.GetValue(name));
+				foreach (string name in key.GetSubKeyNames())
+					ht.Add(name, Registry2Hashtable(key, name));
+				return ht;
 			}
 		}
 	}

@@ -7,6 +7,12 @@ namespace Minonex.Lib.Backend
 	/// </summary>
 	public class ServerManager
 	{
+		/// <summary>Sets an environment variable of this process (the programs it starts inherit it).</summary>
+		public static void SetEnv(string name, string value)
+		{
+			System.Environment.SetEnvironmentVariable(name, value);
+		}
+
 		/// <summary>Runs the command, waits for it, and returns its exit code with what it printed.</summary>
 		public static int ExecuteCommand(string command, string args, out string stdOut)
 		{

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Diagnostics;
 using System.Text;
+using System.Threading.Tasks;
 using Minonex.WVH;
 
 namespace Minonex.Lib.Backend
@@ -38,6 +41,56 @@ namespace Minonex.Lib.Backend
 				result[i].config = services[i].Data.config;
 			}
 			return result;
+		}
+
+		/// <summary>Runs a program and returns its output (see the full form).</summary>
+		public static string Run(string program, string args)
+		{
+			return Run(program, null, args, null, 0);
+		}
+
+		public static string Run(string program, string args, int timeout)
+		{
+			return Run(program, null, args, null, timeout);
+		}
+
+		/// <summary>
+		/// Runs a program with the arguments, the text on its standard input (none for null) and
+		/// the extra environment variables (none for null), waits for it (timeout in ms, 0 = no
+		/// limit) and returns its standard output. A program that runs too long is killed and
+		/// that throws; an exit code other than 0 throws with its error output.
+		/// </summary>
+		public static string Run(string program, string stdin, string args, IDictionary env, int timeout)
+		{
+			ProcessStartInfo psi = new ProcessStartInfo(program, args);
+			psi.UseShellExecute = false;
+			psi.RedirectStandardOutput = true;
+			psi.RedirectStandardError = true;
+			psi.RedirectStandardInput = stdin != null;
+			if (env != null)
+			{
+				foreach (DictionaryEntry e in env)
+					psi.EnvironmentVariables[e.Key.ToString()] = (e.Value == null) ? null : e.Value.ToString();
+			}
+			using (Process p = Process.Start(psi))
+			{
+				Task<string> output = p.StandardOutput.ReadToEndAsync();
+				Task<string> error = p.StandardError.ReadToEndAsync();
+				if (stdin != null)
+				{
+					p.StandardInput.Write(stdin);
+					p.StandardInput.Close();
+				}
+				if (!p.WaitForExit(timeout > 0 ? timeout : -1))
+				{
+					p.Kill();
+					throw new Exception(program + " did not finish within " + timeout + " ms.");
+				}
+				p.WaitForExit();
+				if (p.ExitCode != 0)
+					throw new Exception(program + " failed (exit code " + p.ExitCode + "): " + error.Result);
+				return output.Result;
+			}
 		}
 
 		private static byte[] Xor(byte[] data, string key)

@@ -10,7 +10,7 @@ namespace Minonex.Lib.UI
 	public class ToolbarLink
 	{
 		public string Text;
-		public string Url;
+		public string NavigateUrl;
 		public string ID;
 		public bool Enabled = true;
 
@@ -19,7 +19,7 @@ namespace Minonex.Lib.UI
 		public ToolbarLink(string text, string url, string id)
 		{
 			Text = text;
-			Url = url;
+			NavigateUrl = url;
 			ID = id;
 		}
 
@@ -30,7 +30,7 @@ namespace Minonex.Lib.UI
 				return new LiteralControl(HtmlUtil.Encode(Text));
 			HyperLink link = new HyperLink();
 			link.Text = Text;
-			link.NavigateUrl = Url;
+			link.NavigateUrl = NavigateUrl;
 			if (ID != null)
 				link.ID = ID;
 			link.CssClass = "toolbar-link";
@@ -39,10 +39,11 @@ namespace Minonex.Lib.UI
 	}
 
 	/// <summary>
-	/// A row of links shown above (or beside) a page's content; toolbar classes add their links in OnInit
-	/// with AddItem(caption, page, id).
+	/// A row of links shown above (or beside) a page's content; toolbar classes add their items in OnInit:
+	/// AddItem(caption, page, id) adds a link, AddItem(caption, command) a command that raises ToolbarCommand
+	/// (with that command name) when chosen.
 	/// </summary>
-	public class IEToolbar : WebControl
+	public class IEToolbar : WebControl, INamingContainer
 	{
 		public enum Position
 		{
@@ -52,6 +53,11 @@ namespace Minonex.Lib.UI
 
 		private ArrayList items = new ArrayList();
 		public Position MenuPosition = Position.Top;
+		/// <summary>Items are divided by a separator line.</summary>
+		public bool NeedSeparator;
+
+		/// <summary>A command item was chosen (CommandName: the item's command).</summary>
+		public event CommandEventHandler ToolbarCommand;
 
 		public IEToolbar() { }
 
@@ -75,9 +81,10 @@ namespace Minonex.Lib.UI
 			items.Add(link);
 		}
 
-		public void AddItem(string text, string url)
+		/// <summary>A command item: choosing it raises ToolbarCommand with the command name.</summary>
+		public void AddItem(string text, string commandName)
 		{
-			AddItem(new ToolbarLink(text, url));
+			items.Add(new string[] { text, commandName });
 		}
 
 		public void AddItem(string text, string url, string id)
@@ -89,13 +96,33 @@ namespace Minonex.Lib.UI
 		{
 			bool vertical = MenuPosition == Position.Left || MenuPosition == Position.Right;
 			bool first = true;
-			foreach (ToolbarLink link in items)
+			foreach (object item in items)
 			{
 				if (!first)
-					Controls.Add(new LiteralControl(vertical ? "<br/>" : " | "));
-				Controls.Add(link.CreateControl());
+					Controls.Add(new LiteralControl(vertical ? "<br/>" : (NeedSeparator ? " | " : " ")));
+				ToolbarLink link = item as ToolbarLink;
+				if (link != null)
+				{
+					Controls.Add(link.CreateControl());
+				}
+				else
+				{
+					string[] command = (string[])item;
+					LinkButton button = new LinkButton();
+					button.Text = command[0];
+					button.CommandName = command[1];
+					button.CssClass = "toolbar-link";
+					button.Command += new CommandEventHandler(Item_Command);
+					Controls.Add(button);
+				}
 				first = false;
 			}
+		}
+
+		private void Item_Command(object sender, CommandEventArgs e)
+		{
+			if (ToolbarCommand != null)
+				ToolbarCommand(this, e);
 		}
 
 		protected override void OnPreRender(EventArgs e)

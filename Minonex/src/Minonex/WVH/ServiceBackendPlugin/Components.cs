@@ -16,6 +16,9 @@ namespace Minonex.WVH.ServiceBackendPlugin
 	public interface IVirtualService
 	{
 		VirtualServiceData Data { get; }
+
+		/// <summary>The site's service with its components, as the engine keeps it.</summary>
+		VirtualServiceInfo Info { get; }
 	}
 
 	/// <summary>A user's part of a site's service.</summary>
@@ -113,7 +116,8 @@ namespace Minonex.WVH.ServiceBackendPlugin
 	public class VirtualServiceComponent : IVirtualServiceComponent
 	{
 		private VirtualServiceComponentData data;
-		private IVirtualService virtualService;
+		/// <summary>The site's service the component belongs to.</summary>
+		protected IVirtualService virtualService;
 		private SiteData site;
 
 		public VirtualServiceComponent(VirtualServiceComponentData data, IVirtualService virtualService, SiteData site)

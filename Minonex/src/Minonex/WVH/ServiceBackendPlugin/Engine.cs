@@ -5,6 +5,9 @@ namespace Minonex.WVH.ServiceBackendPlugin
 	/// <summary>The site administrator's user record of an organisation unit (exported by the configuration manager).</summary>
 	public delegate UserData ConfigGetMainAdminData(OUKey ou);
 
+	/// <summary>A connection to the configuration database (exported by the configuration manager).</summary>
+	public delegate Minonex.Lib.DataBase.DBManager ConfigGetDBConnection();
+
 	/// <summary>The users' parts of a service component that the search finds, across sites (exported by the configuration manager).</summary>
 	public delegate VirtualServiceComponentUserData[] ConfigListGlobalVirtualServiceComponentUserData(Minonex.Lib.DataBase.SearchObject search, ServiceComponentKey serviceComponent);
 

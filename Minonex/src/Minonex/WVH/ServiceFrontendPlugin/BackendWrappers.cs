@@ -52,12 +52,12 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 			throw new InvalidOperationException("The engine keeps no configuration for " + GetType().Name);
 		}
 
-		protected object Invoke(string method)
+		public object Invoke(string method)
 		{
 			return Invoke(method, (object[])null);
 		}
 
-		protected object Invoke(string method, params object[] args)
+		public object Invoke(string method, params object[] args)
 		{
 			return InvokeOn(ConnectionManager.CurrentProvEngine(), method, args == null ? new object[0] : args);
 		}

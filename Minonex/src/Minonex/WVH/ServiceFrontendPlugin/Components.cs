@@ -85,10 +85,12 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 		}
 
 		public abstract ServiceComponentID PluginID { get; }
-		public abstract string Icon { get; }
-		public abstract string OverviewPage { get; }
-		public abstract string EditPage { get; }
-		public abstract ShortcutLink[] Shortcuts { get; }
+
+		/// <summary>Icon, pages and shortcut links of the plug-in; null (as plug-ins return it) when it has none.</summary>
+		public virtual string Icon { get { return null; } }
+		public virtual string OverviewPage { get { return null; } }
+		public virtual string EditPage { get { return null; } }
+		public virtual ShortcutLink[] Shortcuts { get { return null; } }
 
 		/// <summary>Quotas the plug-in adds to a plan; none unless the plug-in names them.</summary>
 		public virtual QuotaObject[] QuotaObjects
@@ -120,7 +122,14 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 	public abstract class ServiceComponent : FrontendPluginComponent { }
 
 	/// <summary>A service's plug-in at the level of one site (organization).</summary>
-	public abstract class VirtualServiceComponent : FrontendPluginComponent { }
+	public abstract class VirtualServiceComponent : FrontendPluginComponent
+	{
+		/// <summary>The service component (key) the panel made this plug-in object for.</summary>
+		public ServiceComponentKey ServiceComponentID;
+
+		/// <summary>The site's component (with its configuration) the panel made this plug-in object for.</summary>
+		public VirtualServiceComponentData VirtualServiceComponentData;
+	}
 
 	/// <summary>A service's plug-in at the level of one user of a site.</summary>
 	public abstract class VirtualServiceComponentUser : FrontendPluginComponent { }

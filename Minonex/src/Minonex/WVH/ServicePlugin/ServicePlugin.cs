@@ -55,6 +55,7 @@ namespace Minonex.WVH.ServicePlugin
 		Status,
 		BillingConfig,
 		EPT,
+		EPT_User,
 		w3svc
 	}
 

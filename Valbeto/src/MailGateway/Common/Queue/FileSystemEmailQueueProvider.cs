@@ -19,7 +19,7 @@ namespace Valbeto.MailGateway.Common.Queue
         private readonly string root;
 
         public FileSystemEmailQueueProvider()
-            : this(Path.Combine(Path.Combine(HttpRuntime.AppDomainAppId != null ? HttpRuntime.AppDomainAppPath : AppDomain.CurrentDomain.BaseDirectory, "App_Data"), "EmailQueue"))
+            : this(Path.Combine(Path.Combine(System.Web.Hosting.HostingEnvironment.IsHosted ? HttpRuntime.AppDomainAppPath : AppDomain.CurrentDomain.BaseDirectory, "App_Data"), "EmailQueue"))
         { }
 
         public FileSystemEmailQueueProvider(string root)

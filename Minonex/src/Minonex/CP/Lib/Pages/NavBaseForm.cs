@@ -21,6 +21,12 @@ namespace Minonex.CP.Lib.Pages
 
 		public string HelpId;
 
+		/// <summary>The page's form posts files (enctype multipart/form-data).</summary>
+		public bool IsMultipart;
+
+		/// <summary>Session key of a message kept for the next page shown (SetSessionErrorMessage).</summary>
+		private const string SessionErrorKey = "errorMessage";
+
 		public string _(string str)
 		{
 			return GlobalStrings.GetString(str);
@@ -59,6 +65,13 @@ namespace Minonex.CP.Lib.Pages
 			form.Controls.Add(errorLabel);
 			form.Controls.Add(content);
 			Controls.Add(form);
+			// A message a previous page kept for this one (SetSessionErrorMessage, failed list sources).
+			System.Web.SessionState.HttpSessionState session = Context == null ? null : Context.Session;
+			if (session != null && session[SessionErrorKey] != null)
+			{
+				SetErrorMessage((string)session[SessionErrorKey]);
+				session.Remove(SessionErrorKey);
+			}
 			RenderForm();
 		}
 
@@ -72,11 +85,13 @@ namespace Minonex.CP.Lib.Pages
 		{
 			EnsureChildControls();
 			pageName.Text = HtmlUtil.Encode(Globals.PageNameValue);
+			if (IsMultipart)
+				form.Enctype = "multipart/form-data";
 			base.OnPreRender(e);
 		}
 
 		/// <summary>Shows the toolbar of the object the page is about above the content.</summary>
-		public void SetDiveInToolbar(IEToolbar toolbar)
+		public void SetDiveInToolbar(WebControl toolbar)
 		{
 			EnsureChildControls();
 			toolbarArea.Controls.Clear();
@@ -100,6 +115,12 @@ namespace Minonex.CP.Lib.Pages
 		public void SetErrorMessage(string message, Exception exception)
 		{
 			SetErrorMessage(new ErrorHandler(Severity.Error, message, exception).getMessage());
+		}
+
+		/// <summary>Keeps the message (and what went wrong) for the next page shown, e.g. after a redirect.</summary>
+		public void SetSessionErrorMessage(string message, Exception exception)
+		{
+			Session[SessionErrorKey] = new ErrorHandler(Severity.Error, message, exception).getMessage();
 		}
 
 		/// <summary>Shows what went wrong.</summary>

@@ -111,6 +111,22 @@ namespace Minonex.Lib.UI.Fliplist
 			UrlFormat = urlFormat;
 		}
 
+		/// <summary>The address pattern ({0} = the row's key); the same as UrlFormat.</summary>
+		public string NavigateUrl
+		{
+			get { return UrlFormat; }
+			set { UrlFormat = value; }
+		}
+
+		/// <summary>
+		/// The link of one row (val: the row's key, row: its data), as the list renders it. Subclasses pick
+		/// the address per row (setting NavigateUrl) and then call this.
+		/// </summary>
+		public virtual string RenderJavascriptValue(System.Web.UI.Control commandHandler, string val, System.Data.DataRowView row)
+		{
+			return GetUrl(val);
+		}
+
 		/// <summary>The address for a row: the key fills {0}, URL-encoded where it is a query value.</summary>
 		public string GetUrl(object key)
 		{

@@ -67,7 +67,8 @@ namespace Minonex.Lib.UI.Fliplist
 			DataGridItem item = (DataGridItem)link.NamingContainer;
 			ActionLink action = (ActionLink)Actions[Int32.Parse(link.Attributes["data-action"])];
 			link.Attributes.Remove("data-action");
-			link.NavigateUrl = action.GetUrl(DataBinder.Eval(item.DataItem, KeyField));
+			object key = DataBinder.Eval(item.DataItem, KeyField);
+			link.NavigateUrl = action.RenderJavascriptValue(item, Convert.ToString(key), item.DataItem as System.Data.DataRowView);
 		}
 
 		/// <summary>Raises Command (the list calls it with the row's key as argument).</summary>
@@ -86,6 +87,51 @@ namespace Minonex.Lib.UI.Fliplist
 			DataTextField = dataField;
 			HeaderText = headerText;
 			SortExpression = dataField;
+		}
+	}
+}
+
+namespace Minonex.Lib.UI.Fliplist
+{
+	/// <summary>A row's cell of a CustomColumn to fill: the cell and the row's data (Item; null for rows without data).</summary>
+	public class CustomColumnEventArgs : EventArgs
+	{
+		public TableCell Cell;
+		public System.Data.DataRowView Item;
+
+		public CustomColumnEventArgs(TableCell cell, System.Data.DataRowView item)
+		{
+			Cell = cell;
+			Item = item;
+		}
+	}
+
+	public delegate void CustomColumnEventHandler(object sender, CustomColumnEventArgs e);
+
+	/// <summary>A column whose cells the page fills itself: Renderer is raised for each row when the list is filled.</summary>
+	public class CustomColumn : DataGridColumn
+	{
+		public event CustomColumnEventHandler Renderer;
+
+		public CustomColumn(string headerText)
+		{
+			HeaderText = headerText;
+		}
+
+		public override void InitializeCell(TableCell cell, int columnIndex, ListItemType itemType)
+		{
+			base.InitializeCell(cell, columnIndex, itemType);
+			if (itemType == ListItemType.Item || itemType == ListItemType.AlternatingItem
+				|| itemType == ListItemType.SelectedItem || itemType == ListItemType.EditItem)
+				cell.DataBinding += new EventHandler(Cell_DataBinding);
+		}
+
+		private void Cell_DataBinding(object sender, EventArgs e)
+		{
+			TableCell cell = (TableCell)sender;
+			DataGridItem item = cell.NamingContainer as DataGridItem;
+			if (Renderer != null)
+				Renderer(this, new CustomColumnEventArgs(cell, item == null ? null : item.DataItem as System.Data.DataRowView));
 		}
 	}
 }

@@ -147,6 +147,12 @@ namespace Minonex.Lib.UI.FormTable
 			}
 		}
 
+		/// <summary>A row came after the fields were built: build them again (with the values set so far).</summary>
+		internal void RowsChanged()
+		{
+			ChildControlsCreated = false;
+		}
+
 		/// <summary>True when the form only shows values.</summary>
 		public bool IsReadOnly
 		{
@@ -209,6 +215,7 @@ namespace Minonex.Lib.UI.FormTable
 				titleRow.Cells.Add(cell);
 				table.Rows.Add(titleRow);
 			}
+			ArrayList shown = new ArrayList();
 			foreach (FormTableRow row in rows)
 			{
 				if (!row.IsShown)
@@ -218,12 +225,21 @@ namespace Minonex.Lib.UI.FormTable
 					row.CreateOverviewRow(tr);
 				else
 					row.CreateEditRow(tr);
-				row.Created();
 				table.Rows.Add(tr);
+				shown.Add(row);
 			}
+			RenderButtons(table);
+			Controls.Add(table);
+			// Values go in once the fields are part of the page, so shown values are kept across requests.
+			foreach (FormTableRow row in shown)
+				row.Created();
+		}
+
+		/// <summary>Adds the form's button row (when HasButtons); forms add their own buttons (AddButton) before calling it.</summary>
+		protected virtual void RenderButtons(Table table)
+		{
 			if (HasButtons)
 				table.Rows.Add(CreateButtonRow());
-			Controls.Add(table);
 		}
 
 		private TableRow CreateButtonRow()
@@ -294,6 +310,8 @@ namespace Minonex.Lib.UI.FormTable
 		{
 			row.Form = form;
 			List.Add(row);
+			if (form != null)
+				form.RowsChanged();
 		}
 
 		public FormTableRow this[int index]

@@ -18,6 +18,8 @@ namespace Minonex.Lib.UI.FormTable
 		/// <summary>How the row shows when the form edits (Edit mode) and when it adds (Add mode).</summary>
 		public FormTableRowStyle EditStyle = FormTableRowStyle.Normal;
 		public FormTableRowStyle AddStyle = FormTableRowStyle.Normal;
+		/// <summary>How the row shows when the form only shows values (Hidden leaves it out).</summary>
+		public FormTableRowStyle OverviewStyle = FormTableRowStyle.Static;
 		/// <summary>A note shown under the field.</summary>
 		public string EmbeddedHelpMsg;
 		/// <summary>Text shown right of the field or value (markup when EncodeHtml is false).</summary>
@@ -44,7 +46,14 @@ namespace Minonex.Lib.UI.FormTable
 		/// <summary>The row's style in the form's current mode.</summary>
 		public FormTableRowStyle CurrentStyle
 		{
-			get { return Form != null && Form.Mode == FormTableMode.Add ? AddStyle : EditStyle; }
+			get
+			{
+				if (Form != null && Form.Mode == FormTableMode.Add)
+					return AddStyle;
+				if (Form != null && Form.IsReadOnly)
+					return OverviewStyle;
+				return EditStyle;
+			}
 		}
 
 		public virtual bool IsShown
@@ -265,6 +274,8 @@ namespace Minonex.Lib.UI.FormTable
 	{
 		public int Rows = 1;
 		public int MaxLength;
+		/// <summary>Unit shown after the box or value (seconds, MB ...).</summary>
+		public Units Unit = Units.None;
 
 		public TextBoxRow(string id, string label) : this(id, label, FormTableFlags.None) { }
 
@@ -283,8 +294,35 @@ namespace Minonex.Lib.UI.FormTable
 				box.MaxLength = MaxLength;
 			cell.Controls.Add(box);
 			m_dataControl = box;
+			AddUnit(cell);
 			CreateRightCellControls(cell);
 			AddValidators(cell, box);
+		}
+
+		public override void CreateRightOverviewColumn(TableCell cell)
+		{
+			base.CreateRightOverviewColumn(cell);
+			AddUnit(cell);
+		}
+
+		public static string UnitText(Units unit)
+		{
+			switch (unit)
+			{
+				case Units.None: return "";
+				case Units.Seconds: return "seconds";
+				case Units.Minute: return "minutes";
+				case Units.Day: return "days";
+				case Units.Percent: return "%";
+				case Units.SecondsPerMinute: return "seconds per minute";
+				default: return unit.ToString();
+			}
+		}
+
+		protected void AddUnit(TableCell cell)
+		{
+			if (Unit != Units.None)
+				cell.Controls.Add(new LiteralControl(" " + UnitText(Unit)));
 		}
 	}
 
@@ -381,42 +419,9 @@ namespace Minonex.Lib.UI.FormTable
 	/// <summary>A whole-number field, with an optional unit after it.</summary>
 	public class NumericRow : TextBoxRow
 	{
-		public Units Unit = Units.None;
-
 		public NumericRow(string id, string label) : this(id, label, FormTableFlags.None) { }
 
 		public NumericRow(string id, string label, FormTableFlags flags) : base(id, label, flags) { }
-
-		public static string UnitText(Units unit)
-		{
-			switch (unit)
-			{
-				case Units.None: return "";
-				case Units.Seconds: return "seconds";
-				case Units.Minute: return "minutes";
-				case Units.Day: return "days";
-				case Units.Percent: return "%";
-				case Units.SecondsPerMinute: return "seconds per minute";
-				default: return unit.ToString();
-			}
-		}
-
-		private void AddUnit(TableCell cell)
-		{
-			if (Unit != Units.None)
-				cell.Controls.Add(new LiteralControl(" " + UnitText(Unit)));
-		}
-
-		protected override void CreateRightCellControls(TableCell cell)
-		{
-			AddUnit(cell);
-		}
-
-		public override void CreateRightOverviewColumn(TableCell cell)
-		{
-			base.CreateRightOverviewColumn(cell);
-			AddUnit(cell);
-		}
 
 		/// <summary>The number in the field; an empty field reads 0.</summary>
 		protected override object GetDataItem()
@@ -769,6 +774,62 @@ namespace Minonex.Lib.UI.FormTable
 				if (fileName.EndsWith(ext, StringComparison.OrdinalIgnoreCase))
 					return true;
 			return false;
+		}
+	}
+}
+
+namespace Minonex.Lib.UI.FormTable
+{
+	/// <summary>
+	/// A value shown as a link when the form shows it: an e-mail address as a mail link, anything else as an
+	/// address; a text field when the form edits.
+	/// </summary>
+	public class HyperLinkRow : TextBoxRow
+	{
+		public HyperLinkRow(string id, string label) : base(id, label) { }
+
+		public override void CreateRightOverviewColumn(TableCell cell)
+		{
+			HyperLink link = new HyperLink();
+			link.ID = ID;
+			cell.Controls.Add(link);
+			m_dataControl = link;
+		}
+
+		protected override void OnDataItem(object item)
+		{
+			HyperLink link = m_dataControl as HyperLink;
+			if (link == null)
+			{
+				base.OnDataItem(item);
+				return;
+			}
+			string value = Convert.ToString(item);
+			link.Text = HttpUtility.HtmlEncode(value);
+			link.NavigateUrl = value == "" ? "" : (value.IndexOf('@') > 0 && value.IndexOf(':') < 0 ? "mailto:" + value : value);
+		}
+	}
+}
+
+namespace Minonex.Lib.UI.FormTable
+{
+	/// <summary>A password field (the browser hides what is typed); a shown value reads as stars.</summary>
+	public class PasswordRow : TextBoxRow
+	{
+		public PasswordRow(string id, string label) : this(id, label, FormTableFlags.None) { }
+
+		public PasswordRow(string id, string label, FormTableFlags flags) : base(id, label, flags) { }
+
+		public override void CreateRightEditColumn(TableCell cell)
+		{
+			base.CreateRightEditColumn(cell);
+			((TextBox)m_dataControl).TextMode = TextBoxMode.Password;
+		}
+
+		protected override string DisplayText(object item)
+		{
+			string value = Convert.ToString(item);
+			return value == "" ? "" : "********";
 		}
 	}
 }

@@ -1,0 +1,23 @@
+using System.Collections;
+
+namespace Minonex.Services.frontpage
+{
+	/// <summary>
+	/// What the FrontPage server object (frontpageBackendServer) offers the FrontPage plug-ins, in-process or over .NET Remoting (tcp://server:19638/frontpage).
+	/// </summary>
+	public interface frontpageRemotingInterface
+	{
+		void ProvisionFrontPage(ref Hashtable ht);
+		void DestroyFrontPage(ref Hashtable ht);
+		void UpdateItemsFrontPage(ref Hashtable ht);
+		void CheckFrontPageExtensions(string index,string homedir);
+		void ImportSubdomainPermissions(Hashtable ht);
+		void ImportPermissions(string anonymoususer, string basepath);
+		void ProvisionFrontPageUser(ref Hashtable ht);
+		void DestroyFrontPageUser(ref Hashtable ht);
+		void UpdateItemsFrontPageUser(ref Hashtable ht);
+		void UpdateItemsFrontPageSCI(ref Hashtable ht);
+		void ProvisionFrontPageSubDomain(string siteindex, string sitename,string subdomainindex);
+		void DestroyFrontPageSubDomain(string siteindex, string sitename,string subdomainindex);
+	}
+}
