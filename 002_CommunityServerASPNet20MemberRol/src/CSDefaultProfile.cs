@@ -7,7 +7,6 @@ using System.Web.Security;
 using System.Web.Profile;
 using CommunityServer.Components;
 
-using SqlDataProvider = Valbeto.Components.SqlDataProvider;
 
 namespace CommunityServer.ASPNet20MemberRole {
 	/// <summary>

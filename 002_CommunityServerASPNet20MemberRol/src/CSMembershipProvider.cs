@@ -3,8 +3,6 @@ using System.Data.SqlClient;
 using System.Security.Cryptography;
 using System.Web.Security;
 
-using SqlDataProvider=Valbeto.Components.SqlDataProvider;
-using DbProviderFactories=Valbeto.Components.DbProviderFactories;
 using CommunityServer.Components;
 
 

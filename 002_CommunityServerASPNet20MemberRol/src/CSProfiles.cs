@@ -20,7 +20,7 @@ namespace CommunityServer.ASPNet20MemberRole
 			return new CSProfileReader(pd);
 		}
 
-		public DefaultProfile GetDefaultProfile()
+		public CommunityServer.Components.DefaultProfile GetDefaultProfile()
 		{
 			return new CSDefaultProfile();
 		}

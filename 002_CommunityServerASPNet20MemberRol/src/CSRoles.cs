@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using CommunityServer.Components;
 using System.Web.Security;
+using Roles = System.Web.Security.Roles;
 using System.Security.Principal;
 using System.Security.Permissions;
 

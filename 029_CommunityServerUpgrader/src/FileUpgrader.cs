@@ -53,7 +53,7 @@ namespace CommunityServer.Upgrader
 		}
 		internal int PhotoGalleriesCount
 		{
-			get { return GetStorageTypeCount(ApplicationType.PhotoGallery); }
+			get { return GetStorageTypeCount(ApplicationType.Gallery); }
 		}
 		internal int ForumPostAttachmentsCount
 		{
@@ -224,7 +224,7 @@ namespace CommunityServer.Upgrader
 			{
 				connection.Open();
 
-				SqlCommand cmdPostAttachments = new SqlCommand(GetPostAttachmentsSql(ApplicationType.PhotoGallery), connection);
+				SqlCommand cmdPostAttachments = new SqlCommand(GetPostAttachmentsSql(ApplicationType.Gallery), connection);
 				cmdPostAttachments.CommandType = CommandType.Text;
 				cmdPostAttachments.CommandTimeout = 0;
 
@@ -889,7 +889,7 @@ namespace CommunityServer.Upgrader
 			Logger.LogMessage("Upgrading user files for user id " + userId.ToString());
 			Dictionary<string, UserFolder> migratedPaths = new Dictionary<string, UserFolder>();
 			Regex regex = GetRegexForInvalidChars();
-			foreach (ICentralizedFile file in CentralizedFileStorageProvider.Instance("CommunityServer.Components.UserFiles").GetFiles(path, PathSearchOption.AllPathsRecursive))
+			foreach (ICentralizedFile file in CentralizedFileStorageProvider.Instance("CommunityServer.Components.UserFiles").GetFiles(path, PathSearchOption.AllPaths))
 			{
 				string migratedPath = string.Empty;
 				// The first segment, the user id, is removed, and the provider separator is

@@ -1,15 +1,15 @@
 using Minonex;
-using Minonex.Interfaces;
-using Minonex.Interfaces.Hosting;
+// using Minonex.Interfaces; (nothing of it is used here)
+// using Minonex.Interfaces.Hosting; (nothing of it is used here)
 using Minonex.WVH;
 using Minonex.WVH.ServiceBackendPlugin;
 using Minonex.WVH.ServicePlugin;
 
 using Minonex.Lib.Backend;
 using Minonex.Lib.DataBase;
-using Minonex.Lib.DataBase.Settings;
+// using Minonex.Lib.DataBase.Settings; (nothing of it is used here)
 
-using Minonex.Services.PowerTools.Interface;
+// using Minonex.Services.PowerTools.Interface; (nothing of it is used here)
 using Minonex.Services.PowerTools;
 
 namespace Minonex.Services.PowerTools.Backend

@@ -1,6 +1,6 @@
 using Minonex;
-using Minonex.Interfaces;
-using Minonex.Interfaces.Hosting;
+// using Minonex.Interfaces; (nothing of it is used here)
+// using Minonex.Interfaces.Hosting; (nothing of it is used here)
 using Minonex.WVH;
 using Minonex.WVH.ServiceBackendPlugin;
 
@@ -8,8 +8,8 @@ using Minonex.WVH.ServiceBackendPlugin;
 using Minonex.Lib.Backend;
 using Minonex.Lib.DataBase;
 
-using Minonex.Services.PowerTools.Remoting;
-using Minonex.Services.PowerTools.Interface;
+// using Minonex.Services.PowerTools.Remoting; (nothing of it is used here)
+// using Minonex.Services.PowerTools.Interface; (nothing of it is used here)
 
 namespace Minonex.Services.PowerTools.Backend
 {	

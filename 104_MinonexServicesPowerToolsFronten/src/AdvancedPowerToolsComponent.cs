@@ -7,7 +7,9 @@ using Minonex.Lib.DataBase;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.WVH;
+using Minonex.WVH;
 using Minonex.WVH.ServiceFrontendPlugin;
+using ServiceFrontendPlugin = Minonex.WVH.ServiceFrontendPlugin;
 
 namespace Minonex.Services.PowerTools.Frontend
 {

@@ -38,25 +38,6 @@ namespace Tests.PlatformParts
             }
         }
 
-        /// <summary>A request for the url (a path from the site root) from this machine.</summary>
-        private sealed class PageRequest : System.Web.Hosting.SimpleWorkerRequest
-        {
-            private readonly string url;
-
-            public PageRequest(CoreSite site, string url) : base("/", site.Root, url.TrimStart('/'), "", site.Output)
-            {
-                this.url = url;
-            }
-
-            public override string GetRawUrl() { return url; }
-            public override string GetUriPath() { return url; }
-        }
-
-        private static void Request(CoreSite site, string url)
-        {
-            HttpContext.Current = new HttpContext(new PageRequest(site, url));
-        }
-
         [Fact]
         public void FinishedPageRequestsAreCountedOutsideTheControlPanel()
         {
@@ -74,12 +55,12 @@ namespace Tests.PlatformParts
                 int panelViews = Count(typeof(PageViews), "pageViewList", "/controlpanel/report.aspx");
                 int visits = Count(typeof(Visitors), "visitorList", "127.0.0.1");
 
-                Request(site, "/Forums/Report.aspx");
+                PageRequest.Start(site, "/Forums/Report.aspx");
                 app.EndRequestNow();
                 app.EndRequestNow();
-                Request(site, "/controlpanel/report.aspx");
+                PageRequest.Start(site, "/controlpanel/report.aspx");
                 app.EndRequestNow();
-                Request(site, "/style.css");
+                PageRequest.Start(site, "/style.css");
                 app.EndRequestNow();
 
                 // Urls differing only in case share one counter; control panel pages and other files count for nothing.

@@ -1,3 +1,4 @@
+using System;
 using CommunityServer.Configuration;
 using CommunityServer.Urls;
 using System.Web.Caching;
@@ -32,7 +33,11 @@ namespace CommunityServer.Components
 
                 UrlsData data = Globals.GetSiteUrls().UrlData;
 
-			    instance = new UrlReWriteProvider(data.LocationSet, data.LocationFilter);
+                // A configured provider (a class derived from this one) replaces the default.
+                Provider provider = CSConfiguration.GetConfig().Providers["UrlReWriteProvider"] as Provider;
+			    instance = provider != null
+                    ? (UrlReWriteProvider)Activator.CreateInstance(Type.GetType(provider.Type, true))
+                    : new UrlReWriteProvider(data.LocationSet, data.LocationFilter);
 				// Cached under a dependency on the site configuration's cache key, so a
 				// configuration change evicts this entry and the next call rebuilds it.
 				CSCache.Insert("UrlReWriteProvider", instance, new CacheDependency(null, new string[] { CSConfiguration.CacheKey }));

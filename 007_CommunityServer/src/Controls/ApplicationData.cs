@@ -24,7 +24,7 @@ namespace CommunityServer.Controls
                 // NotSet means no application type is known, so no lookup is attempted and the
                 // property returns null.
                 if (_dataSource == null
-                    && ApplicationType != ApplicationType.NotSet)
+                    && ApplicationType != ApplicationType.Unknown)
 				{
                     _dataSource = ApplicationSet.Applications[ApplicationType];
 				}

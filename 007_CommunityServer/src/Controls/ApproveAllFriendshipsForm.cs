@@ -109,7 +109,7 @@ namespace CommunityServer.Controls
 			CSContext context = CSControlUtility.Instance().GetCurrentCSContext(this.Page);
 
 			User user = context.User;
-			FriendshipQuery fq = new FriendshipQuery();
+			CommunityServer.Components.FriendshipQuery fq = new CommunityServer.Components.FriendshipQuery();
 			fq.RequesteeUserId = user.UserID;
 			// A single large page is meant to fetch all pending requests at once; beyond 9999 the
 			// rest stay pending.

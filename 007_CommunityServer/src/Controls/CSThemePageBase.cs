@@ -142,6 +142,11 @@ namespace CommunityServer.Controls
 			}
 		}
 
+		/// <summary>
+		/// The thread query of the page's content (each kind of theme page builds its own).
+		/// </summary>
+		public abstract ThreadQuery GetCurrentThreadQuery();
+
 		protected virtual void PopulateCurrentThreadQuery(ThreadQuery query)
 		{
 			// is part of a section
@@ -165,7 +170,7 @@ namespace CommunityServer.Controls
 			query.RequireSectionIsActive = true;
 			query.IsCacheable = true;
 			query.IncludeCategories = true;
-			query.PostStatus = PostStatus.Active;
+			query.PostStatus = PostStatus.Approved;
 
 			query.SortOrder = SortOrder.Descending;
 		}

@@ -51,7 +51,7 @@ namespace CommunityServer.Controls
                 switch (property.ToLower()) 
                 {
                     case "titlehtml":
-                        return container.TitleHtml(PostTarget.WebForm);
+                        return container.TitleHtml(PostTarget.Web);
 
                     case "uri":
                         Uri uri = container.Uri;

@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.ComponentModel.Design;
 using CommunityServer.Components;
+using Content = CommunityServer.Components.Content;
 
 namespace CommunityServer.Controls
 {
@@ -58,7 +59,7 @@ namespace CommunityServer.Controls
                 {
                     case "formattedbody":
                     case "body":
-                        return content.RenderedBody(PostTarget.AnyHtml);
+                        return content.RenderedBody(PostTarget.Web);
                 }
             }
 

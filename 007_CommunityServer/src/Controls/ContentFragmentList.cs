@@ -70,9 +70,9 @@ namespace CommunityServer.Controls
                     var configurationData = CSContext.Current.GetCurrent<ThemeConfigurationData>();
                     // A section-level configuration, when present, takes precedence over the site
                     // theme's configuration.
-                    var queryType = (configurationData != null && configurationData.Exists) ? ContentFragmentQueryType.SectionThemeConfiguration : ContentFragmentQueryType.CurrentThemeConfiguration;
+                    var queryType = (configurationData != null && configurationData.Exists) ? ContentFragmentQueryType.SectionThemeConfiguration : ContentFragmentQueryType.SiteThemeConfiguration;
 
-					ContentFragmentQuery query = new ContentFragmentQuery();
+					CommunityServer.Components.ContentFragmentQuery query = new CommunityServer.Components.ContentFragmentQuery();
 
 					// Defaults to the site theme; the overrides may change ThemeName before the
 					// lookup.
@@ -112,7 +112,7 @@ namespace CommunityServer.Controls
 				        // Filter applies the query's paging and sets totalRecords for the pager
 				        // below.
 				        _contentFragments = ContentFragments.Filter(config.GetContentFragments(Property), query,
-				                                                    ref totalRecords);
+				                                                    out totalRecords);
 				    }
 				    // Only update the pager if one exists
 					if (QueryOverrides != null && QueryOverrides.Pager != null)

@@ -5,6 +5,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.ComponentModel;
 using CommunityServer.Components;
+using Content = CommunityServer.Components.Content;
 
 namespace CommunityServer.Controls
 {
@@ -276,7 +277,7 @@ namespace CommunityServer.Controls
 				}
 				else if (content.Exists || !String.IsNullOrEmpty(content.FormattedBody))
 				{
-					wrapper.Controls.Add(new LiteralControl(content.RenderedBody(PostTarget.Default)));
+					wrapper.Controls.Add(new LiteralControl(content.RenderedBody(PostTarget.Web)));
 				}
 				else if (DefaultContentTemplate != null)
 				{

@@ -6,7 +6,6 @@ using System.Web.UI.HtmlControls;
 using CommunityServer.Components;
 using CommunityServer.Configuration;
 using Valbeto.Components;
-using CommunityServer.Controls.Forms;
 
 namespace CommunityServer.Controls
 {

@@ -142,7 +142,15 @@ namespace CommunityServer.Controls
         /// <summary>
         /// Process the condition based in control On_PreRender
         /// </summary>
-        PreRender
+        PreRender,
+        /// <summary>
+        /// Process the condition based in control On_Init
+        /// </summary>
+        Init,
+        /// <summary>
+        /// Process the condition when the control's view state has been loaded
+        /// </summary>
+        ViewStateLoad
     };
 
     /// <summary>

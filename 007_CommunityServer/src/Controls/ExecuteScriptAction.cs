@@ -17,7 +17,7 @@ namespace CommunityServer.Controls
                 // The script is encoded into a string literal and run through window.setTimeout so
                 // it runs after the page's other startup code; the registration key is the
                 // ClientID, so each action instance registers once.
-                CSControlUtility.Instance().RegisterStartupScript(this, typeof(GoToCurrentPostAction), ClientID, "<script type=\"text/javascript\">\n// <![CDATA[\n window.setTimeout(new Function('" + JavaScript.Encode(Script) + "'), 99);\n// ]]>\n</script>", false);
+                CSControlUtility.Instance().RegisterStartupScript(this, typeof(ExecuteScriptAction), ClientID, "<script type=\"text/javascript\">\n// <![CDATA[\n window.setTimeout(new Function('" + JavaScript.Encode(Script) + "'), 99);\n// ]]>\n</script>", false);
             }
         }
 

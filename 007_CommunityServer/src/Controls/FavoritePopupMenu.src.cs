@@ -22,7 +22,7 @@ namespace CommunityServer.Controls
 			base.OnInit(e);
 		}
 		
-		protected override void PopulateMenu(string parameterString)
+		protected override void PopulateMenu(string parameterString, string clientObjectID)
 		{
 			// Script template: {0} is the client ID, and {1}-{4} form "action:id:appType:flag",
 			// where flag 1 adds and 0 removes. The parts are filled in per menu item.
@@ -92,13 +92,13 @@ namespace CommunityServer.Controls
 				if (isFavPost)
 				{
 					item.IconUrl = onIconUrl;
-					item.Text = appData.RemoveFavoritePostText;
+					item.Text = ((ILegacyApplication)appData).RemoveFavoritePostText;
 					item.OnClickClientFunction = "new Function('" + Valbeto.Glow.WebControlUtils.EncodeForJavaScript(string.Format(callbackJS, this.ClientID, "favpost", postID, appType.ToString(), "0")) + "')";
 				}
 				else
 				{
 					item.IconUrl = offIconUrl;
-					item.Text = appData.AddFavoritePostText;
+					item.Text = ((ILegacyApplication)appData).AddFavoritePostText;
 					item.OnClickClientFunction = "new Function('" + Valbeto.Glow.WebControlUtils.EncodeForJavaScript(string.Format(callbackJS, this.ClientID, "favpost", postID, appType.ToString(), "1")) + "')";
 				}
 				Menu.MenuItems.Add(item);
@@ -122,13 +122,13 @@ namespace CommunityServer.Controls
 				if (isFavSect)
 				{
 					item.IconUrl = onIconUrl;
-					item.Text = appData.RemoveFavoriteSectionText;
+					item.Text = ((ILegacyApplication)appData).RemoveFavoriteSectionText;
 					item.OnClickClientFunction = "new Function('" + Valbeto.Glow.WebControlUtils.EncodeForJavaScript(string.Format(callbackJS, this.ClientID, "favsection", sectionID, appType.ToString(), "0")) + "')";
 				}
 				else
 				{
 					item.IconUrl = offIconUrl;
-					item.Text = appData.AddFavoriteSectionText;
+					item.Text = ((ILegacyApplication)appData).AddFavoriteSectionText;
 					item.OnClickClientFunction = "new Function('" + Valbeto.Glow.WebControlUtils.EncodeForJavaScript(string.Format(callbackJS, this.ClientID, "favsection", sectionID, appType.ToString(), "1")) + "')";
 				}
 				Menu.MenuItems.Add(item);
@@ -174,7 +174,7 @@ namespace CommunityServer.Controls
 						int postUserId = post.User == null ? post.UserID : post.User.UserID;
 						// The anonymous author gets an empty ID, so no favourite-member item is
 						// offered for them.
-						ParameterString = ((postUserId == Users.GetAnonymousUser().UserID) ? "" : postUserId.ToString()) + ":" + post.PostID.ToString() + ":" + appData.GetSection(post.SectionID).SectionID.ToString() + ":" + post.ApplicationType.ToString();
+						ParameterString = ((postUserId == Users.GetAnonymousUser().UserID) ? "" : postUserId.ToString()) + ":" + post.PostID.ToString() + ":" + ((ILegacyApplication)appData).GetSection(post.SectionID).SectionID.ToString() + ":" + post.ApplicationType.ToString();
 					}
 					else if (base.DataSource is Section)
 					{
@@ -194,7 +194,7 @@ namespace CommunityServer.Controls
 						User user = base.DataSource as User;
 						// A member alone gives "ID:::ControlPanel", so only the member item is
 						// shown.
-						ParameterString = (user.IsAnonymous ? "" : user.UserID.ToString()) + ":::" + ApplicationType.ControlPanel.ToString();
+						ParameterString = (user.IsAnonymous ? "" : user.UserID.ToString()) + ":::" + ApplicationType.Admin.ToString();
 					}
 					else
 					{

@@ -11,6 +11,7 @@ namespace CommunityServer.Controls
 
 	// Include the CSControl namespaces
 	using CommunityServer.Components;
+using PasswordRecovery = CommunityServer.Components.PasswordRecovery;
 
 
 	/// <summary>
@@ -216,7 +217,7 @@ namespace CommunityServer.Controls
 		{
             base.DataBind();
 
-            if (this.recoveryMethod == PasswordRecovery.EmailReset || this.recoveryMethod == PasswordRecovery.EmailUID)
+            if (this.recoveryMethod == PasswordRecovery.Reset || this.recoveryMethod == PasswordRecovery.SecureLink)
             {
                 this.NextButton.Visible = false;
                 this.SendPasswordButton.Visible = true;
@@ -271,14 +272,14 @@ namespace CommunityServer.Controls
                         if(SuccessActions != null)
                             SuccessActions.Execute(this, EmailAddressTextBox.Text);
                     }
-                    else if (this.recoveryMethod == PasswordRecovery.EmailReset)
+                    else if (this.recoveryMethod == PasswordRecovery.Reset)
                     {
                         user.ResetPassword();
 
                         if (SuccessActions != null)
                             SuccessActions.Execute(this, EmailAddressTextBox.Text);
                     }
-                    else if (this.recoveryMethod == PasswordRecovery.EmailUID)
+                    else if (this.recoveryMethod == PasswordRecovery.SecureLink)
                     {
                         user.SendChangePasswordUID();
                         if (SuccessActions != null)

@@ -59,7 +59,7 @@ namespace CommunityServer.Controls
                 // does after a page change.
                 if (_friends == null)
                 {
-                    FriendshipQuery query = new FriendshipQuery();
+                    CommunityServer.Components.FriendshipQuery query = new CommunityServer.Components.FriendshipQuery();
                     User user = CSControlUtility.Instance().GetCurrentUser(this);
                     // With no current user the requestor stays unset, and unless the overrides set
                     // a requestor or requestee the list comes back empty.
@@ -105,7 +105,7 @@ namespace CommunityServer.Controls
                                 case FriendshipQueryType.AllStatusesForCurrentUser:
                                 case FriendshipQueryType.AllStatusesForAccessingUser:
                                 case FriendshipQueryType.AllStatuses:
-                                    query.State = FriendshipState.AllStatuses;
+                                    query.State = FriendshipState.NotSpecified;
                                     _friends = Friendships.GetFriendships(query);
                                     break;
 
@@ -122,13 +122,13 @@ namespace CommunityServer.Controls
                                     query.State = FriendshipState.Pending;
                                     // Pending requests are split by direction: "From" types read
                                     // outgoing requests, "To" types read incoming ones.
-                                    _friends = Friendships.GetFriendships(query, PendingRequestType.Outgoing);
+                                    _friends = Friendships.GetFriendships(query, PendingRequestType.FromMe);
                                     break;
 
                                 case FriendshipQueryType.PendingToCurrentUser:
                                 case FriendshipQueryType.PendingToAccessingUser:
                                     query.State = FriendshipState.Pending;
-                                    _friends = Friendships.GetFriendships(query, PendingRequestType.Incoming);
+                                    _friends = Friendships.GetFriendships(query, PendingRequestType.ToMe);
                                     break;
                                     
                             }

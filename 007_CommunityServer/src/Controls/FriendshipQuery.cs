@@ -5,41 +5,7 @@ using CommunityServer.Configuration;
 
 namespace CommunityServer.Controls
 {
-	public enum FriendshipQueryType
-	{
-		/// <summary>
-		/// All users, who are friends of the <see cref="CommunityServer.Components.CSContext.User" />
-		/// </summary>
-		AllStatusesForCurrentUser,
-
-		/// <summary>
-		/// All users, who are friends and approved friends of the <see cref="CommunityServer.Components.CSContext.User" />
-		/// </summary>
-		ApprovedForCurrentUser,
-
-		/// <summary>
-		/// All users, who have requested friendship from the <see cref="CommunityServer.Components.CSContext.User" />, but are not yet approved
-		/// </summary>
-		PendingFromCurrentUser,
-
-		/// <summary>
-		/// Looks for friendship requests sent to the user shown on the page, selected by
-		/// RequesteeUserId.
-		/// </summary>
-		PendingToCurrentUser,
-
-		/// <summary>
-		/// Friendships for the <see cref="CommunityServer.Components.CSContext.User" />
-		/// </summary>
-		AllStatusesForAccessingUser,
-
-		ApprovedForAccessingUser,
-
-		PendingFromAccessingUser,
-
-		PendingToAccessingUser,
-
-	}
+	// FriendshipQueryType: built from Enums.cs (the fuller copy, with AllStatuses/Approved/Pending).
 
 	/// <summary>
 	/// Overrides a friendship query's values with those set on this control. Missing user ids are

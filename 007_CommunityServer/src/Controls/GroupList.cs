@@ -98,15 +98,15 @@ namespace CommunityServer.Controls
 					List<Group> groups = null;
 					// Only CommunityGlobal merges the groups of every application; applications
 					// returning null are skipped.
-					if(query.ApplicationType != ApplicationType.CommunityGlobal)
-						groups = ApplicationSet.Applications[query.ApplicationType].Groups();
+					if(query.ApplicationType != ApplicationType.All)
+						groups = ((ILegacyApplication)ApplicationSet.Applications[query.ApplicationType]).Groups();
 					else
 					{
 						groups = new List<Group>();
 						List<Group> tempGroups;
 						foreach(CSApplicationData data in ApplicationSet.Applications)
 						{
-							tempGroups = data.Groups();
+							tempGroups = (data as ILegacyApplication)?.Groups();
 							if(tempGroups != null)
 							{
 								foreach(Group tempGroup in tempGroups)
@@ -118,7 +118,7 @@ namespace CommunityServer.Controls
 					}
 
 					int totalRecords = 0;
-					_groups = Groups.Filter(groups, query, out totalRecords);
+					_groups = Groups.Filter(groups, query, ref totalRecords);
 
 					// The pager gets the total before filtering, e.g. 45 groups at page size 10
 					// shows 5 pages while only 10 are bound.

@@ -94,7 +94,7 @@ namespace CommunityServer.Controls
         /// <param name="writer"></param>
         protected virtual void RenderFavicon(HtmlTextWriter writer)
         {
-            writer.WriteLine("<link rel=\"shortcut icon\" type=\"image/ico\" href=\"{0}\" />", Globals.GetSiteUrls().Favicon.EnsureHtmlEncoded());
+            writer.WriteLine("<link rel=\"shortcut icon\" type=\"image/ico\" href=\"{0}\" />", Globals.EnsureHtmlEncoded(Globals.GetSiteUrls().Favicon));
         }
 
         /// <summary>
@@ -134,9 +134,9 @@ namespace CommunityServer.Controls
         {
             // Three passes put Beginning styles before Middle and End whatever order they were
             // added; within a position the queue keeps add order.
-            RenderStyleSheets(writer, StyleRelativePosition.Beginning);
-            RenderStyleSheets(writer, StyleRelativePosition.Middle);
-            RenderStyleSheets(writer, StyleRelativePosition.End);
+            RenderStyleSheets(writer, StyleRelativePosition.First);
+            RenderStyleSheets(writer, StyleRelativePosition.Unspecified);
+            RenderStyleSheets(writer, StyleRelativePosition.Last);
         }
 
         protected virtual void RenderStyleSheets(HtmlTextWriter writer, StyleRelativePosition position)
@@ -179,7 +179,7 @@ namespace CommunityServer.Controls
             foreach (string key in metaTags.Keys)
             {
                 // Values are HTML-encoded; keys are written as given.
-                writer.WriteLine(metaFormat, key, metaTags[key].EnsureHtmlEncoded());
+                writer.WriteLine(metaFormat, key, Globals.EnsureHtmlEncoded(metaTags[key]));
             }
         }
 
@@ -199,7 +199,7 @@ namespace CommunityServer.Controls
             // replaces the href.
             foreach (string key in linkTags.Keys)
             {
-                writer.WriteLine(linkFormat, key, linkTags[key].EnsureHtmlEncoded());
+                writer.WriteLine(linkFormat, key, Globals.EnsureHtmlEncoded(linkTags[key]));
             }
         }
 
@@ -313,7 +313,7 @@ namespace CommunityServer.Controls
         /// <param name="context"></param>
         public static void AddStyle(string url, string media, HttpContext context)
         {
-            AddStyle(url, media, context, StyleRelativePosition.Middle);
+            AddStyle(url, media, context, StyleRelativePosition.Unspecified);
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace CommunityServer.Controls
                 context.Items[styleKey] = styles;
             }
             // The URL is encoded; media is inserted as given.
-            styles.Enqueue(new StyleQueueItem(string.Format(styleFormat, url.EnsureHtmlEncoded(), media), position));
+            styles.Enqueue(new StyleQueueItem(string.Format(styleFormat, Globals.EnsureHtmlEncoded(url), media), position));
         }
 
         public static void AddRssAutoDiscovery(string title, string url, HttpContext context)
@@ -359,9 +359,9 @@ namespace CommunityServer.Controls
             }
 
             // A feed with the same type, title and URL is added only once per request.
-            if (!autoDiscoveryTags.Contains(string.Format(autoDiscoveryLink, autoType, title.EnsureHtmlEncoded(), url.EnsureHtmlEncoded())))
+            if (!autoDiscoveryTags.Contains(string.Format(autoDiscoveryLink, autoType, Globals.EnsureHtmlEncoded(title), Globals.EnsureHtmlEncoded(url))))
             {
-                autoDiscoveryTags.Add(string.Format(autoDiscoveryLink, autoType, title.EnsureHtmlEncoded(), url.EnsureHtmlEncoded()));
+                autoDiscoveryTags.Add(string.Format(autoDiscoveryLink, autoType, Globals.EnsureHtmlEncoded(title), Globals.EnsureHtmlEncoded(url)));
             }
         }
 

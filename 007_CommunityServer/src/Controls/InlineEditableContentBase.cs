@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using Valbeto.Glow;
+using ICallbackEventHandler = System.Web.UI.ICallbackEventHandler;
 
 namespace CommunityServer.Controls
 {

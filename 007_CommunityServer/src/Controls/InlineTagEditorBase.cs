@@ -7,6 +7,7 @@ using WcmlSecurityElevation = System.Security.Permissions.SecurityPermission;
 using WcmlSecurityAction = System.Security.Permissions.SecurityAction;
 using System.Web.UI.WebControls;
 using Valbeto.Glow;
+using ICallbackEventHandler = System.Web.UI.ICallbackEventHandler;
 using CommunityServer.Components;
 using CommunityServer.Configuration;
 
@@ -242,7 +243,7 @@ namespace CommunityServer.Controls
 
 			base.OnPreRender(e);
 
-			CSControlUtility.Instance().RegisterClientScriptResource(this, typeof(PostTagsSubForm), "CommunityServer.Controls.SubForms.PostTagsSubForm.js");
+			CSControlUtility.Instance().RegisterClientScriptResource(this, typeof(InlineTagEditorBase), "CommunityServer.Controls.SubForms.PostTagsSubForm.js");
 			CSControlUtility.Instance().RegisterStartupScript(this, typeof(PostTagEditableListBase), ClientID + "_AJAX", string.Format(@"<script type=""text/javascript"">
             // <![CDATA[
             var {0}_ajax={{""SaveAndFormat"":function(id,tags,successFunction,failureFunction){{{1}}}}};

@@ -80,7 +80,7 @@ namespace CommunityServer.Controls
 						int totalRecords = 0;
 						// Filtering runs on the already reduced list, so totalRecords counts only
 						// categories with enabled links.
-						_linkCategories = LinkCategories.Filter(_linkCategories, query, out totalRecords);
+						_linkCategories = LinkCategories.Filter(_linkCategories, query, ref totalRecords);
 
 						if (QueryOverrides != null && QueryOverrides.Pager != null)
 						{

@@ -140,7 +140,7 @@ namespace CommunityServer.Controls
 			{
 				// Each link is shown with its title as text, linking to the link itself.
 				LinkData ld = new LinkData();
-				ld.LinkTo = LinkLinkTo.Link;
+				ld.LinkTo = LinkLinkTo.Url;
 				ld.Text = link.Title;
 
 				listItem.Controls.Add(ld);

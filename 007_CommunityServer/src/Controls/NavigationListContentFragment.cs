@@ -1,5 +1,4 @@
 using CommunityServer.Components;
-using CommunityServer.CSHost.Web;
 using Valbeto.DynamicConfiguration.Components;
 using System;
 using System.Text.RegularExpressions;
@@ -15,7 +14,7 @@ namespace CommunityServer.Controls
         {
             NavigationList list = new NavigationList();
             list.ContainerId = GetStringValue("containerId", "NavSideBar");
-            list.ListCssClass = GetStringValue("cssClass", "");
+            list.CssClass = GetStringValue("cssClass", "");
             
             control.Controls.Add(list);
         }

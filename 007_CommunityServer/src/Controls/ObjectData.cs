@@ -564,9 +564,9 @@ namespace CommunityServer.Controls
 				{
 					case "contenthtml":
 						// Content and title are rendered for the anonymous target.
-						return content.ContentHtml (PostTarget.Anonymous);
+						return content.ContentHtml (PostTarget.Web);
 					case "titlehtml":
-                        return content.TitleHtml(PostTarget.Anonymous);
+                        return content.TitleHtml(PostTarget.Web);
 					case "uri":
 						Uri uri = content.Uri;
 						return ( uri == null ) ? string.Empty : uri.ToString();

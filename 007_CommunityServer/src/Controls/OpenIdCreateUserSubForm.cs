@@ -53,55 +53,55 @@ namespace CommunityServer.Controls
 
         public ProfileRequest RequestNickname
         {
-            get { return (ProfileRequest)(ViewState["RequestNickname"] ?? ProfileRequest.None); }
+            get { return (ProfileRequest)(ViewState["RequestNickname"] ?? ProfileRequest.NoRequest); }
             set { ViewState["RequestNickname"] = value; }
         }
 
         public ProfileRequest RequestEmail
         {
-            get { return (ProfileRequest)(ViewState["RequestEmail"] ?? ProfileRequest.None); }
+            get { return (ProfileRequest)(ViewState["RequestEmail"] ?? ProfileRequest.NoRequest); }
             set { ViewState["RequestEmail"] = value; }
         }
 
         public ProfileRequest RequestFullName
         {
-            get { return (ProfileRequest)(ViewState["RequestFullName"] ?? ProfileRequest.None); }
+            get { return (ProfileRequest)(ViewState["RequestFullName"] ?? ProfileRequest.NoRequest); }
             set { ViewState["RequestFullName"] = value; }
         }
 
         public ProfileRequest RequestBirthdate
         {
-            get { return (ProfileRequest)(ViewState["RequestBirthday"] ?? ProfileRequest.None); }
+            get { return (ProfileRequest)(ViewState["RequestBirthday"] ?? ProfileRequest.NoRequest); }
             set { ViewState["RequestBirthday"] = value; }
         }
 
         public ProfileRequest RequestGender
         {
-            get { return (ProfileRequest)(ViewState["RequestGender"] ?? ProfileRequest.None); }
+            get { return (ProfileRequest)(ViewState["RequestGender"] ?? ProfileRequest.NoRequest); }
             set { ViewState["RequestGender"] = value; }
         }
 
         public ProfileRequest RequestPostalCode
         {
-            get { return (ProfileRequest)(ViewState["RequestPostalCode"] ?? ProfileRequest.None); }
+            get { return (ProfileRequest)(ViewState["RequestPostalCode"] ?? ProfileRequest.NoRequest); }
             set { ViewState["RequestPostalCode"] = value; }
         }
 
         public ProfileRequest RequestCountry
         {
-            get { return (ProfileRequest)(ViewState["RequestCountry"] ?? ProfileRequest.None); }
+            get { return (ProfileRequest)(ViewState["RequestCountry"] ?? ProfileRequest.NoRequest); }
             set { ViewState["RequestCountry"] = value; }
         }
 
         public ProfileRequest RequestLanguage
         {
-            get { return (ProfileRequest)(ViewState["RequestLanguage"] ?? ProfileRequest.None); }
+            get { return (ProfileRequest)(ViewState["RequestLanguage"] ?? ProfileRequest.NoRequest); }
             set { ViewState["RequestLanguage"] = value; }
         }
 
         public ProfileRequest RequestTimeZone
         {
-            get { return (ProfileRequest)(ViewState["RequestTimeZone"] ?? ProfileRequest.None); }
+            get { return (ProfileRequest)(ViewState["RequestTimeZone"] ?? ProfileRequest.NoRequest); }
             set { ViewState["RequestTimeZone"] = value; }
         }
 
@@ -197,8 +197,8 @@ namespace CommunityServer.Controls
         {
             helper.RemoveOpenIdCookie();
 
-            string[] optionalFields = AssembleProfileFields(ProfileRequest.Optional);
-            string[] requiredFields = AssembleProfileFields(ProfileRequest.Required);
+            string[] optionalFields = AssembleProfileFields(ProfileRequest.Request);
+            string[] requiredFields = AssembleProfileFields(ProfileRequest.Require);
 
             helper.Login(this.OpenIdTextBox.Text, Page, optionalFields, requiredFields);
 

@@ -3,6 +3,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using CommunityServer;
 using CommunityServer.Components;
+using Content = CommunityServer.Components.Content;
 
 namespace CommunityServer.Controls
 {
@@ -74,7 +75,7 @@ namespace CommunityServer.Controls
             {
                 Content content = DataSource as Content;
                 if (content != null && content.Exists)
-                    return content.RenderedBody(PostTarget.WebForm);
+                    return content.RenderedBody(PostTarget.Web);
 
                 // When the content does not exist yet, a resource string takes precedence over
                 // DefaultText whenever DefaultResourceName is set.

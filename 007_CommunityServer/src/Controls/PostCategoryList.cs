@@ -147,7 +147,7 @@ namespace CommunityServer.Controls
 					{
 						// filter by the query
 						int totalRecords = 0;
-						_postCategories = PostCategories.Filter(totalItems, query, out totalRecords);
+						_postCategories = PostCategories.Filter(totalItems, query, ref totalRecords);
 
 						// data bind the pager, if it's there
 						if (QueryOverrides != null && QueryOverrides.Pager != null)

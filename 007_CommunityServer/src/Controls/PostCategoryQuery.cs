@@ -89,7 +89,7 @@ namespace CommunityServer.Controls
 				if (o != null)
 					return (PostCategorySortBy)o;
 				else
-					return PostCategorySortBy.SortOrder;
+					return PostCategorySortBy.Name;
 			}
 			set { ViewState["SortBy"] = value; }
 		}

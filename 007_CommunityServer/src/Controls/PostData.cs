@@ -26,7 +26,7 @@ namespace CommunityServer.Controls
 					{
 						case PostLinkTo.ViewPost:
 							hyperLink = new HyperLink();
-							hyperLink.NavigateUrl = ApplicationSet.Applications[post.ApplicationType].Url(post);
+							hyperLink.NavigateUrl = ((ILegacyApplication)ApplicationSet.Applications[post.ApplicationType]).Url(post);
 							break;
 					}
 				}
@@ -79,7 +79,7 @@ namespace CommunityServer.Controls
 					case "body":
 						// "formattedbody" and "body" both return the body rendered for
 						// PostTarget.Edit.
-						return post.RenderedBody(PostTarget.Edit);
+						return post.RenderedBody(PostTarget.Web);
 					case "points":
 						return Formatter.PostPoints(post, false);
 					case "userhostaddress":

@@ -76,7 +76,7 @@ namespace CommunityServer.Controls
 							// The member being viewed, not the one signed in; their favourites
 							// show only when they share favourite posts.
 							User user = CSControlUtility.Instance().GetCurrentUser(this);
-							if (user != null && (user.FavoritesShared & SharedFavoriteType.Posts) == SharedFavoriteType.Posts)
+							if (user != null && (user.FavoritesShared & (int)FavoriteType.Post) == (int)FavoriteType.Post)
 								postList = Favorites.GetPosts(user.UserID);
 							else
 								postList = new List<Post>();

@@ -30,7 +30,7 @@ namespace CommunityServer.Controls
                 // The result is a JavaScript array of rating, title, details script and whether
                 // rating is still allowed, read after Rate so the new rating is reported.
                 return string.Format("new Array({0}, '{1}', '{2}', {3});",
-                JavaScript.Encode(this.CurrentRating),
+                JavaScript.Encode(this.CurrentRating.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                             JavaScript.Encode(this.GetTitleText()),
                 EnableDetails ? JavaScript.Encode(this.ViewDetailsScript) : "",
                 UserCanRate ? "true" : "false");
@@ -163,7 +163,7 @@ namespace CommunityServer.Controls
             control.Controls.Add(new LiteralControl("></span>"));
             // The hidden field's ID is ClientID plus "_Value", which the startup script passes to
             // PostRating.
-            control.Controls.Add(new LiteralControl(string.Format(@"<input type=""hidden"" value=""{0}"" id=""{1}_Value"" />", JavaScript.Encode(this.CurrentRating), ClientID)));
+            control.Controls.Add(new LiteralControl(string.Format(@"<input type=""hidden"" value=""{0}"" id=""{1}_Value"" />", JavaScript.Encode(this.CurrentRating.ToString(System.Globalization.CultureInfo.InvariantCulture)), ClientID)));
         }
 
         protected override void OnPreRender(EventArgs e)

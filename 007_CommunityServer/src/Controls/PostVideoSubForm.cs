@@ -181,7 +181,7 @@ namespace CommunityServer.Controls
         {
             return Permissions.ValidatePermissions(
                 section,
-                Permission.Attachments_Download,
+                Permission.Read,
                 CSControlUtility.Instance().GetCurrentCSContext(Page).User);
         }
 

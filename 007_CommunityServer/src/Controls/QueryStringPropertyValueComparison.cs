@@ -1,6 +1,5 @@
 using System.Web.UI;
 using Valbeto.DynamicConfiguration.Components;
-using Valbeto.DynamicConfiguration.Infrastructure;
 
 namespace CommunityServer.Controls
 {

@@ -35,7 +35,7 @@ namespace CommunityServer.Controls
 			// "{ClientID}_Value" id.
 			control.Controls.Add(
 				new LiteralControl(
-				string.Format("<input type=\"hidden\" value=\"{0}\" id=\"{1}_Value\" />", CommunityServer.Components.JavaScript.Encode(GetRatingAverage()), ClientID)));
+				string.Format("<input type=\"hidden\" value=\"{0}\" id=\"{1}_Value\" />", CommunityServer.Components.JavaScript.Encode(GetRatingAverage().ToString(System.Globalization.CultureInfo.InvariantCulture)), ClientID)));
 		}
 
 		string ICallbackEventHandler.GetCallbackResult()
@@ -53,7 +53,7 @@ namespace CommunityServer.Controls
 				// (empty when details are off), and whether rating is still allowed after this
 				// vote.
 				return string.Format("new Array({0}, '{1}', '{2}', {3});",
-					CommunityServer.Components.JavaScript.Encode(GetRatingAverage()),
+					CommunityServer.Components.JavaScript.Encode(GetRatingAverage().ToString(System.Globalization.CultureInfo.InvariantCulture)),
 					CommunityServer.Components.JavaScript.Encode(GetTitleText()),
 					GetEnableDetails() ? CommunityServer.Components.JavaScript.Encode(GetViewDetailsScript()) : "",
 					GetCanRate() ? "true" : "false"

@@ -68,7 +68,7 @@ namespace CommunityServer.Controls
 					CSContext csContext = CSControlUtility.Instance().GetCurrentCSContext(Page);
 
 					//Setup default queryOverrides
-					RatingQuery defaultQuery = new RatingQuery();
+					CommunityServer.Components.RatingQuery defaultQuery = new CommunityServer.Components.RatingQuery();
 					if (QueryOverrides != null)
 					{
 						//Apply local overrides.

@@ -16,7 +16,7 @@ namespace CommunityServer.Controls
 				if (o != null)
 					return (RatingType)o;
 				else
-					return RatingType.Outer;
+					return RatingType.Thread;
 			}
 			set
 			{

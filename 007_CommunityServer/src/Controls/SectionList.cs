@@ -75,7 +75,7 @@ namespace CommunityServer.Controls
 					CSContext csContext = CSControlUtility.Instance().GetCurrentCSContext(Page);
 
 					//Setup default queryOverrides
-					SectionQuery defaultQuery = new SectionQuery();
+					CommunityServer.Components.SectionQuery defaultQuery = new CommunityServer.Components.SectionQuery();
 					// Later filters narrow this default: a current group, then a current section,
 					// each replace ApplicationType, so the section's application type wins when
 					// both are present.
@@ -142,11 +142,11 @@ namespace CommunityServer.Controls
 								// above restricts sections to that group.
 								if (defaultQuery.GroupID < 0)
 								{
-									allSections = ApplicationSet.Applications[defaultQuery.ApplicationType].Sections();
+									allSections = ((ILegacyApplication)ApplicationSet.Applications[defaultQuery.ApplicationType]).Sections();
 								}
 								else
 								{
-									allSections = ApplicationSet.Applications[defaultQuery.ApplicationType].SectionsByGroup(defaultQuery.GroupID);
+									allSections = ((ILegacyApplication)ApplicationSet.Applications[defaultQuery.ApplicationType]).Sections().FindAll(s => s.GroupID == defaultQuery.GroupID);
 								}
 							}
 							else
@@ -158,11 +158,11 @@ namespace CommunityServer.Controls
 									List<Section> appSections = null;
 									if (defaultQuery.GroupID < 0)
 									{
-										appSections = appData.Sections();
+										appSections = (appData as ILegacyApplication)?.Sections();
 									}
 									else
 									{
-										appSections = appData.SectionsByGroup(defaultQuery.GroupID);
+										appSections = (appData as ILegacyApplication)?.Sections()?.FindAll(s => s.GroupID == defaultQuery.GroupID);
 									}
 
 									// An application may return null instead of an empty list, so
@@ -183,7 +183,7 @@ namespace CommunityServer.Controls
 						int totalRecords = 0;
 						// Filtering and paging happen after the full list is loaded, so
 						// totalRecords counts every match, not only the current page.
-						_sections = Sections.Filter(allSections, defaultQuery, out totalRecords);
+						_sections = Sections.Filter(allSections, defaultQuery, ref totalRecords);
 
 						//Handle local pagers
 						if (QueryOverrides != null && QueryOverrides.Pager != null)

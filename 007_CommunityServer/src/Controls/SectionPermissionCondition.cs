@@ -42,8 +42,8 @@ namespace CommunityServer.Controls
 
 		public Permission Permission
 		{
-			// Defaults to Permission.None when no permission was set.
-			get { return (Permission)(ViewState["Permission"] ?? Permission.None); }
+			// Defaults to Permission.Undefined when no permission was set.
+			get { return (Permission)(ViewState["Permission"] ?? Permission.Undefined); }
 			set { ViewState["Permission"] = value; }
 		}
 

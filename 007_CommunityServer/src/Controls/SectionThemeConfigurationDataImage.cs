@@ -49,7 +49,7 @@ namespace CommunityServer.Controls
 				// Falls back to the current section's theme data when nothing was assigned.
 				if (_dataSource == null)
 				{
-					_dataSource = CSControlUtility.Instance().GetCurrentCSContext(Page).SectionThemeData;
+					_dataSource = CSControlUtility.Instance().GetCurrentCSContext(Page).GetCurrent<ThemeConfigurationData>();
 				}
 
 				return _dataSource;

@@ -12,7 +12,7 @@ namespace CommunityServer.Controls
 			{
 				// Defaults to the section theme data of the current context.
 				if (_dataSource == null)
-					_dataSource = CSControlUtility.Instance().GetCurrentCSContext(Page).SectionThemeData;
+					_dataSource = CSControlUtility.Instance().GetCurrentCSContext(Page).GetCurrent<ThemeConfigurationData>();
 					
 				return _dataSource;
 			}

@@ -24,7 +24,7 @@ namespace CommunityServer.Controls
 				if (_dataSource == null)
 				{
 					// Defaults to the current section's theme data.
-					_dataSource = CSControlUtility.Instance().GetCurrentCSContext(Page).SectionThemeData;
+					_dataSource = CSControlUtility.Instance().GetCurrentCSContext(Page).GetCurrent<ThemeConfigurationData>();
 				}
 
 				return _dataSource;

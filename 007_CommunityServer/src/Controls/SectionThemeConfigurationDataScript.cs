@@ -57,7 +57,7 @@ namespace CommunityServer.Controls
 			{
 				if (_dataSource == null)
 				{
-					_dataSource = CSControlUtility.Instance().GetCurrentCSContext(Page).SectionThemeData;
+					_dataSource = CSControlUtility.Instance().GetCurrentCSContext(Page).GetCurrent<ThemeConfigurationData>();
 				}
 
 				return _dataSource;

@@ -47,7 +47,7 @@ namespace CommunityServer.Controls
 			{
 				// Taken from the current context's section theme data the first time it is read.
 				if (_dataSource == null)
-					_dataSource = CSControlUtility.Instance().GetCurrentCSContext(this.Page).SectionThemeData;
+					_dataSource = CSControlUtility.Instance().GetCurrentCSContext(this.Page).GetCurrent<ThemeConfigurationData>();
 				return _dataSource;
 			}
 			set

@@ -6,6 +6,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using Valbeto.Glow;
+using ICallbackEventHandler = System.Web.UI.ICallbackEventHandler;
 using CommunityServer.Components;
 
 namespace CommunityServer.Controls

@@ -1,6 +1,6 @@
 using CommunityServer.Components;
 using CommunityServer.Controls;
-using Valbeto.Registration.Licensing;
+using static Valbeto.Registration.Licensing;
 using System.Web.UI;
 
 namespace CommunityServer.Controls

@@ -1,6 +1,5 @@
 using CommunityServer.Components;
 using System;
-using Valbeto.DynamicConfiguration.Infrastructure;
 
 namespace CommunityServer.Controls
 {

@@ -123,7 +123,7 @@ namespace CommunityServer.Controls
         SearchQuery query = new SearchQuery();
         query.Tags = tags;
         query.LogicallyOrTags = false;
-        query.SortBy = SearchSort.Date;
+        query.SortBy = SearchSort.DateDescending;
         return Globals.GetSiteUrls().SearchRss(SearchProvider.Instance().SearchQueryString(query));
       }
 

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Web.UI;
 using CommunityServer.Components;
-using Valbeto.DynamicConfiguration.Infrastructure;
 
 namespace CommunityServer.Controls
 {
@@ -151,7 +150,7 @@ namespace CommunityServer.Controls
 			{
 				TaggableContentData socialContentData = new TaggableContentData();
 				socialContentData.DataSource = taggableContent;
-				socialContentData.Text = taggableContent.TitleHtml(PostTarget.OutsideCommunity);
+				socialContentData.Text = taggableContent.TitleHtml(PostTarget.Web);
 				socialContentData.LinkTo = ViewableContentLinkTo.View;
 				listItem.Controls.Add(socialContentData);
 			}

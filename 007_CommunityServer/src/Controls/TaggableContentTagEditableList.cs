@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 
 using CommunityServer.Components;
 using Valbeto.Glow;
+using ICallbackEventHandler = System.Web.UI.ICallbackEventHandler;
 
 namespace CommunityServer.Controls
 {

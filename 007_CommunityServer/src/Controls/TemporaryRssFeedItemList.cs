@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Collections.Generic;
-using CommunityServer.Runtime;
 using CommunityServer.Components;
 
 namespace CommunityServer.Controls

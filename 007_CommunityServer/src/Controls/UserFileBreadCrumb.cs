@@ -9,7 +9,7 @@ namespace CommunityServer.Controls
 	/// <summary>
 	/// Represents a breadcrumb for the user file gallery.
 	/// </summary>
-	public class UserFileBreadCrumb : Valbeto.Glow.PreTemplatedBreadCrumb
+	public class UserFileBreadCrumb : PreTemplatedBreadCrumb
 	{
 		/// <summary>
 		/// Gets or sets the datasource for the control to be set by framework or set manually in code.

@@ -128,7 +128,7 @@ namespace CommunityServer.Controls
 				// which FlagForDataBinding does.
 				if(_userFolders == null)
 				{
-					UserFolderQuery userFolderQuery = new UserFolderQuery();
+					CommunityServer.Components.UserFolderQuery userFolderQuery = new CommunityServer.Components.UserFolderQuery();
 
 					// get path from current folder first
 					CommunityServer.Components.UserFolder cuf = CSControlUtility.Instance().GetCurrentUserFolder(this);

@@ -1,7 +1,6 @@
 using System;
 
 using CommunityServer.Components;
-using DataProvider=CommunityServer.Components.DataProvider;
 
 namespace CommunityServer.Controls
 {

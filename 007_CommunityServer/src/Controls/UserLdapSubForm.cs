@@ -1,6 +1,5 @@
 using CommunityServer.Components;
 using System.Web.UI;
-using CommunityServer.Navigation;
 using CommunityServer.Configuration;
 using System.Web.UI.WebControls;
 using Valbeto.DynamicConfiguration.Controls;

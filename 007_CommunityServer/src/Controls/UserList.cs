@@ -63,7 +63,7 @@ namespace CommunityServer.Controls
                 if (_users == null)
                 {
                     CSContext context = CSControlUtility.Instance().GetCurrentCSContext(this.Page);
-                    UserQuery query = new UserQuery();
+                    CommunityServer.Components.UserQuery query = new CommunityServer.Components.UserQuery();
 
                     UserQueryType queryType = (QueryOverrides == null) ? UserQueryType.Default : QueryOverrides.QueryType;
                     switch (queryType)
@@ -84,7 +84,7 @@ namespace CommunityServer.Controls
                         case UserQueryType.Search:
                             // A search takes its whole query from the request's query string,
                             // replacing the one built above.
-                            query = UserQuery.GetUserQueryFromQueryString(this.Page.Request.QueryString);
+                            query = CommunityServer.Components.UserQuery.GetUserQueryFromQueryString(this.Page.Request.QueryString);
                             if (QueryOverrides != null)
                                 QueryOverrides.ApplyQueryOverrides(query);
                             break;

@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using System.Drawing;
 using CommunityServer.Components;
 using Valbeto.Glow;
+using ICallbackEventHandler = System.Web.UI.ICallbackEventHandler;
 
 namespace CommunityServer.Controls
 {
@@ -609,7 +610,7 @@ function {0}_onChangeLookUpsReturn(lookupText)
                 }
                 else
                 {
-                    UserQuery userQuery = new UserQuery();
+                    CommunityServer.Components.UserQuery userQuery = new CommunityServer.Components.UserQuery();
                     userQuery.Status = UserAccountStatus.Approved;
                     userQuery.IncludeHiddenUsers = true;
                     userQuery.SearchEmail = true;

@@ -44,7 +44,7 @@ namespace CommunityServer.Controls
 
             if (csContext.SiteSettings.AllowGender)
             {
-                if (user.Profile.Gender != Gender.Undefined)
+                if (user.Profile.Gender != Gender.NotSet)
                 {
                     // Every defined gender other than Male is shown with the female icon.
                     if (user.Profile.Gender == Gender.Male)

@@ -37,7 +37,7 @@ namespace CommunityServer.Controls
             get
             {
                 object o = ViewState["JoinedDateComparer"];
-                return o == null ? QueryDateComparison.Equal : (QueryDateComparison)o;
+                return o == null ? QueryDateComparison.EqualTo : (QueryDateComparison)o;
             }
             set { ViewState["JoinedDateComparer"] = value; }
         }
@@ -57,7 +57,7 @@ namespace CommunityServer.Controls
             get
             {
                 object o = ViewState["LastPostDateComparer"];
-                return o == null ? QueryDateComparison.Equal : (QueryDateComparison)o;
+                return o == null ? QueryDateComparison.EqualTo : (QueryDateComparison)o;
             }
             set { ViewState["LastPostDateComparer"] = value; }
         }
@@ -111,7 +111,7 @@ namespace CommunityServer.Controls
                       get
                       {
                                 object o = ViewState["SortBy"];
-                                return o == null ? SortUsersBy.UserName : (SortUsersBy) o;
+                                return o == null ? SortUsersBy.Username : (SortUsersBy) o;
                       }
                       set {ViewState["SortBy"] = value;}
         }
@@ -170,7 +170,7 @@ namespace CommunityServer.Controls
         /// </summary>
         public override void ApplyQueryOverrides(object baseQuery)
         {
-            CommunityServer.UserQuery query = baseQuery as CommunityServer.UserQuery;
+            CommunityServer.Components.UserQuery query = baseQuery as CommunityServer.Components.UserQuery;
             if (query != null)
             {
                 if (ViewState["IncludeHiddenUsers"] != null)

@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using CommunityServer.Components;
 using Valbeto.Glow;
+using DropDownList = System.Web.UI.WebControls.DropDownList;
 
 namespace CommunityServer.Controls
 {
@@ -288,11 +289,11 @@ namespace CommunityServer.Controls
 				string value = MemberSortDropDownList.SelectedValue;
 
 				MemberSortDropDownList.Items.Clear();
-				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_Username"), ((int)SortUsersBy.UserName).ToString()));
+				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_Username"), ((int)SortUsersBy.Username).ToString()));
 				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_Email"), ((int)SortUsersBy.Email).ToString()));
 				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_NumPosts"), ((int)SortUsersBy.Posts).ToString()));
-				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_DateLastActive"), ((int)SortUsersBy.LastActivity).ToString()));
-				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_DateJoined"), ((int)SortUsersBy.JoinDate).ToString()));
+				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_DateLastActive"), ((int)SortUsersBy.LastActiveDate).ToString()));
+				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_DateJoined"), ((int)SortUsersBy.JoinedDate).ToString()));
 				if (MemberSortDropDownList.Items.FindByValue(value) != null)  MemberSortDropDownList.SelectedValue = value;
 			}
 
@@ -381,7 +382,7 @@ namespace CommunityServer.Controls
 			// what the user entered.
 			if(!Page.IsPostBack)
 			{
-                UserQuery uq = UserQuery.GetUserQueryFromQueryString(Page.Request.QueryString);
+                CommunityServer.Components.UserQuery uq = CommunityServer.Components.UserQuery.GetUserQueryFromQueryString(Page.Request.QueryString);
 
 			    if (string.IsNullOrEmpty(Page.Request.QueryString["so"]))
 			    {
@@ -432,7 +433,7 @@ namespace CommunityServer.Controls
 			// check always runs.
 			if((SubmitButton.CausesValidation && !Page.IsValid) || !IsValid()) return;
 
-			UserQuery uq = new UserQuery();
+			CommunityServer.Components.UserQuery uq = new CommunityServer.Components.UserQuery();
 			if(QueryTextBox != null) uq.SearchText = QueryTextBox.Text;
 			// A trailing wildcard is added unless the user supplied one, so "bob" searches as
 			// "bob*". Empty text becomes "*".
@@ -485,7 +486,7 @@ namespace CommunityServer.Controls
 
             // Search results are shown through a redirect to a query-string URL, so the result
             // page can be bookmarked and refreshing it does not repost the form.
-            Page.Response.Redirect(CSControlUtility.Instance().ApplyUrlModification(DestinationUrl, UserQuery.UserSearchQueryString(uq), null));
+            Page.Response.Redirect(CSControlUtility.Instance().ApplyUrlModification(DestinationUrl, CommunityServer.Components.UserQuery.UserSearchQueryString(uq), null));
 		}
 	}
 }

@@ -26,9 +26,9 @@ namespace CommunityServer.Controls
 					case "contenthtml":
 						// HTML is produced for window display, so comparisons see the rendered
 						// markup.
-						return content.ContentHtml(PostTarget.ToWindow);
+						return content.ContentHtml(PostTarget.Web);
 					case "titlehtml":
-						return content.TitleHtml(PostTarget.ToWindow);
+						return content.TitleHtml(PostTarget.Web);
 					case "uri":
 						Uri uri = content.Uri;
 						// A missing URI compares as an empty string rather than null.

@@ -116,10 +116,10 @@ namespace Minonex.Services.PowerTools.Frontend.OrgAdmin
 			action.ItemStyle.Width = new Unit(30, UnitType.Pixel);
 
 			action.Actions += new ActionLink(
-				ActionType.Properties,
+				Minonex.Lib.UI.Fliplist.ActionType.Properties,
 				"Overview.aspx?ptinstanceid={0}");
 
-			Minonex.Lib.UI.Fliplist.Action actionUninstall = new Minonex.Lib.UI.Fliplist.Action(ActionType.Delete);
+			Minonex.Lib.UI.Fliplist.Action actionUninstall = new Minonex.Lib.UI.Fliplist.Action(Minonex.Lib.UI.Fliplist.ActionType.Delete);
 			actionUninstall.ConfirmationMsg = _("MSGID_WVH_31728953");
 			action.Actions += actionUninstall;
 

@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Minonex.CP.Lib;
 using Minonex.CP.Lib.Pages;
-using MinonexLib.CPanel.WebControls.Pages;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.FormTable;
 using Minonex.WVH;

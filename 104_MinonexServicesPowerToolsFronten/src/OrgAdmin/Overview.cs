@@ -145,7 +145,7 @@ namespace Minonex.Services.PowerTools.Frontend.OrgAdmin
 		{
 			foreach(PowerToolOption op in _ptdata.Options)
 			{
-				if (_cond(op) && op.Type == PowerToolOptionType.text)
+				if (_cond(op) && op.Type == PowerToolOptionType.SingleInput)
 				{
 
 					if (op.Hidden)
@@ -211,7 +211,7 @@ namespace Minonex.Services.PowerTools.Frontend.OrgAdmin
 							Rows.Add(row);
 						}
 					} // if !op.Hidden
-				} //if (_cond(op) && op.Type == PowerToolOptionType.text)
+				} //if (_cond(op) && op.Type == PowerToolOptionType.SingleInput)
 			}//foreach PowerToolOption
 			
 			base.OnInit(e);

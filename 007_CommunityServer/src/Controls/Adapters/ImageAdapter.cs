@@ -12,7 +12,7 @@ namespace CommunityServer.Controls.Adapters
 	{
 		protected override void Render(HtmlTextWriter writer)
 		{
-			Image image = Control as Image;
+			System.Web.UI.WebControls.Image image = Control as System.Web.UI.WebControls.Image;
 			if (image != null)
 			{
 				// Makes an Image with no AlternateText still write alt="".

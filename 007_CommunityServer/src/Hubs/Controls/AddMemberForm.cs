@@ -179,7 +179,7 @@ namespace CommunityServer.Hubs.Controls
             Hub currentHub = DataSource as Hub;
 
             if (null == currentHub
-                || !Permissions.ValidatePermissions(currentHub, HubPermissions.ManageMembership, HubControlUtility.Instance().GetCurrentCSContext(Page).User))
+                || !Permissions.ValidatePermissions(currentHub, Permission.Administer, HubControlUtility.Instance().GetCurrentCSContext(Page).User))
             {
                 AutomatedVisible = false;
                 return;

@@ -125,7 +125,7 @@ namespace CommunityServer.Hubs.Controls
             // ManageContactRequests.
             if (contactRequest == null
                 || hub == null
-                || !Permissions.ValidatePermissions(hub, HubsPermissions.ManageContactRequests, csContext.User))
+                || !Permissions.ValidatePermissions(hub, Permission.Administer, csContext.User))
             {
                 AutomatedVisible = false;
                 return;
@@ -207,7 +207,7 @@ namespace CommunityServer.Hubs.Controls
 
             if (contactRequest == null
                 || hub == null
-                || !Permissions.ValidatePermissions(hub, HubsPermissions.ManageContactRequests, csContext.User))
+                || !Permissions.ValidatePermissions(hub, Permission.Administer, csContext.User))
             {
                 return false;
             }

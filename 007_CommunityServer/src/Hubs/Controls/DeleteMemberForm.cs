@@ -123,7 +123,7 @@ namespace CommunityServer.Hubs.Controls
 				Hub hub =  sectionMembership.Section as Hub;
 				// The form hides itself when the section is not a hub or the current user lacks
 				// remove permission on it.
-				if (hub == null || !Permissions.ValidatePermissions(hub,AdditionalPermissions.Remove,HubControlUtility.Instance().GetCurrentCSContext(Page).User))
+				if (hub == null || !Permissions.ValidatePermissions(hub,Permission.Administer,HubControlUtility.Instance().GetCurrentCSContext(Page).User))
 				{
 					AutomatedVisible = false;
 				}

@@ -59,7 +59,7 @@ namespace CommunityServer.Hubs.Controls
                 {
                     CSContext csContext = CSControlUtility.Instance().GetCurrentCSContext(this.Page);
                     CommunityServer.Components.GroupQuery query = new CommunityServer.Components.GroupQuery();
-                    query.ApplicationType = ApplicationType.GroupHub;
+                    query.ApplicationType = ApplicationType.Hub;
 
                     Group parentGroup = HubControlUtility.Instance().GetCurrentGroup(this);
                     if (parentGroup != null)

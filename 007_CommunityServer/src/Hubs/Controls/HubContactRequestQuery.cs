@@ -20,7 +20,7 @@ namespace CommunityServer.Hubs.Controls
 					return (HubContactRequestFilterType)o;
 				}
 
-				return HubContactRequestFilterType.PendingHubMemberAdministratorConfirmation;
+				return HubContactRequestFilterType.UnModerated;
 			}
 			set
 			{

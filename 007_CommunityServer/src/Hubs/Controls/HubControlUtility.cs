@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using CommunityServer.Components;
-using CommunityServer.Components.Events;
 using CommunityServer.Controls;
 using CommunityServer.Hubs.Components;
 
@@ -150,9 +149,9 @@ namespace CommunityServer.Hubs.Controls
 			string value = list.SelectedValue;
 
 			list.Items.Clear();
-			list.Items.Add(new ListItem(ResourceManager.GetString("Hubs_MembershipType_Owner"), ((int)MembershipType.Owner).ToString()));
-			list.Items.Add(new ListItem(ResourceManager.GetString("Hubs_MembershipType_Manager"), ((int)MembershipType.Manager).ToString()));
-			list.Items.Add(new ListItem(ResourceManager.GetString("Hubs_MembershipType_Member"), ((int)MembershipType.Member).ToString()));
+			list.Items.Add(new ListItem(ResourceManager.GetString("Hubs_MembershipType_Owner"), ((int)SectionMembershipType.Owner).ToString()));
+			list.Items.Add(new ListItem(ResourceManager.GetString("Hubs_MembershipType_Manager"), ((int)SectionMembershipType.Manager).ToString()));
+			list.Items.Add(new ListItem(ResourceManager.GetString("Hubs_MembershipType_Member"), ((int)SectionMembershipType.Member).ToString()));
 
 			// The earlier selection is restored only on first load and only if it still matches a
 			// role; otherwise Member is selected. On postback neither branch runs and the posted
@@ -160,7 +159,7 @@ namespace CommunityServer.Hubs.Controls
 			if (! list.Page.IsPostBack && (list.Items.FindByValue(value) != null))
 				list.SelectedValue = value;
 			else if (!list.Page.IsPostBack)
-				list.SelectedValue = ((int)MembershipType.Member).ToString();
+				list.SelectedValue = ((int)SectionMembershipType.Member).ToString();
 		}
 
 		public void PopulateWithHubTypes(ListControl list)

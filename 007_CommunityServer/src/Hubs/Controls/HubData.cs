@@ -98,7 +98,7 @@ namespace CommunityServer.Hubs.Controls
                     case HubLinkTo.ContactRequests:
                         // IgnoreLinkPermissions bypasses only the user permission test; the
                         // feature switches in other cases still apply.
-                        if (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub,  HubPermissions.Edit, context.User))
+                        if (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub,  Permission.Administer, context.User))
                         {
                             AutomatedVisible = false;
                             return null;
@@ -111,7 +111,7 @@ namespace CommunityServer.Hubs.Controls
                     case HubLinkTo.CreatePage:
                         // Both the site-wide and the per-hub page switch must be on, and the user
                         // needs Moderate rather than Edit to create a page.
-                        if (!config.EnablePages || !hub.EnablePages || (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub, ForumPermissions.Moderate, context.User)))
+                        if (!config.EnablePages || !hub.EnablePages || (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub, Permission.Moderate, context.User)))
                         {
                             AutomatedVisible = false;
                             return null;
@@ -122,7 +122,7 @@ namespace CommunityServer.Hubs.Controls
                         break;
 
                     case HubLinkTo.Edit:
-                        if (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub, HubPermissions.Edit, context.User))
+                        if (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub, Permission.Administer, context.User))
                         {
                             AutomatedVisible = false;
                             return null;
@@ -133,7 +133,7 @@ namespace CommunityServer.Hubs.Controls
                         break;
 
                     case HubLinkTo.EditTheme:
-                        if (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub, HubPermissions.Edit, context.User))
+                        if (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub, Permission.Administer, context.User))
                         {
                             AutomatedVisible = false;
                             return null;
@@ -153,7 +153,7 @@ namespace CommunityServer.Hubs.Controls
                     case HubLinkTo.MemberList:
                         // An open hub shows its member list to everyone; a closed one requires
                         // JoinHubs unless permissions are ignored.
-                        if (!IgnoreLinkPermissions && !hub.MembershipIsOpen && !Permissions.ValidatePermissions(hub, HubPermissions.JoinHubs, context.User))
+                        if (!IgnoreLinkPermissions && !hub.MembershipIsOpen && !Permissions.ValidatePermissions(hub, Permission.Post, context.User))
                         {
                             AutomatedVisible = false;
                             return null;
@@ -177,7 +177,7 @@ namespace CommunityServer.Hubs.Controls
                         // If anonymous users can read, the plain feed URL is given; otherwise a
                         // signed-in user gets a URL carrying a user token, and only when secure
                         // syndication is enabled.
-                        if(Permissions.ValidatePermissions(hub, ForumPermissions.Read, Users.GetAnonymousUser(true)))
+                        if(Permissions.ValidatePermissions(hub, Permission.Read, Users.GetAnonymousUser(true)))
                         {
                             link = new HyperLink();
                             link.NavigateUrl = HubUrls.Instance().Rss(hub.ApplicationKey);
@@ -203,7 +203,7 @@ namespace CommunityServer.Hubs.Controls
                             return link;
                         }
 
-                        if (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub, HubPermissions.Edit, context.User))
+                        if (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub, Permission.Administer, context.User))
                         {
                             AutomatedVisible = false;
                             return null;

@@ -18,7 +18,7 @@ namespace CommunityServer.Hubs.Controls
 	    /// <summary>
 		/// The current overriden query for the SectionQuery
 		/// </summary>
-		private SectionQuery _queryOverrides;
+		private CommunityServer.Controls.SectionQuery _queryOverrides;
 
         /// <summary>
         /// The collection of sections bound to the list

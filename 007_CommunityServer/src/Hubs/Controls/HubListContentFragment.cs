@@ -40,7 +40,7 @@ namespace CommunityServer.Hubs.Controls
 
             HubList groupList = new HubList();
 
-            SectionQuery sectionQuery = new SectionQuery();
+            CommunityServer.Controls.SectionQuery sectionQuery = new CommunityServer.Controls.SectionQuery();
             sectionQuery.PageSize = GetIntValue("pageSize", 5);
             // Enum.Parse throws if the stored sortBy or sortOrder text is not an exact enum name.
             // The sortOrder fallback here is Ascending, while the property's declared default is
@@ -70,7 +70,7 @@ namespace CommunityServer.Hubs.Controls
 
             // When the list binds no items, the fragment's whole content is removed so no empty
             // box remains.
-            if (groupList.DataSource == null || groupList.DataSource.Count == 0)
+            if (groupList.DataSource == null || ((System.Collections.ICollection)groupList.DataSource).Count == 0)
                 control.Controls.Clear();
         }
 

@@ -9,7 +9,6 @@ using System.Web.UI.WebControls.WebParts;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.Hubs.Components;
-using Globals = CommunityServer.Hubs.Components.Globals;
 using HyperLink = System.Web.UI.WebControls.HyperLink;
 
 namespace CommunityServer.Hubs.Controls
@@ -41,7 +40,7 @@ namespace CommunityServer.Hubs.Controls
 							HubControlUtility.Instance().IncrementViewsCount(this.Page, page);
 						}
 
-						return page.RenderedBody(PostTarget.ViewPost);
+						return page.RenderedBody(PostTarget.Web);
 
 					case "points":
 						return Formatter.PostPoints(page, false);
@@ -77,7 +76,7 @@ namespace CommunityServer.Hubs.Controls
                             // If the user lacks edit permission, the whole control is hidden
                             // instead of rendering a link without a target, unless
                             // IgnoreLinkPermissions is set.
-                            if(!this.IgnoreLinkPermissions && !Permissions.ValidatePermissions(page.Section, Permission.Page_Access_Edit, context.User, page))
+                            if(!this.IgnoreLinkPermissions && !Permissions.ValidatePermissions(page.Section, Permission.Edit, context.User, page))
 		                    {
                                 this.AutomatedVisible = false;
                                 return null;

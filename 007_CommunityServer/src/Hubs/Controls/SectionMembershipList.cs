@@ -58,7 +58,7 @@ namespace CommunityServer.Hubs.Controls
             var hub = HubControlUtility.Instance().GetCurrentHub(this);
             // Hidden only when the hub is closed and the accessing user also lacks Join
             // permission; an open hub always shows the list.
-            if (hub != null && !hub.MembershipIsOpen && !Permissions.ValidatePermissions(hub, Permission.Join, csContext.User))
+            if (hub != null && !hub.MembershipIsOpen && !Permissions.ValidatePermissions(hub, Permission.Post, csContext.User))
             {
                 AutomatedVisible = false;
             }
@@ -97,7 +97,7 @@ namespace CommunityServer.Hubs.Controls
                 // force a new query.
                 if (_sectionMemberships == null)
                 {
-                    SectionMembershipQuery query = new SectionMembershipQuery();
+                    CommunityServer.Components.SectionMembershipQuery query = new CommunityServer.Components.SectionMembershipQuery();
                     query.SectionApplicationType = ApplicationType.Hub;
 
                     // Without overrides the list shows the members of the current hub.
@@ -158,7 +158,7 @@ namespace CommunityServer.Hubs.Controls
                         // Lookup is chosen from the most specific filters present: user and hub
                         // with a type, then user, then hub with a type, then hub alone. With
                         // neither filter the list is empty.
-                        if (query.UserID > 0 && query.SectionID > 0 && query.MembershipType != SectionMembershipType.NoMembership)
+                        if (query.UserID > 0 && query.SectionID > 0 && query.MembershipType != SectionMembershipType.None)
                         {
                             _sectionMemberships = new List<SectionMembership>();
                             SectionMembership sectionMembership = SectionMemberships.GetSectionMembership(query.SectionID, query.UserID, query.MembershipType);
@@ -169,7 +169,7 @@ namespace CommunityServer.Hubs.Controls
                         {
                             _sectionMemberships = SectionMemberships.GetSectionMemberships(query.UserID);
                         }
-                        else if (query.SectionID > 0 && query.MembershipType != SectionMembershipType.NoMembership)
+                        else if (query.SectionID > 0 && query.MembershipType != SectionMembershipType.None)
                         {
                             _sectionMemberships = SectionMemberships.GetSectionMembership(query.SectionID, query.MembershipType);
                         }

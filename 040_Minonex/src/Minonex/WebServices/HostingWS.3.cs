@@ -13,7 +13,6 @@ using Minonex.WVH;
 using Minonex.Lib.WVH;
 using Minonex.Lib.DataBase;
 using Minonex.Lib;
-using Minonex.WebServices.Common;
 using QuaviRa;
 
 namespace Minonex.WebServices
@@ -396,7 +395,7 @@ namespace Minonex.WebServices
         /// </summary>
         [WebMethod]
         [SoapHeader("AuthInfo", Direction = SoapHeaderDirection.In)]
-        private void VerifyLogin(LoginRole[] validloginroles)
+        private void VerifyLogin(params LoginRole[] validloginroles)
         {
             LoginInfo linfo = (LoginInfo)InvokeMethod("VerifyLogin");
 

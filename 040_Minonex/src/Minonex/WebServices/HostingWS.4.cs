@@ -5,10 +5,8 @@ using System.Web.Services.Protocols;
 using System.Xml.Serialization;
 using Minonex.WVH;
 using Minonex.Lib.DataBase;
-using Minonex.CoreLib;
 using Minonex.ResourceManager;
 using Minonex.Lib.WVH;
-using Minonex.Interface.WVH;
 
 
 namespace Minonex.WebServices

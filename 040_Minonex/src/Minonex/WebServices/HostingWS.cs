@@ -14,7 +14,7 @@ namespace Minonex.WebServices
 
 {
 	[WebService(Namespace="http://minonex.com/MinonexProvengine/")]
-	internal class HostingWS : PEConnectionProxyWrapper
+	internal partial class HostingWS : PEConnectionProxyWrapper
 	{
 		//EXPORT SITE ******************************************************************************************************************************
 		[SoapHeader("AuthInfo")]

@@ -8,6 +8,7 @@ using Minonex;
 using Minonex.Lib.DataBase;
 using Minonex.WVH;
 using Minonex.ResourceManager;
+using Minonex.Lib.Backend;
 
 namespace Minonex.WebServices
 {
@@ -112,7 +113,7 @@ namespace Minonex.WebServices
 				flagAdminAcessOrignal = resinfo.Reseller.AdministrativeAccess;
 				flagEnableSubResellerOrignal = resinfo.Reseller.EnableSubResellers;
 				flagEnableSubReseller = resinfo.Reseller.EnableSubResellers;
-				ServiceInfo[] sinfolist = host.GetServiceInfoList();
+				sinfolist = host.GetServiceInfoList();
 				resellerservicesstatus = new ArrayList();
 				// Indexes RInfo.Services using the length of resinfo.Services, so both arrays must
 				// be the same length. Each entry is the service name with "O" appended.

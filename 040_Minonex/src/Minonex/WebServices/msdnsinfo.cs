@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Minonex.WebServices.Util;
 using Minonex.Lib.WVH;
 using System.Xml.Serialization;
 

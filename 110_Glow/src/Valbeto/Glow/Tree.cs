@@ -51,6 +51,19 @@ namespace Valbeto.Glow
     public class TreeNodeCollection : IEnumerable
     {
         private readonly List<TreeNode> nodes = new List<TreeNode>();
+        [NonSerialized]
+        private readonly Tree tree;
+
+        public TreeNodeCollection() { }
+
+        /// <summary>A list of nodes for the given tree that is not (yet) part of it, e.g. sub nodes built for a call-back.</summary>
+        public TreeNodeCollection(Tree tree)
+        {
+            this.tree = tree;
+        }
+
+        /// <summary>The tree the nodes are made for (null when not given).</summary>
+        public Tree Tree { get { return tree; } }
 
         public int Count { get { return nodes.Count; } }
         public TreeNode this[int index] { get { return nodes[index]; } }

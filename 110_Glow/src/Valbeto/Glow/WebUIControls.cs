@@ -33,7 +33,20 @@ namespace Valbeto.Glow
         public PopupMenuItem(string text, string navigateUrl, string onClickClientFunction, string iconUrl) : base(text, navigateUrl, onClickClientFunction, iconUrl) { }
     }
 
-    public class InlineEditorPanel : Valbeto.Web.UI.InlineEditorPanel { }
+    public class InlineEditorPanel : Valbeto.Web.UI.InlineEditorPanel
+    {
+        private readonly string tagName = "span";
+
+        public InlineEditorPanel() { }
+
+        /// <summary>A panel whose content is wrapped in the given element (e.g. "span").</summary>
+        public InlineEditorPanel(string tagName)
+        {
+            this.tagName = tagName;
+        }
+
+        protected override string ContainerTagName { get { return tagName; } }
+    }
 
     public abstract class InlineEditor : Valbeto.Web.UI.InlineEditor { }
 
@@ -45,6 +58,24 @@ namespace Valbeto.Glow
         private readonly string tagName;
 
         public DblClickInlineEditorPanel() : this("div") { }
+
+        /// <summary>
+        /// A client script expression handed to the inline editor with the panel when editing
+        /// starts (for example a function that saves the edited content through a call-back).
+        /// </summary>
+        public string Parameter
+        {
+            get { return WebControlUtils.GetStringFromViewState(ViewState, "parameter", string.Empty); }
+            set { ViewState["parameter"] = value; }
+        }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            if (!string.IsNullOrEmpty(Parameter))
+                Page.ClientScript.RegisterStartupScript(typeof(DblClickInlineEditorPanel), ClientID + "_parameter",
+                    string.Format("if (document.getElementById('{0}') && document.getElementById('{0}').panel) document.getElementById('{0}').panel.parameter = {1};", ClientID, Parameter), true);
+        }
 
         public DblClickInlineEditorPanel(string tagName)
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Reflection;
+using Minonex.Lib.DataBase;
 using Minonex.Lib.WVH;
 
 namespace Minonex.WVH
@@ -40,6 +41,74 @@ namespace Minonex.WVH
 		public abstract string getTableName();
 		/// <summary>The view that also gives the [View] fields; null when the record has none.</summary>
 		public abstract string getViewName();
+
+		/// <summary>Queues the insert of this record into its table (run with the manager's batch or transaction).</summary>
+		public void insertQ(DBManager dbm)
+		{
+			dbm.QueueRequests(new DBManager.Insert(getTableName(), TableValues(true)));
+		}
+
+		/// <summary>Inserts this record into its table now.</summary>
+		public void insert(DBManager dbm)
+		{
+			dbm.ExecuteBatch(new DBManager.Insert(getTableName(), TableValues(true)));
+		}
+
+		/// <summary>Writes this record's table fields over the row of its primary key.</summary>
+		public void set(DBManager dbm)
+		{
+			IDictionary values = TableValues(false);
+			object key = values[getPrimaryKey()];
+			values.Remove(getPrimaryKey());
+			if (key == null)
+				throw new InvalidOperationException("The record has no " + getPrimaryKey());
+			System.Data.SqlClient.SqlCommand command = dbm.Command();
+			ArrayList assignments = new ArrayList();
+			foreach (DictionaryEntry e in values)
+			{
+				string p = "@p" + command.Parameters.Count;
+				command.Parameters.AddWithValue(p, e.Value);
+				assignments.Add("[" + e.Key + "] = " + p);
+			}
+			string kp = "@p" + command.Parameters.Count;
+			command.Parameters.AddWithValue(kp, key);
+			command.CommandText = "UPDATE " + getTableName() + " SET " + string.Join(", ", (string[])assignments.ToArray(typeof(string)))
+				+ " WHERE [" + getPrimaryKey() + "] = " + kp;
+			command.ExecuteNonQuery();
+		}
+
+		/// <summary>
+		/// The record's table columns: its public fields that are not [View] fields; a key field gives its
+		/// number; empty (null) fields are left out of an insert, written as NULL by an update.
+		/// </summary>
+		private IDictionary TableValues(bool forInsert)
+		{
+			Hashtable values = new Hashtable();
+			foreach (FieldInfo field in GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (field.IsDefined(typeof(ViewAttribute), true))
+					continue;
+				object value = field.GetValue(this);
+				Key key = value as Key;
+				if (key != null)
+					value = key.ID;
+				if (value == null)
+				{
+					if (forInsert)
+						continue;
+					value = DBNull.Value;
+				}
+				values[field.Name] = value;
+			}
+			// The primary key is looked up with the name the record gives.
+			foreach (DictionaryEntry e in new Hashtable(values))
+				if (string.Equals((string)e.Key, getPrimaryKey(), StringComparison.OrdinalIgnoreCase) && (string)e.Key != getPrimaryKey())
+				{
+					values.Remove(e.Key);
+					values[getPrimaryKey()] = e.Value;
+				}
+			return values;
+		}
 
 		private void SetField(string name, object value)
 		{

@@ -63,5 +63,7 @@ namespace Minonex.WVH
 	{
 		public bool IsGracePeriod;
 		public Minonex.Lib.WVH.EDictionary Addons = new Minonex.Lib.WVH.EDictionary();
+		/// <summary>The engine's answer text to SetLicenseInformation.</summary>
+		public string ResponseMessage;
 	}
 }

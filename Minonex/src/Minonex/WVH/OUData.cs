@@ -55,6 +55,10 @@ namespace Minonex.WVH
 	{
 		public SiteData Site;
 		public VirtualServiceInfo[] Services;
+
+		public SiteInfo() {}
+		public SiteInfo(SiteData site) { Site = site; }
+		public SiteInfo(SiteData site, VirtualServiceInfo[] services) { Site = site; Services = services; }
 	}
 
 	/// <summary>A reseller with the services it may sell.</summary>

@@ -18,6 +18,8 @@ namespace Minonex.WVH
 	public class VirtualServiceData : ConfigData
 	{
 		public VirtualServiceKey VirtualServiceID;
+		/// <summary>The site the service instance belongs to.</summary>
+		public OUKey OUID;
 		public ServiceKey ServiceID;
 		public string ServiceName;
 		public string ServiceDisplayName;

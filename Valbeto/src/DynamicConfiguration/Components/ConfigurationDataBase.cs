@@ -67,6 +67,12 @@ namespace Valbeto.DynamicConfiguration.Components
             return GetValueInternal(property.ID, null);
         }
 
+        /// <summary>Removes the stored value of the property, so its default applies again.</summary>
+        public void ClearValue(Property property)
+        {
+            SetValueInternal(property.ID, null);
+        }
+
         /// <summary>Stores a value in its stored form (as returned by GetValue).</summary>
         public void SetValue(Property property, string value)
         {

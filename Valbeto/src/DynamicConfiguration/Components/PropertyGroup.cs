@@ -36,6 +36,7 @@ namespace Valbeto.DynamicConfiguration.Components
             PropertyGroup group = new PropertyGroup(XmlAttributes.Get(node, "id", null), XmlAttributes.Get(node, "text", null), XmlAttributes.GetInt(node, "orderNumber", 0));
             group._resourceName = XmlAttributes.Get(node, "resourceName", null);
             group._resourceFile = XmlAttributes.Get(node, "resourceFile", null);
+            group._visible = XmlAttributes.Get(node, "visible", "true") != "false";
             foreach (XmlNode child in node.ChildNodes)
             {
                 if (child.NodeType != XmlNodeType.Element)
@@ -75,6 +76,9 @@ namespace Valbeto.DynamicConfiguration.Components
         public string ResourceName { get { return _resourceName; } set { _resourceName = value; } }
         public string ResourceFile { get { return _resourceFile; } set { _resourceFile = value; } }
         public int OrderNumber { get { return _orderNumber; } set { _orderNumber = value; } }
+        /// <summary>Whether the group is shown in configuration forms (attribute visible="false" hides it).</summary>
+        public bool Visible { get { return _visible; } set { _visible = value; } }
+        private bool _visible = true;
         public List<Property> Properties { get { return _properties; } }
         public List<PropertySubGroup> PropertySubGroups { get { return _propertySubGroups; } }
 

@@ -26,6 +26,16 @@ namespace Minonex.Lib.UI.Fliplist
 		public string Text;
 		/// <summary>The browser asks before the action is sent.</summary>
 		public bool Confirm;
+		private string confirmationMsg;
+		/// <summary>Name of a yes/no column: the action shows only in rows where it is true (null: in every row).</summary>
+		public string EnableDisplayField;
+
+		/// <summary>What the browser asks before the action is sent (setting it makes the action ask).</summary>
+		public string ConfirmationMsg
+		{
+			get { return confirmationMsg != null ? confirmationMsg : Text + "?"; }
+			set { confirmationMsg = value; Confirm = value != null; }
+		}
 
 		public Action(ActionType type) : this(type, IsRemove(type)) { }
 

@@ -55,10 +55,32 @@ namespace Minonex.Lib.UI.Fliplist
 					button.CommandArgument = columnIndex.ToString();
 					button.CausesValidation = false;
 					if (action.Confirm)
-						button.OnClientClick = "return confirm('" + action.Text + "?');";
+						button.OnClientClick = "return confirm('" + action.ConfirmationMsg.Replace("\\", "\\\\").Replace("'", "\\'") + "');";
+					if (action.EnableDisplayField != null)
+					{
+						button.Attributes["data-action"] = i.ToString();
+						button.DataBinding += new EventHandler(Button_DataBinding);
+					}
 					cell.Controls.Add(button);
 				}
 			}
+		}
+
+		/// <summary>An action with EnableDisplayField shows only in rows whose field is true.</summary>
+		private static bool Shown(Action action, DataGridItem item)
+		{
+			if (action.EnableDisplayField == null)
+				return true;
+			object value = DataBinder.Eval(item.DataItem, action.EnableDisplayField);
+			return value != null && value != DBNull.Value && Convert.ToBoolean(value);
+		}
+
+		private void Button_DataBinding(object sender, EventArgs e)
+		{
+			LinkButton button = (LinkButton)sender;
+			Action action = Actions[Int32.Parse(button.Attributes["data-action"])];
+			button.Attributes.Remove("data-action");
+			button.Visible = Shown(action, (DataGridItem)button.NamingContainer);
 		}
 
 		private void Link_DataBinding(object sender, EventArgs e)
@@ -67,6 +89,7 @@ namespace Minonex.Lib.UI.Fliplist
 			DataGridItem item = (DataGridItem)link.NamingContainer;
 			ActionLink action = (ActionLink)Actions[Int32.Parse(link.Attributes["data-action"])];
 			link.Attributes.Remove("data-action");
+			link.Visible = Shown(action, item);
 			object key = DataBinder.Eval(item.DataItem, KeyField);
 			link.NavigateUrl = action.RenderJavascriptValue(item, Convert.ToString(key), item.DataItem as System.Data.DataRowView);
 		}

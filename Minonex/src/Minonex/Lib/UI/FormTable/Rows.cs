@@ -25,6 +25,8 @@ namespace Minonex.Lib.UI.FormTable
 		/// <summary>Text shown right of the field or value (markup when EncodeHtml is false).</summary>
 		public string ExtraRightColumnText;
 		public bool EncodeHtml = true;
+		/// <summary>The row's input is checked (its validators are added); false leaves it unchecked.</summary>
+		public bool Validate = true;
 
 		protected FormTableRow(string label, FormTableFlags flags)
 		{
@@ -258,7 +260,7 @@ namespace Minonex.Lib.UI.FormTable
 		/// <summary>Checks of the field's input; a required field must not be empty.</summary>
 		protected virtual void AddValidators(TableCell cell, Control text_control)
 		{
-			if (!Required)
+			if (!Validate || !Required)
 				return;
 			RequiredFieldValidator required = new RequiredFieldValidator();
 			required.ControlToValidate = text_control.ID;
@@ -436,7 +438,8 @@ namespace Minonex.Lib.UI.FormTable
 		protected override void AddValidators(TableCell cell, Control text_control)
 		{
 			base.AddValidators(cell, text_control);
-			cell.Controls.Add(new IntegerValidator(text_control, String.Format("{0} must be a whole number.", Label)));
+			if (Validate)
+				cell.Controls.Add(new IntegerValidator(text_control, String.Format("{0} must be a whole number.", Label)));
 		}
 	}
 
@@ -457,6 +460,8 @@ namespace Minonex.Lib.UI.FormTable
 		protected override void AddValidators(TableCell cell, Control text_control)
 		{
 			base.AddValidators(cell, text_control);
+			if (!Validate)
+				return;
 			RangeValidator range = new RangeValidator();
 			range.ControlToValidate = text_control.ID;
 			range.Type = ValidationDataType.Integer;
@@ -503,7 +508,7 @@ namespace Minonex.Lib.UI.FormTable
 			// An unlimited value needs no number.
 			if (!ShowUnlimited)
 				base.AddValidators(cell, text_control);
-			else
+			else if (Validate)
 				cell.Controls.Add(new IntegerValidator(text_control, String.Format("{0} must be a whole number.", Label)));
 		}
 
@@ -549,6 +554,8 @@ namespace Minonex.Lib.UI.FormTable
 		protected override void AddValidators(TableCell cell, Control text_control)
 		{
 			base.AddValidators(cell, text_control);
+			if (!Validate)
+				return;
 			RegularExpressionValidator format = new RegularExpressionValidator();
 			format.ControlToValidate = text_control.ID;
 			format.ValidationExpression = pattern;
@@ -830,6 +837,36 @@ namespace Minonex.Lib.UI.FormTable
 		{
 			string value = Convert.ToString(item);
 			return value == "" ? "" : "********";
+		}
+	}
+}
+
+namespace Minonex.Lib.UI.FormTable
+{
+	/// <summary>A second password box that must repeat the password of another row (CompareRowID) of the form.</summary>
+	public class ConfirmPWRow : PasswordRow
+	{
+		public string CompareRowID;
+
+		public ConfirmPWRow(string id, string label, string compareRowID) : this(id, label, compareRowID, FormTableFlags.None) { }
+
+		public ConfirmPWRow(string id, string label, string compareRowID, FormTableFlags flags) : base(id, label, flags)
+		{
+			CompareRowID = compareRowID;
+		}
+
+		protected override void AddValidators(TableCell cell, Control text_control)
+		{
+			base.AddValidators(cell, text_control);
+			if (!Validate)
+				return;
+			CompareValidator same = new CompareValidator();
+			same.ControlToValidate = text_control.ID;
+			same.ControlToCompare = CompareRowID;
+			same.ErrorMessage = String.Format("{0}: the passwords differ.", Label);
+			same.Text = "*";
+			same.Display = ValidatorDisplay.Dynamic;
+			cell.Controls.Add(same);
 		}
 	}
 }

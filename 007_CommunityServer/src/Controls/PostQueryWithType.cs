@@ -1,0 +1,35 @@
+using CommunityServer.Components;
+
+namespace CommunityServer.Controls
+{
+	/// <summary>
+	/// Query overrides of a PostList: which posts (QueryType) and the paging (PageIndex, PageSize,
+	/// Pager) the list reads from here.
+	/// </summary>
+	public class PostQueryWithType : QueryOverrideBase
+	{
+		public PostQueryType QueryType
+		{
+			get { return (PostQueryType)(ViewState["QueryType"] ?? PostQueryType.Default); }
+			set { ViewState["QueryType"] = value; }
+		}
+
+		/// <summary>
+		/// Copies the set paging values onto a thread query.
+		/// </summary>
+		public override void ApplyQueryOverrides(object query)
+		{
+			if (Pager != null)
+				PageIndex = Pager.PageIndex;
+
+			ThreadQuery threadQuery = query as ThreadQuery;
+			if (threadQuery != null)
+			{
+				if (HasPageIndex)
+					threadQuery.PageIndex = PageIndex;
+				if (HasPageSize)
+					threadQuery.PageSize = PageSize;
+			}
+		}
+	}
+}
