@@ -15,6 +15,16 @@ namespace CommunityServer.Controls
 		}
 
 		/// <summary>
+		/// The page shown: the pager's or the one set, else the first (the list pages with it
+		/// directly, so "not set" must not reach it as -1).
+		/// </summary>
+		public new int PageIndex
+		{
+			get { return System.Math.Max(0, base.PageIndex); }
+			set { base.PageIndex = value; }
+		}
+
+		/// <summary>
 		/// Copies the set paging values onto a thread query.
 		/// </summary>
 		public override void ApplyQueryOverrides(object query)

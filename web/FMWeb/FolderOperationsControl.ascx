@@ -1,0 +1,18 @@
+<%@ Control Language="C#" Inherits="Minonex.Services.FileManager.FolderOperationsControl" %>
+<%@ Register TagPrefix="fm" TagName="Folders" Src="FoldersControl.ascx" %>
+<%@ Register TagPrefix="fm" TagName="NewFile" Src="NewFileControl.ascx" %>
+<%@ Register TagPrefix="fm" TagName="Delete" Src="DeleteControl.ascx" %>
+<%@ Register TagPrefix="fm" TagName="Rename" Src="RenameControl.ascx" %>
+<%@ Register TagPrefix="fm" TagName="Upload" Src="FileUploadControl.ascx" %>
+<%@ Register TagPrefix="fm" TagName="FileContent" Src="FileContentTextControl.ascx" %>
+<asp:Label id="Folderoperation" runat="server" />:
+<asp:LinkButton id="Upload" runat="server" /> | <asp:LinkButton id="NewFile" runat="server" /> |
+<asp:LinkButton id="NewFolder" runat="server" /> | <asp:LinkButton id="Delete" runat="server" /> |
+<asp:LinkButton id="Rename" runat="server" /> | <asp:LinkButton id="Edit" runat="server" />
+<hr/>
+<fm:Upload id="UploadControl" runat="server" />
+<fm:NewFile id="NewFileContent" runat="server" />
+<fm:Folders id="NewFolderControl" runat="server" />
+<fm:Delete id="DeleteFileFolderControl" runat="server" />
+<fm:Rename id="RenameFileFolderControl" runat="server" />
+<fm:FileContent id="FileContents" runat="server" />
