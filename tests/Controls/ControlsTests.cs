@@ -188,6 +188,12 @@ namespace Tests.Controls
         }
 
         [Fact]
+        public void DirectoryLookUpsFailWithoutTheLdapPackage()
+        {
+            Assert.Throws<CSException>(() => Ldap.GetFriendlyUserNames("jo*"));
+        }
+
+        [Fact]
         public void RatingsArePagedAfterFilteringByItem()
         {
             List<Rating> ratings = new List<Rating>();

@@ -17,7 +17,8 @@ namespace Tests.PlatformParts
         {
             CoreSite site = new CoreSite();
             File.WriteAllText(Path.Combine(site.Root, "communityserver.config"), CoreSite.Config.Replace("</providers>",
-                "<add name=\"SiteUrlsDataProvider\" type=\"Pelvonor.ExtendedUrlMapping.SiteUrlsData, Pelvonor.ExtendedUrlMapping\" /></providers>"));
+                "<add name=\"SiteUrlsDataProvider\" type=\"Pelvonor.ExtendedUrlMapping.SiteUrlsData, Pelvonor.ExtendedUrlMapping\" />" +
+                "<add name=\"UrlReWriteProvider\" type=\"Pelvonor.ExtendedUrlMapping.UrlReWriter, Pelvonor.ExtendedUrlMapping\" /></providers>"));
             File.WriteAllText(Path.Combine(site.Root, "SiteUrls.config"), CoreSite.Urls.Replace("</SiteUrls>",
                 "<extendedMappings>" + mappings + "</extendedMappings></SiteUrls>"));
             return site;
@@ -26,14 +27,16 @@ namespace Tests.PlatformParts
         [Fact]
         public void ShortPathsAreWrittenAndRewritten()
         {
-            using (MappedSite("<add path=\"/m\" newPath=\"/members/\" />"))
+            using (CoreSite site = MappedSite("<add path=\"/m\" newPath=\"/members/\" />"))
             {
                 Assert.Equal("/m/jo/default.aspx", SiteUrls.Instance().UserProfile("jo"));
                 Assert.Equal("/default.aspx", SiteUrls.Instance().Home);
 
-                UrlReWriter rewriter = new UrlReWriter();
-                Assert.Equal("/members/user/profile.aspx?UserName=jo", rewriter.GetRewrittenUrl("/m/jo/default.aspx", ""));
-                Assert.Equal("/members/user/profile.aspx?UserName=jo", rewriter.GetRewrittenUrl("/members/jo/default.aspx", ""));
+                // The site's rewrite provider (as the platform's HTTP module gets it) for requests of both forms.
+                UrlReWriteProvider rewriter = UrlReWriteProvider.Instance();
+                Assert.IsType<UrlReWriter>(rewriter);
+                Assert.Equal("/members/user/profile.aspx?UserName=jo", rewriter.GetRewrittenUrl(PageRequest.Start(site, "/m/jo/default.aspx")));
+                Assert.Equal("/members/user/profile.aspx?UserName=jo", rewriter.GetRewrittenUrl(PageRequest.Start(site, "/members/jo/default.aspx")));
             }
         }
 

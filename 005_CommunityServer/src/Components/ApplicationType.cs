@@ -122,6 +122,14 @@ namespace CommunityServer.Components
         /// <summary>
         /// All is 99999, a value apart from the single application types.
         /// </summary>
-        All = 99999
+        All = 99999,
+		// names the forums (009) use: same meanings as above; appended values are new
+		ForumThread = Forum,
+		Group = Hub,
+		None = Unknown,
+		ForumHub = 16,
+		ForumServer = 17,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		Blog = Weblog
 	}
 }

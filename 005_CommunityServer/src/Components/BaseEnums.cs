@@ -6,7 +6,9 @@ namespace CommunityServer.Components
 	{
 		SortOrder,
 		Title,
-		Date
+		Date,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		LinkID
 	}
 	public enum LinkCategorySortBy
 	{
@@ -25,7 +27,12 @@ namespace CommunityServer.Components
 		AccountPending,
 		AccountBanned,
 		AccountDisapproved,
-		UnknownError = 100
+		UnknownError = 100,
+		// names the forums (009) use: same meanings as above; appended values are new
+		BannedUser = AccountBanned,
+		UserNotFound = InvalidCredentials,
+		AccountLockedOut = 5,
+		UserPendingPasswordWasUsed = 6
 	}
 
 	public enum MemberSort
@@ -39,7 +46,9 @@ namespace CommunityServer.Components
     public enum ModeratePostSetting
     {
         ToggleLock,
-        ToggleAnnouncement
+        ToggleAnnouncement,
+		// names the forums (009) use: same meanings as above; appended values are new
+		Locked = ToggleLock
 	}
 
     public enum ModerateUserSetting
@@ -56,7 +65,9 @@ namespace CommunityServer.Components
         UserModerated,
 		UserUnmoderated,
 		UserIgnored,
-		UserUnignored
+		UserUnignored,
+		// names the forums (009) use: same meanings as above; appended values are new
+		Moderated = ToggleModerate
 	}
     
     public enum ModeratedForumMode
@@ -103,7 +114,10 @@ namespace CommunityServer.Components
 		NotMoved,
 		MovedButNotApproved,
 		MovedAndApproved,
-		MovedAlreadyApproved
+		MovedAlreadyApproved,
+		// names the forums (009) use: same meanings as above; appended values are new
+		Moved = MovedAndApproved,
+		MovedUnApproved = MovedButNotApproved
 	}
     
     public enum ObjectState
@@ -115,8 +129,12 @@ namespace CommunityServer.Components
         Update,
         Delete,
         None,
-        Runtime
-    }
+        Runtime,
+    	// names the forums (009) use: same meanings as above; appended values are new
+    	New = Create,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		UpdateNoSideEffects
+	}
 
 	public enum PasswordRecovery
 	{
@@ -131,7 +149,12 @@ namespace CommunityServer.Components
 	public enum PathSearchOption
 	{
 		TopLevelPathOnly,
-		AllPaths
+		AllPaths,
+		// names the forums (009) use: same meanings as above; appended values are new
+		TopPathOnly = TopLevelPathOnly,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		TopOnly = TopLevelPathOnly,
+		TopAndAllSubPaths = AllPaths
 	}
 
 	public enum PendingRequestType
@@ -176,7 +199,53 @@ namespace CommunityServer.Components
 		Move = 0x200000000000,
 		Lock = 0x400000000000,
         Administer = 0x100000000000000,
-		SystemAdmin = 0x4000000000000000
+		SystemAdmin = 0x4000000000000000,
+		// names the forums (009) use: same meanings as above; appended values are new
+		COMMUNITY_READ = Read,
+		ViewForum = View,
+		ViewFile = Read,
+		Create = Post,
+		CreatePosts = Post,
+		Create_Moderated = Post,
+		Forum_CreatePosts = Post,
+		ForumPost_Create = Post,
+		Forums_CreateTopics = Post,
+		Forum_Post_Submit = Post,
+		Forum_PreviewPosts = Post,
+		Forums_ReplyToPosts = Reply,
+		ForumPost_Edit = Edit,
+		Forums_EditPosts = Edit,
+		ModifyPosts = Edit,
+		Forum_Post_EditAnyPost = EditOthers,
+		Edit_Any_Post_Tags = EditOthers,
+		Forum_MarkAsAnswer = MarkAsAnswer,
+		PostAsAnswer = MarkAsAnswer,
+		Discussions_Lock = Lock,
+		Discussions_StickyPost = Sticky,
+		Moderator_Post_Manage = Moderate,
+		Forum_Post_Trusted = Moderate,
+		Discussions_BypassApproval = Moderate,
+		ManageForum = Administer,
+		SystemAdminister = SystemAdmin,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		Access = View,
+		Bit2 = Post,
+		Comment_Create = Reply,
+		Forum_EditPosts = Edit,
+		GroupConfiguration = Administer,
+		PostSection = Post,
+		Post_Create = Post,
+		Post_Edit = Edit,
+		Profile_FileManagement = LocalAttachment,
+		RSS_View = Read,
+		Section_Moderate = Moderate,
+		Section_View = View,
+		Update = Administer,
+		Write = Post,
+		WeblogView = View,
+		Weblog_CreateAttachments = LocalAttachment,
+		Weblog_PostToWeblog = Post,
+		Weblog_Post_Create = Post
 	}
 
     public enum PingType
@@ -187,14 +256,20 @@ namespace CommunityServer.Components
         Auto,
         BasicPing,
         ExtendedPing,
-        RssPing
-    }
+        RssPing,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		Unresolved = Auto,
+		Basic = BasicPing,
+		Extended = ExtendedPing
+	}
 
 	public enum PostCategorySortBy
 	{
 		Name,
 		TotalThreads,
-		MostRecentPostDate
+		MostRecentPostDate,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		SortOrder
 	}
 
 	public enum PostContentType
@@ -206,7 +281,13 @@ namespace CommunityServer.Components
 		/// <summary>
 		/// All is outside the 0 to 2 range of real content types and works as a filter value.
 		/// </summary>
-		All = 99999
+		All = 99999,
+		// names the forums (009) use: same meanings as above; appended values are new
+		PlainText = Text,
+		RichTextFormat = HTML,
+		StickyPost = 4,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		Html = HTML
 	}
     
     public enum PostFilterType
@@ -230,8 +311,14 @@ namespace CommunityServer.Components
         Image = 1,
         Video = 2,
         Audio = 4,
-        Poll = 8
-    }
+        Poll = 8,
+    	// names the forums (009) use: same meanings as above; appended values are new
+    	None = Empty,
+    	Picture = Image,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		Normal = Empty,
+		Unknown = Empty
+	}
 
 	[Flags]
 	public enum PostStatus
@@ -272,7 +359,14 @@ namespace CommunityServer.Components
         /// These answer bits combine with a review status, e.g. Approved | IsAnswer is 96.
         /// </summary>
         IsAnswer = 64,
-        IsSuggestedAnswer = 128
+        IsSuggestedAnswer = 128,
+		// names the forums (009) use: same meanings as above; appended values are new
+		Answer = IsAnswer,
+		IsAnswered = IsAnswer,
+		SuggestedAnswer = IsSuggestedAnswer,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		None = Ignore,
+		IsLive = Approved
 	}
     
     public enum PostSearchStatus
@@ -295,7 +389,20 @@ namespace CommunityServer.Components
         Nntp,
         Email,
 		MailGateway,
-		WebQuote
+		WebQuote,
+		// names the forums (009) use: same meanings as above; appended values are new
+		WebPage = Web,
+		Html = Web,
+		RSS = Syndication,
+		InternalAwareLink_Email = Email,
+		EditPost = 10,
+		EmbeddedForum = 11,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		Aggregate = Web,
+		Browser = Web,
+		WebControl = Web,
+		WebSyndication = Syndication,
+		Weblog = Web
 	}
 
 
@@ -342,7 +449,9 @@ namespace CommunityServer.Components
         /// <summary>
         /// Thread rating type
         /// </summary>
-        Thread
+        Thread,
+    	// names the forums (009) use: same meanings as above; appended values are new
+    	Item = Thread
     }
 
 	public struct RssPingback
@@ -377,6 +486,11 @@ namespace CommunityServer.Components
 		DateDescending,
 		Relevance,
 		Index,
+		// names the forums (009) use: same meanings as above; appended values are new
+		Date = DateDescending,
+		Recent = DateDescending,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		TagRank = Relevance
 	}
 
 
@@ -397,7 +511,9 @@ namespace CommunityServer.Components
 		UserPosts,
 		UserEmail,
 		MembershipType,
-		MembershipDate
+		MembershipDate,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		JoinDate = MembershipDate
 	}
 
 
@@ -418,13 +534,23 @@ namespace CommunityServer.Components
         Owner         = 1,
         Manager       = 2,
         Member        = 4,
-        PendingMember = 8
-    }
+        PendingMember = 8,
+    	// names the forums (009) use: same meanings as above; appended values are new
+    	Moderator = Manager,
+    	Contributor = Member,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		All = Owner | Manager | Member
+	}
 
 	public enum SectionRatingType
 	{
 		ThreadRating,
-		PostRating
+		PostRating,
+		// names the forums (009) use: same meanings as above; appended values are new
+		Stars = ThreadRating,
+		StarRating = ThreadRating,
+		Post = PostRating,
+		None = 2
 	}
 
 	public enum SectionSortBy
@@ -436,7 +562,18 @@ namespace CommunityServer.Components
 		LastPost,
 		DateCreated,
 		TotalPosts,
-		TotalMembers
+		TotalMembers,
+		// names the forums (009) use: same meanings as above; appended values are new
+		Posts = TotalPosts,
+		TotalPostsAll = TotalPosts,
+		Threads = Thread,
+		DateModified = LastPost,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		MostRecent = LastPost,
+		NumberOfPosts = TotalPosts,
+		NumberOfThreads = Thread,
+		ParentName = Name,
+		Sort = SortOrder
 	}
 
     public enum SerializationType
@@ -444,7 +581,9 @@ namespace CommunityServer.Components
         Post = 0,
         Section,
         User,
-        Other
+        Other,
+    	// names the forums (009) use: same meanings as above; appended values are new
+    	ExtendedAttributesPost = Post
     }
 
     public struct SerializerData
@@ -481,7 +620,20 @@ namespace CommunityServer.Components
 		TotalReplies,
 		TotalViews,
 		TotalRatings,
-		FirstPost
+		FirstPost,
+		// names 009/028/032 sort by (same meanings as above), and by subject
+		LastPostDate = LastPost,
+		LastPosted = LastPost,
+		PostedBy = ThreadAuthor,
+		AverageRating = TotalRatings,
+		ThreadDate = FirstPost,
+		PostDate = FirstPost,
+		Subject = 6,
+		MostRecentPost = LastPost,
+		ThreadStarter = ThreadAuthor,
+		ReplyRating = TotalRatings,
+		Views = TotalViews,
+		Replies = TotalReplies
 	}
 
 	public enum SortUsersBy
@@ -556,13 +708,22 @@ namespace CommunityServer.Components
 		NotSet,
 		Answered,
 		NotAnswered,
-		AnsweredNotVerified
+		AnsweredNotVerified,
+		// names 009/013 use: no status (None/Normal/NotQuestion), an unanswered question; Active: threads with activity (a query filter)
+		None = NotSet,
+		Normal = NotSet,
+		NotQuestion = NotSet,
+		QuestionNotAnswered = NotAnswered,
+		Active = 4
 	}
 
 	public enum ThreadType
 	{
 		Discussion,
-		QuestionAndAnswer
+		QuestionAndAnswer,
+		// names 009 uses (same meanings)
+		Regular = Discussion,
+		Question = QuestionAndAnswer
 	}
 
 	public enum ThreadUsersFilter
@@ -571,7 +732,13 @@ namespace CommunityServer.Components
 		ShowTopicsNotParticipatedIn,
 		ShowTopicsParticipatedIn,
 		HideTopicsByAnonymousUsers,
-		HideTopicsByNonAnonymousUsers
+		HideTopicsByNonAnonymousUsers,
+		// names 009 uses: no filter (None/ShowAll), threads the user took part in, threads the user may moderate, the user's latest threads
+		None = All,
+		ShowAll = All,
+		HasParticipatedInThread = ShowTopicsParticipatedIn,
+		Moderatable = 5,
+		MostRecentThreadByUser = 6
 	}
 
 
@@ -582,7 +749,24 @@ namespace CommunityServer.Components
 		Active,
 		NotRead,
 		MyForums,
-		Videos
+		Videos,
+		// names the forums (009) use: same meanings as above; appended values are new
+		ActiveOnly = Active,
+		ActiveDiscussions = Active,
+		ActiveThreads = Active,
+		UnansweredDiscussions = Unanswered,
+		UnAnswered = Unanswered,
+		UnRead = NotRead,
+		UnreadPosts = NotRead,
+		New = NotRead,
+		VideosOnly = Videos,
+		VideoThreads = Videos,
+		MyPostsOnly = MyForums,
+		Full = Default,
+		DefaultDate = Default,
+		Posts = Default,
+		WithMedia = 6,
+		ForumsSubscribedTo = 7
 	}
 
 	public enum ToSearchEnum

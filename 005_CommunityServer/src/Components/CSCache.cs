@@ -122,5 +122,10 @@ namespace CommunityServer.Components
 		{
 			return CSCacheStore<T>.Get(key, refreshUnits, slidingUnits, loader);
 		}
+
+		public static T Get(string key, System.TimeSpan refreshInterval, System.TimeSpan slidingExpiration, TCache.CacheLoaderDelegate loader)
+		{
+			return CSCacheStore<T>.Get(key, refreshInterval, slidingExpiration, loader);
+		}
 	}
 }

@@ -119,6 +119,7 @@ namespace CommunityServer.Components
 		UserRegisterInviteOnly,
 		UsersLockedToLogin,
 		WikiFileStorageExtensionBlocked,
-		WikiPageOrFileExists
+		WikiPageOrFileExists,
+		PostNotFound
 	}
 }

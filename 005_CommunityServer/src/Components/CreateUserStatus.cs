@@ -93,6 +93,12 @@ namespace CommunityServer.Components
         /// <summary>
         /// The membership provider's name for DuplicateEmailAddress
         /// </summary>
-        DuplicateEmail = DuplicateEmailAddress
+        DuplicateEmail = DuplicateEmailAddress,
+		// names 009 uses (same meanings)
+		Success = Created,
+		DisallowedUserName = DisallowedUsername,
+		DuplicateUserName = DuplicateUsername,
+		InvalidQA = InvalidQuestionAnswer,
+		SpammerSuspected = SpamUser
     }
 }

@@ -11,6 +11,12 @@ namespace CommunityServer.Components
 		None					= 0,
 		Thread					= 1,
 		Post					= 3,
-		MailingList				= 7
+		MailingList				= 7,
+		// names the forums (009) use: same meanings as above; appended values are new
+		NONE = None,
+		SECTION_SUBSCRIPTION = Thread,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		NewThreads = Thread,
+		NewAndRepliedThreads = Post
 	}
 }

@@ -11,6 +11,9 @@ namespace CommunityServer.Components
 		None = 0,
 		Section = 1,
 		Post = 4,
-		User = 2
+		User = 2,
+		// names the forums (009) use (same meanings)
+		Forum = Section,
+		ForumPost = Post
 	}
 }

@@ -7,6 +7,9 @@ namespace CommunityServer.Components
         /// <summary>
         /// AllComments follows AllFeedback and so takes the value 2.
         /// </summary>
-        AllComments
-    }
+        AllComments,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		All = AllFeedback,
+		Comments = AllComments
+	}
 }

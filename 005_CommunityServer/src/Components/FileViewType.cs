@@ -10,6 +10,9 @@ namespace CommunityServer.Components
 		/// <summary>
 		/// Download: rendered without the viewing access check (see FileViewers.Render).
 		/// </summary>
-		Download = 2
-    }
+		Download = 2,
+		// names the blogs (004) use: same meanings as above; appended values are new
+		DefaultView = View,
+		Thumbnail = Preview
+	}
 }

@@ -33,6 +33,16 @@ namespace CommunityServer.Components
         /// <summary>
         /// Moderation Queue
         /// </summary>
-        Reporting = 60
+        Reporting = 60,
+    	// names the forums (009) use: same meanings as above; appended values are new
+    	Standard = Normal,
+    	Category = 70,
+    	KnowledgeBase = KB,
+    	Faq = FAQ,
+    	FrequentlyAskedQuestions = FAQ,
+    	DeletedTopics = Deleted,
+    	ReportedPosts = Reporting,
+    	ReportAbuse = Reporting,
+    	SpecialForum = 80
     }
 }

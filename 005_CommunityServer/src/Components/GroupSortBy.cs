@@ -7,6 +7,8 @@ namespace CommunityServer.Components
         /// </summary>
         SortOrder,
         Name,
-        ParentGroup
+        ParentGroup,
+    	// names the forums (009) use: same meanings as above; appended values are new
+    	Date = SortOrder
     }
 }

@@ -18,6 +18,15 @@ namespace CommunityServer.Components
 		}
 
 		/// <summary>
+		/// Stores the user's rating of the item (replacing an earlier one of the same user) and
+		/// gives the item's new number of ratings and their sum.
+		/// </summary>
+		public static void Rate(Rating rating, out int ratingCount, out int ratingSum)
+		{
+			CommonDataProvider.Instance().Rate(rating, out ratingCount, out ratingSum);
+		}
+
+		/// <summary>
 		/// The page of the ratings the query asks for (ratings of other items or types are left
 		/// out); totalRecords is the number of matching ratings.
 		/// </summary>

@@ -174,6 +174,15 @@ namespace CommunityServer.Components
 			return FormatUrl("post", postID);
 		}
 
+		/// <summary>
+		/// The post's page in the given view (flat/threaded): the View query value the forums read.
+		/// </summary>
+		public virtual string Post(int postID, PostViewType viewType)
+		{
+			string url = Post(postID);
+			return url + (url.IndexOf('?') >= 0 ? "&" : "?") + "View=" + viewType.ToString();
+		}
+
 		public virtual string SearchRss(string queryString)
 		{
 			return FormatUrl("search_rss", queryString);

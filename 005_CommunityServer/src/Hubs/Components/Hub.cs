@@ -88,6 +88,15 @@ namespace CommunityServer.Hubs.Components
 		}
 
 		/// <summary>
+		/// Whether the hub offers RSS feeds of its tags (004/009 TagRssLink).
+		/// </summary>
+		public bool EnableTagsRss
+		{
+			get { return GetBool("EnableTagsRss", true); }
+			set { SetExtendedAttribute("EnableTagsRss", value.ToString()); }
+		}
+
+		/// <summary>
 		/// The container the given application keeps for this hub (e.g. its forum), or null.
 		/// </summary>
 		public IContentContainer GetSubApplicationContainer(ApplicationType applicationType, bool enabledOnly)
