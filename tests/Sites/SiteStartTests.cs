@@ -70,6 +70,13 @@ namespace Tests.Sites
         }
 
         [Fact]
+        public void CommunitySiteShowsItsDatabaseErrorPage()
+        {
+            // No database here: the request passes the platform's module and ends on its own error page.
+            Assert.Contains("cannot reach its database", Serve("CommunityServer", "http://127.0.0.1:8081/"));
+        }
+
+        [Fact]
         public void HostingWebServicesDescribeTheirOperations()
         {
             string wsdl = Serve("HostingWS", "http://127.0.0.1:8040/hostingws.asmx?wsdl");
