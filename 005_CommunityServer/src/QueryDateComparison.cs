@@ -10,6 +10,8 @@ namespace CommunityServer
 		/// </summary>
 		LessThan = -1,
 		EqualTo = 0,
-		GreatherThan = 1
+		GreatherThan = 1,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Equal = EqualTo
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 
 using CommunityServer.Common;
+using CommunityServer.Components;
 
 namespace CommunityServer.Messages
 {

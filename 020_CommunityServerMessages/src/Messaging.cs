@@ -32,7 +32,7 @@ namespace CommunityServer.Messages
 				if (_provider == null)
 				{
 					CSConfiguration config = CSConfiguration.GetConfig();
-					Valbeto.Common.Components.Provider p = config.Providers["MessagesDataProvider"];
+					CommunityServer.Provider p = config.Providers["MessagesDataProvider"] as CommunityServer.Provider;
 					_provider = DataProviders.CreateInstance(p) as MessagesDataProvider;
 				}
 

@@ -22,6 +22,11 @@ namespace CommunityServer.Common
         #endregion
 
         #region AssertNotNull
+        public static void AssertNotNull<T>(T paramValue, string paramName)
+        {
+            AssertNotNull<T>(paramValue, paramName, ExceptionMessage.CannotBeNull);
+        }
+
         public static void AssertNotNull<T>(T paramValue, string paramName, ExceptionMessage message)
         {
             AssertNotNull<T>(paramValue, paramName, GetDescription(message));
@@ -52,6 +57,11 @@ namespace CommunityServer.Common
         #endregion
 
         #region AssertGreaterThanZero
+        public static void AssertGreaterThanZero(int paramValue, string paramName)
+        {
+            AssertGreaterThanZero(paramValue, paramName, ExceptionMessage.MustBeGreaterThanZero);
+        }
+
         public static void AssertGreaterThanZero(int paramValue, string paramName, ExceptionMessage message)
         {
             AssertGreaterThanZero(paramValue, paramName, GetDescription(message));

@@ -16,6 +16,15 @@ namespace CommunityServer.Common
         [Description("Must be greater than zero.")]
         MustBeGreaterThanZero,
         [Description("Must be null.")]
-        MustBeNull
+        MustBeNull,
+        // names the messages (020) use
+        [Description("Cannot be null.")]
+        NullReferenceArgument,
+        [Description("Must be greater than zero.")]
+        PositiveNonZeroId,
+        [Description("Must not be an empty Guid.")]
+        InvalidGuid,
+        [Description("The user id must be greater than zero.")]
+        UserIdMustBeGreaterThanZero
     }
 }

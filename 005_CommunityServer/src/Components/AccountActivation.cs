@@ -20,6 +20,10 @@ namespace CommunityServer.Components
         /// <summary>
         /// 3, Invitation only. Additional accounts must be created by an administrator
         /// </summary>
-        InvitationOnly = 3
+        InvitationOnly = 3,
+        // names the controls (007) use: same meanings as above; appended values are new
+        UserInvitation = InvitationOnly,
+        Invite = InvitationOnly,
+        Administrator = AdminApproval
 	}
 }

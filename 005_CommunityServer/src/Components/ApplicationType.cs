@@ -129,7 +129,17 @@ namespace CommunityServer.Components
 		None = Unknown,
 		ForumHub = 16,
 		ForumServer = 17,
+		Roller = BlogRoller,
 		// names the blogs (004) use: same meanings as above; appended values are new
-		Blog = Weblog
+		Blog = Weblog,
+		// names the controls (007) use: same meanings as above; appended values are new
+		GlobalKeyword = All,
+		CommunityGlobal = All,
+		GroupHub = Hub,
+		HubGroup = Hub,
+		HubCenter = Hub,
+		HubTheme = Hub,
+		XmlDefinedTheme = Hub,
+		ControlPanel = 18
 	}
 }

@@ -133,7 +133,9 @@ namespace CommunityServer.Components
     	// names the forums (009) use: same meanings as above; appended values are new
     	New = Create,
 		// names the blogs (004) use: same meanings as above; appended values are new
-		UpdateNoSideEffects
+		UpdateNoSideEffects,
+		// names the messages (020) use: same meanings as above
+		Destroy = Delete
 	}
 
 	public enum PasswordRecovery
@@ -143,7 +145,10 @@ namespace CommunityServer.Components
 	    /// </summary>
 	    SecureLink = 1,
 		Reset,
-		QuestionAndAnswer
+		QuestionAndAnswer,
+		// names the controls (007) use: same meanings as above; appended values are new
+		EmailUID = SecureLink,
+		EmailReset = Reset
 	}
 
 	public enum PathSearchOption
@@ -160,7 +165,10 @@ namespace CommunityServer.Components
 	public enum PendingRequestType
 	{
 		ToMe,
-		FromMe
+		FromMe,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Outgoing = FromMe,
+		Incoming = ToMe
 	}
 
 
@@ -245,7 +253,30 @@ namespace CommunityServer.Components
 		WeblogView = View,
 		Weblog_CreateAttachments = LocalAttachment,
 		Weblog_PostToWeblog = Post,
-		Weblog_Post_Create = Post
+		Weblog_Post_Create = Post,
+		// names the messages (020) use: same meanings as above
+		HubManageDiscussions = Moderate,
+		// names the controls (007) use: same meanings as above; appended values are new
+		AddEditPost = Post,
+		EditOthersPosts = EditOthers,
+		Am_Poll_EditPost = CreatePoll,
+		Attachments_Download = Read,
+		Content_Tags_Set = Edit,
+		TagsAddTo = Edit,
+		Groups_IsGroupAdministrator = Administer,
+		Hubs_Update = Administer,
+		ManageApplicationSettings_Access = Administer,
+		Section_Manage = Administer,
+		Section_Manage_Members = Administer,
+		Hub_ViewContactRequests = Administer,
+		InkPost = Ink,
+		PERMISSION_READ = Read,
+		PERMISSION_VIEW = View,
+		Page_Access_Edit = Edit,
+		PostAttachment_AddLocal = LocalAttachment,
+		PostAttachment_AddRemote = RemoteAttachment,
+		Post_Delete = Delete,
+		Join = 4096
 	}
 
     public enum PingType
@@ -287,7 +318,9 @@ namespace CommunityServer.Components
 		RichTextFormat = HTML,
 		StickyPost = 4,
 		// names the blogs (004) use: same meanings as above; appended values are new
-		Html = HTML
+		Html = HTML,
+		// names the controls (007) use: same meanings as above; appended values are new
+		SimplePage = 5
 	}
     
     public enum PostFilterType
@@ -317,7 +350,9 @@ namespace CommunityServer.Components
     	Picture = Image,
 		// names the blogs (004) use: same meanings as above; appended values are new
 		Normal = Empty,
-		Unknown = Empty
+		Unknown = Empty,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Text = Empty
 	}
 
 	[Flags]
@@ -366,7 +401,9 @@ namespace CommunityServer.Components
 		SuggestedAnswer = IsSuggestedAnswer,
 		// names the blogs (004) use: same meanings as above; appended values are new
 		None = Ignore,
-		IsLive = Approved
+		IsLive = Approved,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Active = Approved
 	}
     
     public enum PostSearchStatus
@@ -397,12 +434,28 @@ namespace CommunityServer.Components
 		InternalAwareLink_Email = Email,
 		EditPost = 10,
 		EmbeddedForum = 11,
+		Default = Web,
 		// names the blogs (004) use: same meanings as above; appended values are new
 		Aggregate = Web,
 		Browser = Web,
 		WebControl = Web,
 		WebSyndication = Syndication,
-		Weblog = Web
+		Weblog = Web,
+		// names the messages (020) use: same meanings as above
+		Rss = Syndication,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Edit = EditPost,
+		ContentExcerpt = 12,
+		CMS = 13,
+		External = 14,
+		Link = 15,
+		LinksEmotionsHTML = 16,
+		OutsideCommunity = 17,
+		Page = 18,
+		SameWindow = 19,
+		Selected = 20,
+		ToWindow = 21,
+		ViewPost = 22
 	}
 
 
@@ -429,7 +482,12 @@ namespace CommunityServer.Components
     {
         NoRequest,
         Request,
-        Require
+        Require,
+        // names the controls (007) use: same meanings as above; appended values are new
+        None = NoRequest,
+        NotRequested = NoRequest,
+        Optional = Request,
+        Required = Require
     }
 	
 	public enum ReportsViewMode
@@ -490,7 +548,9 @@ namespace CommunityServer.Components
 		Date = DateDescending,
 		Recent = DateDescending,
 		// names the blogs (004) use: same meanings as above; appended values are new
-		TagRank = Relevance
+		TagRank = Relevance,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Newest = DateDescending
 	}
 
 
@@ -539,7 +599,11 @@ namespace CommunityServer.Components
     	Moderator = Manager,
     	Contributor = Member,
 		// names the blogs (004) use: same meanings as above; appended values are new
-		All = Owner | Manager | Member
+		All = Owner | Manager | Member,
+		// names the controls (007) use: same meanings as above; appended values are new
+		SectionParticipant = Member,
+		Regular = Member,
+		ModeratedPending = PendingMember
 	}
 
 	public enum SectionRatingType
@@ -644,7 +708,12 @@ namespace CommunityServer.Components
 		LastActiveDate,
 		Posts,
 		Email,
-		RecentPosts
+		RecentPosts,
+		// names the controls (007) use: same meanings as above; appended values are new
+		UserName = Username,
+		LastActivity = LastActiveDate,
+		JoinDate = JoinedDate,
+		Date = JoinedDate
 	}
 
 	public enum SpamStatus
@@ -659,7 +728,10 @@ namespace CommunityServer.Components
 	{
 		Ignore,
 		All,
-		Password
+		Password,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Required = Password,
+		Weak = All
 	}
 
     public enum StyleRelativePosition
@@ -669,7 +741,12 @@ namespace CommunityServer.Components
         /// </summary>
         First = 1,
         Last,
-        Unspecified
+        Unspecified,
+        // names the controls (007) use: same meanings as above; appended values are new
+        Beginning = First,
+        Middle = Unspecified,
+        End = Last,
+        Bottom = Last
     }
 
 	public enum SystemType
@@ -700,7 +777,18 @@ namespace CommunityServer.Components
 		ThreeMonths,
 		SixMonths,
 		OneYear,
-		All
+		All,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Past24Hours = OneDay,
+		Past2Days = TwoDays,
+		Past3Days = ThreeDays,
+		PastWeek = OneWeek,
+		Past2Weeks = TwoWeeks,
+		PastMonth = OneMonth,
+		Past2Months = TwoMonths,
+		Past3Months = ThreeMonths,
+		Past6Months = SixMonths,
+		Past12Months = OneYear
 	}
 
 	public enum ThreadStatus
@@ -738,7 +826,12 @@ namespace CommunityServer.Components
 		ShowAll = All,
 		HasParticipatedInThread = ShowTopicsParticipatedIn,
 		Moderatable = 5,
-		MostRecentThreadByUser = 6
+		MostRecentThreadByUser = 6,
+		// names the controls (007) use: same meanings as above; appended values are new
+		ParticipatedIn = ShowTopicsParticipatedIn,
+		NotParticipatedIn = ShowTopicsNotParticipatedIn,
+		HideAnonymous = HideTopicsByAnonymousUsers,
+		HideNonAnonymous = HideTopicsByNonAnonymousUsers
 	}
 
 
@@ -786,7 +879,9 @@ namespace CommunityServer.Components
 		/// <summary>
 		/// All is outside the 0 to 3 range of real statuses and works as a filter value.
 		/// </summary>
-		All = 9999
+		All = 9999,
+		// names the controls (007) use: same meanings as above; appended values are new
+		WaitingForAdminApproval = ApprovalPending
 	}
 
 	public enum UserActivityDisplayMode
@@ -836,14 +931,19 @@ namespace CommunityServer.Components
 	{
 		None,
 		FriendsOnly,
-		AllUsers
+		AllUsers,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Friend = FriendsOnly,
+		PreApproved = AllUsers
 	}
 
 	public enum UserFileSortBy
 	{
 		Name,
 		ContentType,
-		ContentLength
+		ContentLength,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Default = Name
 	}
 
 	public enum UserFilterType
@@ -857,7 +957,9 @@ namespace CommunityServer.Components
 
 	public enum UserFolderSortBy
 	{
-		Name
+		Name,
+		// names the controls (007) use: same meanings as above; appended values are new
+		PublishedOn = 1
 	}
 
 	public enum UserImageButtonMode
@@ -879,7 +981,9 @@ namespace CommunityServer.Components
 	public enum UsersOnlineQueryType
 	{
 		AuthenticatedUsers,
-		AnonymousUsers
+		AnonymousUsers,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Forums = 2
 	}
 
 	public enum UsersOnlineSortBy

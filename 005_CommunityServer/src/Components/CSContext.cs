@@ -1239,6 +1239,23 @@ namespace CommunityServer.Components
 			}
 		}
 
+		private string _applicationKey;
+
+		/// <summary>
+		/// The application key of the request ("App" in the query string, else the configured
+		/// override; see ApplicationKeyProvider), read on first use.
+		/// </summary>
+		public string ApplicationKey
+		{
+			get
+			{
+				if (_applicationKey == null)
+					_applicationKey = ApplicationKeyProvider.Instance().GetKey();
+				return _applicationKey;
+			}
+			set { _applicationKey = value; }
+		}
+
 		#endregion
 	}
 }

@@ -11,6 +11,10 @@ namespace CommunityServer.Components
         /// <summary>
         /// Ignore is 4.
         /// </summary>
-        Ignore = 4
+        Ignore = 4,
+        // names the BlogML import/export (003) uses: same meanings as above
+        Always = All,
+        Moderate = Anonymous,
+        Disabled = None
     }
 }

@@ -280,6 +280,11 @@ namespace CommunityServer.Components
 		public abstract int CreateContent(Content content);
 		public abstract void UpdateContent(Content content);
 
+		// Referrals: the queued ones (Hashtable of Referral) are added up; GetReferrals filters by the
+		// set values of the filter.
+		public abstract void SaveReferralList(Hashtable referrals);
+		public abstract ReferralSet GetReferrals(Referral filter, int pageIndex, int pageSize);
+
 		// Emoticons (Smilies): an ArrayList of Smiley
 		public abstract ArrayList GetSmilies();
 		public abstract int CreateUpdateDeleteSmiley(Smiley smiley, DataProviderAction action);

@@ -99,6 +99,9 @@ namespace CommunityServer.Components
 		DisallowedUserName = DisallowedUsername,
 		DuplicateUserName = DuplicateUsername,
 		InvalidQA = InvalidQuestionAnswer,
-		SpammerSuspected = SpamUser
+		SpammerSuspected = SpamUser,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Spam = SpamUser,
+		InvalidQuestionAndAnswer = InvalidQuestionAnswer
     }
 }

@@ -17,6 +17,10 @@ namespace CommunityServer.Components
 		SECTION_SUBSCRIPTION = Thread,
 		// names the blogs (004) use: same meanings as above; appended values are new
 		NewThreads = Thread,
-		NewAndRepliedThreads = Post
+		NewAndRepliedThreads = Post,
+		// names the controls (007) use: same meanings as above; appended values are new
+		NoEmail = None,
+		NotifyAndBecomeParticipant = 15,
+		UseForumDefault = -1
 	}
 }

@@ -87,6 +87,40 @@ namespace CommunityServer.Components
         }
         #endregion
 
+        #region Files, favorites, context
+        /// <summary>
+        /// Always returns false
+        /// </summary>
+        public override bool SupportsFileStorage
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Always returns false
+        /// </summary>
+        public override bool SupportsFavorites
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Always returns an empty set
+        /// </summary>
+        public override PagedSet<IFavorableContent> GetFavorites(User user, int pageIndex, int pageSize)
+        {
+            return new PagedSet<IFavorableContent>(pageIndex, pageSize, 0, new Collection<IFavorableContent>());
+        }
+
+        /// <summary>
+        /// Always returns null (no application context)
+        /// </summary>
+        public override IApplicationContext GetApplicationContext(CSContext csContext)
+        {
+            return null;
+        }
+        #endregion
+
         #region Hubs
         /// <summary>
         /// Always returns false

@@ -14,6 +14,8 @@ namespace CommunityServer.Components
 		User = 2,
 		// names the forums (009) use (same meanings)
 		Forum = Section,
-		ForumPost = Post
+		ForumPost = Post,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Sections = Section
 	}
 }

@@ -13,6 +13,11 @@ namespace CommunityServer.Components
 		Download = 2,
 		// names the blogs (004) use: same meanings as above; appended values are new
 		DefaultView = View,
-		Thumbnail = Preview
+		Thumbnail = Preview,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Post = 3,
+		PostAttachment = 4,
+		Html = 5,
+		Embed = 6
 	}
 }

@@ -7,6 +7,11 @@ namespace CommunityServer.Components
 		/// </summary>
 		NotSpecified = 0,
 		Pending = 1,
-		Approved = 2
+		Approved = 2,
+		// name the messages (020) use: same meaning
+		Accepted = Approved,
+		// names the controls (007) use: same meanings as above; appended values are new
+		Rejected = 3,
+		AllStatuses = 9999
 	}
 }

@@ -651,7 +651,7 @@ namespace CommunityServer.Components
 				// throws a missing-key error.
 				foreach (ApplicationType at in Enum.GetValues(typeof(ApplicationType)))
 				{
-					appTypes.Add(at, new List<int>());
+					appTypes[at] = new List<int>(); // aliases (Group = Hub, ...) repeat a value
 				}
 				
 				// The type lookup is rebuilt from whatever is currently in the section cache.

@@ -147,6 +147,32 @@ namespace CommunityServer.Components
 			return Formatter.RemoveHtml(body);
 		}
 
+		public static string FormatPostText(string text)
+		{
+			return FormatPostText(text, PostContentType.Text);
+		}
+
+		/// <summary>
+		/// Text typed with line breaks made into paragraphs for display: blank lines separate
+		/// paragraphs, single line breaks become &lt;br /&gt;. Text that already has paragraphs
+		/// (CSRegex.TextToParagraphStartRegex), and HTML bodies with markup, stay as they are.
+		/// </summary>
+		public static string FormatPostText(string text, PostContentType type)
+		{
+			if (Globals.IsNullorEmpty(text) || CSRegex.TextToParagraphStartRegex().IsMatch(text))
+				return text;
+			if (type == PostContentType.HTML && text.IndexOf('<') >= 0)
+				return text;
+
+			StringBuilder sb = new StringBuilder();
+			foreach (string paragraph in Regex.Split(text.Replace("\r\n", "\n").Trim(), "\\n\\s*\\n"))
+			{
+				if (paragraph.Trim().Length > 0)
+					sb.Append("<p>").Append(paragraph.Trim().Replace("\n", "<br />")).Append("</p>");
+			}
+			return sb.ToString();
+		}
+
 		#endregion
 
 		#region BBCode

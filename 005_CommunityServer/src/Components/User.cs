@@ -91,6 +91,19 @@ namespace CommunityServer.Components
 		}
 
 		/// <summary>
+		/// Whether the user lets activities of this type be logged: the extended attribute
+		/// "ActivityMessageSettings" holds one '0' (off) or '1' (on) per activity message type id;
+		/// a type the string does not reach is on.
+		/// </summary>
+		public bool IsActivityMessageTypeEnabled(int activityMessageTypeId)
+		{
+			string settings = GetExtendedAttribute("ActivityMessageSettings");
+			if (Globals.IsNullorEmpty(settings) || activityMessageTypeId < 0 || activityMessageTypeId >= settings.Length)
+				return true;
+			return settings[activityMessageTypeId] != '0';
+		}
+
+		/// <summary>
 		/// The anonymous visitor is the user named "Anonymous" unless set otherwise.
 		/// </summary>
 		public bool IsAnonymous

@@ -1061,10 +1061,10 @@ namespace CommunityServer.Controls
             string selectedValue = list.SelectedValue;
             list.Items.Clear();
             list.Items.Add(new ListItem(ResourceManager.GetString("UserFilterDropDownList_All"), ((int)ThreadUsersFilter.All).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("UserFilterDropDownList_ParticipatedIn"), ((int)ThreadUsersFilter.ShowTopicsParticipatedIn).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("UserFilterDropDownList_NotParticipatedIn"), ((int)ThreadUsersFilter.ShowTopicsNotParticipatedIn).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("UserFilterDropDownList_HideAnonymous"), ((int)ThreadUsersFilter.HideTopicsByAnonymousUsers).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("UserFilterDropDownList_HideNonAnonymous"), ((int)ThreadUsersFilter.HideTopicsByNonAnonymousUsers).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("UserFilterDropDownList_ParticipatedIn"), ((int)ThreadUsersFilter.ParticipatedIn).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("UserFilterDropDownList_NotParticipatedIn"), ((int)ThreadUsersFilter.NotParticipatedIn).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("UserFilterDropDownList_HideAnonymous"), ((int)ThreadUsersFilter.HideAnonymous).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("UserFilterDropDownList_HideNonAnonymous"), ((int)ThreadUsersFilter.HideNonAnonymous).ToString()));
 
             if (!list.Page.IsPostBack && list.Items.FindByValue(selectedValue) != null)
                 list.SelectedValue = selectedValue;
@@ -1082,16 +1082,16 @@ namespace CommunityServer.Controls
             list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_All"), ((int)ThreadDateFilterMode.All).ToString()));
             if (!user.IsAnonymous)
                 list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_LastVisit"), ((int)ThreadDateFilterMode.LastVisit).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_1Day"), ((int)ThreadDateFilterMode.OneDay).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_2Days"), ((int)ThreadDateFilterMode.TwoDays).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_3Days"), ((int)ThreadDateFilterMode.ThreeDays).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_1Week"), ((int)ThreadDateFilterMode.OneWeek).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_2Weeks"), ((int)ThreadDateFilterMode.TwoWeeks).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_1Month"), ((int)ThreadDateFilterMode.OneMonth).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_2Months"), ((int)ThreadDateFilterMode.TwoMonths).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_3Months"), ((int)ThreadDateFilterMode.ThreeMonths).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_6Months"), ((int)ThreadDateFilterMode.SixMonths).ToString()));
-            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_1Year"), ((int)ThreadDateFilterMode.OneYear).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_1Day"), ((int)ThreadDateFilterMode.Past24Hours).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_2Days"), ((int)ThreadDateFilterMode.Past2Days).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_3Days"), ((int)ThreadDateFilterMode.Past3Days).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_1Week"), ((int)ThreadDateFilterMode.PastWeek).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_2Weeks"), ((int)ThreadDateFilterMode.Past2Weeks).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_1Month"), ((int)ThreadDateFilterMode.PastMonth).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_2Months"), ((int)ThreadDateFilterMode.Past2Months).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_3Months"), ((int)ThreadDateFilterMode.Past3Months).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_6Months"), ((int)ThreadDateFilterMode.Past6Months).ToString()));
+            list.Items.Add(new ListItem(ResourceManager.GetString("Utility_DateFilter_1Year"), ((int)ThreadDateFilterMode.Past12Months).ToString()));
 
             if (!list.Page.IsPostBack && list.Items.FindByValue(selectedValue) != null)
                 list.SelectedValue = selectedValue;
@@ -1108,25 +1108,25 @@ namespace CommunityServer.Controls
             {
                 case ThreadDateFilterMode.LastVisit:
                     return CSContext.Current.User.GetUserCookie().LastVisit;
-                case ThreadDateFilterMode.OneDay:
+                case ThreadDateFilterMode.Past24Hours:
                     return DateTime.Now.AddDays(-1);
-                case ThreadDateFilterMode.TwoDays:
+                case ThreadDateFilterMode.Past2Days:
                     return DateTime.Now.AddDays(-2);
-                case ThreadDateFilterMode.ThreeDays:
+                case ThreadDateFilterMode.Past3Days:
                     return DateTime.Now.AddDays(-3);
-                case ThreadDateFilterMode.OneWeek:
+                case ThreadDateFilterMode.PastWeek:
                     return DateTime.Now.AddDays(-7);
-                case ThreadDateFilterMode.TwoWeeks:
+                case ThreadDateFilterMode.Past2Weeks:
                     return DateTime.Now.AddDays(-14);
-                case ThreadDateFilterMode.OneMonth:
+                case ThreadDateFilterMode.PastMonth:
                     return DateTime.Now.AddMonths(-1);
-                case ThreadDateFilterMode.TwoMonths:
+                case ThreadDateFilterMode.Past2Months:
                     return DateTime.Now.AddMonths(-2);
-                case ThreadDateFilterMode.ThreeMonths:
+                case ThreadDateFilterMode.Past3Months:
                     return DateTime.Now.AddMonths(-3);
-                case ThreadDateFilterMode.SixMonths:
+                case ThreadDateFilterMode.Past6Months:
                     return DateTime.Now.AddMonths(-6);
-                case ThreadDateFilterMode.OneYear:
+                case ThreadDateFilterMode.Past12Months:
                     return DateTime.Now.AddYears(-1);
             }
 
@@ -1311,7 +1311,7 @@ trackback:ping=""{2}"" />
         /// <param name="context">The context.</param>
         public void EnsureSecureConnection(HttpContext context)
         {
-            Globals.ValidateSecureConnection(SSLSettings.Password, context);
+            Globals.ValidateSecureConnection(SSLSettings.Required, context);
         }
 
         /// <summary>
@@ -1321,7 +1321,7 @@ trackback:ping=""{2}"" />
         /// <param name="context">The context.</param>
         public void LeaveSecureConnection(string url, HttpContext context)
         {
-            if (context.Request.IsSecureConnection && CSConfiguration.GetConfig().SSL != SSLSettings.All)
+            if (context.Request.IsSecureConnection && CSConfiguration.GetConfig().SSL != SSLSettings.Weak)
                 url = new Uri(context.Request.Url, url).ToString().Replace("https://", "http://");
 
             context.Response.Redirect(url, true);

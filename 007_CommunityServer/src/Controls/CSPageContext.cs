@@ -68,7 +68,7 @@ namespace CommunityServer.Controls
 						&& CurrentCSContext.RewrittenUrlName != "hubs.hub_accessdenied"
 						) 
 					{
-						Permissions.AccessCheck(section, Permission.View, CurrentCSContext.User);
+						Permissions.AccessCheck(section, Permission.PERMISSION_VIEW, CurrentCSContext.User);
 					}
 				}
 			}
@@ -82,7 +82,7 @@ namespace CommunityServer.Controls
 				{
 					// Redirects when the user cannot read the hub, or when the current non-hub
 					// application is turned off for hubs.
-					if (!Permissions.ValidatePermissions(hub, Permission.Read, CurrentCSContext.User)
+					if (!Permissions.ValidatePermissions(hub, Permission.PERMISSION_READ, CurrentCSContext.User)
 						|| (CurrentApplicationType != Components.ApplicationType.Hub && Hubs.Components.HubConfiguration.Instance().IsSubApplicationDisabled(CurrentApplicationType)
 						))
 						_csContext.Context.Response.Redirect(CommunityServer.Hubs.Components.HubUrls.Instance().AccessDenied(hub.ApplicationKey));
@@ -119,7 +119,7 @@ namespace CommunityServer.Controls
 				// A public feed link is offered only if anonymous users can view the hub;
 				// otherwise a signed-in user gets a feed URL carrying their user name token, when
 				// secure syndication is on.
-				if (Permissions.ValidatePermissions(hub, Permission.View, Users.GetAnonymousUser(true)))
+				if (Permissions.ValidatePermissions(hub, Permission.PERMISSION_VIEW, Users.GetAnonymousUser(true)))
 				{
 					rssFeed = Globals.FullPath(CommunityServer.Hubs.Components.HubUrls.Instance().Rss(hub.ApplicationKey));	
 				}

@@ -170,7 +170,7 @@ namespace CommunityServer.Controls
 			query.RequireSectionIsActive = true;
 			query.IsCacheable = true;
 			query.IncludeCategories = true;
-			query.PostStatus = PostStatus.Approved;
+			query.PostStatus = PostStatus.Active;
 
 			query.SortOrder = SortOrder.Descending;
 		}

@@ -28,7 +28,7 @@ namespace CommunityServer.Controls
 				switch (ComparisonProperty1.ToLower())
 				{
 					case "titlehtml":
-						return container.TitleHtml(PostTarget.Web);
+						return container.TitleHtml(PostTarget.Link);
 					case "uri":
 						Uri uri = container.Uri;
 						if (uri != null)
@@ -54,7 +54,7 @@ namespace CommunityServer.Controls
 				switch (ComparisonProperty2.ToLower())
 				{
 					case "titlehtml":
-						return container.TitleHtml(PostTarget.Web);
+						return container.TitleHtml(PostTarget.Link);
 					case "uri":
 						Uri uri = container.Uri;
 						if (uri != null)

@@ -29,7 +29,7 @@ namespace CommunityServer.Controls
 				switch (ComparisonProperty.ToLower())
 				{
                     case "titlehtml":
-                        return container.TitleHtml(PostTarget.Web);
+                        return container.TitleHtml(PostTarget.SameWindow);
 
 					case "uri":
 						// A missing Uri compares as an empty string rather than null.

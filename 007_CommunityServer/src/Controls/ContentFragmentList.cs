@@ -70,7 +70,7 @@ namespace CommunityServer.Controls
                     var configurationData = CSContext.Current.GetCurrent<ThemeConfigurationData>();
                     // A section-level configuration, when present, takes precedence over the site
                     // theme's configuration.
-                    var queryType = (configurationData != null && configurationData.Exists) ? ContentFragmentQueryType.SectionThemeConfiguration : ContentFragmentQueryType.SiteThemeConfiguration;
+                    var queryType = (configurationData != null && configurationData.Exists) ? ContentFragmentQueryType.SectionThemeConfiguration : ContentFragmentQueryType.CurrentThemeConfiguration;
 
 					CommunityServer.Components.ContentFragmentQuery query = new CommunityServer.Components.ContentFragmentQuery();
 

@@ -698,8 +698,8 @@ namespace CommunityServer.Controls
 
 				EnableStartConversationsRadioButtonList.Items.Clear();
 				EnableStartConversationsRadioButtonList.Items.Add(new ListItem(ResourceManager.GetString("EditProfile_AllowConversationsFromNone"), ((int)UserContactType.None).ToString()));
-				EnableStartConversationsRadioButtonList.Items.Add(new ListItem(ResourceManager.GetString("EditProfile_AllowConversationsFromFriendsOnly"), ((int)UserContactType.FriendsOnly).ToString()));
-				EnableStartConversationsRadioButtonList.Items.Add(new ListItem(ResourceManager.GetString("EditProfile_AllowConversationsFromAllUsers"), ((int)UserContactType.AllUsers).ToString()));
+				EnableStartConversationsRadioButtonList.Items.Add(new ListItem(ResourceManager.GetString("EditProfile_AllowConversationsFromFriendsOnly"), ((int)UserContactType.Friend).ToString()));
+				EnableStartConversationsRadioButtonList.Items.Add(new ListItem(ResourceManager.GetString("EditProfile_AllowConversationsFromAllUsers"), ((int)UserContactType.PreApproved).ToString()));
 
                 if (EnableStartConversationsRadioButtonList.Items.FindByValue(perms) != null)
                 {
@@ -803,9 +803,9 @@ namespace CommunityServer.Controls
 
 			// Only Administrator activation leaves the account pending; every other mode approves
 			// it at creation.
-			if(activation == AccountActivation.AdminApproval)
+			if(activation == AccountActivation.Administrator)
 			{
-				user.AccountStatus = UserAccountStatus.ApprovalPending;
+				user.AccountStatus = UserAccountStatus.WaitingForAdminApproval;
 			}
 			else
 			{
@@ -1014,7 +1014,7 @@ namespace CommunityServer.Controls
 
 				// If the activation method is UserInvitation, ensure the user has a valid invitation with
 				// which to register.
-				if(activation == AccountActivation.InvitationOnly)
+				if(activation == AccountActivation.UserInvitation)
 				{
 					if(CSControlUtility.Instance().GetCurrentUserInvitation(Page) == null)
 					{
@@ -1086,7 +1086,7 @@ namespace CommunityServer.Controls
 					CreateUserCustomValidator.ErrorMessage = ResourceManager.GetString( "CreateNewAccount_CreateUserStatus_InvalidPassword" );
 					CreateUserCustomValidator.IsValid = false;
 					break;
-				case CreateUserStatus.InvalidQuestionAnswer:
+				case CreateUserStatus.InvalidQuestionAndAnswer:
 					CreateUserCustomValidator.ErrorMessage = ResourceManager.GetString( "CreateNewAccount_CreateUserStatus_QA" );
 					CreateUserCustomValidator.IsValid = false;
 					break;
@@ -1098,7 +1098,7 @@ namespace CommunityServer.Controls
 					CreateUserCustomValidator.ErrorMessage = ResourceManager.GetString( "CreateNewAccount_CreateUserStatus_UnknownFailure" );
 					CreateUserCustomValidator.IsValid = false;
 					break;
-				case CreateUserStatus.SpamUser:
+				case CreateUserStatus.Spam:
 					CreateUserCustomValidator.ErrorMessage = ResourceManager.GetString( "CreateNewAccount_CreateUserStatus_SpamUser" );
 					CreateUserCustomValidator.IsValid = false;
 					break;
@@ -1126,7 +1126,7 @@ namespace CommunityServer.Controls
 			// Automatic for administrators, but they are already authenticated. So an
 			// administrator creating an account keeps their own session, and no cookie is issued
 			// for the new user.
-			if ((activation == AccountActivation.Automatic) || (activation == AccountActivation.InvitationOnly))
+			if ((activation == AccountActivation.Automatic) || (activation == AccountActivation.UserInvitation))
 			{
 				
 				// Allow the created user to log in if the site is configured to allow login
@@ -1158,7 +1158,7 @@ namespace CommunityServer.Controls
 				switch(activation)
 				{
 					// The user has been created awaiting Administrator approval
-					case AccountActivation.AdminApproval:
+					case AccountActivation.Administrator:
                         CSControlUtility.Instance().LeaveSecureConnection(Globals.GetSiteUrls().Message(CSExceptionType.CreateUserSuccessAwaitingAdministratorApproval), Context);
 						break;
 
@@ -1172,7 +1172,7 @@ namespace CommunityServer.Controls
                         CSControlUtility.Instance().LeaveSecureConnection(Globals.GetSiteUrls().Message(CSExceptionType.CreateUserSuccessAuto), Context);
 						break;
 
-					case AccountActivation.InvitationOnly:
+					case AccountActivation.UserInvitation:
                         CSControlUtility.Instance().LeaveSecureConnection(Globals.GetSiteUrls().Message(CSExceptionType.UserInviteRegistrationSuccess), Context);
 						break;
 				}
@@ -1429,9 +1429,9 @@ namespace CommunityServer.Controls
 				{
 					// For administrator, automatic and user invitation activation the entered password
 					// must comply with the current Membership Provider password requirements.
-					case AccountActivation.AdminApproval:
+					case AccountActivation.Administrator:
 					case AccountActivation.Automatic:
-					case AccountActivation.InvitationOnly:
+					case AccountActivation.UserInvitation:
 						if(Users.PasswordIsMembershipCompliant(PasswordTextBox.Text.Trim(), out failureMessage) == false)
 						{
 							CreateUserCustomValidator.IsValid = false;

@@ -125,7 +125,7 @@ namespace CommunityServer.Controls
                 foreach (string id in joinId)
                 {
                     //remove from favorites
-                    Favorites.DeleteFavorite(FavoriteType.Section, csContext.User.UserID, Int32.Parse(id));
+                    Favorites.DeleteFavorite(FavoriteType.Sections, csContext.User.UserID, Int32.Parse(id));
                 }
                 if (SuccessActions != null)
                     SuccessActions.Execute(this, csContext.User);

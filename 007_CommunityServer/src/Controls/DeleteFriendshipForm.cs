@@ -128,8 +128,8 @@ namespace CommunityServer.Controls
 
 			// if we're either the requestor or requesteee of an Accepted Friendship, or just the
 			// requestor in any other state, we are allowed to delete the friendship
-			if((friendship.FriendshipState == FriendshipState.Approved) && (friendship.RequesteeID != currentUser.UserID) && (friendship.RequestorID != currentUser.UserID) ||
-                (friendship.FriendshipState != FriendshipState.Approved) && friendship.RequestorID != currentUser.UserID)
+			if((friendship.FriendshipState == FriendshipState.Accepted) && (friendship.RequesteeID != currentUser.UserID) && (friendship.RequestorID != currentUser.UserID) ||
+                (friendship.FriendshipState != FriendshipState.Accepted) && friendship.RequestorID != currentUser.UserID)
 			{
                 AutomatedVisible = false;
 			}

@@ -150,7 +150,9 @@ namespace CommunityServer.Controls
         /// <summary>
         /// Process the condition when the control's view state has been loaded
         /// </summary>
-        ViewStateLoad
+        ViewStateLoad,
+        // names the controls (007) use: same meanings as above; appended values are new
+        PreLoad = Load
     };
 
     /// <summary>
@@ -192,7 +194,9 @@ namespace CommunityServer.Controls
         /// <summary>
         /// Automatically detect based on some downline parameters
         /// </summary>
-        AutoDetect
+        AutoDetect,
+        // names the controls (007) use: same meanings as above; appended values are new
+        True = Always
     };
 
     /// <summary>
@@ -263,7 +267,9 @@ namespace CommunityServer.Controls
         /// <summary>
         /// Specifies that the section theme configuration should be queried
         /// </summary>
-        SectionThemeConfiguration
+        SectionThemeConfiguration,
+        // names the controls (007) use: same meanings as above; appended values are new
+        CurrentThemeConfiguration = 2
     };
 
     /// <summary>

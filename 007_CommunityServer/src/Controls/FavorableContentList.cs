@@ -217,7 +217,7 @@ namespace CommunityServer.Controls
             {
                 FavorableContentData data = new FavorableContentData();
                 data.DataSource = favorableContent;
-                data.Text = favorableContent.TitleHtml(CommunityServer.Components.PostTarget.Web);
+                data.Text = favorableContent.TitleHtml(CommunityServer.Components.PostTarget.Selected);
                 data.LinkTo = ViewableContentLinkTo.View;
                 listItem.Controls.Add(data);
             }

@@ -194,7 +194,7 @@ namespace CommunityServer.Controls
 						User user = base.DataSource as User;
 						// A member alone gives "ID:::ControlPanel", so only the member item is
 						// shown.
-						ParameterString = (user.IsAnonymous ? "" : user.UserID.ToString()) + ":::" + ApplicationType.Admin.ToString();
+						ParameterString = (user.IsAnonymous ? "" : user.UserID.ToString()) + ":::" + ApplicationType.ControlPanel.ToString();
 					}
 					else
 					{

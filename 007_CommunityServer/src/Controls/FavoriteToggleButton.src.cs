@@ -109,7 +109,7 @@ namespace CommunityServer.Controls
 							User user = (User)DataSource;
 							// Favourite members are not tied to an application, so they are stored
 							// under the control panel type.
-							newFavorite.ApplicationType = ApplicationType.Admin;
+							newFavorite.ApplicationType = ApplicationType.ControlPanel;
 							newFavorite.FavoriteType = FavoriteType.User;
 							newFavorite.ItemID = user.UserID;
 						}

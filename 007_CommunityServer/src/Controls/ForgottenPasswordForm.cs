@@ -217,7 +217,7 @@ using PasswordRecovery = CommunityServer.Components.PasswordRecovery;
 		{
             base.DataBind();
 
-            if (this.recoveryMethod == PasswordRecovery.Reset || this.recoveryMethod == PasswordRecovery.SecureLink)
+            if (this.recoveryMethod == PasswordRecovery.EmailReset || this.recoveryMethod == PasswordRecovery.EmailUID)
             {
                 this.NextButton.Visible = false;
                 this.SendPasswordButton.Visible = true;
@@ -272,14 +272,14 @@ using PasswordRecovery = CommunityServer.Components.PasswordRecovery;
                         if(SuccessActions != null)
                             SuccessActions.Execute(this, EmailAddressTextBox.Text);
                     }
-                    else if (this.recoveryMethod == PasswordRecovery.Reset)
+                    else if (this.recoveryMethod == PasswordRecovery.EmailReset)
                     {
                         user.ResetPassword();
 
                         if (SuccessActions != null)
                             SuccessActions.Execute(this, EmailAddressTextBox.Text);
                     }
-                    else if (this.recoveryMethod == PasswordRecovery.SecureLink)
+                    else if (this.recoveryMethod == PasswordRecovery.EmailUID)
                     {
                         user.SendChangePasswordUID();
                         if (SuccessActions != null)

@@ -105,7 +105,7 @@ namespace CommunityServer.Controls
                                 case FriendshipQueryType.AllStatusesForCurrentUser:
                                 case FriendshipQueryType.AllStatusesForAccessingUser:
                                 case FriendshipQueryType.AllStatuses:
-                                    query.State = FriendshipState.NotSpecified;
+                                    query.State = FriendshipState.AllStatuses;
                                     _friends = Friendships.GetFriendships(query);
                                     break;
 
@@ -122,13 +122,13 @@ namespace CommunityServer.Controls
                                     query.State = FriendshipState.Pending;
                                     // Pending requests are split by direction: "From" types read
                                     // outgoing requests, "To" types read incoming ones.
-                                    _friends = Friendships.GetFriendships(query, PendingRequestType.FromMe);
+                                    _friends = Friendships.GetFriendships(query, PendingRequestType.Outgoing);
                                     break;
 
                                 case FriendshipQueryType.PendingToCurrentUser:
                                 case FriendshipQueryType.PendingToAccessingUser:
                                     query.State = FriendshipState.Pending;
-                                    _friends = Friendships.GetFriendships(query, PendingRequestType.ToMe);
+                                    _friends = Friendships.GetFriendships(query, PendingRequestType.Incoming);
                                     break;
                                     
                             }

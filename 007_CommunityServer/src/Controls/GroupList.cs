@@ -98,7 +98,7 @@ namespace CommunityServer.Controls
 					List<Group> groups = null;
 					// Only CommunityGlobal merges the groups of every application; applications
 					// returning null are skipped.
-					if(query.ApplicationType != ApplicationType.All)
+					if(query.ApplicationType != ApplicationType.CommunityGlobal)
 						groups = ((ILegacyApplication)ApplicationSet.Applications[query.ApplicationType]).Groups();
 					else
 					{

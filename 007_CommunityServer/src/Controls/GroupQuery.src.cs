@@ -21,7 +21,7 @@ namespace CommunityServer.Controls
 				object o = ViewState["ApplicationType"];
 				if (o != null)
 					return (ApplicationType)o;
-				return ApplicationType.Admin;
+				return ApplicationType.ControlPanel;
 			}
 			set
 			{

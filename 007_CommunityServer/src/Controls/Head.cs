@@ -134,9 +134,9 @@ namespace CommunityServer.Controls
         {
             // Three passes put Beginning styles before Middle and End whatever order they were
             // added; within a position the queue keeps add order.
-            RenderStyleSheets(writer, StyleRelativePosition.First);
-            RenderStyleSheets(writer, StyleRelativePosition.Unspecified);
-            RenderStyleSheets(writer, StyleRelativePosition.Last);
+            RenderStyleSheets(writer, StyleRelativePosition.Beginning);
+            RenderStyleSheets(writer, StyleRelativePosition.Middle);
+            RenderStyleSheets(writer, StyleRelativePosition.End);
         }
 
         protected virtual void RenderStyleSheets(HtmlTextWriter writer, StyleRelativePosition position)
@@ -313,7 +313,7 @@ namespace CommunityServer.Controls
         /// <param name="context"></param>
         public static void AddStyle(string url, string media, HttpContext context)
         {
-            AddStyle(url, media, context, StyleRelativePosition.Unspecified);
+            AddStyle(url, media, context, StyleRelativePosition.Middle);
         }
 
         /// <summary>

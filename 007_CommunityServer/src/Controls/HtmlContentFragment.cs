@@ -38,7 +38,7 @@ namespace CommunityServer.Controls
 			{
 				// Rendering can reduce the body to nothing, so the result is checked again before
 				// a literal is added.
-				html = new GenericContent(html).RenderedBody(PostTarget.Web);
+				html = new GenericContent(html).RenderedBody(PostTarget.Page);
 
 				if (!string.IsNullOrEmpty(html))
 				{

@@ -110,7 +110,7 @@ namespace CommunityServer.Controls
                         {
                             searchQuery.GroupsToSearch = new int[] { group.GroupID };
                         }
-                        else if (csContext.ApplicationType != ApplicationType.All)
+                        else if (csContext.ApplicationType != ApplicationType.GlobalKeyword)
                         {
                             searchQuery.ApplicationTypes = new ApplicationType[] { csContext.ApplicationType };
                         }
@@ -212,7 +212,7 @@ namespace CommunityServer.Controls
                         {
                             // The key holds the user's role key as well as the query, so users
                             // with different roles never share a cached result.
-                            var key = "IndexPostList-" + csContext.User.RoleKey + "-" + CacheKey.GetCacheKey(searchQuery, csContext.SettingsID, ApplicationType.All);
+                            var key = "IndexPostList-" + csContext.User.RoleKey + "-" + CacheKey.GetCacheKey(searchQuery, csContext.SettingsID, ApplicationType.GlobalKeyword);
                             resultSet = CSCache.Get(key) as SearchResultSet;
                             if (resultSet == null)
                             {

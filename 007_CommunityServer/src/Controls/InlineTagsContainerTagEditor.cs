@@ -55,7 +55,7 @@ namespace CommunityServer.Controls
 			ISecuredContentContainer securedContainer = _container as ISecuredContentContainer;
 			// Containers without security are always editable. Secured ones require the tag-set
 			// permission for the current user.
-			return  securedContainer == null || securedContainer.ValidatePermission(Permission.Edit, CSControlUtility.Instance().GetCurrentCSContext(Page).User);
+			return  securedContainer == null || securedContainer.ValidatePermission(Permission.Content_Tags_Set, CSControlUtility.Instance().GetCurrentCSContext(Page).User);
 		}
 
         #region InlineEditor Members

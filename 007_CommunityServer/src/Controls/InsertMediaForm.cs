@@ -393,8 +393,8 @@ namespace CommunityServer.Controls
                 catch { }
             }
 
-            return CommunityServer.Components.FileViewers.GetMediaType(url, CommunityServer.Components.FileViewType.View) == CommunityServer.Components.PostMediaType.Video
-                ? CommunityServer.Components.FileViewers.Render(url, CommunityServer.Components.FileViewType.View, width, height)
+            return CommunityServer.Components.FileViewers.GetMediaType(url, CommunityServer.Components.FileViewType.Embed) == CommunityServer.Components.PostMediaType.Video
+                ? CommunityServer.Components.FileViewers.Render(url, CommunityServer.Components.FileViewType.Embed, width, height)
                 : (width > 0 || height > 0 ? "[View:" + url.ToString() + ":" + width.ToString() + ":" + height.ToString() + "]" : "[View:" + url.ToString() + "]");
         }
 

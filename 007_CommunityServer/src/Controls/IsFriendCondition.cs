@@ -64,7 +64,7 @@ namespace CommunityServer.Controls
                 );
 
                 // Accepted always counts; Pending counts only when IncludePending is set.
-                return friendship != null && (friendship.FriendshipState == FriendshipState.Approved || (this.IncludePending && friendship.FriendshipState == FriendshipState.Pending));
+                return friendship != null && (friendship.FriendshipState == FriendshipState.Accepted || (this.IncludePending && friendship.FriendshipState == FriendshipState.Pending));
             }
         }
 

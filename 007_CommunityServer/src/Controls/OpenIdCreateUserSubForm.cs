@@ -53,55 +53,55 @@ namespace CommunityServer.Controls
 
         public ProfileRequest RequestNickname
         {
-            get { return (ProfileRequest)(ViewState["RequestNickname"] ?? ProfileRequest.NoRequest); }
+            get { return (ProfileRequest)(ViewState["RequestNickname"] ?? ProfileRequest.None); }
             set { ViewState["RequestNickname"] = value; }
         }
 
         public ProfileRequest RequestEmail
         {
-            get { return (ProfileRequest)(ViewState["RequestEmail"] ?? ProfileRequest.NoRequest); }
+            get { return (ProfileRequest)(ViewState["RequestEmail"] ?? ProfileRequest.None); }
             set { ViewState["RequestEmail"] = value; }
         }
 
         public ProfileRequest RequestFullName
         {
-            get { return (ProfileRequest)(ViewState["RequestFullName"] ?? ProfileRequest.NoRequest); }
+            get { return (ProfileRequest)(ViewState["RequestFullName"] ?? ProfileRequest.None); }
             set { ViewState["RequestFullName"] = value; }
         }
 
         public ProfileRequest RequestBirthdate
         {
-            get { return (ProfileRequest)(ViewState["RequestBirthday"] ?? ProfileRequest.NoRequest); }
+            get { return (ProfileRequest)(ViewState["RequestBirthday"] ?? ProfileRequest.None); }
             set { ViewState["RequestBirthday"] = value; }
         }
 
         public ProfileRequest RequestGender
         {
-            get { return (ProfileRequest)(ViewState["RequestGender"] ?? ProfileRequest.NoRequest); }
+            get { return (ProfileRequest)(ViewState["RequestGender"] ?? ProfileRequest.None); }
             set { ViewState["RequestGender"] = value; }
         }
 
         public ProfileRequest RequestPostalCode
         {
-            get { return (ProfileRequest)(ViewState["RequestPostalCode"] ?? ProfileRequest.NoRequest); }
+            get { return (ProfileRequest)(ViewState["RequestPostalCode"] ?? ProfileRequest.None); }
             set { ViewState["RequestPostalCode"] = value; }
         }
 
         public ProfileRequest RequestCountry
         {
-            get { return (ProfileRequest)(ViewState["RequestCountry"] ?? ProfileRequest.NoRequest); }
+            get { return (ProfileRequest)(ViewState["RequestCountry"] ?? ProfileRequest.None); }
             set { ViewState["RequestCountry"] = value; }
         }
 
         public ProfileRequest RequestLanguage
         {
-            get { return (ProfileRequest)(ViewState["RequestLanguage"] ?? ProfileRequest.NoRequest); }
+            get { return (ProfileRequest)(ViewState["RequestLanguage"] ?? ProfileRequest.None); }
             set { ViewState["RequestLanguage"] = value; }
         }
 
         public ProfileRequest RequestTimeZone
         {
-            get { return (ProfileRequest)(ViewState["RequestTimeZone"] ?? ProfileRequest.NoRequest); }
+            get { return (ProfileRequest)(ViewState["RequestTimeZone"] ?? ProfileRequest.None); }
             set { ViewState["RequestTimeZone"] = value; }
         }
 
@@ -197,8 +197,8 @@ namespace CommunityServer.Controls
         {
             helper.RemoveOpenIdCookie();
 
-            string[] optionalFields = AssembleProfileFields(ProfileRequest.Request);
-            string[] requiredFields = AssembleProfileFields(ProfileRequest.Require);
+            string[] optionalFields = AssembleProfileFields(ProfileRequest.Optional);
+            string[] requiredFields = AssembleProfileFields(ProfileRequest.Required);
 
             helper.Login(this.OpenIdTextBox.Text, Page, optionalFields, requiredFields);
 

@@ -43,7 +43,7 @@ namespace CommunityServer.Controls
         /// </summary>
         public ProfileRequest RequestNickname
         {
-            get { return (ViewState["RequestNickname"] as ProfileRequest?) ?? ProfileRequest.NoRequest; }
+            get { return (ViewState["RequestNickname"] as ProfileRequest?) ?? ProfileRequest.NotRequested; }
             set { ViewState["RequestNickname"] = value; }
         }
         /// <summary>
@@ -51,7 +51,7 @@ namespace CommunityServer.Controls
         /// </summary>
         public ProfileRequest RequestEmail
         {
-            get { return (ViewState["RequestEmail"] as ProfileRequest?) ?? ProfileRequest.NoRequest; }
+            get { return (ViewState["RequestEmail"] as ProfileRequest?) ?? ProfileRequest.NotRequested; }
             set { ViewState["RequestEmail"] = value; }
         }
         /// <summary>
@@ -59,7 +59,7 @@ namespace CommunityServer.Controls
         /// </summary>
         public ProfileRequest RequestFullName
         {
-            get { return (ViewState["RequestFullName"] as ProfileRequest?) ?? ProfileRequest.NoRequest; }
+            get { return (ViewState["RequestFullName"] as ProfileRequest?) ?? ProfileRequest.NotRequested; }
             set { ViewState["RequestFullName"] = value; }
         }
         /// <summary>
@@ -67,7 +67,7 @@ namespace CommunityServer.Controls
         /// </summary>
         public ProfileRequest RequestBirthdate
         {
-            get { return (ViewState["RequestBirthday"] as ProfileRequest?) ?? ProfileRequest.NoRequest; }
+            get { return (ViewState["RequestBirthday"] as ProfileRequest?) ?? ProfileRequest.NotRequested; }
             set { ViewState["RequestBirthday"] = value; }
         }
         /// <summary>
@@ -75,7 +75,7 @@ namespace CommunityServer.Controls
         /// </summary>
         public ProfileRequest RequestGender
         {
-            get { return (ViewState["RequestGender"] as ProfileRequest?) ?? ProfileRequest.NoRequest; }
+            get { return (ViewState["RequestGender"] as ProfileRequest?) ?? ProfileRequest.NotRequested; }
             set { ViewState["RequestGender"] = value; }
         }
         /// <summary>
@@ -83,7 +83,7 @@ namespace CommunityServer.Controls
         /// </summary>
         public ProfileRequest RequestPostalCode
         {
-            get { return (ViewState["RequestPostalCode"] as ProfileRequest?) ?? ProfileRequest.NoRequest; }
+            get { return (ViewState["RequestPostalCode"] as ProfileRequest?) ?? ProfileRequest.NotRequested; }
             set { ViewState["RequestPostalCode"] = value; }
         }
         /// <summary>
@@ -91,7 +91,7 @@ namespace CommunityServer.Controls
         /// </summary>
         public ProfileRequest RequestCountry
         {
-            get { return (ViewState["RequestCountry"] as ProfileRequest?) ?? ProfileRequest.NoRequest; }
+            get { return (ViewState["RequestCountry"] as ProfileRequest?) ?? ProfileRequest.NotRequested; }
             set { ViewState["RequestCountry"] = value; }
         }
         /// <summary>
@@ -99,7 +99,7 @@ namespace CommunityServer.Controls
         /// </summary>
         public ProfileRequest RequestLanguage
         {
-            get { return (ViewState["RequestLanguage"] as ProfileRequest?) ?? ProfileRequest.NoRequest; }
+            get { return (ViewState["RequestLanguage"] as ProfileRequest?) ?? ProfileRequest.NotRequested; }
             set { ViewState["RequestLanguage"] = value; }
         }
         /// <summary>
@@ -107,7 +107,7 @@ namespace CommunityServer.Controls
         /// </summary>
         public ProfileRequest RequestTimeZone
         {
-            get { return (ViewState["RequestTimeZone"] as ProfileRequest?) ?? ProfileRequest.NoRequest; }
+            get { return (ViewState["RequestTimeZone"] as ProfileRequest?) ?? ProfileRequest.NotRequested; }
             set { ViewState["RequestTimeZone"] = value; }
         }
         #endregion
@@ -206,8 +206,8 @@ namespace CommunityServer.Controls
         {
             // Each profile field is requested as required or optional according to its level;
             // fields that were not requested are left out.
-            string[] required = AssembleProfileFields(ProfileRequest.Require);
-            string[] optional = AssembleProfileFields(ProfileRequest.Request);
+            string[] required = AssembleProfileFields(ProfileRequest.Required);
+            string[] optional = AssembleProfileFields(ProfileRequest.Optional);
 
             helper.Login(OpenIdTextBox.Text, Page, required, optional);
         }

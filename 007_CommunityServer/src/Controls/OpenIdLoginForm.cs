@@ -161,7 +161,7 @@ namespace CommunityServer.Controls
             // connection EnsureSecureConnection allows.
             CSControlUtility.Instance().EnsureSecureConnection(Context);
 
-            if (csContext.SiteSettings.AccountActivation == AccountActivation.InvitationOnly)
+            if (csContext.SiteSettings.AccountActivation == AccountActivation.Invite)
             {
                 // An invitation key is only read when the site activates accounts by invitation.
                 if (!Globals.IsNullorEmpty(csContext.Context.Request["InvitationKey"]))

@@ -163,14 +163,14 @@ namespace CommunityServer.Controls
                     {
                         post.Attachment = attachment;
                         post.AttachmentFilename = attachment.FileName;
-                        post.SetPostMedia(FileViewers.GetMediaType(attachment, FileViewType.View), true);
+                        post.SetPostMedia(FileViewers.GetMediaType(attachment, FileViewType.PostAttachment), true);
                     }
                 }
                 else if (this.ServerUploadTempInputHidden.Value == "Existing" && post.HasAttachment)
                 {
                     // The post's attachment object may not be loaded, so it is fetched by post ID
                     // to recompute the media type.
-                    post.SetPostMedia(FileViewers.GetMediaType(post.Attachment ?? PostAttachments.GetPostAttachtment(post.PostID), FileViewType.View), true);
+                    post.SetPostMedia(FileViewers.GetMediaType(post.Attachment ?? PostAttachments.GetPostAttachtment(post.PostID), FileViewType.PostAttachment), true);
                 }
             }
         }

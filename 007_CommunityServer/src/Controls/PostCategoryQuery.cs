@@ -89,7 +89,7 @@ namespace CommunityServer.Controls
 				if (o != null)
 					return (PostCategorySortBy)o;
 				else
-					return PostCategorySortBy.Name;
+					return PostCategorySortBy.SortOrder;
 			}
 			set { ViewState["SortBy"] = value; }
 		}

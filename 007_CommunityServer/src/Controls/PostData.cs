@@ -79,7 +79,7 @@ namespace CommunityServer.Controls
 					case "body":
 						// "formattedbody" and "body" both return the body rendered for
 						// PostTarget.Edit.
-						return post.RenderedBody(PostTarget.Web);
+						return post.RenderedBody(PostTarget.Edit);
 					case "points":
 						return Formatter.PostPoints(post, false);
 					case "userhostaddress":

@@ -250,7 +250,7 @@ namespace CommunityServer.Controls
 			CSContext csContext = CSControlUtility.Instance().GetCurrentCSContext(Page);
 			// Ink needs the site setting, the user's own setting and the InkPost permission all at
 			// once.
-			return csContext.SiteSettings.EnableInk && csContext.User.EnableInk && Permissions.ValidatePermissions(section, Permission.Ink, csContext.User);
+			return csContext.SiteSettings.EnableInk && csContext.User.EnableInk && Permissions.ValidatePermissions(section, Permission.InkPost, csContext.User);
 		}
 
 		public override Boolean IsEnabled()

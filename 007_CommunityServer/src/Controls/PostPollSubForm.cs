@@ -444,7 +444,7 @@ namespace CommunityServer.Controls
         /// </summary>
         protected virtual bool EnableSubForm(Section section, Post post)
         {
-            return CommunityServer.Components.Permissions.ValidatePermissions(section, Permission.CreatePoll, CSControlUtility.Instance().GetCurrentCSContext(Page).User);
+            return CommunityServer.Components.Permissions.ValidatePermissions(section, Permission.Am_Poll_EditPost, CSControlUtility.Instance().GetCurrentCSContext(Page).User);
         }
 
         public override bool IsEnabled()

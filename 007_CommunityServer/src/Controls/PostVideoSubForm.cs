@@ -181,7 +181,7 @@ namespace CommunityServer.Controls
         {
             return Permissions.ValidatePermissions(
                 section,
-                Permission.Read,
+                Permission.Attachments_Download,
                 CSControlUtility.Instance().GetCurrentCSContext(Page).User);
         }
 

@@ -467,8 +467,8 @@ namespace CommunityServer.Controls
 			}
 
 			// Render images not as flash embed
-			if (FileViewers.GetMediaType(url, FileViewType.View) == PostMediaType.Image)
-				return FileViewers.Render(url, FileViewType.View, width, height);
+			if (FileViewers.GetMediaType(url, FileViewType.Html) == PostMediaType.Image)
+				return FileViewers.Render(url, FileViewType.Html, width, height);
 
 			if (width > 0 && height > 0)
 				return "[View:" + url.ToString() + ":" + width.ToString() + ":" + height.ToString() + "]";

@@ -57,7 +57,7 @@ namespace CommunityServer.Controls
                 // property comes back as its raw value, or null if it is missing.
                 if (prop != null && prop.DataType == Valbeto.DynamicConfiguration.Components.PropertyType.HtmlBody)
                 {
-                    return new GenericContent(data.GetHtmlValue(prop)).RenderedBody(PostTarget.Web);
+                    return new GenericContent(data.GetHtmlValue(prop)).RenderedBody(PostTarget.External);
                 }
                 else
                 {

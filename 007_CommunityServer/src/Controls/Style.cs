@@ -39,7 +39,7 @@ namespace CommunityServer.Controls
 
 		public virtual StyleRelativePosition RelativePosition
 		{
-			get { var o = ViewState["RelativePosition"]; return (o != null) ? (StyleRelativePosition)o : StyleRelativePosition.Last; }
+			get { var o = ViewState["RelativePosition"]; return (o != null) ? (StyleRelativePosition)o : StyleRelativePosition.Bottom; }
 			set { ViewState["RelativePosition"] = value; }
 		}
 

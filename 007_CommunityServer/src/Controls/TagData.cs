@@ -77,7 +77,7 @@ namespace CommunityServer.Controls
 								query.Tags = new string[] { tag.Name };
 								// Tags are combined with AND, and results sorted newest first.
 								query.LogicallyOrTags = false;
-								query.SortBy = SearchSort.DateDescending;
+								query.SortBy = SearchSort.Newest;
 
 								hyperlink = new HyperLink();
 								hyperlink.NavigateUrl = Globals.GetSiteUrls().SearchRss( SearchProvider.Instance().SearchQueryString( query ) );
@@ -119,7 +119,7 @@ namespace CommunityServer.Controls
 
 									query.Tags = new string[] { tag.Name };
 									query.LogicallyOrTags = false;
-									query.SortBy = SearchSort.DateDescending;
+									query.SortBy = SearchSort.Newest;
 
 									hyperlink = new HyperLink();
 									hyperlink.NavigateUrl = Globals.GetSiteUrls().SearchRss( SearchProvider.Instance().SearchQueryString( query ) );

@@ -123,7 +123,7 @@ namespace CommunityServer.Controls
         SearchQuery query = new SearchQuery();
         query.Tags = tags;
         query.LogicallyOrTags = false;
-        query.SortBy = SearchSort.DateDescending;
+        query.SortBy = SearchSort.Date;
         return Globals.GetSiteUrls().SearchRss(SearchProvider.Instance().SearchQueryString(query));
       }
 

@@ -150,7 +150,7 @@ namespace CommunityServer.Controls
 			{
 				TaggableContentData socialContentData = new TaggableContentData();
 				socialContentData.DataSource = taggableContent;
-				socialContentData.Text = taggableContent.TitleHtml(PostTarget.Web);
+				socialContentData.Text = taggableContent.TitleHtml(PostTarget.OutsideCommunity);
 				socialContentData.LinkTo = ViewableContentLinkTo.View;
 				listItem.Controls.Add(socialContentData);
 			}

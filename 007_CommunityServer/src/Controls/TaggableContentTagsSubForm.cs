@@ -269,7 +269,7 @@ namespace CommunityServer.Controls
 			if (content == null)
 			{
 				ISecuredContentContainer c = container as ISecuredContentContainer;
-				return (c == null || c.ValidatePermission(Permission.Edit, CSControlUtility.Instance().GetCurrentCSContext(Page).User));
+				return (c == null || c.ValidatePermission(Permission.TagsAddTo, CSControlUtility.Instance().GetCurrentCSContext(Page).User));
 			}
 			else
 			{

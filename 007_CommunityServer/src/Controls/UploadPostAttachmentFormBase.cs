@@ -72,7 +72,7 @@ namespace CommunityServer.Controls
                 if (section == null)
                     return false;
 
-                return Permissions.ValidatePermissions(section, Permission.RemoteAttachment, CSControlUtility.Instance().GetCurrentCSContext(Page).User);
+                return Permissions.ValidatePermissions(section, Permission.PostAttachment_AddRemote, CSControlUtility.Instance().GetCurrentCSContext(Page).User);
             }
         }
 
@@ -84,7 +84,7 @@ namespace CommunityServer.Controls
                 if (section == null)
                     return false;
 
-                return Permissions.ValidatePermissions(section, Permission.LocalAttachment, CSControlUtility.Instance().GetCurrentCSContext(Page).User);
+                return Permissions.ValidatePermissions(section, Permission.PostAttachment_AddLocal, CSControlUtility.Instance().GetCurrentCSContext(Page).User);
             }
         }
 

@@ -189,7 +189,7 @@ namespace CommunityServer.Controls
                     // A request can be made only between two distinct signed-in users with no
                     // friendship or a rejected one, so pending and approved friendships hide the
                     // link.
-                    if (!user.IsAnonymous && !context.User.IsAnonymous && user.UserID != context.User.UserID && (friendship == null || friendship.FriendshipState == FriendshipState.NotSpecified))
+                    if (!user.IsAnonymous && !context.User.IsAnonymous && user.UserID != context.User.UserID && (friendship == null || friendship.FriendshipState == FriendshipState.Rejected))
                     {
                         link = new HyperLink();
                         link.NavigateUrl = "#";

@@ -81,7 +81,7 @@ namespace CommunityServer.Controls
                 object val = ViewState["SortBy"];
                 if (val != null)
                     return (UserFileSortBy)val;
-                return UserFileSortBy.Name;
+                return UserFileSortBy.Default;
             }
             set
             {

@@ -63,7 +63,7 @@ namespace CommunityServer.Controls
 
 		public FileViewType ViewType
 		{
-			get { return (ViewState["ViewType"] == null) ? FileViewType.View : (FileViewType)ViewState["ViewType"]; }
+			get { return (ViewState["ViewType"] == null) ? FileViewType.Post : (FileViewType)ViewState["ViewType"]; }
 			set { ViewState["ViewType"] = value; }
 		}
 

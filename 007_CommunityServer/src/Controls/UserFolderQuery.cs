@@ -75,7 +75,7 @@ namespace CommunityServer.Controls
                 if (sortByState != null)
                     return (UserFolderSortBy)sortByState;
                 else
-                    return UserFolderSortBy.Name;
+                    return UserFolderSortBy.PublishedOn;
 			}
 			set{this.ViewState["SortBy"] = value;}
 		}

@@ -20,7 +20,7 @@ namespace CommunityServer.Controls
                 UserOnlineQuery aquery = new UserOnlineQuery();
                 aquery.PageSize = this.GetIntValue("pageSize", 10);
                 aquery.PageIndex = 0;
-                aquery.QueryType = UsersOnlineQueryType.AuthenticatedUsers;
+                aquery.QueryType = UsersOnlineQueryType.Forums;
                 alist.QueryOverrides = aquery;
                 alist.ItemTemplate = new ItemTemplate(BindDefaultContent, CreateDefaultContentControls);
                 // Without avatars the items are plain li elements, so the list is wrapped in a ul
@@ -47,7 +47,7 @@ namespace CommunityServer.Controls
                 // Enum.Parse throws if the stored value is not a UserQueryType member name, and it
                 // is case-sensitive.
                 query.QueryType = (UserQueryType)Enum.Parse(typeof(UserQueryType), this.GetStringValue("userQuery", "ActiveUsers"));
-                query.SortBy = SortUsersBy.JoinedDate;
+                query.SortBy = SortUsersBy.Date;
                 query.SortOrder = SortOrder.Descending;
                 query.PageSize = this.GetIntValue("pageSize", 10);
                 query.PageIndex = 0;

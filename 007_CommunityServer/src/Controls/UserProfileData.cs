@@ -29,12 +29,12 @@ namespace CommunityServer.Controls
                         // and the viewing user has them enabled; otherwise it is empty.
                         if (csContext.SiteSettings.AllowUserSignatures && csContext.SiteSettings.EnableUserSignatures && csContext.User.EnableUserSignatures)
                         {
-                            return new CommunityServer.Components.GenericContent(user.Profile.SignatureFormatted).RenderedBody(CommunityServer.Components.PostTarget.Web);
+                            return new CommunityServer.Components.GenericContent(user.Profile.SignatureFormatted).RenderedBody(CommunityServer.Components.PostTarget.LinksEmotionsHTML);
                         }
                         return string.Empty;
                     case "bio":
                         GenericContent userBio = new GenericContent(user.Profile.Bio);
-                        return userBio.RenderedBody(PostTarget.Web);
+                        return userBio.RenderedBody(PostTarget.LinksEmotionsHTML);
                     case "gender":
                         CSContext csContext1 = CSControlUtility.Instance().GetCurrentCSContext(this.Page);
                         if(csContext1.SiteSettings.AllowGender)

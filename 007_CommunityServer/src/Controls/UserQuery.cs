@@ -37,7 +37,7 @@ namespace CommunityServer.Controls
             get
             {
                 object o = ViewState["JoinedDateComparer"];
-                return o == null ? QueryDateComparison.EqualTo : (QueryDateComparison)o;
+                return o == null ? QueryDateComparison.Equal : (QueryDateComparison)o;
             }
             set { ViewState["JoinedDateComparer"] = value; }
         }
@@ -57,7 +57,7 @@ namespace CommunityServer.Controls
             get
             {
                 object o = ViewState["LastPostDateComparer"];
-                return o == null ? QueryDateComparison.EqualTo : (QueryDateComparison)o;
+                return o == null ? QueryDateComparison.Equal : (QueryDateComparison)o;
             }
             set { ViewState["LastPostDateComparer"] = value; }
         }
@@ -111,7 +111,7 @@ namespace CommunityServer.Controls
                       get
                       {
                                 object o = ViewState["SortBy"];
-                                return o == null ? SortUsersBy.Username : (SortUsersBy) o;
+                                return o == null ? SortUsersBy.UserName : (SortUsersBy) o;
                       }
                       set {ViewState["SortBy"] = value;}
         }

@@ -289,11 +289,11 @@ namespace CommunityServer.Controls
 				string value = MemberSortDropDownList.SelectedValue;
 
 				MemberSortDropDownList.Items.Clear();
-				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_Username"), ((int)SortUsersBy.Username).ToString()));
+				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_Username"), ((int)SortUsersBy.UserName).ToString()));
 				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_Email"), ((int)SortUsersBy.Email).ToString()));
 				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_NumPosts"), ((int)SortUsersBy.Posts).ToString()));
-				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_DateLastActive"), ((int)SortUsersBy.LastActiveDate).ToString()));
-				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_DateJoined"), ((int)SortUsersBy.JoinedDate).ToString()));
+				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_DateLastActive"), ((int)SortUsersBy.LastActivity).ToString()));
+				MemberSortDropDownList.Items.Add(new ListItem(ResourceManager.GetString("MemberSortDropDownList_DateJoined"), ((int)SortUsersBy.JoinDate).ToString()));
 				if (MemberSortDropDownList.Items.FindByValue(value) != null)  MemberSortDropDownList.SelectedValue = value;
 			}
 

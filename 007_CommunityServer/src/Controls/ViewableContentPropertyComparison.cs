@@ -24,9 +24,9 @@ namespace CommunityServer.Controls
 				switch (ComparisonProperty1.ToLower())
 				{
 					case "contenthtml":
-						return ((IViewableContent)DataSource).ContentHtml(PostTarget.Web);
+						return ((IViewableContent)DataSource).ContentHtml(PostTarget.ContentExcerpt);
 					case "titlehtml":
-						return ((IViewableContent)DataSource).TitleHtml(PostTarget.Web);
+						return ((IViewableContent)DataSource).TitleHtml(PostTarget.ContentExcerpt);
 					case "uri":
 						if (((IViewableContent)DataSource).Uri != null)
 							return ((IViewableContent)DataSource).Uri.ToString();
@@ -54,9 +54,9 @@ namespace CommunityServer.Controls
 				switch (ComparisonProperty2.ToLower())
 				{
 					case "contenthtml":
-						return ((IViewableContent)DataSource).ContentHtml(PostTarget.Web);
+						return ((IViewableContent)DataSource).ContentHtml(PostTarget.ContentExcerpt);
 					case "titlehtml":
-						return ((IViewableContent)DataSource).TitleHtml(PostTarget.Web);
+						return ((IViewableContent)DataSource).TitleHtml(PostTarget.ContentExcerpt);
 					case "uri":
 						if (((IViewableContent)DataSource).Uri != null)
 							return ((IViewableContent)DataSource).Uri.ToString();

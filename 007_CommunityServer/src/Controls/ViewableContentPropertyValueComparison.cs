@@ -26,9 +26,9 @@ namespace CommunityServer.Controls
 					case "contenthtml":
 						// HTML is produced for window display, so comparisons see the rendered
 						// markup.
-						return content.ContentHtml(PostTarget.Web);
+						return content.ContentHtml(PostTarget.ToWindow);
 					case "titlehtml":
-						return content.TitleHtml(PostTarget.Web);
+						return content.TitleHtml(PostTarget.ToWindow);
 					case "uri":
 						Uri uri = content.Uri;
 						// A missing URI compares as an empty string rather than null.

@@ -315,7 +315,7 @@ namespace CommunityServer.Controls
 
 			// This applies a conditional check to the rendering of custom content up front (but after other events like PageLoad have triggered)
 			if (DisplayConditions != null &&
-				DisplayConditions.ProcessDuring == ConditionProcessEvent.Load &&
+				DisplayConditions.ProcessDuring == ConditionProcessEvent.PreLoad &&
 				!DisplayConditions.Result)
 			{
 			    AutomatedVisible = false;
@@ -396,7 +396,7 @@ namespace CommunityServer.Controls
 		{
 			// Rebuilds when forced, or under AutoDetect when DataSource is a different reference
 			// than at the last build.
-			if (RecreateChildControlsOnDataBind == ConfigurationTriState.Always ||
+			if (RecreateChildControlsOnDataBind == ConfigurationTriState.True ||
 				(RecreateChildControlsOnDataBind == ConfigurationTriState.AutoDetect  &&  _lastDataSource != DataSource))
 			{
 				// Need to make sure this control is visible when we create controls again as part of the event

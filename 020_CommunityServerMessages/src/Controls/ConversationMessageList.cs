@@ -83,7 +83,7 @@ namespace CommunityServer.Messages.Controls {
                 if(_messages == null) {
                     CSContext context = MessagingControlUtility.Instance().GetCurrentCSContext(Page);
 
-                    ConversationMessageQuery query = new ConversationMessageQuery();
+                    CommunityServer.Messages.ConversationMessageQuery query = new CommunityServer.Messages.ConversationMessageQuery();
 
                     Conversation conversation = MessagingControlUtility.Instance().GetCurrentConversation(this);
                     if(conversation != null) {

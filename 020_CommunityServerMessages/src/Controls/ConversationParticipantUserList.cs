@@ -55,7 +55,7 @@ namespace CommunityServer.Messages.Controls
                 if (_users == null)
                 {
                     CSContext cntx = CSControlUtility.Instance().GetCurrentCSContext(Page);
-                    UserQuery query = new UserQuery();
+                    CommunityServer.Components.UserQuery query = new CommunityServer.Components.UserQuery();
                     
                     if(QueryOverrides != null)
                         QueryOverrides.ApplyQueryOverrides(query);
@@ -149,7 +149,7 @@ namespace CommunityServer.Messages.Controls
                 UserData conversationData = new UserData();
                 conversationData.DataSource = data; //this will throw an exception if the right type is not set..not very helpful
                 conversationData.Text = data.DisplayName;
-                conversationData.LinkTo = UserLinkTo.ViewProfile;
+                conversationData.LinkTo = UserLinkTo.Profile;
                 listItem.Controls.Add(conversationData);
             }
         }

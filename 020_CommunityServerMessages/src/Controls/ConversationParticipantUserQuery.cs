@@ -44,7 +44,7 @@ namespace CommunityServer.Messages.Controls
 
         public override void ApplyQueryOverrides(object baseQuery)
         {
-            UserQuery query = baseQuery as UserQuery;
+            CommunityServer.Components.UserQuery query = baseQuery as CommunityServer.Components.UserQuery;
 
 			if (query != null)
 			{

@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Web.UI;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 

@@ -1,6 +1,7 @@
 using System.Web.UI.WebControls;
 using CommunityServer.Controls;
 using CommunityServer.Reader.Components;
+using CommunityServer.Components;
 using System;
 using System.Web;
 using System.Web.UI;

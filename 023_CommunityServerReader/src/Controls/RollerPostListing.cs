@@ -19,12 +19,12 @@ namespace CommunityServer.Reader.Controls
 		  
 		}
 
-	  private IPagedControl pager;
+	  private IPager pager;
 	  
 	  protected override void AttachChildControls()
 	{
       rPosts = (Repeater)FindControl("rPosts");  
-      pager = FindControl("Pager") as IPagedControl;
+      pager = FindControl("Pager") as IPager;
 	  }
 
 	  private int PageSize;

@@ -42,6 +42,17 @@ namespace Valbeto.Common.Components
             return request;
         }
 
+        /// <summary>
+        /// A request to url sending refererUrl as the referer when given (004 trackback pings).
+        /// </summary>
+        public static HttpWebRequest CreateRequest(string url, string refererUrl)
+        {
+            HttpWebRequest request = CreateRequest(url);
+            if (!string.IsNullOrEmpty(refererUrl))
+                request.Referer = refererUrl;
+            return request;
+        }
+
         public static HttpWebResponse GetResponse(string url)
         {
             return GetResponse(url, null);

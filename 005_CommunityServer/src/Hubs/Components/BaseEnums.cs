@@ -7,13 +7,17 @@ namespace CommunityServer.Hubs.Components
 		/// <summary>
 		/// All is pinned at 2, the value its position already gives.
 		/// </summary>
-		All = 2
+		All = 2,
+		// names the controls (007) use: same meanings as above; appended values are new
+		PendingHubMemberAdministratorConfirmation = UnModerated
 	}
 
 	public enum HubPageSortBy {
 		Subject,
 		Author,
 		Views,
-		PostDate
+		PostDate,
+		// names the controls (007) use: same meanings as above; appended values are new
+		LastActivity = 4
 	}
 }

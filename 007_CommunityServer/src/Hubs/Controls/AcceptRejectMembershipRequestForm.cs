@@ -132,7 +132,7 @@ namespace CommunityServer.Hubs.Controls
 
             // The form is shown only for a membership in a hub whose current user holds
             // Section_Manage; otherwise it is hidden.
-            if (sectionMembership == null || !(sectionMembership.Section is Components.Hub) || !Permissions.ValidatePermissions(sectionMembership.Section, Permission.Administer, context.User))
+            if (sectionMembership == null || !(sectionMembership.Section is Components.Hub) || !Permissions.ValidatePermissions(sectionMembership.Section, Permission.Section_Manage, context.User))
             {
                 AutomatedVisible = false;
                 return;
@@ -150,7 +150,7 @@ namespace CommunityServer.Hubs.Controls
                 !IsValid() ||
                 sectionMembership == null ||
                 !(sectionMembership.Section is Components.Hub) ||
-                !Permissions.ValidatePermissions(sectionMembership.Section, Permission.Administer, context.User))
+                !Permissions.ValidatePermissions(sectionMembership.Section, Permission.Section_Manage, context.User))
                 return;
 
             // The e-mail is sent before the membership is deleted, while the record is still
@@ -173,13 +173,13 @@ namespace CommunityServer.Hubs.Controls
                 !IsValid() ||
                 sectionMembership == null ||
                 !(sectionMembership.Section is Components.Hub) ||
-                !Permissions.ValidatePermissions(sectionMembership.Section, Permission.Administer, context.User))
+                !Permissions.ValidatePermissions(sectionMembership.Section, Permission.Section_Manage, context.User))
                 return;
 
             // The prior type is kept before the request is raised to participant, and DateAdded is
             // reset to the moment of acceptance.
             sectionMembership.PreviousMembershipType = sectionMembership.MembershipType;
-            sectionMembership.MembershipType = SectionMembershipType.Member;
+            sectionMembership.MembershipType = SectionMembershipType.SectionParticipant;
             sectionMembership.DateAdded = DateTime.Now;
             SectionMemberships.Update(sectionMembership);
 

@@ -150,7 +150,7 @@ namespace CommunityServer.Hubs.Controls
 				return;
 			}
 					// turn off new post emails
-			ThreadTracking.SetSectionSubscriptionType(membership.SectionID, membership.UserID, EmailSubscriptionType.None);
+			ThreadTracking.SetSectionSubscriptionType(membership.SectionID, membership.UserID, EmailSubscriptionType.NoEmail);
 
 
 				// delete the membership

@@ -199,7 +199,7 @@ namespace CommunityServer.Hubs.Controls
 
 			// The form hides itself when pages are off site-wide or for the hub, or when the user
 			// cannot add posts; editing an existing page also needs EditOthersPosts on that page.
-			if (curHub == null || !hConfig.EnablePages || !curHub.EnablePages || !Permissions.ValidatePermissions(curHub, Permission.Post, csContext.User) || (curPage != null && !Permissions.ValidatePermissions(curHub, Permission.EditOthers, csContext.User, curPage)))
+			if (curHub == null || !hConfig.EnablePages || !curHub.EnablePages || !Permissions.ValidatePermissions(curHub, Permission.AddEditPost, csContext.User) || (curPage != null && !Permissions.ValidatePermissions(curHub, Permission.EditOthersPosts, csContext.User, curPage)))
 			{
 				AutomatedVisible = false;
 				return;
@@ -230,7 +230,7 @@ namespace CommunityServer.Hubs.Controls
 			HubPage page = this.DataSource as HubPage;
 
 			// Validate permissions
-			if(hub == null || !Permissions.ValidatePermissions(hub, Permission.Post, csContext.User) || (page != null && !Permissions.ValidatePermissions(hub, Permission.EditOthers, csContext.User, page)))
+			if(hub == null || !Permissions.ValidatePermissions(hub, Permission.AddEditPost, csContext.User) || (page != null && !Permissions.ValidatePermissions(hub, Permission.EditOthersPosts, csContext.User, page)))
 				return;
 
 			// Populate the post
@@ -292,8 +292,8 @@ namespace CommunityServer.Hubs.Controls
 			page.Body = BodyEditor.Text;
 			page.SectionID = HubControlUtility.Instance().GetCurrentHub(this).SectionID;
 			page.UserID = HubControlUtility.Instance().GetCurrentCSContext(Page).User.UserID;
-			page.PostMedia = PostMediaType.Empty;
-			page.PostType = PostContentType.HTML;
+			page.PostMedia = PostMediaType.Text;
+			page.PostType = PostContentType.SimplePage;
 
 			ExecuteSubFormsBeforeCommit(page);
 			return page;

@@ -152,7 +152,7 @@ namespace CommunityServer.Hubs.Controls
 				// Hidden when the page's section is not a Hub or the user lacks Post_Delete on it;
 				// with no page, visibility is left unchanged.
 				Hub hub = hubPage.Section as Hub;
-				if(hub == null || !Permissions.ValidatePermissions(hub,Permission.Delete,HubControlUtility.Instance().GetCurrentCSContext(Page).User, hubPage))
+				if(hub == null || !Permissions.ValidatePermissions(hub,Permission.Post_Delete,HubControlUtility.Instance().GetCurrentCSContext(Page).User, hubPage))
 					AutomatedVisible = false;
 			}
 		}

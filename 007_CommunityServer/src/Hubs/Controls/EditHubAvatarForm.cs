@@ -203,7 +203,7 @@ namespace CommunityServer.Hubs.Controls
 
 			// The whole form hides when avatars are off, the hub is missing, or the user lacks the
 			// settings permission.
-			if (hub == null || !config.EnableAvatars || !Permissions.ValidatePermissions(hub, Permission.Administer, context.User))
+			if (hub == null || !config.EnableAvatars || !Permissions.ValidatePermissions(hub, Permission.ManageApplicationSettings_Access, context.User))
 			{
 				AutomatedVisible = false;
 				return;
@@ -346,7 +346,7 @@ namespace CommunityServer.Hubs.Controls
 			if (hub == null || !config.EnableAvatars)
 				return false;
 
-			if (!Permissions.ValidatePermissions(hub, Permission.Administer, context.User))
+			if (!Permissions.ValidatePermissions(hub, Permission.ManageApplicationSettings_Access, context.User))
 				return false;
 
 			return base.IsValid();

@@ -281,7 +281,7 @@ namespace CommunityServer.Hubs.Controls
 
             // No hub, or no Hubs_Update permission for the current user, hides the whole form
             // before any field is filled.
-            if (hub == null || !(Permissions.ValidatePermissions(hub, Permission.Administer, HubControlUtility.Instance().GetCurrentCSContext(this.Page).User)))
+            if (hub == null || !(Permissions.ValidatePermissions(hub, Permission.Hubs_Update, HubControlUtility.Instance().GetCurrentCSContext(this.Page).User)))
             {
                 // hide the control and get out of here
                 this.AutomatedVisible = false;

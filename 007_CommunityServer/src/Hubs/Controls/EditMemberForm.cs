@@ -161,7 +161,7 @@ namespace CommunityServer.Hubs.Controls
             Hub h = m.Section as Hub;
             // Visibility is removed unless the membership belongs to a Hub and the current user is
             // a group administrator there, so other section types never show this form.
-            if (h == null || !CommunityServer.Components.Permissions.ValidatePermissions(h, Permission.Administer, HubControlUtility.Instance().GetCurrentCSContext(Page).User))
+            if (h == null || !CommunityServer.Components.Permissions.ValidatePermissions(h, Permission.Groups_IsGroupAdministrator, HubControlUtility.Instance().GetCurrentCSContext(Page).User))
                 AutomatedVisible = false;
 
             // The role is only preselected on first load. On postback the user's choice is kept

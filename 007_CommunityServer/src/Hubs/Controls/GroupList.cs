@@ -59,7 +59,7 @@ namespace CommunityServer.Hubs.Controls
                 {
                     CSContext csContext = CSControlUtility.Instance().GetCurrentCSContext(this.Page);
                     CommunityServer.Components.GroupQuery query = new CommunityServer.Components.GroupQuery();
-                    query.ApplicationType = ApplicationType.Hub;
+                    query.ApplicationType = ApplicationType.GroupHub;
 
                     Group parentGroup = HubControlUtility.Instance().GetCurrentGroup(this);
                     if (parentGroup != null)

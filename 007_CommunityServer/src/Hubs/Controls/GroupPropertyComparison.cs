@@ -34,7 +34,7 @@ namespace CommunityServer.Hubs.Controls
                     Group group = (Group)value;
                     // Only groups of the hub application type are accepted; any other group,
                     // non-Group or null value throws.
-                    if (group.ApplicationType == ApplicationType.Hub)
+                    if (group.ApplicationType == ApplicationType.HubGroup)
                     {
                         _dataSource = group;
                     }

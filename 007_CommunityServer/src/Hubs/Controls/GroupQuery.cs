@@ -89,7 +89,7 @@ namespace CommunityServer.Hubs.Controls
 			get
 			{
 				object o = ViewState["SortBy"];
-				return o == null ? GroupSortBy.SortOrder : (GroupSortBy)o;
+				return o == null ? GroupSortBy.Date : (GroupSortBy)o;
 			}
 			set
 			{

@@ -39,7 +39,7 @@ namespace CommunityServer.Hubs.Controls
                         case HubContactRequestLinkTo.ViewContactRequest:
                             // Both link types need the view-contact-requests permission unless
                             // IgnoreLinkPermissions is set; without it the control is hidden.
-                            if (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub, Permission.Administer, context.User))
+                            if (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub, Permission.Hub_ViewContactRequests, context.User))
                             {
                                 AutomatedVisible = false;
                                 return null;
@@ -53,7 +53,7 @@ namespace CommunityServer.Hubs.Controls
                             break;
 
                         case HubContactRequestLinkTo.MailTo:
-                            if (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub, Permission.Administer, context.User))
+                            if (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(hub, Permission.Hub_ViewContactRequests, context.User))
                             {
                                 AutomatedVisible = false;
                                 return null;

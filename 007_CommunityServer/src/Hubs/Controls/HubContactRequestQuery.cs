@@ -20,7 +20,7 @@ namespace CommunityServer.Hubs.Controls
 					return (HubContactRequestFilterType)o;
 				}
 
-				return HubContactRequestFilterType.UnModerated;
+				return HubContactRequestFilterType.PendingHubMemberAdministratorConfirmation;
 			}
 			set
 			{

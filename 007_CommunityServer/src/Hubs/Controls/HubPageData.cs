@@ -40,7 +40,7 @@ namespace CommunityServer.Hubs.Controls
 							HubControlUtility.Instance().IncrementViewsCount(this.Page, page);
 						}
 
-						return page.RenderedBody(PostTarget.Web);
+						return page.RenderedBody(PostTarget.ViewPost);
 
 					case "points":
 						return Formatter.PostPoints(page, false);
@@ -76,7 +76,7 @@ namespace CommunityServer.Hubs.Controls
                             // If the user lacks edit permission, the whole control is hidden
                             // instead of rendering a link without a target, unless
                             // IgnoreLinkPermissions is set.
-                            if(!this.IgnoreLinkPermissions && !Permissions.ValidatePermissions(page.Section, Permission.Edit, context.User, page))
+                            if(!this.IgnoreLinkPermissions && !Permissions.ValidatePermissions(page.Section, Permission.Page_Access_Edit, context.User, page))
 		                    {
                                 this.AutomatedVisible = false;
                                 return null;

@@ -330,7 +330,7 @@ namespace CommunityServer.Hubs.Controls
          ControlResourceDescription("QUERY_PROP_SORTBY")]
         public HubPageSortBy SortBy
         {
-            get { return (HubPageSortBy) (ViewState["SortBy"] ?? HubPageSortBy.PostDate); }
+            get { return (HubPageSortBy) (ViewState["SortBy"] ?? HubPageSortBy.LastActivity); }
             set { ViewState["SortBy"] = value; }
         }
 

@@ -41,7 +41,7 @@ namespace CommunityServer.Hubs.Controls
                     CSContext context = CSControlUtility.Instance().GetCurrentCSContext(Page);
                     // "On" means the subscription type is exactly NotifyAndBecomeParticipant; any
                     // other type counts as off.
-                    _isOn = ThreadTracking.GetSectionSubscriptionType(hub.SectionID, context.User.UserID) == EmailSubscriptionType.Post;
+                    _isOn = ThreadTracking.GetSectionSubscriptionType(hub.SectionID, context.User.UserID) == EmailSubscriptionType.NotifyAndBecomeParticipant;
                     _isOnLoaded = true;
                 }
                 return _isOn;
@@ -57,9 +57,9 @@ namespace CommunityServer.Hubs.Controls
                     if (IsOn != value)
                     {
                         if (IsOn)
-                            ThreadTracking.SetSectionSubscriptionType(hub.SectionID, context.User.UserID, EmailSubscriptionType.None);
+                            ThreadTracking.SetSectionSubscriptionType(hub.SectionID, context.User.UserID, EmailSubscriptionType.UseForumDefault);
                         else
-                            ThreadTracking.SetSectionSubscriptionType(hub.SectionID, context.User.UserID, EmailSubscriptionType.Post);
+                            ThreadTracking.SetSectionSubscriptionType(hub.SectionID, context.User.UserID, EmailSubscriptionType.NotifyAndBecomeParticipant);
 
                         _isOn = !_isOn;
                     }

@@ -22,7 +22,7 @@ namespace CommunityServer.Hubs.Controls
 			get
 			{
                 if (this._dataSource == null)
-                    this._dataSource = HubControlUtility.Instance().GetCurrentCSContext(Page).GetCurrent<ThemeConfigurationData>(ApplicationType.Hub);
+                    this._dataSource = HubControlUtility.Instance().GetCurrentCSContext(Page).GetCurrent<ThemeConfigurationData>(ApplicationType.HubCenter);
 
                 return this._dataSource;
 			}
@@ -46,7 +46,7 @@ namespace CommunityServer.Hubs.Controls
                 // HTML-typed properties are rendered as CMS content; others return their raw
                 // value, or null when missing.
                 if (prop != null && prop.DataType == PropertyType.Html)
-                    return new GenericContent(data.GetHtmlValue(prop)).RenderedBody(PostTarget.Web);
+                    return new GenericContent(data.GetHtmlValue(prop)).RenderedBody(PostTarget.CMS);
                 else
                     return data.GetObjectValue(property, null);
             }

@@ -68,7 +68,7 @@ namespace CommunityServer.Hubs.Controls
 					// The current theme's configuration is loaded lazily and cached until another
 					// value is assigned.
 					this._dataSource = HubControlUtility.Instance().GetCurrentCSContext(this.Page).GetCurrent<ThemeConfigurationData>(
-							ApplicationType.Hub);
+							ApplicationType.XmlDefinedTheme);
 				}
 				return this._dataSource;
 			}

@@ -63,7 +63,7 @@ namespace CommunityServer.Hubs.Controls
 				if (_dataSource == null)
 				{
 					// Defaults to the current hub theme's configuration from the request context.
-					_dataSource = HubControlUtility.Instance().GetCurrentCSContext(Page).GetCurrent<ThemeConfigurationData>(ApplicationType.Hub);
+					_dataSource = HubControlUtility.Instance().GetCurrentCSContext(Page).GetCurrent<ThemeConfigurationData>(ApplicationType.HubTheme);
 				}
 				return _dataSource;
 			}

@@ -437,7 +437,7 @@ namespace CommunityServer.Hubs.Controls
             Hub hub = DataSource as Hub;
             // Users without Section_Manage on the hub, or pages with no hub, get the whole form
             // hidden instead of the editor.
-            if (hub != null && Permissions.ValidatePermissions(hub, Permission.Administer, HubControlUtility.Instance().GetCurrentCSContext(Page).User))
+            if (hub != null && Permissions.ValidatePermissions(hub, Permission.Section_Manage, HubControlUtility.Instance().GetCurrentCSContext(Page).User))
             {
                 // The dropdown's selection, which may come from the theme query string, is used
                 // over the hub's saved theme, so switching themes shows that theme's settings

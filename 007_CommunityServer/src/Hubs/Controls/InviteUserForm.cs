@@ -173,7 +173,7 @@ namespace CommunityServer.Hubs.Controls
                 this.AutomatedVisible = true;
 
 			Hub hub = DataSource as Hub;
-			if (hub == null || !Permissions.ValidatePermissions(hub, Permission.Administer, HubControlUtility.Instance().GetCurrentCSContext(Page).User))
+			if (hub == null || !Permissions.ValidatePermissions(hub, Permission.Section_Manage_Members, HubControlUtility.Instance().GetCurrentCSContext(Page).User))
 			{
 				this.AutomatedVisible = false;
 				return;
@@ -228,7 +228,7 @@ namespace CommunityServer.Hubs.Controls
                 }
                 else
                 {
-                    userInvitation.SectionMembershipType = SectionMembershipType.Member;
+                    userInvitation.SectionMembershipType = SectionMembershipType.Regular;
                 }
 
                 if (MessageTextBox != null)

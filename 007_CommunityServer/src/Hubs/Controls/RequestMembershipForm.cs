@@ -211,7 +211,7 @@ namespace CommunityServer.Hubs.Controls
                 membership.SectionID = hub.SectionID;
                 // A closed hub records a pending membership and emails the managers; the sent
                 // actions receive null.
-                membership.MembershipType = SectionMembershipType.PendingMember;
+                membership.MembershipType = SectionMembershipType.ModeratedPending;
                 membership.DateAdded = DateTime.Now;
 
                 SectionMemberships.Add(membership);

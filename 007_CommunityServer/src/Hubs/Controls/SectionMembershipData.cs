@@ -35,7 +35,7 @@ namespace CommunityServer.Hubs.Controls
                             // the viewing user can't manage members and IgnoreLinkPermissions is
                             // off, the whole control is hidden rather than rendered without a
                             // link.
-                            if (!(applicationMembership.Section is Hub) || (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(applicationMembership.Section, Permission.Administer, csContext.User)))
+                            if (!(applicationMembership.Section is Hub) || (!IgnoreLinkPermissions && !Permissions.ValidatePermissions(applicationMembership.Section, Permission.Section_Manage_Members, csContext.User)))
                             {
                                 AutomatedVisible = false;
                                 return null;

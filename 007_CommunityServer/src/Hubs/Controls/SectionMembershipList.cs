@@ -58,7 +58,7 @@ namespace CommunityServer.Hubs.Controls
             var hub = HubControlUtility.Instance().GetCurrentHub(this);
             // Hidden only when the hub is closed and the accessing user also lacks Join
             // permission; an open hub always shows the list.
-            if (hub != null && !hub.MembershipIsOpen && !Permissions.ValidatePermissions(hub, Permission.Post, csContext.User))
+            if (hub != null && !hub.MembershipIsOpen && !Permissions.ValidatePermissions(hub, Permission.Join, csContext.User))
             {
                 AutomatedVisible = false;
             }
