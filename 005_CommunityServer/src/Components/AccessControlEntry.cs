@@ -16,6 +16,8 @@ namespace CommunityServer.Components
 		/// <summary>
 		/// 2, Deny
 		/// </summary>
-		Deny = 2
+		Deny = 2,
+		// the wikis (033) use it: takes a bit out of both the allow and the deny mask
+		Clear = 3
 	}
 }

@@ -140,6 +140,14 @@ namespace CommunityServer.Components
 		HubCenter = Hub,
 		HubTheme = Hub,
 		XmlDefinedTheme = Hub,
-		ControlPanel = 18
+		ControlPanel = 18,
+		// names the wikis (033) use: same meanings as above
+		ApplicationKeyWikis = Wiki,
+		WikiPage = Wiki,
+		WikiWiki = Wiki,
+		CommunityWiki = Wiki,
+		HubWikiApplication = Wiki,
+		ApplicationKeyTags = Hub,
+		CommunityUser = Unknown
 	}
 }

@@ -159,7 +159,9 @@ namespace CommunityServer.Components
 		TopPathOnly = TopLevelPathOnly,
 		// names the blogs (004) use: same meanings as above; appended values are new
 		TopOnly = TopLevelPathOnly,
-		TopAndAllSubPaths = AllPaths
+		TopAndAllSubPaths = AllPaths,
+		// name the wikis (033) use: same meaning
+		Top = TopLevelPathOnly
 	}
 
 	public enum PendingRequestType
@@ -256,6 +258,22 @@ namespace CommunityServer.Components
 		Weblog_Post_Create = Post,
 		// names the messages (020) use: same meanings as above
 		HubManageDiscussions = Moderate,
+		// names the wikis (033) use: same meanings as above
+		Manage = Administer,
+		FullControl = Administer,
+		Modify = Edit,
+		Comment = Reply,
+		Pages_AddPage = Post,
+		Page_EditPage = Edit,
+		ManagePages = Moderate,
+		LockPages = Lock,
+		DeleteOthersContent = Moderate,
+		Wiki_CreatePageComment = Reply,
+		Wiki_EditPageComment = Edit,
+		DeletePages = Delete,
+		DeletePageComment = Moderate,
+		CreateThreads = Post,
+		Attach = LocalAttachment,
 		// names the controls (007) use: same meanings as above; appended values are new
 		AddEditPost = Post,
 		EditOthersPosts = EditOthers,
@@ -352,7 +370,9 @@ namespace CommunityServer.Components
 		Normal = Empty,
 		Unknown = Empty,
 		// names the controls (007) use: same meanings as above; appended values are new
-		Text = Empty
+		Text = Empty,
+		// the wikis (033) use it: content a viewer embeds as a web page
+		Web = 16
 	}
 
 	[Flags]
@@ -443,6 +463,11 @@ namespace CommunityServer.Components
 		Weblog = Web,
 		// names the messages (020) use: same meanings as above
 		Rss = Syndication,
+		// names the wikis (033) use: same meanings as above
+		HTML = Web,
+		AllHTML = Web,
+		Comment = Web,
+		Site = Web,
 		// names the controls (007) use: same meanings as above; appended values are new
 		Edit = EditPost,
 		ContentExcerpt = 12,
@@ -509,8 +534,10 @@ namespace CommunityServer.Components
         /// </summary>
         Thread,
     	// names the forums (009) use: same meanings as above; appended values are new
-    	Item = Thread
-    }
+    	Item = Thread,
+		// names the blogs (004) use: same meanings as above
+		PostRating = Post
+	}
 
 	public struct RssPingback
 	{

@@ -1256,6 +1256,38 @@ namespace CommunityServer.Components
 			set { _applicationKey = value; }
 		}
 
+		private int _postID = -2;
+		private int _sectionID = -2;
+
+		/// <summary>
+		/// The post the request names (query string "PostID"; -1 when absent), read on first use;
+		/// handlers may set it (009/004 attachment handlers, 013, 030 read and set it).
+		/// </summary>
+		public int PostID
+		{
+			get
+			{
+				if (_postID == -2)
+					_postID = GetIntFromQueryString("PostID", -1);
+				return _postID;
+			}
+			set { _postID = value; }
+		}
+
+		/// <summary>
+		/// The section the request names (query string "SectionID"; -1 when absent), read on first use.
+		/// </summary>
+		public int SectionID
+		{
+			get
+			{
+				if (_sectionID == -2)
+					_sectionID = GetIntFromQueryString("SectionID", -1);
+				return _sectionID;
+			}
+			set { _sectionID = value; }
+		}
+
 		#endregion
 	}
 }

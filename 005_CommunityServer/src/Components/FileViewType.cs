@@ -18,6 +18,9 @@ namespace CommunityServer.Components
 		Post = 3,
 		PostAttachment = 4,
 		Html = 5,
-		Embed = 6
+		Embed = 6,
+		// names the wikis (033) use: the viewer's default (full) view
+		Dynamic = View,
+		Rendered = View
 	}
 }

@@ -308,5 +308,39 @@ namespace CommunityServer.Components
 				return text;
 			return CSRegex.SafeFeedbackRegex().Replace(text, "<a href=\"$0\" rel=\"nofollow\" target=\"_blank\">$0</a>");
 		}
+
+		/// <summary>
+		/// How long ago the date was ("5 minutes ago", "3 hours ago", "2 days ago"), from the
+		/// resources AgoDate_Seconds/Minutes/Hours/Days (a {0} for the number) when the language
+		/// has them; past a month the date itself (FormatDate).
+		/// </summary>
+		public static string FormatAgoDate(DateTime date)
+		{
+			TimeSpan ago = DateTime.Now - date;
+			if (ago.TotalDays >= 31)
+				return FormatDate(date, false);
+
+			string key, fallback;
+			int value;
+			if (ago.TotalMinutes < 1)
+			{
+				key = "AgoDate_Seconds"; fallback = "{0} seconds ago"; value = Math.Max(0, (int)ago.TotalSeconds);
+			}
+			else if (ago.TotalHours < 1)
+			{
+				key = "AgoDate_Minutes"; fallback = "{0} minutes ago"; value = (int)ago.TotalMinutes;
+			}
+			else if (ago.TotalDays < 1)
+			{
+				key = "AgoDate_Hours"; fallback = "{0} hours ago"; value = (int)ago.TotalHours;
+			}
+			else
+			{
+				key = "AgoDate_Days"; fallback = "{0} days ago"; value = (int)ago.TotalDays;
+			}
+
+			string format = ResourceManager.GetString(key);
+			return string.Format(Globals.IsNullorEmpty(format) ? fallback : format, value);
+		}
 	}
 }

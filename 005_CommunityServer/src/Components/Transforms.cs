@@ -147,6 +147,25 @@ namespace CommunityServer.Components
 			return Formatter.RemoveHtml(body);
 		}
 
+		private static readonly Regex codeBlockRegex = new Regex("\\[code(?:\\s+language\\s*=\\s*(?:\"|&quot;)?(?<language>[^\"&\\]]*)(?:\"|&quot;)?)?\\s*\\](?<code>.*?)\\[/code\\s*\\]", RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.Compiled);
+
+		/// <summary>
+		/// [code]...[/code] (optionally [code language="C#"]) become pre blocks whose contents are
+		/// shown as typed (encoded once).
+		/// </summary>
+		public static string EncodeCodeBlocks(string text)
+		{
+			if (Globals.IsNullorEmpty(text))
+				return text;
+
+			return codeBlockRegex.Replace(text, delegate(Match m)
+			{
+				string language = m.Groups["language"].Value.Trim();
+				string cssClass = language.Length == 0 ? "CodeBlock" : "CodeBlock " + Globals.HtmlEncode(language);
+				return "<pre class=\"" + cssClass + "\">" + Globals.EnsureHtmlEncoded(m.Groups["code"].Value) + "</pre>";
+			});
+		}
+
 		public static string FormatPostText(string text)
 		{
 			return FormatPostText(text, PostContentType.Text);

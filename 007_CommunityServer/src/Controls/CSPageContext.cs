@@ -93,11 +93,11 @@ namespace CommunityServer.Controls
 		protected virtual void AddSearchFilters()
 		{
 			if(CurrentCSContext.Tags != null && CurrentCSContext.Tags.Length > 0)
-				SearchForm.AddTagsToSearch(CurrentCSContext.Tags, ResourceManager.GetString("tags_searchfilter"), CurrentCSContext.Context);
+				Components.SearchForm.AddTagsToSearch(CurrentCSContext.Tags, ResourceManager.GetString("tags_searchfilter"), CurrentCSContext.Context);
 
 			User user = CurrentCSContext.GetCurrent<User>();
 			if(user != null && !user.IsAnonymous)
-				SearchForm.AddUsersToSearch(user.UserID, string.Format(ResourceManager.GetString("user_searchfilter"), user.DisplayName), CurrentCSContext.Context);
+				Components.SearchForm.AddUsersToSearch(user.UserID, string.Format(ResourceManager.GetString("user_searchfilter"), user.DisplayName), CurrentCSContext.Context);
 		}
 
 		protected virtual void AddHeaders()

@@ -152,7 +152,8 @@ namespace CommunityServer.Controls
         /// </summary>
         ViewStateLoad,
         // names the controls (007) use: same meanings as above; appended values are new
-        PreLoad = Load
+        PreLoad = Load,
+        Render = PreRender
     };
 
     /// <summary>

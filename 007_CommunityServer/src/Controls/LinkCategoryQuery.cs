@@ -31,7 +31,7 @@ namespace CommunityServer.Controls
 	/// ]]>
 	/// </code>
 	/// </example>
-	public class LinkCategoryQuery : Control
+	public class LinkCategoryQuery : QueryOverrideBase
 	{
 		/// <summary>
 		/// Gets or sets the page index.
@@ -136,6 +136,11 @@ namespace CommunityServer.Controls
 				_pager = value;
 				PagerID = ((Control)_pager).ID;
 			}
+		}
+
+		public override void ApplyQueryOverrides(object query)
+		{
+			ApplyQueryOverrides(query as CommunityServer.Components.LinkCategoryQuery);
 		}
 
 		/// <summary>

@@ -46,6 +46,30 @@ namespace CommunityServer.Controls
 		}
 
 		/// <summary>
+		/// When set (even to ""), the default templates render the items as a ul list with this class.
+		/// </summary>
+		public virtual string ListCssClass
+		{
+			get { return ViewState["ListCssClass"] as string; }
+			set { ViewState["ListCssClass"] = value; }
+		}
+
+		protected override ITemplate DefaultHeaderTemplate
+		{
+			get
+			{
+				if (ListCssClass == null) return null;
+				string tag = ListCssClass.Length == 0 ? "<ul>" : "<ul class=\"" + ListCssClass + "\">";
+				return new CompiledTemplateBuilder(delegate(Control c) { c.Controls.Add(new LiteralControl(tag)); });
+			}
+		}
+
+		protected override ITemplate DefaultFooterTemplate
+		{
+			get { return ListCssClass == null ? null : new CompiledTemplateBuilder(delegate(Control c) { c.Controls.Add(new LiteralControl("</ul>")); }); }
+		}
+
+		/// <summary>
 		/// Instantiates a ListItemTemplateListItem and fills it through BindDefaultItemContent when
 		/// the repeater item binds.
 		/// </summary>
@@ -62,7 +86,9 @@ namespace CommunityServer.Controls
 			{
 				ListItemTemplateListItem listItem = new ListItemTemplateListItem();
 				listItem.DataBinding += ListItem_DataBinding;
+				if (_list.ListCssClass != null) container.Controls.Add(new LiteralControl("<li>"));
 				container.Controls.Add(listItem);
+				if (_list.ListCssClass != null) container.Controls.Add(new LiteralControl("</li>"));
 			}
 
 			private void ListItem_DataBinding(object sender, EventArgs e)

@@ -37,6 +37,14 @@ namespace CommunityServer.Controls
 		}
 
 		/// <summary>
+		/// The folder the Skins folder is loaded from (the site's skin unless overridden).
+		/// </summary>
+		protected virtual string SkinPath
+		{
+			get { return Globals.GetSkinPath(); }
+		}
+
+		/// <summary>
 		/// The skin file of the control, by default "Skin-" + the control's type name + ".ascx".
 		/// </summary>
 		protected virtual string ExternalSkinFileName
@@ -75,7 +83,7 @@ namespace CommunityServer.Controls
 			Controls.Clear();
 
 			string skinFile = string.IsNullOrEmpty(SkinName) ? ExternalSkinFileName : SkinName;
-			_skin = Page.LoadControl(Globals.GetSkinPath() + "/Skins/" + skinFile);
+			_skin = Page.LoadControl(SkinPath + "/Skins/" + skinFile);
 			_skin.ID = "_";
 			Controls.Add(_skin);
 
