@@ -258,7 +258,7 @@ namespace CommunityServer.BlogML
                 global::BlogML.BlogPostTypes type;
                 WeblogPost PostCurrent;
                 string PostUrl;
-                foreach( Post PostExtracted in Threads.Threads )
+                foreach( WeblogPost PostExtracted in Threads.Threads )
                 {
                     type = global::BlogML.BlogPostTypes.Normal;
                     // Reloads each post in full, because the thread list lacks fields such as

@@ -66,7 +66,7 @@ namespace CommunityServer.Blogs.Components
 					weblog.SettingsID = CSContext.Current.SiteSettings.SettingsID;
 					weblog.ApplicationType = ApplicationType.Weblog;
 
-					weblog.AddOwner(user.UserID);
+					weblog.AddOwner(user.Username);
 					weblog.IsSearchable = true;
 					weblog.EnableAggBugs = true;
 					weblog.IsCommunityAggregated = true;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using CommunityServer.Components;
-using CommunityServer.Text; 
 
 namespace CommunityServer.Blogs.Components
 {

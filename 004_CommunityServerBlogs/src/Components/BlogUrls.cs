@@ -9,6 +9,7 @@ namespace CommunityServer.Blogs.Components
     using System.Text;
     using Valbeto.Common;
     using CommunityServer;
+    using Provider = CommunityServer.Provider;
 
     public class BlogUrls : ApplicationUrls
     {

@@ -1,3 +1,4 @@
+using System;
 using CommunityServer.Components;
 using CommunityServer.Hubs.Components;
 
@@ -164,7 +165,7 @@ namespace CommunityServer.Blogs.Components
                     }
                     if (_user == null)
                     {
-                        _user = _csContext.GetCurrent<User>(ApplicationType.ThreadStarter);
+                        _user = _csContext.GetCurrent<User>(ApplicationType.Unknown);
                     }
                 }
 
@@ -264,14 +265,14 @@ namespace CommunityServer.Blogs.Components
             // A SectionID of zero or less is treated as absent, and the App key is tried instead.
             if (sectionId > 0)
             {
-                item = Hubs.GetHub(sectionId, true, false, true);
+                item = Hubs.Components.Hubs.GetHub(sectionId, true, false, true);
             }
             else
             {
                 string appKey = _csContext.QueryString["App"];
                 if (!string.IsNullOrEmpty(appKey))
                 {
-                    item = Hubs.GetHub(appKey, true, false, true);
+                    item = Hubs.Components.Hubs.GetHub(appKey, true, false, true);
                 }
             }
             

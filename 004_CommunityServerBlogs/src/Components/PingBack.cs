@@ -1,7 +1,6 @@
 namespace CommunityServer.Blogs.Components
 {
     using CommunityServer.Components;
-    using CommunityServer.Messaging.Model;
     using CommunityServer.Urls;
     using CookComputing.XmlRpc;
     using System;

@@ -63,7 +63,7 @@ namespace CommunityServer.Blogs.Components
 			if( weblog.Hub != null )
 				return; //whole hub activity will get log the post
 
-			ActivityMessage message = new ActivityMessage( ActivityMessageType.WeblogCreated );
+			ActivityMessage message = new ActivityMessage( ActivityMessageType.NewBlog );
 			// With no owners message.Author stays unset, and the DisplayName read in the format
 			// call below depends on it.
 			if( weblog.OwnerArray != null && weblog.OwnerArray.Length > 0 )
@@ -103,7 +103,7 @@ namespace CommunityServer.Blogs.Components
 
 		private void LogComment( WeblogPost post )
 		{
-			ActivityMessage message = new ActivityMessage( ActivityMessageType.WeblogCommentCreated );
+			ActivityMessage message = new ActivityMessage( ActivityMessageType.NewBlogComment );
 			// assign author
 			// assign a user object so that whole thread does not need to be looked up
 			if( post.User != null )
@@ -146,7 +146,7 @@ namespace CommunityServer.Blogs.Components
 
 		private void LogPost( WeblogPost post )
 		{
-			ActivityMessage message = new ActivityMessage( ActivityMessageType.WeblogPostCreated );
+			ActivityMessage message = new ActivityMessage( ActivityMessageType.NewBlogPost );
 			// assign author
 			// assign a user object so that whole thread does not need to be looked up
 			if( post.User != null )

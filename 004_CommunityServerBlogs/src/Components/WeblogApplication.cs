@@ -15,12 +15,11 @@ using CommunityServer.Blogs.Controls;
 using CommunityServer.Components;
 using CommunityServer.Configuration;
 using CommunityServer.Controls;
+using SectionQuery = CommunityServer.Components.SectionQuery;
 using CommunityServer.Hubs;
 using CommunityServer.Hubs.Components;
 using Valbeto.Glow;
-using Valbeto.Glow.Events;
 using Valbeto.Tasks;
-using Valbeto.Caching;
 using System.Xml;
 using Valbeto.DynamicConfiguration;
 

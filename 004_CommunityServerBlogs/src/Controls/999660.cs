@@ -123,7 +123,7 @@ namespace CommunityServer.Blogs.Controls
 							// A plain feed link is shown only when anonymous users can view the
 							// blog. Otherwise, if secure syndication is on, the link carries the
 							// user's name token. If neither applies, the control is hidden.
-							if(Permissions.ValidatePermissions( weblog, PermissionID.VIEW, Users.GetAnonymousUser( true ) ) )
+							if(Permissions.ValidatePermissions( weblog, Permission.View, Users.GetAnonymousUser( true ) ) )
 							{
 								linkTo = new HyperLink();
 								linkTo.NavigateUrl = BlogUrls.Instance().Rss( weblog.ApplicationKey, dataItem.CategoryID );

@@ -7,6 +7,7 @@ using System.Web.UI.HtmlControls;
 using CommunityServer.Blogs.Components;
 using CommunityServer.Components;
 using CommunityServer.Controls;
+using PlaceHolder = System.Web.UI.WebControls.PlaceHolder;
 
 namespace CommunityServer.Blogs.Controls
 {
@@ -232,7 +233,7 @@ namespace CommunityServer.Blogs.Controls
 
             CommunityServer.Controls.UserAvatar ua = e.Item.FindControl("Avatar") as CommunityServer.Controls.UserAvatar;
             if (ua != null)
-                ua.User = Users.GetUser(post.AuthorID, false);
+                ua.DataSource = Users.GetUser(post.AuthorID, false);
 
             BlogRatePost ratings = e.Item.FindControl("Ratings") as BlogRatePost;
             if (ratings != null)

@@ -23,7 +23,7 @@ namespace CommunityServer.Blogs.Controls
         {
             base.DataBind();
 
-            ArrayList list = PostCategories.GetCategories(CurrentWeblog.SectionID, true, false);
+            var list = PostCategories.GetCategories(CurrentWeblog.SectionID, true, false);
             if (list != null && list.Count > 0)
             {
                 this.Categories.DataSource = list;

@@ -9,6 +9,7 @@ using System.Web.UI.HtmlControls;
 using CommunityServer.Blogs.Components;
 using CommunityServer.Components;
 using CommunityServer.Controls;
+using PlaceHolder = System.Web.UI.WebControls.PlaceHolder;
 
 
 namespace CommunityServer.Blogs.Controls

@@ -13,6 +13,8 @@ namespace CommunityServer.Blogs.Controls
 	using CommunityServer.Components;
 	using CommunityServer;
 	using Valbeto.Glow;
+	using ICallbackEventHandler = System.Web.UI.ICallbackEventHandler;
+	using DropDownList = System.Web.UI.WebControls.DropDownList;
 
 	public class CreateEditWeblogPostForm : WrappedFormBase, IDataItemsContainer, ICallbackEventHandler
 	{
@@ -329,8 +331,8 @@ namespace CommunityServer.Blogs.Controls
 				PreviewWeblogPostList.DataSource = new List<WeblogPost>();
 
 				// The preview list is switched from the section-list tag to grid.
-				if (PreviewWeblogPostList.Tag == WrappedControlTag.SectionList)
-					PreviewWeblogPostList.Tag = WrappedControlTag.Grid;
+				if (PreviewWeblogPostList.Tag == WrappedControlTag.Ul)
+					PreviewWeblogPostList.Tag = WrappedControlTag.Div;
 
 				// When no container id is set, the list's own client id is used. GetPreviewScript
 				// looks up this element to inject the preview HTML.

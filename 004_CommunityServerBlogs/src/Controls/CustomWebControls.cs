@@ -63,7 +63,7 @@ namespace CommunityServer.Blogs.Controls
 			{
 				WeblogData homePageLink = new WeblogData();
 				homePageLink.ResourceName = "Weblog_Link_Home";
-				homePageLink.Tag = WrappedControlTag.ListItem;
+				homePageLink.Tag = WrappedControlTag.Li;
 				homePageLink.LinkTo = WeblogLinkTo.HomePage;
 				control.Controls.Add(homePageLink);
 				renderedAnyLinks = true;
@@ -74,7 +74,7 @@ namespace CommunityServer.Blogs.Controls
 			{
 				WeblogData contactFormLink = new WeblogData();
 				contactFormLink.ResourceName = "Weblog_Link_Contact";
-				contactFormLink.Tag = WrappedControlTag.ListItem;
+				contactFormLink.Tag = WrappedControlTag.Li;
 				contactFormLink.LinkTo = WeblogLinkTo.ContactForm;
 				control.Controls.Add(contactFormLink);
 				renderedAnyLinks = true;
@@ -84,7 +84,7 @@ namespace CommunityServer.Blogs.Controls
 			{
 				WeblogData aboutAuthorLink = new WeblogData();
 				aboutAuthorLink.ResourceName = "Weblog_Link_AboutAuthor";
-				aboutAuthorLink.Tag = WrappedControlTag.ListItem;
+				aboutAuthorLink.Tag = WrappedControlTag.Li;
 				aboutAuthorLink.LinkTo = WeblogLinkTo.About;
 				control.Controls.Add(aboutAuthorLink);
 				renderedAnyLinks = true;
@@ -96,7 +96,7 @@ namespace CommunityServer.Blogs.Controls
 			{
 				WeblogData postControlPanelLink = new WeblogData();
 				postControlPanelLink.ResourceName = "Weblog_Link_ControlPanel";
-				postControlPanelLink.Tag = WrappedControlTag.ListItem;
+				postControlPanelLink.Tag = WrappedControlTag.Li;
 				postControlPanelLink.LinkTo = WeblogLinkTo.PostControlPanel;
 				control.Controls.Add(postControlPanelLink);
 				renderedAnyLinks = true;
@@ -106,7 +106,7 @@ namespace CommunityServer.Blogs.Controls
 			{
 				WeblogData posteditorLink = new WeblogData();
 				posteditorLink.ResourceName = "Weblog_Quick_Post";
-				posteditorLink.Tag = WrappedControlTag.ListItem;
+				posteditorLink.Tag = WrappedControlTag.Li;
 				posteditorLink.LinkTo = WeblogLinkTo.PostEditor;
 				control.Controls.Add(posteditorLink);
 				renderedAnyLinks = true;
@@ -119,7 +119,7 @@ namespace CommunityServer.Blogs.Controls
 			{
 				WeblogData rssLink = new WeblogData();
 				rssLink.ResourceName = "Weblog_Link_Rss";
-				rssLink.Tag = WrappedControlTag.ListItem;
+				rssLink.Tag = WrappedControlTag.Li;
 				rssLink.LinkTo = WeblogLinkTo.Rss;
 				control.Controls.Add(rssLink);
 
@@ -140,7 +140,7 @@ namespace CommunityServer.Blogs.Controls
 			{
 				WeblogData atomLink = new WeblogData();
 				atomLink.ResourceName = "Weblog_Link_Atom";
-				atomLink.Tag = WrappedControlTag.ListItem;
+				atomLink.Tag = WrappedControlTag.Li;
 				atomLink.LinkTo = WeblogLinkTo.Atom;
 				control.Controls.Add(atomLink);
 
@@ -161,7 +161,7 @@ namespace CommunityServer.Blogs.Controls
 				{
 					WeblogData rssCommentsLink = new WeblogData();
 					rssCommentsLink.ResourceName = "Weblog_Link_Rss_AllComments";
-					rssCommentsLink.Tag = WrappedControlTag.ListItem;
+					rssCommentsLink.Tag = WrappedControlTag.Li;
 					rssCommentsLink.LinkTo = WeblogLinkTo.RssComments;
 					control.Controls.Add(rssCommentsLink);
 					renderedAnyLinks = true;
@@ -173,7 +173,7 @@ namespace CommunityServer.Blogs.Controls
 			{
 				WeblogData newsLink = new WeblogData();
 				newsLink.Property = "News";
-				newsLink.Tag = WrappedControlTag.ListItem;
+				newsLink.Tag = WrappedControlTag.Li;
 				control.Controls.Add(newsLink);
 				renderedAnyLinks = true;
 			}

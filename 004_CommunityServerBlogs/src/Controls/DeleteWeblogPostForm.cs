@@ -100,7 +100,7 @@ namespace CommunityServer.Blogs.Controls
 				Weblog blog = post.Weblog;
 				// DataBind only hides the form. The click handler repeats the permission check, so
 				// a crafted postback is still refused.
-				if (blog == null || !Permissions.ValidatePermissions(blog, SectionPermission.Write, WeblogControlUtility.Instance().GetCurrentCSContext(Page).User, post))
+				if (blog == null || !Permissions.ValidatePermissions(blog, Permission.Write, WeblogControlUtility.Instance().GetCurrentCSContext(Page).User, post))
 					AutomatedVisible = false;
 			}
 		}
@@ -118,7 +118,7 @@ namespace CommunityServer.Blogs.Controls
 
 			// Checked against post.Section, whereas DataBind checks post.Weblog. The post is
 			// deleted only if this call returns without throwing.
-			Permissions.AccessCheck(post.Section, SectionPermission.Write, context.User, post);
+			Permissions.AccessCheck(post.Section, Permission.Write, context.User, post);
 
 			WeblogPosts.Delete(post, context.User.UserID);
 

@@ -117,7 +117,7 @@ namespace CommunityServer.Blogs.Controls
 
 		        if (post != null)
 		        {
-		            IText title = TextControlHelper.Create(e.Item.FindControl("Title"));
+		            IText title = TextManager.Create(e.Item.FindControl("Title"));
                     if(title != null)
                     {
 		                title.Text = string.Format("{0}{1}", post.Subject, Anchor(post.PostID));
@@ -164,11 +164,11 @@ namespace CommunityServer.Blogs.Controls
                         }
                     }
 
-                    IText postDate = TextControlHelper.Create(e.Item.FindControl("PostDate"));
+                    IText postDate = TextManager.Create(e.Item.FindControl("PostDate"));
 					if(postDate != null)
 						postDate.Text = post.PostDate.ToString(ThemeConfig.DateFormat);
 
-					IText postText = TextControlHelper.Create(e.Item.FindControl("PostText"));
+					IText postText = TextManager.Create(e.Item.FindControl("PostText"));
 					if(postText != null)
 						postText.Text = post.RenderedBody(PostTarget.WebPage);
 						
@@ -199,7 +199,7 @@ namespace CommunityServer.Blogs.Controls
 						    return;
 						}
 					
-						a.User = Users.GetUser(post.AuthorID, false);
+						a.DataSource = Users.GetUser(post.AuthorID, false);
 					}
 				}
 			}
@@ -218,7 +218,7 @@ namespace CommunityServer.Blogs.Controls
 		    
 		    if (DataSource != null)
 		    {
-		        ArrayList datasource = DataSource.Replies;
+		        var datasource = DataSource.Replies;
 		        
 		        for(int x = 0; x < datasource.Count; x++)
 		        {

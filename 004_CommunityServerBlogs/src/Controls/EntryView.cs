@@ -111,11 +111,11 @@ namespace CommunityServer.Blogs.Controls
                 bool allowAnonymous = Permissions.ValidatePermissions(CurrentWeblog, Permission.Section_View, Users.GetAnonymousUser(true) );
                 if (allowAnonymous)
                 {
-                    Head.AddRssAutoDiscovery(DataSource.Subject + " Comment RSS", Globals.FullPath(BlogUrls.Instance().CommentRss(CurrentWeblog.ApplicationKey, DataSource.PostID)), this.Context);
+                    Head.AddRssAutoDiscovery(DataSource.Subject + " Comment RSS", Globals.FullPath(BlogUrls.Instance().RssComments(CurrentWeblog.ApplicationKey, DataSource.PostID)), this.Context);
                 }
                 else if (ctx.SiteSettings.EnableSecureSyndication)
                 {
-                    Head.AddRssAutoDiscovery(DataSource.Subject + " Comment RSS", Globals.FullPath(SiteUrls.FormatUrlWithUserNameToken(BlogUrls.Instance().CommentRss(CurrentWeblog.ApplicationKey, DataSource.PostID), ctx.User, true)), this.Context);
+                    Head.AddRssAutoDiscovery(DataSource.Subject + " Comment RSS", Globals.FullPath(SiteUrls.FormatUrlWithUserNameToken(BlogUrls.Instance().RssComments(CurrentWeblog.ApplicationKey, DataSource.PostID), ctx.User)), this.Context);
                 }
             }
 

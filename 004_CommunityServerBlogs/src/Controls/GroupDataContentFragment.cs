@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using CommunityServer.Blogs.Components;
 using CommunityServer.Components;
 using CommunityServer.Controls;
+using GroupQuery = CommunityServer.Controls.GroupQuery;
 using Valbeto.DynamicConfiguration.Components;
 
 

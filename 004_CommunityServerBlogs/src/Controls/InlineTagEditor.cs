@@ -38,7 +38,7 @@ namespace CommunityServer.Blogs.Controls
         protected override string GetUrl(string tag) 
         {
             if (DataSource != null)
-                return BlogUrls.Instance().TagsBrowser(DataSource.ApplicationKey, tag);
+                return BlogUrls.Instance().TagsBrowser(DataSource.ApplicationKey, new string[] { tag });
             return string.Empty;
         }
 

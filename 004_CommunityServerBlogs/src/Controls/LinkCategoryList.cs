@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using CommunityServer.Blogs.Components;
 using CommunityServer.Components;
 using CommunityServer.Controls;
+using LinkCategoryQuery = CommunityServer.Controls.LinkCategoryQuery;
 
 
 namespace CommunityServer.Blogs.Controls

@@ -123,7 +123,7 @@ namespace CommunityServer.Blogs.Controls
 			if( inLink != null )
 			{
 				LinkData outLink = new LinkData();
-				outLink.LinkTo = LinkLinkTo.Link;
+				outLink.LinkTo = LinkLinkTo.Url;
 				outLink.Text = inLink.Title;
 				listItem.Controls.Add( outLink );
 			}

@@ -1,5 +1,6 @@
 using CommunityServer.Components;
 using CommunityServer.Controls;
+using CommunityServer.Hubs.Controls;
 
 namespace CommunityServer.Blogs.Controls
 {

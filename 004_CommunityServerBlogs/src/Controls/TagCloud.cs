@@ -8,7 +8,7 @@ using CommunityServer.Hubs.Components;
 
 namespace CommunityServer.Blogs.Controls
 {
-    public class TagCloud : CommunityServer.Controls.BaseTagCloud
+    public class TagCloud : CommunityServer.Controls.TagCloud
     {
         private List<ITag> _tags = null;
 
@@ -89,7 +89,7 @@ namespace CommunityServer.Blogs.Controls
 
         protected override string GetTagUrl(string tagName)
         {
-            if (LinkTagsTo == CommunityServer.Controls.TagCloudLinkTo.Tags)
+            if (LinkTagsTo == CommunityServer.Controls.TagCloudLinkTo.ContextualTagBrowser)
             {
                 string[] tagsPath;
                 if(FilterTags == null)

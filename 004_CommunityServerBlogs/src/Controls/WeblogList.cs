@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web.UI;
 using CommunityServer.Components;
 using CommunityServer.Controls;
+using SectionQuery = CommunityServer.Controls.SectionQuery;
 using CommunityServer.Blogs.Components;
 using System.Web.UI.WebControls;
 

@@ -18,7 +18,7 @@ namespace CommunityServer.Blogs.Controls
 		/// </summary>
 		protected override void CommitAttachment( Section section, CommunityServer.Components.Post post, string filename, Guid tempoaryAttachmentGuid )
 		{
-			WeblogAttachmentConfiguration attachmentConfig = WeblogConfiguration.Instance().AttachmentSettings;
+			WeblogAttachmentSettings attachmentConfig = WeblogConfiguration.Instance().AttachmentSettings;
 			PostAttachments.ToggleTemporary( tempoaryAttachmentGuid, filename, post.PostID, section.SectionID, WeblogControlUtility.Instance().GetCurrentCSContext( Page ).User.UserID );
 		}
 

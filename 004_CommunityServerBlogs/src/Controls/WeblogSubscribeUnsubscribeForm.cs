@@ -142,7 +142,7 @@ namespace CommunityServer.Blogs.Controls
         protected void SubscribeButton_Click(object sender, EventArgs e) 
         {
             // subscribe
-            Guid id = CommonDataProvider.Instance().SubscribeToSection(email, sectionId, EmailSubscriptionType.Html, CSContext.Current.User.UserID);
+            Guid id = CommonDataProvider.Instance().SubscribeToSection(email, sectionId, EmailSubscriptionType.Thread, CSContext.Current.User.UserID);
             // confirm
             CommonDataProvider.Instance().ConfirmSectionSubscription(id, out sectionId);
 

@@ -31,7 +31,7 @@ namespace CommunityServer.Blogs.Controls
 			{
 				WeblogData rssLink = new WeblogData();
 				rssLink.ResourceName = "Weblog_Link_Rss";
-                rssLink.Tag = WrappedControlTag.ListItem;
+                rssLink.Tag = WrappedControlTag.Li;
 				rssLink.LinkTo = WeblogLinkTo.Rss;
                 // Only the RSS link takes a configurable CSS class; the Atom and comment links use
                 // the control's own styling.
@@ -43,7 +43,7 @@ namespace CommunityServer.Blogs.Controls
 			{
 				WeblogData atomLink = new WeblogData();
 				atomLink.ResourceName = "Weblog_Link_Atom";
-				atomLink.Tag = WrappedControlTag.ListItem;
+				atomLink.Tag = WrappedControlTag.Li;
 				atomLink.LinkTo = WeblogLinkTo.Atom;
 
 				control.Controls.Add(atomLink);
@@ -53,7 +53,7 @@ namespace CommunityServer.Blogs.Controls
 			{
 				WeblogData rssCommentLink = new WeblogData();
 				rssCommentLink.ResourceName = "Weblog_Link_Rss_AllComments";
-				rssCommentLink.Tag = WrappedControlTag.ListItem;
+				rssCommentLink.Tag = WrappedControlTag.Li;
 				rssCommentLink.LinkTo = WeblogLinkTo.RssComments;
 
 				control.Controls.Add(rssCommentLink);
@@ -72,7 +72,7 @@ namespace CommunityServer.Blogs.Controls
                 subForm.SubscriptionEmailButtonId = "SectionSubscriptionButton";
                 subForm.SubscriptionDescriptionId = "SectionSubscriptionDescription";
                 subForm.SubscriptionPanelId = "SubscriptionPanel";
-                subForm.Tag = WrappedControlTag.ListItem;
+                subForm.Tag = WrappedControlTag.Li;
                 // The form body is built from this fragment's own methods, so the style settings
                 // below apply to the signup form too.
                 subForm.FormTemplate = new SingleBoundItemTemplate(

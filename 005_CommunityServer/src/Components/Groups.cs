@@ -21,6 +21,51 @@ namespace CommunityServer.Components
 		}
 
 		/// <summary>
+		/// Leaves out the groups that belong to the site's user groups (hubs): groups whose sections
+		/// are all forums of hubs are shown in those hubs, not in the site's lists. Only narrows the
+		/// given set (009 ForumGroups).
+		/// </summary>
+		public static Dictionary<int, Group> HideUsersGroups(Dictionary<int, Group> groups, User user)
+		{
+			Dictionary<int, Group> visible = new Dictionary<int, Group>();
+			foreach (KeyValuePair<int, Group> entry in groups)
+			{
+				bool onlyHubSections = entry.Value.HasSections;
+				foreach (Section section in entry.Value.Sections)
+				{
+					if (section.HubSectionID <= 0)
+					{
+						onlyHubSections = false;
+						break;
+					}
+				}
+				if (!onlyHubSections)
+					visible.Add(entry.Key, entry.Value);
+			}
+			return visible;
+		}
+
+		/// <summary>
+		/// Stores the group's changes (009 forum groups, group editing in place).
+		/// </summary>
+		public static void UpdateGroup(Group group)
+		{
+			CommonDataProvider.Instance().CreateUpdateDeleteGroup(group, DataProviderAction.Update);
+			if (group.ApplicationType == ApplicationType.Hub)
+				CommunityServer.Hubs.Components.HubGroups.GetHubGroups(false, true, true);
+		}
+
+		/// <summary>
+		/// Removes the group.
+		/// </summary>
+		public static void DeleteGroup(Group group)
+		{
+			CommonDataProvider.Instance().CreateUpdateDeleteGroup(group, DataProviderAction.Delete);
+			if (group.ApplicationType == ApplicationType.Hub)
+				CommunityServer.Hubs.Components.HubGroups.GetHubGroups(false, true, true);
+		}
+
+		/// <summary>
 		/// The page of the groups the query asks for: the group GroupID (when set), the children
 		/// of ParentGroupID (when set) or the top level groups only, of the query's application
 		/// (unless Unknown/All), sorted by SortBy and SortOrder. totalCount is the number of

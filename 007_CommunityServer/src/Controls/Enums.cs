@@ -1117,7 +1117,9 @@ namespace CommunityServer.Controls
         Comments,
         CommentsRss,
         UserFiles,
-        ChangeAvatar
+        ChangeAvatar,
+        // name 009 uses (the user's home page: the profile)
+        UserHome = Profile
     };
 
     /// <summary>
@@ -1329,7 +1331,9 @@ namespace CommunityServer.Controls
         /// <summary>
         /// Used when no specific tag applies.
         /// </summary>
-        Unknown
+        Unknown,
+        // the wikis (033) use it: no tag (033 PageMerger then renders its title in h2); not in WrappedControlTagHelper's table
+        None
     }
 
     /// <summary>

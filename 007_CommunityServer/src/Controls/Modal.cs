@@ -148,6 +148,11 @@ namespace CommunityServer.Controls
 		/// The onclick script that opens url in the modal window; callback is a client function
 		/// (or "null"); returnFalse ends the script with "return false;".
 		/// </summary>
+		public static string BuildHandler(Page page, string url, int width, int height, string callback)
+		{
+			return BuildHandler(page, url, width, height, callback, true);
+		}
+
 		public static string BuildHandler(Page page, string url, int width, int height, string callback, bool returnFalse)
 		{
 			if (page != null)

@@ -12,6 +12,16 @@ namespace CommunityServer.Controls
 	public class Pager : PreTemplatedPagerBase
 	{
 		/// <summary>
+		/// Whether choosing a page validates the form first (050 PostView sets false). The pager's
+		/// page links are plain urls (QueryStringProperty), so no validation runs either way.
+		/// </summary>
+		public virtual bool CausesValidation
+		{
+			get { return (bool)(ViewState["CausesValidation"] ?? true); }
+			set { ViewState["CausesValidation"] = value; }
+		}
+
+		/// <summary>
 		/// The query string key that carries the page number (default "PageIndex").
 		/// </summary>
 		public virtual string QueryStringProperty

@@ -39,7 +39,7 @@ namespace CommunityServer.Controls
 		{
 			EnsureChildControls();
 			Post post = activeObject as Post;
-			if (post == null || !Visible || !IsValid())
+			if (post == null || !Visible || !IsEnabled() || !IsValid())
 				return;
 
 			List<string> tags = new List<string>();
@@ -52,9 +52,12 @@ namespace CommunityServer.Controls
 			post.Categories = tags.ToArray();
 		}
 
+		/// <summary>
+		/// Tags apply when the post has a section (the host form's or the current one).
+		/// </summary>
 		public override bool IsEnabled()
 		{
-			return DataSource is Post;
+			return (GetPropertyFromHostForm<Section>() ?? CSControlUtility.Instance().GetCurrentSection(this)) != null;
 		}
 	}
 }

@@ -6,6 +6,16 @@ namespace CommunityServer.Controls
 {
 	public class RatingQuery : Control
 	{
+		/// <summary>
+		/// An implementation that runs the query instead of the default one (009 RatingList).
+		/// </summary>
+		public virtual QueryImplementationBase QueryImplementation { get; set; }
+
+		public bool HasQueryImplementation
+		{
+			get { return QueryImplementation != null; }
+		}
+
 		public RatingType RatingType
 		{
 			get

@@ -13,6 +13,17 @@ namespace CommunityServer.Controls
 	public class Title : PreTemplatedWrappedContentBase
 	{
         /// <summary>
+        /// Sets the title of the page handling the request (with the site name), as a Title control
+        /// placed on the page would (050 guest book header).
+        /// </summary>
+        public static void Set(string title, System.Web.HttpContext context)
+        {
+            System.Web.UI.Page page = context == null ? null : context.Handler as System.Web.UI.Page;
+            if (page != null)
+                CSControlUtility.Instance().SetTitle(title, false, true, page);
+        }
+
+        /// <summary>
         /// Defines if the title content is also rendered in place after it has been applied to the page title.
 		/// </summary>
         public bool EnableRendering

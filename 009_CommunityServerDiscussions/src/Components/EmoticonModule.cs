@@ -1,5 +1,5 @@
 using CommunityServer.Components;
-using CommunityServer.Modules;
+// using CommunityServer.Modules; (no assembly holds this namespace; nothing of it is used here)
 
 namespace CommunityServer.Discussions.Components
 {

@@ -77,7 +77,7 @@ namespace CommunityServer.Discussions.Components
             {
                 // Private when no anonymous user exists or that user lacks Read permission.
                 User anonymousUser = Users.GetAnonymousUser(true);
-                return anonymousUser == null || !Permissions.ValidatePermissions(this, DiscussionPermissions.Read, anonymousUser);
+                return anonymousUser == null || !Permissions.ValidatePermissions(this, Permission.Read, anonymousUser);
             }
         }
 
@@ -302,7 +302,7 @@ namespace CommunityServer.Discussions.Components
 			get {return "Forum";}
 		}
 
-		bool IFavorableContent.IsFavorite(User user)
+		public bool IsFavorite(User user)
 		{
 			return (Favorites.GetFavorite(FavoriteType.Forum, user.UserID, this.SectionID) != null);
 		}

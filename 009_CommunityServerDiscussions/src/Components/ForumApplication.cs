@@ -16,6 +16,7 @@ using System.Xml.Serialization;
 using CommunityServer.Discussions.Components;
 using CommunityServer.Components;
 using CommunityServer.Discussions.Controls;
+using Group = CommunityServer.Components.Group;
 
 namespace CommunityServer.Discussions.Components 
 {

@@ -22,7 +22,7 @@ namespace CommunityServer.Discussions.Components
 			
 			// A group counts as public only if the anonymous user may view at least one of its
 			// forums. A group with no forums is never public.
-			return Components.Forums.FilterByAccessControl(forums.Items, Permission.ViewForum, Components.Users.GetAnonymousUser(true)).Count > 0;
+			return Components.Forums.FilterByAccessControl(forums.Items, Permission.ViewForum, CommunityServer.Components.Users.GetAnonymousUser(true)).Count > 0;
 		}
 
 		/// <summary>

@@ -227,7 +227,7 @@ namespace CommunityServer.Discussions.Components
 				{
 					// Without the hub attribute, members may create threads; setting it to false
 					// removes only Post.
-					if (section.Hub.GetExtendedAttributes().GetBool("Forum-MembersCanCreateThreads", true))
+					if (section.Hub.GetBool("Forum-MembersCanCreateThreads", true))
 					accessMask.AllowMask = Permission.Delete
 						| Permission.Edit
 						| Permission.Post

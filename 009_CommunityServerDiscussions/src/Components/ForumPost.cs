@@ -234,6 +234,20 @@ namespace CommunityServer.Discussions.Components
             get { return threadStartDate; }
             set { threadStartDate = value;  }
         }
+
+        /// <summary>
+        /// Set by Threads.GetThreads for a signed-in user: no post of the thread is newer than the
+        /// user last read.
+        /// </summary>
+        public bool HasRead { get; set; }
+
+        /// <summary>
+        /// The threads before and after this post's thread in its forum (0 when none), as the data
+        /// provider reads them.
+        /// </summary>
+        public int ThreadIDNext { get; set; }
+
+        public int ThreadIDPrev { get; set; }
         
         public int AnswerSuggestedByUserId
         {
@@ -402,7 +416,7 @@ namespace CommunityServer.Discussions.Components
         /// Is the current content already favorited for the specified user?
         /// </summary>
         /// <param name="user"></param>
-        bool IFavorableContent.IsFavorite(User user)
+        public bool IsFavorite(User user)
         {
             return ( Favorites.GetFavorite( FavoriteType.ForumPost, user.UserID, this.PostID ) != null );
         }

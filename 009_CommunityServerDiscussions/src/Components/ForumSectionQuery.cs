@@ -1,5 +1,5 @@
 using CommunityServer.Configuration;
-using CommunityServer.Users.Components;
+// using CommunityServer.Users.Components; (no assembly holds this namespace; nothing of it is used here)
 using CommunityServer.Components;
 
 namespace CommunityServer.Discussions.Components

@@ -144,7 +144,7 @@ namespace CommunityServer.Discussions.Components
             //
             // First delete all post categories,
             //
-            PagedSet<PostCategory> categories = PostCategories.GetCategories(f.SectionID, false, true, -1, true);
+            List<PostCategory> categories = PostCategories.GetCategories(f.SectionID, false, true, -1, true);
             foreach (PostCategory category in categories)
             {
                 PostCategories.DeleteCategory(category.CategoryID, f.SectionID);

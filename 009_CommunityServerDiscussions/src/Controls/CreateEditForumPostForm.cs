@@ -9,7 +9,7 @@ using CommunityServer.Components;
 using Valbeto.Glow;
 using CommunityServer.Controls;
 using CommunityServer.Discussions.Components;
-using CommunityServer.Users.Components;
+// using CommunityServer.Users.Components; (no assembly holds this namespace; nothing of it is used here)
 
 namespace CommunityServer.Discussions.Controls
 {
@@ -22,7 +22,7 @@ namespace CommunityServer.Discussions.Controls
 		protected IText ReplyToAuthorText;
 		protected TextBox EditNotesBodyTextBox;
 		protected TextBox CurrentEditNotesTextBox;
-		protected DropDownList PinnedPostDropDownList;
+		protected System.Web.UI.WebControls.DropDownList PinnedPostDropDownList;
 		protected CheckBox IsLockedCheckBox;
 		protected CheckBox SubscribeToThreadCheckBox;
 		protected CheckBox IsAnonymousPostCheckBox;
@@ -430,7 +430,7 @@ namespace CommunityServer.Discussions.Controls
 		{
 			PostBodyEditor = ForumControlUtility.Instance().FindControl(this, this.PostBodyEditorId) as Editor;
 			PostSubjectTextBox = ForumControlUtility.Instance().FindControl(this, this.PostSubjectTextBoxId) as TextBox;
-			PinnedPostDropDownList = ForumControlUtility.Instance().FindControl(this, this.PinnedPostDropDownListId) as DropDownList;
+			PinnedPostDropDownList = ForumControlUtility.Instance().FindControl(this, this.PinnedPostDropDownListId) as System.Web.UI.WebControls.DropDownList;
 			IsLockedCheckBox = ForumControlUtility.Instance().FindControl(this, this.IsLockedCheckBoxId) as CheckBox;
 			SubscribeToThreadCheckBox = ForumControlUtility.Instance().FindControl(this, this.SubscribeToThreadCheckBoxId) as CheckBox;
 			IsAnonymousPostCheckBox = ForumControlUtility.Instance().FindControl(this, this.IsAnonymousPostCheckBoxId) as CheckBox;

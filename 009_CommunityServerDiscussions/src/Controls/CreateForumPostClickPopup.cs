@@ -165,7 +165,7 @@ namespace CommunityServer.Discussions.Controls
         /// <param name="dataItemContainer">The data item container.</param>
         protected override void BindDefaultPopupContent(Control control, IDataItemContainer dataItemContainer)
         {
-            SectionQuery query = new SectionQuery();
+            CommunityServer.Components.SectionQuery query = new CommunityServer.Components.SectionQuery();
             query.ApplicationType = ApplicationType.Forum;
             query.Permission = Permission.CreatePosts;
             // Forums are ranked by total posts in descending order, and the first page forms the

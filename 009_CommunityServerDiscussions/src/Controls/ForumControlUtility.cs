@@ -148,11 +148,11 @@ namespace CommunityServer.Discussions.Controls
 
 			list.Items.Clear();
 
-			list.Items.Add(new ListItem(ResourceManager.GetString("ThreadSortDropDownList_LastPost"),((int)ThreadSortBy.MostRecentPost).ToString()));
-			list.Items.Add(new ListItem(ResourceManager.GetString("ThreadSortDropDownList_StartedBy"),((int)ThreadSortBy.ThreadStarter).ToString()));
-			list.Items.Add(new ListItem(ResourceManager.GetString("ThreadSortDropDownList_Ratings"),((int)ThreadSortBy.ReplyRating).ToString()));
-			list.Items.Add(new ListItem(ResourceManager.GetString("ThreadSortDropDownList_Views"),((int)ThreadSortBy.Views).ToString()));
-			list.Items.Add(new ListItem(ResourceManager.GetString("ThreadSortDropDownList_Replies"),((int)ThreadSortBy.Replies).ToString()));
+			list.Items.Add(new ListItem(ResourceManager.GetString("ThreadSortDropDownList_LastPost"),((int)SortThreadsBy.MostRecentPost).ToString()));
+			list.Items.Add(new ListItem(ResourceManager.GetString("ThreadSortDropDownList_StartedBy"),((int)SortThreadsBy.ThreadStarter).ToString()));
+			list.Items.Add(new ListItem(ResourceManager.GetString("ThreadSortDropDownList_Ratings"),((int)SortThreadsBy.ReplyRating).ToString()));
+			list.Items.Add(new ListItem(ResourceManager.GetString("ThreadSortDropDownList_Views"),((int)SortThreadsBy.Views).ToString()));
+			list.Items.Add(new ListItem(ResourceManager.GetString("ThreadSortDropDownList_Replies"),((int)SortThreadsBy.Replies).ToString()));
 
 			// The old selection is reapplied only on the first load and only if its value is still
 			// among the rebuilt items.

@@ -7,7 +7,7 @@ using CommunityServer.Controls;
 using CommunityServer.Components;
 using CommunityServer.Discussions.Components;
 using Valbeto.Glow;
-using Valbeto.Registration.Licensing;
+using static Valbeto.Registration.Licensing;
 
 namespace CommunityServer.Discussions.Controls
 {

@@ -325,7 +325,7 @@ namespace CommunityServer.Discussions.Controls
 		{
 			// The argument is the parent SectionID sent by CallServer; a non-numeric value throws.
 			int parentSectionId = int.Parse(eventArgument);
-			SectionQuery query = new SectionQuery();
+			CommunityServer.Components.SectionQuery query = new CommunityServer.Components.SectionQuery();
 			query.ParentSectionID = parentSectionId;
 			var forums = Forums.GetForums(query, CSContext.Current, true, false);
 

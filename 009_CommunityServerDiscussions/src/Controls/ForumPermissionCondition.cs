@@ -53,7 +53,7 @@ namespace CommunityServer.Discussions.Controls
                     }
                     catch
                     {
-                        PermissionSet permissionsResolved = DataSource.ResolvePermission(csContext.User);
+                        PermissionBase permissionsResolved = DataSource.ResolvePermission(csContext.User);
                         validated = permissionsResolved.GetBit(Permission);
                     }
                 }

@@ -2,7 +2,7 @@ using System.Web.UI;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.Discussions.Components;
-using Upload=CommunityServer.Components.Upload;
+// using Upload=CommunityServer.Components.Upload; (no assembly holds this namespace; nothing of it is used here)
 using Post=CommunityServer.Components.Post;
 
 namespace CommunityServer.Discussions.Controls

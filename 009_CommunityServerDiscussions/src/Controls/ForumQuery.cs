@@ -15,7 +15,7 @@ namespace CommunityServer.Discussions.Controls
 	/// <summary>
 	/// Filters forum lists by forum type; each Include flag is true when unset.
 	/// </summary>
-	public class ForumQuery : SectionQuery
+	public class ForumQuery : CommunityServer.Controls.SectionQuery
     {
         public bool IncludeNormalForums
         {

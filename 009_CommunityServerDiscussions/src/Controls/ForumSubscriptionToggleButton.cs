@@ -57,7 +57,7 @@ namespace CommunityServer.Discussions.Controls
                     EmailSubscriptionType subType = ThreadTracking.GetSectionSubscriptionType(forum.SectionID, csContext.User.UserID);
                     // A user who has lost read access keeps no subscription: a matching one is
                     // reset to NONE and the toggle shows off.
-                    if (Permissions.ValidatePermissions(forum, CommunityServer.Discussions.Components.Permissions.READ, ForumControlUtility.Instance().GetCurrentCSContext(Page).User))
+                    if (Permissions.ValidatePermissions(forum, Permission.Read, ForumControlUtility.Instance().GetCurrentCSContext(Page).User))
                     {
                         _isOn = ((subType & ToggleSubscriptionType) > 0);
                     }
@@ -83,7 +83,7 @@ namespace CommunityServer.Discussions.Controls
                     if (value == true)
                     {
                         // Users without read access cannot subscribe; the request is ignored.
-                        if (!Permissions.ValidatePermissions(forum, CommunityServer.Discussions.Components.Permissions.READ, ForumControlUtility.Instance().GetCurrentCSContext(Page).User))
+                        if (!Permissions.ValidatePermissions(forum, Permission.Read, ForumControlUtility.Instance().GetCurrentCSContext(Page).User))
                         {
                             return;
                         }
@@ -140,7 +140,7 @@ namespace CommunityServer.Discussions.Controls
                     else
                     {
                         Forum forum = DataSource as Forum;
-                        if (!Permissions.ValidatePermissions(forum, CommunityServer.Discussions.Components.Permissions.READ, ForumControlUtility.Instance().GetCurrentCSContext(Page).User))
+                        if (!Permissions.ValidatePermissions(forum, Permission.Read, ForumControlUtility.Instance().GetCurrentCSContext(Page).User))
                             return false;
                         return base.Visible;
                     }

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.Discussions.Components;
-using Valbeto.Common.NetUtilities;
+// using Valbeto.Common.NetUtilities; (no assembly holds this namespace; nothing of it is used here)
 
 namespace CommunityServer.Discussions.Controls
 {

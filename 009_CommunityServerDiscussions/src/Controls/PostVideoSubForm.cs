@@ -10,14 +10,14 @@ namespace CommunityServer.Discussions.Controls
     public class PostVideoSubForm : CommunityServer.Controls.PostVideoSubForm
     {
         /// <summary>
-        /// Video is offered only to users with IS_POST_EDITOR on the current forum, and only for a
+        /// Video is offered only to users with the Video permission on the current forum, and only for a
         /// new thread, not for a reply to a parent post.
         /// </summary>
         protected override bool EnableSubForm(Section section, Post post)
         {
             CSContext csContext = CSControlUtility.Instance().GetCurrentCSContext(Page);
             return Permissions.ValidatePermissions(ForumControlUtility.Instance().GetCurrentForum(this),
-                                                   CommunityServer.Discussions.Components.Permissions.IS_POST_EDITOR,
+                                                   Permission.Video,
                                                    csContext.User)
                    && (ForumControlUtility.Instance().GetCurrentParentForumPost(this) == null);
         }

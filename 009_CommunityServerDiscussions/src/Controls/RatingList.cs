@@ -17,13 +17,13 @@ namespace CommunityServer.Discussions.Controls {
         /// <summary>
         /// A <see cref="RatingQuery"/> object that can be used to explicitly control the query used to retrieve data.
         /// </summary>
-        private RatingQuery _queryOverrides = null;
+        private CommunityServer.Controls.RatingQuery _queryOverrides = null;
         /// <summary>
         /// A <see cref="RatingQuery"/> object that can be used to explicitly control the query used to retrieve data.
         /// </summary>
         [PersistenceMode(PersistenceMode.InnerProperty)]
         [Browsable(false), Description("Overrides from the default implicit query"), DefaultValue(null)]
-        public virtual RatingQuery QueryOverrides
+        public virtual CommunityServer.Controls.RatingQuery QueryOverrides
         {
             get { return _queryOverrides; }
             set
@@ -113,7 +113,7 @@ namespace CommunityServer.Discussions.Controls {
                             data = new List<CommunityServer.Components.Rating>();
                         }
 
-                        _ratings = CommunityServer.Components.Ratings.Filter(data,overrides,ref totalRecords);
+                        _ratings = CommunityServer.Components.Ratings.Filter(data,overrides,out totalRecords);
                     }
 
                     // The pager needs the final page index, page size and total from the query

@@ -10,7 +10,7 @@ namespace CommunityServer.Discussions.Controls
 	/// <summary>
 	/// Displays a list of tags of a given type along with some visualization of the relative size/weight/popularity of each tag.
 	/// </summary>
-	public class TagCloud : BaseTagCloud
+	public class TagCloud : CommunityServer.Controls.TagCloud
     {
 		#region Properties
         List<ITag> _tags;

@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using System.ComponentModel;
 
 using CommunityServer;
+using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.Discussions.Components;
 

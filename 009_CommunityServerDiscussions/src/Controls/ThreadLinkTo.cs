@@ -18,6 +18,7 @@ namespace CommunityServer.Discussions.Controls
         Nothing
     }
 
+#if FORUMLINKTO_REPEAT // ForumLinkTo is built from ForumData.cs (the fuller copy, with its stored values); this repeat stays out
     /// <summary>
     /// Forum link targets: pages, paged post lists and RSS feeds, each list paired with its own
     /// feed. Nothing means no link.
@@ -45,4 +46,5 @@ namespace CommunityServer.Discussions.Controls
         ForumControlPanel,
         Nothing
     }
+#endif
 }

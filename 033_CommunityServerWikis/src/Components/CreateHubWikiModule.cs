@@ -1,7 +1,6 @@
 using System;
 
 using CommunityServer.Components;
-using CommunityServer.Communities.Components;
 using CommunityServer.Hubs.Components;
 using CommunityServer.Wikis.Components;
 

@@ -85,7 +85,7 @@ namespace CommunityServer.Wikis.Components
 				// Only users with full control, create-thread or attach rights get the tabbed
 				// layout with an upload pane; everyone else gets the width/height fields directly
 				// in the given control.
-				if (WikiPermissions.Validate(_wiki, Permission.FullControl, context.User) || WikiPermissions.Validate(_wiki, ForumPermissions.CreateThreads, context.User) || WikiPermissions.Validate(_wiki, ForumPermissions.Attach, context.User))
+				if (WikiPermissions.Validate(_wiki, Permission.FullControl, context.User) || WikiPermissions.Validate(_wiki, Permission.CreateThreads, context.User) || WikiPermissions.Validate(_wiki, Permission.Attach, context.User))
 				{
 					tabs = new TabbedPanes();
 					tabs.PanesCssClass = "CommonPane";

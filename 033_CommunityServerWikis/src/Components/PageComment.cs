@@ -301,7 +301,7 @@ namespace CommunityServer.Wikis.Components
 
 		void IRateableContent.Rate(User user, int rating)
 		{
-			Wikis.Rate((IRateableContent)this, user, rating);
+			Wikis.Rate(this, user, rating);
 		}
 
 		#endregion

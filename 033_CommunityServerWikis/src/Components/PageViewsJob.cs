@@ -1,5 +1,4 @@
 using System.Web;
-using CommunityServer.Wikis.Data;
 
 namespace CommunityServer.Wikis.Components
 {

@@ -173,7 +173,7 @@ namespace CommunityServer.Wikis.Components
 
 		ApplicationType IViewableContent.ApplicationType
 		{
-			get { return ApplicationType.BlogList; }
+			get { return ApplicationType.Wiki; }
 		}
 
 		User IViewableContent.User
@@ -254,7 +254,7 @@ namespace CommunityServer.Wikis.Components
 		{
 			get
 			{
-				return ApplicationType.BlogList;
+				return ApplicationType.Wiki;
 			}
 		}
 
@@ -280,12 +280,12 @@ namespace CommunityServer.Wikis.Components
 
 		System.Collections.ObjectModel.Collection<ITag> ITagsContainer.GetTags()
 		{
-			return Globals.MakeCollection(Wikis.GetTags(this));
+			return Globals.MakeCollection<ITag>(Wikis.GetTags(this));
 		}
 
 		System.Collections.ObjectModel.Collection<ITag> ITagsContainer.GetTags(string[] filterTags)
 		{
-			return Globals.MakeCollection(Wikis.GetTags(this, filterTags));
+			return Globals.MakeCollection<ITag>(Wikis.GetTags(this, filterTags));
 		}
 
 		PagedSet<ITaggableContent> ITagsContainer.GetTaggedContent(string[] filterTags, bool logicallyOrTags, int pageIndex, int pageSize)

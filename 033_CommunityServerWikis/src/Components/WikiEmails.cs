@@ -18,7 +18,7 @@ namespace CommunityServer.Wikis.Components
 				{
 					CSConfiguration csConfig = CSConfiguration.GetConfig();
 					Provider emailsProvider = (Provider)csConfig.Providers[WikiEmailsProviderName];
-					_provider = EmailProviders.CreateInstance(emailsProvider) as IWikiEmailsProvider;
+					_provider = DataProviders.CreateInstance(emailsProvider) as IWikiEmailsProvider;
 				}
 
 				return _provider;

@@ -1,7 +1,6 @@
 using CommunityServer.Components;
 using System;
 using System.Data.SqlClient;
-using CommunityServer.Permissions.Components;
 
 namespace CommunityServer.Wikis.Components
 {

@@ -53,7 +53,7 @@ namespace CommunityServer.Wikis.Components
 			{
 				// This runs only on a cache miss; if Invoke returns something other than a
 				// WikiUrls, null is cached and returned.
-				obj = CommunityServer.Components.DataProviders.Invoke(dataProvider) as WikiUrls;
+				obj = CommunityServer.Components.DataProviders.Invoke((CommunityServer.Provider)dataProvider) as WikiUrls;
 
 				CommunityServer.Components.CSCache.Max(dataProvider.Name, obj);
 			}
@@ -76,7 +76,7 @@ namespace CommunityServer.Wikis.Components
 			// A configured provider under WikiUrlsProviderName replaces the built-in URL builder;
 			// without one, a plain WikiUrls is used, so Instance() never returns an instance that
 			// depends on configuration being present.
-			Valbeto.Common.Components.Provider defaultProvider = (Valbeto.Common.Components.Provider)CommunityServer.Configuration.CSConfiguration.GetConfig().Providers[WikiUrlsProviderName];
+			CommunityServer.Provider defaultProvider = (CommunityServer.Provider)CommunityServer.Configuration.CSConfiguration.GetConfig().Providers[WikiUrlsProviderName];
 
 			if (defaultProvider != null)
 				_defaultInstance = CommunityServer.Components.ApplicationUrls.CreateInstance(defaultProvider) as WikiUrls;

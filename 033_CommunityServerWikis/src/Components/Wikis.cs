@@ -56,7 +56,7 @@ namespace CommunityServer.Wikis.Components
                         if (_provider == null)
                         {
                             CSConfiguration config = (CSConfiguration)CSConfiguration.GetConfig();
-                            Valbeto.Common.Components.Provider p = (Valbeto.Common.Components.Provider)config.Providers[WikiDataProviderName];
+                            CommunityServer.Provider p = (CommunityServer.Provider)config.Providers[WikiDataProviderName];
                             // The "as" cast leaves the provider null if the configured type does
                             // not implement IWikiDataProvider. Because the field stays null,
                             // creation is tried again on the next access.
@@ -1422,7 +1422,7 @@ namespace CommunityServer.Wikis.Components
                         return null;
                     }
 
-                    WikiCacheApplicationKey wikiTempKey = CSCacheStore.Get<WikiCacheApplicationKey>(
+                    WikiCacheApplicationKey wikiTempKey = CSCacheStore<WikiCacheApplicationKey>.Get(
                        CacheKey(wikiId), 0, 0, null);
                     if (wikiTempKey != null)
                     {
@@ -1442,7 +1442,7 @@ namespace CommunityServer.Wikis.Components
 
                 if (!String.IsNullOrEmpty(applicationKey) && instance == null)
                 {
-                    instance = CSCacheStore.Get<Wiki>(
+                    instance = CSCacheStore<Wiki>.Get(
                         CacheKey(applicationKey),
                         0,
                         0,
@@ -1459,7 +1459,7 @@ namespace CommunityServer.Wikis.Components
                     string internalWikiAppKey = instance.ApplicationKey;
                     wikiId = instance.ID;
 
-                    CSCacheStore.Get<WikiCacheApplicationKey>(
+                    CSCacheStore<WikiCacheApplicationKey>.Get(
                         CacheKey(wikiId),
                         0,
                         0,
@@ -1568,7 +1568,7 @@ namespace CommunityServer.Wikis.Components
 
             public Wiki LoadFromCache(int hubId)
             {
-                return CSCacheStore.Get<Wiki>(CacheKey(hubId), 0, 0, delegate { return LoadFromDatabase(hubId); });
+                return CSCacheStore<Wiki>.Get(CacheKey(hubId), 0, 0, delegate { return LoadFromDatabase(hubId); });
             }
 
             public Wiki LoadFromDatabase(int hubId)
@@ -1633,7 +1633,7 @@ namespace CommunityServer.Wikis.Components
 
             public PageHierarchy LoadFromCache(int wikiId)
             {
-                return CSCacheStore.Get<PageHierarchy>(
+                return CSCacheStore<PageHierarchy>.Get(
                     CacheKey(wikiId),
                     0,
                     0,
@@ -1885,7 +1885,7 @@ namespace CommunityServer.Wikis.Components
 
                     // Passing null as the loader means a missing map entry is not built here; the
                     // database fallback below fills it in instead.
-                    WikiCacheKey wap = CSCacheStore.Get<WikiCacheKey>(CacheKey(pageId), 0, 0, null);
+                    WikiCacheKey wap = CSCacheStore<WikiCacheKey>.Get(CacheKey(pageId), 0, 0, null);
                     if (wap != null)
                     {
                         pkey = wap.CacheKey;
@@ -1906,7 +1906,7 @@ namespace CommunityServer.Wikis.Components
                     string pageKey;
                     SplitKey(pkey, out wikiId, out pageKey);
 
-                    instance = CSCacheStore.Get<Page>(
+                    instance = CSCacheStore<Page>.Get(
                         CacheKey(wikiId, pageKey),
                         0,
                         0,
@@ -1923,7 +1923,7 @@ namespace CommunityServer.Wikis.Components
                     int wikiId = instance.WikiID;
                     string pageKey = instance.PageKey;
 
-                    CSCacheStore.Get<WikiCacheKey>(
+                    CSCacheStore<WikiCacheKey>.Get(
                         CacheKey(instance.ID),
                         0,
                         0,
@@ -2123,7 +2123,7 @@ namespace CommunityServer.Wikis.Components
 
             public PageRevision LoadFromCache(int pageId, int revisionNumber)
             {
-                return CSCacheStore.Get<PageRevision>(
+                return CSCacheStore<PageRevision>.Get(
                     CacheKey(pageId, revisionNumber),
                     0,
                     0,
@@ -2195,7 +2195,7 @@ namespace CommunityServer.Wikis.Components
 
             public PageComment LoadFromCache(int pageCommentId)
             {
-                return CSCacheStore.Get<PageComment>(
+                return CSCacheStore<PageComment>.Get(
                     CacheKey(pageCommentId),
                     0,
                     0,
@@ -2432,7 +2432,7 @@ namespace CommunityServer.Wikis.Components
 
             public PagedSet<PageComment> LoadFromCache(PageCommentsKey pkey)
             {
-                return CSCacheStore.Get<PagedSet<PageComment>>(
+                return CSCacheStore<PagedSet<PageComment>>.Get(
                     CacheKey(pkey),
                     0,
                     0,

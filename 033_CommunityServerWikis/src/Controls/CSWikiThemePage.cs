@@ -57,6 +57,19 @@ namespace CommunityServer.Wikis.Controls
         #endregion
 
         #region Overrides
+        /// <summary>
+        /// The page's content query: the base context (section, group, user...) with the page's
+        /// tag filter and its and/or choice.
+        /// </summary>
+        public override ThreadQuery GetCurrentThreadQuery()
+        {
+            ThreadQuery query = new ThreadQuery();
+            PopulateCurrentThreadQuery(query);
+            query.Tags = QueryFilterTags;
+            query.LogicallyOrTags = QueryLogicallyOrTags;
+            return query;
+        }
+
         public override void SetTitle(string title, IText titleControl, bool includeSiteName)
         {
             //if we have a title controlset it to the title control

@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.Wikis.Components;
-using CommunityServer.Wikis.Configuration;
 using Valbeto.DynamicConfiguration.Components;
 using Valbeto.Glow;
 
@@ -132,7 +131,7 @@ namespace CommunityServer.Wikis.Controls
             }
 
             CSContext context = WikiControlUtility.Instance().GetCurrentCSContext(Page);
-            if (!WikiPermissions.Validate(comment.Page.Wiki, CSRoles.DeletePageComment, context.User))
+            if (!WikiPermissions.Validate(comment.Page.Wiki, Permission.DeletePageComment, context.User))
             {
                 this.AutomatedVisible = false;
                 return;
@@ -163,7 +162,7 @@ namespace CommunityServer.Wikis.Controls
 
             // The permission is checked again on postback, since hiding the form at bind time does
             // not stop the click event.
-            WikiPermissions.AccessCheck(comment.Page.Wiki, CSRoles.DeletePageComment, context.User);
+            WikiPermissions.AccessCheck(comment.Page.Wiki, Permission.DeletePageComment, context.User);
 
             CommunityServer.Wikis.Components.Wikis.DeletePageComment(comment);
 

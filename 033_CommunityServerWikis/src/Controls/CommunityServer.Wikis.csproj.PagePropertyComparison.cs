@@ -3,7 +3,6 @@ using Valbeto.Common;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.Wikis.Components;
-using CommunityServer.Wikis.Configuration;
 using Valbeto.DynamicConfiguration.Components;
 using Valbeto.Glow;
 

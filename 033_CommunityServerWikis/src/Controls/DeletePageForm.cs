@@ -122,7 +122,7 @@ namespace CommunityServer.Wikis.Controls
             CSContext csContext = WikiControlUtility.Instance().GetCurrentCSContext(Page);
 
             // The form is rendered only when a page and its wiki exist and the user has Delete
-            // permission on the wiki. The check at click time uses CustomPermissions.DeletePages
+            // permission on the wiki. The check at click time uses Permission.DeletePages
             // instead.
             if ((w == null) || (p == null) || (!WikiPermissions.Validate(w, Permission.Delete, csContext.User)))
                 this.AutomatedVisible = false;
@@ -192,7 +192,7 @@ namespace CommunityServer.Wikis.Controls
         {
             // DeletePages permission is checked here, then anonymous users are refused in the same
             // way as in LockPageForm.
-            WikiPermissions.AccessCheck(wiki, CustomPermissions.DeletePages, user);
+            WikiPermissions.AccessCheck(wiki, Permission.DeletePages, user);
 
             if (user.IsAnonymous)
             {

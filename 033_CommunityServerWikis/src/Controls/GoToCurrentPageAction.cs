@@ -23,7 +23,7 @@ namespace CommunityServer.Wikis.Controls
                 page = WikiControlUtility.Instance().GetCurrentPage(this);
 
             if(page != null)
-                WikiControlUtility.Instance().LeaveSecureConnection(page.Uri.ToString(), Context);
+                WikiControlUtility.Instance().LeaveSecureConnection(((CommunityServer.Components.IViewableContent)page).Uri.ToString(), Context);
 
         }
     }

@@ -172,7 +172,7 @@ namespace CommunityServer.Wikis.Controls
 
             // Hides the whole form when the page has no wiki or the user lacks ManagePages. This
             // controls visibility only; the click handlers check access again.
-            if ((w == null) || (!WikiPermissions.Validate(w, CustomPermissions.ManagePages, csContext.User)))
+            if ((w == null) || (!WikiPermissions.Validate(w, Permission.ManagePages, csContext.User)))
             {
                 this.AutomatedVisible = false;
                 return;
@@ -270,7 +270,7 @@ namespace CommunityServer.Wikis.Controls
         /// </summary>
         protected virtual void AccessCheck(Wiki wiki, User user)
         {
-            WikiPermissions.AccessCheck(wiki, CustomPermissions.ManagePages, user);
+            WikiPermissions.AccessCheck(wiki, Permission.ManagePages, user);
 
             if (user.IsAnonymous)
             {

@@ -5,6 +5,7 @@ using CommunityServer.Controls;
 using CommunityServer.Components;
 using CommunityServer.Wikis.Components;
 using Page = CommunityServer.Wikis.Components.Page;
+using Merger = CommunityServer.Wikis.Components.Merger;
 
 namespace CommunityServer.Wikis.Controls
 {

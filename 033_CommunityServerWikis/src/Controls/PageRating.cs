@@ -5,7 +5,6 @@ using System.Web.UI.WebControls;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.Wikis.Components;
-using CommunityServer.Wikis.Configuration;
 using Valbeto.DynamicConfiguration.Components;
 using Valbeto.Glow;
 

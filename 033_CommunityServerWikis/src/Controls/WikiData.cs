@@ -66,7 +66,7 @@ namespace CommunityServer.Wikis.Controls
 					} 
 					else if (LinkTo == WikiLinkTo.CreatePage)
 					{
-						if (IgnoreLinkPermissions || WikiPermissions.Validate(wiki, ForumPermissions.CreateThreads, context.User))
+						if (IgnoreLinkPermissions || WikiPermissions.Validate(wiki, Permission.CreateThreads, context.User))
 						{
 							link = new HyperLink();
 							if (wiki.Hub == null)

@@ -44,7 +44,7 @@ namespace CommunityServer.Wikis.Controls
       {
         WikiData homeLink = new WikiData();
         homeLink.ResourceName = "Weblog_Link_Home";
-        homeLink.Tag = WrappedControlTag.ListItem;
+        homeLink.Tag = WrappedControlTag.Li;
         homeLink.LinkTo =  WikiLinkTo.HomePage;
         control.Controls.Add(homeLink);
         canManageWiki = true;
@@ -56,7 +56,7 @@ namespace CommunityServer.Wikis.Controls
       {
         PageData pageRssLink = new PageData();
         pageRssLink.ResourceName = "Wiki_Link_PageRSS";
-        pageRssLink.Tag = WrappedControlTag.ListItem;
+        pageRssLink.Tag = WrappedControlTag.Li;
         pageRssLink.LinkTo = PageLinkTo.RSS;
         control.Controls.Add(pageRssLink);
         canManageWiki = true;
@@ -67,7 +67,7 @@ namespace CommunityServer.Wikis.Controls
         // build control that toggles state
         PageSubscriptionToggleButton pageFollowLink = new PageSubscriptionToggleButton();
         pageFollowLink.DataSource = page;
-        pageFollowLink.Tag = WrappedControlTag.ListItem;
+        pageFollowLink.Tag = WrappedControlTag.Li;
         pageFollowLink.OnTemplate = new CommunityServer.Controls.SingleBoundItemTemplate(
           new CommunityServer.Controls.SingleBoundItemTemplate.DataBinder(BindPageSubscribeButtonOnContent),
           new CommunityServer.Controls.SingleBoundItemTemplate.ChildControlCreator(CreateDefaultContentControls));
@@ -86,7 +86,7 @@ namespace CommunityServer.Wikis.Controls
       {
         WikiData rssLink = new WikiData();
         rssLink.ResourceName = "Wiki_Link_RSS";
-        rssLink.Tag = WrappedControlTag.ListItem;
+        rssLink.Tag = WrappedControlTag.Li;
         rssLink.LinkTo = WikiLinkTo.RSS;
         control.Controls.Add(rssLink);
         canManageWiki = true;
@@ -133,7 +133,7 @@ namespace CommunityServer.Wikis.Controls
           
           LockPageForm lockPageForm = new LockPageForm();    
           lockPageForm.DataSource = page;    
-          lockPageForm.Tag = WrappedControlTag.ListItem;  
+          lockPageForm.Tag = WrappedControlTag.Li;  
           GoToModifiedUrlAction positiveAction = new GoToModifiedUrlAction();
           lockPageForm.SuccessActions = new Actions();
           lockPageForm.SuccessActions.Controls.Add(positiveAction);
@@ -155,7 +155,7 @@ namespace CommunityServer.Wikis.Controls
         {
           LockPageForm unlockPageForm = new LockPageForm();    
           unlockPageForm.DataSource = page;    
-          unlockPageForm.Tag = WrappedControlTag.ListItem;  
+          unlockPageForm.Tag = WrappedControlTag.Li;  
           GoToModifiedUrlAction positiveAction = new GoToModifiedUrlAction();
           unlockPageForm.SuccessActions = new Actions();
           unlockPageForm.SuccessActions.Controls.Add(positiveAction);
@@ -178,7 +178,7 @@ namespace CommunityServer.Wikis.Controls
         {
           WikiData controlPanelManageLink = new WikiData();
           controlPanelManageLink.ResourceName = "CF_WikiData_ControlPanelManage";
-          controlPanelManageLink.Tag = WrappedControlTag.ListItem;
+          controlPanelManageLink.Tag = WrappedControlTag.Li;
           controlPanelManageLink.LinkTo = WikiLinkTo.ManageWiki;
           control.Controls.Add(controlPanelManageLink);
           canManageWiki = true;
@@ -206,7 +206,7 @@ namespace CommunityServer.Wikis.Controls
           {
             WikiData createWikiLink = new WikiData();
             createWikiLink.ResourceName = "Wiki_Link_CreateWiki";
-            createWikiLink.Tag = WrappedControlTag.ListItem;
+            createWikiLink.Tag = WrappedControlTag.Li;
             createWikiLink.LinkTo = WikiLinkTo.CreateWiki;
             control.Controls.Add(createWikiLink);
             canManageWiki = true;
@@ -235,7 +235,7 @@ namespace CommunityServer.Wikis.Controls
           {
             WikiData controlPanelLink = new WikiData();
             controlPanelLink.ResourceName = "Wiki_Link_ControlPanel";
-            controlPanelLink.Tag = WrappedControlTag.ListItem;
+            controlPanelLink.Tag = WrappedControlTag.Li;
             controlPanelLink.LinkTo = WikiLinkTo.ControlPanel;
             control.Controls.Add(controlPanelLink);
             canManageWiki = true;

@@ -20,7 +20,7 @@ namespace CommunityServer.GuestBooks.Components
 				post.Subject = Transforms.CensorPost(post.Subject);
 			}
 
-			post.FormattedBody = Transforms.FormatPostText(post.Body, PostType.HTML);
+			post.FormattedBody = Transforms.FormatPostText(post.Body, PostContentType.HTML);
 
 			GuestBookDataProvider dp = GuestBookDataProvider.Instance();
 			return dp.AddPost(post, user);

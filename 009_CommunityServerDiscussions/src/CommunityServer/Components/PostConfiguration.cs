@@ -19,6 +19,9 @@ namespace CommunityServer.Components
         /// <summary>
         /// Post has been ignored
         /// </summary>
-        IsIgnoredPost = 2
+        IsIgnoredPost = 2,
+        // names ForumPost uses (same meanings)
+        AnonymousPost = IsAnonymousPost,
+        IgnoredPost = IsIgnoredPost
     }
 }
