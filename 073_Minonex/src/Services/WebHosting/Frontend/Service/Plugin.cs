@@ -57,7 +57,7 @@ namespace Minonex.Services.WebHosting.Frontend.Service
 	/// Frontend plugin for the web hosting service; it is identified by the component ID from
 	/// CommonDefinitions and adds one usage shortcut.
 	/// </summary>
-	public class WebHostingFrontend : Service
+	public class WebHostingFrontend : Minonex.WVH.ServiceFrontendPlugin.Service
 	{
 		public override ServiceComponentID    PluginID		{ get { return CommonDefinitions.ServiceComponentID; 		} }
 
