@@ -10,7 +10,7 @@ ROOT="$SITE/../.."
 mkdir -p "$SITE/bin"
 # The platform parts that build, with their references: core (005), controls (007), member/role/profile
 # providers (002), OpenID (021, with the Janrain stand-in), points (022), reporting (025), url mapping (098),
-# blogs (004), forums (009), messages (020), reader (023), wikis (033), guest books (050).
+# blogs (004), roller blogs (026), add-ons (099), forums (009), messages (020), reader (023), wikis (033), guest books (050).
 for project in 005_CommunityServer/CommunityServer.Components.csproj \
                007_CommunityServer/CommunityServer.Controls.csproj \
                002_CommunityServerASPNet20MemberRol/CommunityServer.ASPNet20MemberRole.csproj \
@@ -19,6 +19,8 @@ for project in 005_CommunityServer/CommunityServer.Components.csproj \
                025_CommunityServerReporting/CommunityServer.Reporting.csproj \
                098_PelvonorExtendedUrlMapping/Pelvonor.ExtendedUrlMapping.csproj \
                004_CommunityServerBlogs/CommunityServer.Blogs.csproj \
+               026_CommunityServerRollerBlogs/CommunityServer.RollerBlogs.csproj \
+               099_QuariFenCommunityServerStuff/QuariFen.CommunityServerStuff.csproj \
                009_CommunityServerDiscussions/CommunityServer.Discussions.csproj \
                020_CommunityServerMessages/CommunityServer.Messages.csproj \
                023_CommunityServerReader/CommunityServer.Reader.csproj \

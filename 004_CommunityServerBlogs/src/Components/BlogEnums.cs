@@ -22,6 +22,7 @@ namespace CommunityServer.Blogs.Components
 		BlogItem = Post,
 		Blog = Post | Article,
 		TrackBack = Trackback,
+		PingBack = Trackback,
 		UserEntered = Comment,
 		GroupBlogPostComment = Comment
 	}

@@ -460,6 +460,8 @@ namespace CommunityServer.Components
 		Browser = Web,
 		WebControl = Web,
 		WebSyndication = Syndication,
+		// the name the add-ons (099) use for feeds
+		Aggregator = Syndication,
 		Weblog = Web,
 		// names the messages (020) use: same meanings as above
 		Rss = Syndication,

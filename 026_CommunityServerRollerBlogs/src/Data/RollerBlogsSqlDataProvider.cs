@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 
 using CommunityServer.Components;
-using CommunityServer.RollerBlogs.Components;
+using CommunityServer.Blogs.Components;
 
 namespace CommunityServer.RollerBlogs.Data
 {
@@ -12,7 +12,7 @@ namespace CommunityServer.RollerBlogs.Data
 	/// SQL Server implementation of the feed store; every call opens its own connection and runs
 	/// one stored procedure whose name is prefixed with the database owner.
 	/// </summary>
-	public class RollerBlogsSqlDataProvider : CommunityServer.RollerBlogs.Components.RollerBlogsDataProvider
+	public class RollerBlogsSqlDataProvider : CommunityServer.Blogs.Components.RollerBlogsDataProvider
 	{
 
 		private String connectionString;
@@ -116,7 +116,7 @@ namespace CommunityServer.RollerBlogs.Data
 		/// Lists the posts already imported for one feed, looked up by the feed's section and URL
 		/// ID; the list is empty if none exist.
 		/// </summary>
-		public override System.Collections.ArrayList GetRollerBlogPosts(CommunityServer.RollerBlogs.Components.RollerBlogFeed rbf)
+		public override System.Collections.ArrayList GetRollerBlogPosts(CommunityServer.Blogs.Components.RollerBlogFeed rbf)
 		{
 			using(SqlConnection myConnection = GetSqlConnection())
 			{
@@ -145,7 +145,7 @@ namespace CommunityServer.RollerBlogs.Data
 		/// Writes the feed's new state and returns the last-update time that the procedure sets, so
 		/// the caller does not supply the timestamp.
 		/// </summary>
-		public override System.DateTime UpdateRollerBlogFeed(CommunityServer.RollerBlogs.Components.RollerBlogFeed rbf)
+		public override System.DateTime UpdateRollerBlogFeed(CommunityServer.Blogs.Components.RollerBlogFeed rbf)
 		{
 			DateTime retVal ;
 			
@@ -182,7 +182,7 @@ namespace CommunityServer.RollerBlogs.Data
 		/// updated, so the caller must store the returned ID before it can update or delete that
 		/// feed.
 		/// </summary>
-		public override int AddRollerBlogFeed(CommunityServer.RollerBlogs.Components.RollerBlogFeed rbf)
+		public override int AddRollerBlogFeed(CommunityServer.Blogs.Components.RollerBlogFeed rbf)
 		{
 			using(SqlConnection myConnection = GetSqlConnection())
 			{
@@ -220,7 +220,7 @@ namespace CommunityServer.RollerBlogs.Data
 			}
 		}
 
-		public override void DeleteRollerBlogFeed(CommunityServer.RollerBlogs.Components.RollerBlogFeed rbf)
+		public override void DeleteRollerBlogFeed(CommunityServer.Blogs.Components.RollerBlogFeed rbf)
 		{
 			using(SqlConnection myConnection = GetSqlConnection())
 			{
@@ -242,7 +242,7 @@ namespace CommunityServer.RollerBlogs.Data
 		/// Records one imported post against its feed. The parameters are the same as in
 		/// UpdateRollerBlogPost, so both must change together if the procedures change.
 		/// </summary>
-		public override void AddRollerBlogPost(CommunityServer.RollerBlogs.Components.RollerBlogPost rbp)
+		public override void AddRollerBlogPost(CommunityServer.Blogs.Components.RollerBlogPost rbp)
 		{
 			using(SqlConnection myConnection = GetSqlConnection())
 			{
@@ -269,7 +269,7 @@ namespace CommunityServer.RollerBlogs.Data
 		/// Same parameter set as AddRollerBlogPost. Which row is updated is decided by the
 		/// procedure from these keys.
 		/// </summary>
-		public override void UpdateRollerBlogPost(CommunityServer.RollerBlogs.Components.RollerBlogPost rbp)
+		public override void UpdateRollerBlogPost(CommunityServer.Blogs.Components.RollerBlogPost rbp)
 		{
 			using(SqlConnection myConnection = GetSqlConnection())
 			{

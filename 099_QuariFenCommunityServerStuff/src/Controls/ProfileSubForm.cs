@@ -98,7 +98,7 @@ namespace QuariFen.CommunityServerStuff.Controls
             }
 
             // Save newly updated profile data to cache/database
-            CommunityServer.Users.UpdateUser(user);
+            Users.UpdateUser(user);
         }
     }
 }

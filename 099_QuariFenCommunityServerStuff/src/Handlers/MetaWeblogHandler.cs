@@ -2,7 +2,6 @@ using System;
 using CommunityServer.Blogs.Components;
 using CookComputing.XmlRpc;
 using CommunityServer.Components;
-using CommunityServer.Blogs.API.Data;
 using CommunityServer.Blogs.Controls;
 using System.IO;
 using System.Web;
@@ -97,10 +96,10 @@ namespace QuariFen.CommunityServerStuff.Handlers
                 user.Password = password;
 
                 // if it is a valid user, load the user info from the database and assign it to the CSContext
-                LoginUserStatus status = CommunityServer.Users.ValidUser(user);
+                LoginUserStatus status = Users.ValidUser(user);
                 if (status == LoginUserStatus.Success)
                 {
-                    CSContext.Current.User = CommunityServer.Users.GetUser(-1, user.Username, false, false);
+                    CSContext.Current.User = Users.GetUser(-1, user.Username, false, false);
                     return true;
                 }
             }

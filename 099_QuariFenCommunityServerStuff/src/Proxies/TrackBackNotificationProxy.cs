@@ -223,7 +223,7 @@ namespace QuariFen.CommunityServerStuff.Proxies {
 			StringCollection links = new StringCollection();
 			// Captures href values, skipping page anchors and mailto, location, javascript, css
 			// and "this." targets.
-			string strFindNamespace = @"(?:[hH][rR][eE][fF]\s*=)(?:[\s""']*)(?!#|[Mm]ailto|[lL]ocation.|[jJ]avascript|.*css|.*this\.)(.*?)(?:[\s>""'])";
+			string strFindNamespace = @"(?:[hH][rR][eE][fF]\s*=)(?>[\s""']*)(?!#|[Mm]ailto|[lL]ocation.|[jJ]avascript|.*css|.*this\.)(.*?)(?:[\s>""'])";
 			Regex repl = new Regex( strFindNamespace, RegexOptions.IgnoreCase );
 
 			Match match;
