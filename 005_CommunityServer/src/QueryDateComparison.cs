@@ -12,6 +12,9 @@ namespace CommunityServer
 		EqualTo = 0,
 		GreatherThan = 1,
 		// names the controls (007) use: same meanings as above; appended values are new
-		Equal = EqualTo
+		Equal = EqualTo,
+		// names the SQL provider (008) uses: same meanings as above
+		Before = LessThan,
+		After = GreatherThan
 	}
 }

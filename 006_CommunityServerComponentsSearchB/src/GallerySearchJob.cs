@@ -29,7 +29,7 @@ namespace CommunityServer.Components.SearchBarrel
 					// Pictures also get their attachment filename indexed as subject words, but
 					// only when it differs from the subject, so the same words are not counted
 					// twice.
-					if (tp.GalleryPostType == Galleries.GalleryPostType.Picture && tp.Subject != tp.AttachmentFilename)
+					if (tp.GalleryPostType == Galleries.Components.GalleryPostType.Picture && tp.Subject != tp.AttachmentFilename)
 					{
 						col = Index(tp.AttachmentFilename, col, WordLocation.PostSubject, settingsID); // Index the attachment filename for the picture
 					}

@@ -558,7 +558,7 @@ namespace CommunityServer.Components.SearchBarrel
           {
             // Names are trimmed of spaces; an unknown user or any lookup failure is swallowed, so
             // that name just adds no filter.
-            CommunityServer.Components.User u = CommunityServer.Users.FindUserByUsername(bar.Query.UserNamesToSearch[i].TrimStart(' ').TrimEnd(' '));
+            CommunityServer.Components.User u = CommunityServer.Components.Users.FindUserByUsername(bar.Query.UserNamesToSearch[i].TrimStart(' ').TrimEnd(' '));
             userIds.Add(u.UserID);
           }
           catch

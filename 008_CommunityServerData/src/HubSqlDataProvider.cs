@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using CommunityServer.Components;
 using CommunityServer.Hubs.Components;
 using Valbeto.Common;
-using CommunityServer.Discussions.Data;
 
 namespace CommunityServer.Data
 {

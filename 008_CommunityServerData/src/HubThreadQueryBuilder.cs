@@ -59,7 +59,7 @@ namespace CommunityServer.Data
                     sortClause = " order by T.TotalViews";
                     groupBy = "T.TotalViews";
 					break;
-                case HubPageSortBy.Date:
+                case HubPageSortBy.PostDate:
                 default:
                     sortClause = " order by P.PostDate";
                     groupBy = "P.PostDate";

@@ -10,6 +10,7 @@ using CommunityServer.Components;
 using CommunityServer.Hubs.Components;
 using Valbeto.Common;
 using Valbeto.CommunityServer.MetadataExtractor;
+using SortOrder = CommunityServer.Components.SortOrder;
 
 namespace CommunityServer.Data
 {	
@@ -574,7 +575,7 @@ namespace CommunityServer.Data
                     while (reader.Read())
                     {
                         MediaGalleryPermission Permission = new MediaGalleryPermission();
-                        PopulatePermissionFromIDataReader(Permission, reader);
+                        CommonDataProvider.PopulatePermissionFromIDataReader(Permission, reader);
 
                         // Only the first row for each RoleID is kept, and later duplicates are
                         // dropped. Hashtable value order is not guaranteed, so the result order is
@@ -616,7 +617,7 @@ namespace CommunityServer.Data
                     while (reader.Read())
                     {
                         MediaGalleryPermission Permission = new MediaGalleryPermission();
-                        PopulatePermissionFromIDataReader(Permission, reader);
+                        CommonDataProvider.PopulatePermissionFromIDataReader(Permission, reader);
 
                         if (uniqueRoleIDs[Permission.RoleID] == null)
                             uniqueRoleIDs.Add(Permission.RoleID, Permission);
@@ -845,7 +846,7 @@ namespace CommunityServer.Data
                         MediaGallery mediaGallery = new MediaGallery();
                         // Rows are loaded into MediaGallery instances, so callers can cast the
                         // returned Sections to MediaGallery.
-                        PopulateSectionFromIDataRecord(reader, mediaGallery);
+                        CommonDataProvider.PopulateSectionFromIDataRecord(reader, mediaGallery);
                         mediaGalleryList.Add(mediaGallery);
                     }
                     reader.Close();

@@ -9,7 +9,6 @@ using Valbeto.Common;
 using CommunityServer.Blogs.Components;
 using CommunityServer.Components;
 using CommunityServer.Discussions.Components;
-using CommunityServer.Messages.Components;
 
 namespace CommunityServer.Data
 {	

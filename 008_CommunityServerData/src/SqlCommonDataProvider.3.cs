@@ -12,22 +12,15 @@ using CommunityServer;
 
 using CommunityServer.Blogs.Components;
 
-using CommunityServer.Caching.Components;
 
 using CommunityServer.Components;
 
 using CommunityServer.Configuration;
 
-using CommunityServer.Files.Components;
-using CommunityServer.Galleries.Components;
 using CommunityServer.Hubs.Components;
 
-using CommunityServer.Messaging.Components;
 
-using CommunityServer.Moderation.Components;
-using CommunityServer.Polls.Components;
 
-using CommunityServer.Sitemaps.Components;
 
 using Valbeto.Common;
 using Valbeto.Components;

@@ -8,6 +8,7 @@ using CommunityServer.Blogs.Components;
 using CommunityServer.Components;
 using CommunityServer.Hubs.Components;
 using Valbeto.Common;
+using SortOrder = CommunityServer.Components.SortOrder;
 
 namespace CommunityServer.Data
 {
@@ -703,7 +704,7 @@ namespace CommunityServer.Data
           while (_reader.Read())
           {
             WeblogPermission _permission = new WeblogPermission();
-            PopulatePermissionFromIDataReader(_permission, _reader);
+            CommonDataProvider.PopulatePermissionFromIDataReader(_permission, _reader);
             // Only the first row for each role is kept; later duplicates are dropped. The order of
             // the returned list follows the hashtable, not the rows.
             if (_permissions[_permission.RoleID] == null)
@@ -737,7 +738,7 @@ namespace CommunityServer.Data
           while (_reader.Read())
           {
             WeblogPermission _permission = new WeblogPermission();
-            PopulatePermissionFromIDataReader(_permission, _reader);
+            CommonDataProvider.PopulatePermissionFromIDataReader(_permission, _reader);
             // Keeps the first row per role and returns the results in hashtable order, as
             // GetBlogPermissions does.
             if (_permissions[_permission.RoleID] == null)

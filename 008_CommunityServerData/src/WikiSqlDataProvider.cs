@@ -9,6 +9,7 @@ using System.Text;
 using CommunityServer.Components;
 using CommunityServer.Wikis.Components;
 using Valbeto.Common;
+using SortOrder = CommunityServer.Components.SortOrder;
 
 namespace CommunityServer.Data
 {

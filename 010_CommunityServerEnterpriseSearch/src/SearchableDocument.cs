@@ -119,7 +119,7 @@ namespace CommunityServer.Enterprise.Search
                         }
                         catch (Exception)
                         {
-                            Thread.Sleep(1000);
+                            System.Threading.Thread.Sleep(1000);
                             try
                             {
                                 if (attachmentTempFileName != null)

@@ -60,7 +60,7 @@ namespace CommunityServer.Enterprise.Search
             float baseBoost = base.BoostFactor(s, p);
             // Comments rank at a tenth of the base boost, so a 250-char comment scores 0.1 against
             // 1.0 for an item.
-            if (SearchConfig.Instance().IndexComments && mg.MediaGalleryPostType != MediaGalleryPostType.Item)
+            if (SearchConfig.Instance().IndexComments && mg.MediaGalleryPostType != MediaGalleryPostType.File)
                 baseBoost /= 10;
             return baseBoost;
         }

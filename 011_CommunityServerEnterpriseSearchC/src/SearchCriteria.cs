@@ -5,6 +5,7 @@ namespace CommunityServer.EnterpriseSearch.Components
     /// <summary>
     /// Abstraction for search criteria.
     /// </summary>
+    [System.Serializable]
     public class SearchCriteria
     {
         public SearchQuery Query;

@@ -2,6 +2,7 @@ using System;
 using CommunityServer.Files;
 using CommunityServer.Components;
 using CommunityServer.Files.Components;
+using UserDownloadSet = CommunityServer.MediaGalleries.Components.UserDownloadSet;
 
 namespace CommunityServer.Files
 {

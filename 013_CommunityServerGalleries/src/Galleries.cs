@@ -465,7 +465,7 @@ namespace CommunityServer.Galleries
 
             foreach (Gallery gallery in cachedGalleryCollection.Values)
             {
-                if (Permissions.ValidatePermissions(gallery, PermissionSet.View_Permission, user))
+                if (Permissions.ValidatePermissions(gallery, Permission.View, user))
                 {
                     // Inactive galleries are shown only to gallery administrators, and only when
                     // View permission is also granted.

@@ -28,7 +28,11 @@ namespace CommunityServer.MailGateway.MailRoom
 		{
 			// Handlers are tried in this order and the first whose addresses map to a mailing list
 			// wins, so a list address matching several handlers goes to the earliest one.
-			Type[] handlerTypes = new Type[] { typeof(EvolutionGroupHandler), typeof(ForumsHandler), typeof(WeblogsHandler) };
+			Type[] handlerTypes = new Type[] { typeof(EvolutionGroupHandler), typeof(ForumsHandler)
+#if WEBLOGS_HANDLER // WeblogsHandler.cs: its strings are behind a string decoder no part holds, so it stays out
+				, typeof(WeblogsHandler)
+#endif
+			};
 
 			foreach (Type t in handlerTypes)
 			{

@@ -4,8 +4,11 @@ using System.Data;
 using System.Text;
 using System.Security.Cryptography;
 using CommunityServer.Components;
+#if COMMUNITY_LDAP // 014 CommunityServer.Ldap does not build (hidden strings): the LDAP contact sync stays out
 using CommunityServer.Ldap;
+#endif
 using CommunityServer.Configuration;
+using HttpHandler = CommunityServer.Components.HttpHandler;
 
 
 namespace CommunityServer.MailGateway.MailRoom
@@ -21,6 +24,7 @@ namespace CommunityServer.MailGateway.MailRoom
         {
             SqlData.CreateUpdateMailingList(list);
 
+#if COMMUNITY_LDAP
             if (PackagesConfiguration.IsPackageInstalled("Community.Ldap") && list.ApplicationType == ApplicationType.Forum)
             {
 
@@ -40,6 +44,7 @@ namespace CommunityServer.MailGateway.MailRoom
                 }
 
             }
+#endif
 
             // Flush so later reads in this request and from the cache see the saved change.
             GetMailingLists(true, true);
@@ -329,6 +334,7 @@ namespace CommunityServer.MailGateway.MailRoom
             return eh;
         }
 
+#if COMMUNITY_LDAP
         /// <summary>
         /// synchronize the LDAP contacts with the mailing lists
         /// </summary>
@@ -357,6 +363,7 @@ namespace CommunityServer.MailGateway.MailRoom
         {
             return new LdapManager();
         }
+#endif
 
     }
 }

@@ -111,7 +111,10 @@ namespace CommunityServer.Messages
 		/// Timeframe Activity
 		/// </summary>
 		Default = 4,
-		UserSiteActivity = 5
+		UserSiteActivity = 5,
+		// names the web services (032) use: same meanings as above; appended values are new
+		All = Default,
+		Group = Hub
 	}
 
 	public enum ActivityMessageType

@@ -7,7 +7,9 @@ namespace CommunityServer.Messages
 	{
 		Read,
 		Unread,
-		NotSet
+		NotSet,
+		// the name the SQL provider (008) uses: no read filter
+		All = NotSet
 	}
 
 	public enum SortConversationsBy

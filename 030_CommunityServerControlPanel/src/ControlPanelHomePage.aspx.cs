@@ -8,6 +8,7 @@ using CommunityServer.MailGateway.MailRoom;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using CommunityServer.MediaGalleries.Components;
+using Moderate = CommunityServer.Discussions.Components.Moderate;
 
 namespace CommunityServer.ControlPanel
 {

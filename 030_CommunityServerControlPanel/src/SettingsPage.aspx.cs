@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.ControlPanel.Controls;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
 
 namespace CommunityServer.ControlPanel
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using Minonex.Lib;
-using Minonex.Lib.IO;
+// using Minonex.Lib.IO; (nothing of it is used here)
 using Minonex.Lib.DataBase;
 
 namespace Minonex.ResourceManager

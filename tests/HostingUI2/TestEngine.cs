@@ -72,6 +72,33 @@ namespace Tests.HostingUI2
         public object InvokeSvcMethodOnServiceComponent(ServiceComponentKey scKey, string method, object[] args) { return Record(scKey, method, args); }
         public object InvokeSvcMethodOnService(ServiceKey sKey, string method, object[] args) { return Record(sKey, method, args); }
 
+        public UserInfo GetUserInfo(UserKey user) { return (UserInfo)Record(null, "GetUserInfo", new object[] { user }); }
+        public void SetUserData(UserData user, string oldPassword) { Record(null, "SetUserData", new object[] { user, oldPassword }); }
+        public global::Minonex.ResourceManager.PoolDataList ListPools(SearchObject search) { return (global::Minonex.ResourceManager.PoolDataList)Record(null, "ListPools", new object[] { search }); }
+        public ServiceInfo[] GetServiceInfoList() { return (ServiceInfo[])Record(null, "GetServiceInfoList", new object[0]); }
+        public global::Minonex.ResourceManager.PoolData AddPool(global::Minonex.ResourceManager.PoolData pool) { return (global::Minonex.ResourceManager.PoolData)Record(null, "AddPool", new object[] { pool }); }
+        public global::Minonex.ResourceManager.PoolData GetPool(global::Minonex.ResourceManager.PoolData pool) { return (global::Minonex.ResourceManager.PoolData)Record(null, "GetPool", new object[] { pool }); }
+        public global::Minonex.ResourceManager.ResourceData RegisterServer(global::Minonex.ResourceManager.ResourceData resourceData, ServiceComponentKey[] serviceComponents, global::Minonex.Lib.WVH.EDictionary[] configs, global::Minonex.ResourceManager.QuotaData[] quotas) { return (global::Minonex.ResourceManager.ResourceData)Record(null, "RegisterServer", new object[] { resourceData, serviceComponents, configs, quotas }); }
+        public SitePlanInfoList GetSiteTemplateInfoList(SearchObject search) { return (SitePlanInfoList)Record(null, "GetSiteTemplateInfoList", new object[] { search }); }
+        public string AsyncAddSite(SiteInfo siteInfo, UserData adminInfo) { return (string)Record(null, "AsyncAddSite", new object[] { siteInfo, adminInfo }); }
+        public SystemServerData GetSystemServer(SystemServerKey server) { return (SystemServerData)Record(null, "GetSystemServer", new object[] { server }); }
+        public void SetSystemServerData(SystemServerData server) { Record(null, "SetSystemServerData", new object[] { server }); }
+        public void RebootSystemServer(SystemServerKey server) { Record(null, "RebootSystemServer", new object[] { server }); }
+        public void SuspendSystemServer(SystemServerKey server) { Record(null, "SuspendSystemServer", new object[] { server }); }
+        public void ResumeSystemServer(SystemServerKey server) { Record(null, "ResumeSystemServer", new object[] { server }); }
+        public ScopeInfoList GetScopeInfoList(SearchObject search, bool available) { return (ScopeInfoList)Record(null, "GetScopeInfoList", new object[] { search, available }); }
+        public ScopeInfo[] GetScopeInfoArray(ScopeKey sKey) { return (ScopeInfo[])Record(null, "GetScopeInfoArray", new object[] { sKey }); }
+        public void UpdateScope(ScopeInfo sd) { Record(null, "UpdateScope", new object[] { sd }); }
+        public string AsyncAddScope(ScopeInfo sd, bool addIPs, bool completeRange) { return (string)Record(null, "AsyncAddScope", new object[] { sd, addIPs, completeRange }); }
+        public string AsyncDeleteScope(ScopeKey sKey) { return (string)Record(null, "AsyncDeleteScope", new object[] { sKey }); }
+        public void DeleteIPs(string[] ip) { Record(null, "DeleteIPs", new object[] { ip }); }
+        public void ReserveIPAddresses(string[] ips, string description) { Record(null, "ReserveIPAddresses", new object[] { ips, description }); }
+        public void UnReserveIPAddresses(string[] ips, string description) { Record(null, "UnReserveIPAddresses", new object[] { ips, description }); }
+        public LoginInfo Login { get { return null; } }
+        public AuthInfoHeader Credentials { get { return null; } }
+        public void SetLoginInfo(string username, string password, string childName, bool verify) { }
+        public void Logout() { }
+
         public static void Use()
         {
             global::Minonex.CP.ConnectionManager.ProvEngineType = typeof(TestEngine);

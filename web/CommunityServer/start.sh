@@ -10,7 +10,7 @@ ROOT="$SITE/../.."
 mkdir -p "$SITE/bin"
 # The platform parts that build, with their references: core (005), controls (007), member/role/profile
 # providers (002), OpenID (021, with the Janrain stand-in), points (022), reporting (025), url mapping (098),
-# blogs (004), roller blogs (026), add-ons (099), forums (009), messages (020), reader (023), wikis (033), guest books (050).
+# blogs (004), roller blogs (026), add-ons (099), forums (009), messages (020), reader (023), wikis (033), media galleries (018), file gallery (012), enterprise search (010 with 011), guest books (050), web services (031, 032).
 for project in 005_CommunityServer/CommunityServer.Components.csproj \
                007_CommunityServer/CommunityServer.Controls.csproj \
                002_CommunityServerASPNet20MemberRol/CommunityServer.ASPNet20MemberRole.csproj \
@@ -19,13 +19,19 @@ for project in 005_CommunityServer/CommunityServer.Components.csproj \
                025_CommunityServerReporting/CommunityServer.Reporting.csproj \
                098_PelvonorExtendedUrlMapping/Pelvonor.ExtendedUrlMapping.csproj \
                004_CommunityServerBlogs/CommunityServer.Blogs.csproj \
+               013_CommunityServerGalleries/CommunityServer.Galleries.csproj \
                026_CommunityServerRollerBlogs/CommunityServer.RollerBlogs.csproj \
                099_QuariFenCommunityServerStuff/QuariFen.CommunityServerStuff.csproj \
                009_CommunityServerDiscussions/CommunityServer.Discussions.csproj \
                020_CommunityServerMessages/CommunityServer.Messages.csproj \
                023_CommunityServerReader/CommunityServer.Reader.csproj \
                033_CommunityServerWikis/CommunityServer.Wikis.csproj \
-               050_CommunityServerGuestBooks/CommunityServer.GuestBooks.csproj; do
+               018_CommunityServerMediaGalleries/CommunityServer.MediaGalleries.csproj \
+               012_CommunityServerFiles/CommunityServer.Files.csproj \
+               010_CommunityServerEnterpriseSearch/CommunityServer.Enterprise.Search.csproj \
+               050_CommunityServerGuestBooks/CommunityServer.GuestBooks.csproj \
+               031_CommunityServerWebServicesCommon/CommunityServer.WebServices.Common.csproj \
+               032_CommunityServerWebServicesServic/CommunityServer.WebServices.Services.csproj; do
     dotnet build "$ROOT/$project" -v q -nologo -clp:ErrorsOnly
     cp "$ROOT/$(dirname "$project")"/bin/Debug/*.dll "$SITE/bin/"
 done

@@ -13,6 +13,11 @@ namespace CommunityServer.Blogs.Components
 		{
 		}
 
+		public ArchiveDataItem(Weblog weblog)
+		{
+			Weblog = weblog;
+		}
+
 		public ArchiveDataItem(Weblog weblog, DateTime date, int count)
 		{
 			Weblog = weblog;

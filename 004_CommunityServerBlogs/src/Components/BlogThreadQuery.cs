@@ -32,6 +32,10 @@ namespace CommunityServer.Blogs.Components
 		/// <summary>The query spans all blogs (aggregate lists and feeds), not one blog.</summary>
 		public bool IsAggregate = false;
 
+		/// <summary>The blogs (several) or the group whose posts are wanted, as the web services (032) ask.</summary>
+		public System.Collections.Generic.List<int> FilterBySectionList;
+		public int HubSectionID = -1;
+
 		/// <summary>Recent posts and articles of one blog.</summary>
 		public static BlogThreadQuery CreateNewSingleBlogQuery(int sectionID)
 		{

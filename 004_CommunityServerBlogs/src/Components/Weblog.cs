@@ -304,6 +304,87 @@ namespace CommunityServer.Blogs.Components
 			set { SetExtendedAttribute("ShowContact", value.ToString()); }
 		}
 
+		// the options by the names the web services (032) use
+
+		public bool EnableContact
+		{
+			get { return ShowContact; }
+			set { ShowContact = value; }
+		}
+
+		public bool EnableFeedBurnerStatistics
+		{
+			get { return IsFeedBurnerStatsEnabled; }
+			set { IsFeedBurnerStatsEnabled = value; }
+		}
+
+		public bool ExcludeOwnerFromFeedBurnerStatistics
+		{
+			get { return GetBool("ExcludeOwnerFromFeedBurnerStatistics", false); }
+			set { SetExtendedAttribute("ExcludeOwnerFromFeedBurnerStatistics", value.ToString()); }
+		}
+
+		public string AboutTitle
+		{
+			get { return GetString("AboutTitle", null); }
+			set { SetExtendedAttribute("AboutTitle", value); }
+		}
+
+		public string AboutDescription
+		{
+			get { return GetString("AboutDescription", null); }
+			set { SetExtendedAttribute("AboutDescription", value); }
+		}
+
+		public string RssLanguage
+		{
+			get { return GetString("RssLanguage", null); }
+			set { SetExtendedAttribute("RssLanguage", value); }
+		}
+
+		/// <summary>Days after a post's publication that it takes comments (0: no limit).</summary>
+		public int CommentExpirationDays
+		{
+			get { return GetInt("CommentExpirationDays", 0); }
+			set { SetExtendedAttribute("CommentExpirationDays", value.ToString()); }
+		}
+
+		public bool EnableCommentAPIOverride
+		{
+			get { return GetBool("EnableCommentAPIOverride", true); }
+			set { SetExtendedAttribute("EnableCommentAPIOverride", value.ToString()); }
+		}
+
+		/// <summary>The bits of DefaultPostConfig a new post starts with.</summary>
+		public bool EnablePostAggregationDefault
+		{
+			get { return (DefaultPostConfig & BlogPostConfig.IsAggregated) != 0; }
+			set { SetDefaultPostConfig(BlogPostConfig.IsAggregated, value); }
+		}
+
+		public bool EnableCommunityParticipationDefault
+		{
+			get { return (DefaultPostConfig & BlogPostConfig.IsCommunityAggregated) != 0; }
+			set { SetDefaultPostConfig(BlogPostConfig.IsCommunityAggregated, value); }
+		}
+
+		public bool SyndicateExcerptDefault
+		{
+			get { return (DefaultPostConfig & BlogPostConfig.SyndicateExcerpt) != 0; }
+			set { SetDefaultPostConfig(BlogPostConfig.SyndicateExcerpt, value); }
+		}
+
+		private void SetDefaultPostConfig(BlogPostConfig bit, bool on)
+		{
+			DefaultPostConfig = on ? DefaultPostConfig | bit : DefaultPostConfig & ~bit;
+		}
+
+		/// <summary>KB of the blog's files in its file storage.</summary>
+		public long DiskUsage
+		{
+			get { return WeblogFiles.GetTotalFileSize(ApplicationKey); }
+		}
+
 		/// <summary>The blog's contact address (contact form mails go here).</summary>
 		public string Email
 		{

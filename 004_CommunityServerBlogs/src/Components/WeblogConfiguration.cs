@@ -15,6 +15,22 @@ namespace CommunityServer.Blogs.Components
 	{
 		private static readonly Type thisType = typeof(WeblogConfiguration);
 
+		// the settings the web services (032) read and write (attributes of the configuration node)
+		private bool _allowNew = true;
+		private bool _authenticateOnSectionNotFound = false;
+		private string _baseTheme = null;
+		private int _blogEmailSubscriptionTimeFrequency = 60;
+		private bool _disabled = false;
+		private bool _disableSecurityFilter = false;
+		private bool _enableAtom = true;
+		private bool _enableRss = true;
+		private bool _enableSkinCache = true;
+		private bool _enableThemes = true;
+		private bool _fileOnly = false;
+		private bool _isCached = true;
+		private bool _isLocked = false;
+		private bool _rollerEnabled = false;
+		private int _servicePostCountLimit = 25;
 		private int _aggregatePostCount = 25;
 		private int _aggregatePostSize = 250;
 		private bool _truncateAggregatePost = true;
@@ -114,6 +130,21 @@ namespace CommunityServer.Blogs.Components
 			xn = col["commentScoreFactor"]; if (xn != null) _commentScoreFactor = double.Parse(xn.Value, System.Globalization.CultureInfo.InvariantCulture);
 			xn = col["ratingScoreFactor"]; if (xn != null) _ratingScoreFactor = double.Parse(xn.Value, System.Globalization.CultureInfo.InvariantCulture);
 			xn = col["viewScoreFactor"]; if (xn != null) _viewScoreFactor = double.Parse(xn.Value, System.Globalization.CultureInfo.InvariantCulture);
+			xn = col["allowNew"]; if (xn != null) _allowNew = bool.Parse(xn.Value);
+			xn = col["authenticateOnSectionNotFound"]; if (xn != null) _authenticateOnSectionNotFound = bool.Parse(xn.Value);
+			xn = col["baseTheme"]; if (xn != null) _baseTheme = xn.Value;
+			xn = col["blogEmailSubscriptionTimeFrequency"]; if (xn != null) _blogEmailSubscriptionTimeFrequency = int.Parse(xn.Value);
+			xn = col["disabled"]; if (xn != null) _disabled = bool.Parse(xn.Value);
+			xn = col["disableSecurityFilter"]; if (xn != null) _disableSecurityFilter = bool.Parse(xn.Value);
+			xn = col["enableAtom"]; if (xn != null) _enableAtom = bool.Parse(xn.Value);
+			xn = col["enableRss"]; if (xn != null) _enableRss = bool.Parse(xn.Value);
+			xn = col["enableSkinCache"]; if (xn != null) _enableSkinCache = bool.Parse(xn.Value);
+			xn = col["enableThemes"]; if (xn != null) _enableThemes = bool.Parse(xn.Value);
+			xn = col["fileOnly"]; if (xn != null) _fileOnly = bool.Parse(xn.Value);
+			xn = col["isCached"]; if (xn != null) _isCached = bool.Parse(xn.Value);
+			xn = col["isLocked"]; if (xn != null) _isLocked = bool.Parse(xn.Value);
+			xn = col["rollerEnabled"]; if (xn != null) _rollerEnabled = bool.Parse(xn.Value);
+			xn = col["servicePostCountLimit"]; if (xn != null) _servicePostCountLimit = int.Parse(xn.Value);
 		}
 
 		/// <summary>Blog administrators may always create blogs; others when in one of the createBlogsRoles (';' separated).</summary>
@@ -133,6 +164,21 @@ namespace CommunityServer.Blogs.Components
 			set { if (value != null) _attachmentSettings = value; }
 		}
 
+		public bool AllowNew { get { return _allowNew; } set { _allowNew = value; } }
+		public bool AuthenticateOnSectionNotFound { get { return _authenticateOnSectionNotFound; } set { _authenticateOnSectionNotFound = value; } }
+		public string BaseTheme { get { return _baseTheme; } set { _baseTheme = value; } }
+		public int BlogEmailSubscriptionTimeFrequency { get { return _blogEmailSubscriptionTimeFrequency; } set { _blogEmailSubscriptionTimeFrequency = value; } }
+		public bool Disabled { get { return _disabled; } set { _disabled = value; } }
+		public bool DisableSecurityFilter { get { return _disableSecurityFilter; } set { _disableSecurityFilter = value; } }
+		public bool EnableAtom { get { return _enableAtom; } set { _enableAtom = value; } }
+		public bool EnableRss { get { return _enableRss; } set { _enableRss = value; } }
+		public bool EnableSkinCache { get { return _enableSkinCache; } set { _enableSkinCache = value; } }
+		public bool EnableThemes { get { return _enableThemes; } set { _enableThemes = value; } }
+		public bool FileOnly { get { return _fileOnly; } set { _fileOnly = value; } }
+		public bool IsCached { get { return _isCached; } set { _isCached = value; } }
+		public bool IsLocked { get { return _isLocked; } set { _isLocked = value; } }
+		public bool RollerEnabled { get { return _rollerEnabled; } set { _rollerEnabled = value; } }
+		public int ServicePostCountLimit { get { return _servicePostCountLimit; } set { _servicePostCountLimit = value; } }
 		public int AggregatePostCount { get { return _aggregatePostCount; } set { _aggregatePostCount = value; } }
 		public int AggregatePostSize { get { return _aggregatePostSize; } set { _aggregatePostSize = value; } }
 		public bool TruncateAggregatePost { get { return _truncateAggregatePost; } set { _truncateAggregatePost = value; } }

@@ -12,6 +12,9 @@ namespace CommunityServer.Blogs.Components
 	/// </summary>
 	public class WeblogPermissions
 	{
+		// the blog permission the web services (032) name WeblogPermissions.CreateComment
+		public const Permission CreateComment = Permission.Reply;
+
 		/// <summary>
 		/// Private constructor: the class has only static members.
 		/// </summary>

@@ -34,6 +34,12 @@ namespace CommunityServer.Blogs.Components
 			get { return Section as Weblog; }
 		}
 
+		/// <summary>Whether the author is an owner of the post's blog.</summary>
+		public bool IsOwner
+		{
+			get { return Weblog != null && Weblog.IsOwner(Username); }
+		}
+
 		public int AggViews { get; set; }
 
 		/// <summary>The post's position within its thread (the post's sort order; 1 = the entry itself).</summary>

@@ -25,6 +25,20 @@ namespace CommunityServer.Blogs.Components
 		public static void Update(Weblog weblog)
 		{
 			Sections.UpdateSection(weblog);
+			ExpireCache(weblog);
+		}
+
+		public static void Delete(Weblog weblog)
+		{
+			Sections.DeleteSection(weblog);
+			ExpireCache(weblog);
+		}
+
+		/// <summary>
+		/// Drops the cached copy of the blog and the cached blog lists.
+		/// </summary>
+		public static void ExpireCache(Weblog weblog)
+		{
 			Sections.RemoveSectionFromCache(weblog);
 			Sections.RemoveSectionQueryResultsFromCache(ApplicationType.Weblog);
 		}

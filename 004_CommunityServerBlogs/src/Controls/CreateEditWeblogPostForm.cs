@@ -15,6 +15,7 @@ namespace CommunityServer.Blogs.Controls
 	using Valbeto.Glow;
 	using ICallbackEventHandler = System.Web.UI.ICallbackEventHandler;
 	using DropDownList = System.Web.UI.WebControls.DropDownList;
+	using PostConfigHelper = CommunityServer.Blogs.Components.PostConfigHelper;
 
 	public class CreateEditWeblogPostForm : WrappedFormBase, IDataItemsContainer, ICallbackEventHandler
 	{

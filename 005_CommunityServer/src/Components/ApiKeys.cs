@@ -13,6 +13,14 @@ namespace CommunityServer.Components
 			return "ApiKeys-User:" + userId;
 		}
 
+		/// <summary>The user's keys; flush reads them from the data provider again.</summary>
+		public static List<ApiKey> GetApiKeys(int userId, bool flush)
+		{
+			if (flush)
+				CSCache.Remove(CacheKey(userId));
+			return GetApiKeys(userId);
+		}
+
 		public static List<ApiKey> GetApiKeys(int userId)
 		{
 			string key = CacheKey(userId);

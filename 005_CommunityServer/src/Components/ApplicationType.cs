@@ -148,6 +148,29 @@ namespace CommunityServer.Components
 		CommunityWiki = Wiki,
 		HubWikiApplication = Wiki,
 		ApplicationKeyTags = Hub,
-		CommunityUser = Unknown
+		CommunityUser = Unknown,
+		// the photo galleries (013)
+		PhotoGallery = Gallery,
+		// names the SQL providers (008) use: UnsetOrAll is the unset value of a query, the tag scope
+		// of every taggable application is All; Page (hub pages) is new
+		UnsetOrAll = Unknown,
+		AllTaggableApplications = All,
+		Page = 19,
+		// names the web services (032) use: same meanings as above; appended values are new
+		BlogGroup = Weblog,
+		Discussion = Forum,
+		DiscussionBoard = Forum,
+		GroupCategory = Hub,
+		MediaGalleryServer = MediaGallery,
+		Post = Weblog,
+		Weikipage = Wiki
+	}
+
+	/// <summary>
+	/// Scopes that span applications (the SQL provider's tag lists).
+	/// </summary>
+	public enum ScopeAggregatorType
+	{
+		AllTaggableApplications = ApplicationType.AllTaggableApplications
 	}
 }

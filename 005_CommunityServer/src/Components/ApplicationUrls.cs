@@ -11,7 +11,7 @@ namespace CommunityServer.Components
 		/// <summary>
 		/// Creates the url class configured by the provider entry.
 		/// </summary>
-		public static ApplicationUrls CreateInstance(Provider provider)
+		public static ApplicationUrls CreateInstance(Valbeto.Common.Components.Provider provider)
 		{
 			return DataProviders.Invoke(provider) as ApplicationUrls;
 		}
@@ -21,12 +21,12 @@ namespace CommunityServer.Components
 			get { return SiteUrls.Instance().UrlData; }
 		}
 
-		protected string FormatUrl(string name)
+		public string FormatUrl(string name)
 		{
 			return UrlData.FormatUrl(name);
 		}
 
-		protected string FormatUrl(string name, params object[] parameters)
+		public string FormatUrl(string name, params object[] parameters)
 		{
 			return UrlData.FormatUrl(name, parameters);
 		}

@@ -67,7 +67,9 @@ namespace CommunityServer.Components
 		UserIgnored,
 		UserUnignored,
 		// names the forums (009) use: same meanings as above; appended values are new
-		Moderated = ToggleModerate
+		Moderated = ToggleModerate,
+		// names the web services (032) use: same meanings as above; appended values are new
+		IsApproved = ToggleApproval
 	}
     
     public enum ModeratedForumMode
@@ -79,7 +81,12 @@ namespace CommunityServer.Components
 	public enum ModerationLevel
 	{
         Moderated,
-        Unmoderated
+        Unmoderated,
+        // the name the media galleries (018) use: same meaning
+        FullAccess = Unmoderated,
+        // names the web services (032) use: same meanings as above; appended values are new
+        PostModeration = Moderated,
+        Anonymous = Unmoderated
 	}
 
 	public enum ModeratorActions
@@ -135,7 +142,8 @@ namespace CommunityServer.Components
 		// names the blogs (004) use: same meanings as above; appended values are new
 		UpdateNoSideEffects,
 		// names the messages (020) use: same meanings as above
-		Destroy = Delete
+		Destroy = Delete,
+		UpdateSave = Update
 	}
 
 	public enum PasswordRecovery
@@ -161,7 +169,10 @@ namespace CommunityServer.Components
 		TopOnly = TopLevelPathOnly,
 		TopAndAllSubPaths = AllPaths,
 		// name the wikis (033) use: same meaning
-		Top = TopLevelPathOnly
+		Top = TopLevelPathOnly,
+		// names the web services (032) use: same meanings as above; appended values are new
+		AllLevels = AllPaths,
+		TopDirectoryOnly = TopLevelPathOnly
 	}
 
 	public enum PendingRequestType
@@ -170,7 +181,10 @@ namespace CommunityServer.Components
 		FromMe,
 		// names the controls (007) use: same meanings as above; appended values are new
 		Outgoing = FromMe,
-		Incoming = ToMe
+		Incoming = ToMe,
+		// names the SQL provider (008) uses: same meanings as above
+		Requestor = FromMe,
+		Requestee = ToMe
 	}
 
 
@@ -274,6 +288,11 @@ namespace CommunityServer.Components
 		DeletePageComment = Moderate,
 		CreateThreads = Post,
 		Attach = LocalAttachment,
+		// names the galleries (013) use: posting pictures, viewing and commenting, editing, owning
+		PostAccess = Post,
+		Post_View = View | Reply,
+		Edit_Post = Edit,
+		CanOwn = Administer,
 		// names the controls (007) use: same meanings as above; appended values are new
 		AddEditPost = Post,
 		EditOthersPosts = EditOthers,
@@ -294,7 +313,54 @@ namespace CommunityServer.Components
 		PostAttachment_AddLocal = LocalAttachment,
 		PostAttachment_AddRemote = RemoteAttachment,
 		Post_Delete = Delete,
-		Join = 4096
+		Join = 4096,
+		// names the media galleries (018) use: same meanings as above (Download is the Read bit)
+		Download = Read,
+		Group_Attach = Read,
+		Section_Access = View,
+		Gallery_ReadForums = View,
+		MediaGalleryAdministration = Administer,
+		CreateTrustedPosts = Moderate,
+		MediaGallery_ApprovePost = Moderate,
+		MediaGalleryPostFeedback_Delete = Moderate,
+		Post_Moderate = Moderate,
+		Moderation_ManageReports = Moderate,
+		Gallery_DeletePosts_Content = Delete,
+		Manage_Delete = Delete,
+		Manage_Edit = Edit,
+		// names the mail gateway (016) uses: same meanings as above
+		ManageSectionEnableMail = Administer,
+		PostReply = Reply,
+		Attachment = LocalAttachment,
+		// names the web services (032) use: same meanings as above; appended values are new
+		AdministerGroup = Administer,
+		Attachments_AllowExternal = RemoteAttachment,
+		CreateComment = Reply,
+		CreatePost = Post,
+		CreateReply = Reply,
+		DeletePost = Delete,
+		EditItem = Edit,
+		EditOtherPosts = EditOthers,
+		EditOwnPost = Edit,
+		EditPost = Edit,
+		FileDelete = Delete,
+		FileUpload = LocalAttachment,
+		Forum_ViewForums = View,
+		FullAccess = View,
+		Hub_ManageContent = Moderate,
+		ModerateGroupApplications = Administer,
+		ModeratePost = Moderate,
+		ReplyToPost = Reply,
+		// names the file gallery (012) uses: same meanings as above
+		Entry_DownloadFile = Read,
+		Create_Comments = Reply,
+		Moderate_Comments = Moderate,
+		ManagePublicPostDelete = Delete,
+		PostView = View,
+		PostEdit = Edit,
+		FileGallery_Delete = Delete,
+		FileGallery_Edit = Edit,
+		AccessPublicLinks = View
 	}
 
     public enum PingType
@@ -318,7 +384,10 @@ namespace CommunityServer.Components
 		TotalThreads,
 		MostRecentPostDate,
 		// names the blogs (004) use: same meanings as above; appended values are new
-		SortOrder
+		SortOrder,
+		// the web services' (032) "not supplied" value
+		Default,
+		Unspecified = Default
 	}
 
 	public enum PostContentType
@@ -338,7 +407,15 @@ namespace CommunityServer.Components
 		// names the blogs (004) use: same meanings as above; appended values are new
 		Html = HTML,
 		// names the controls (007) use: same meanings as above; appended values are new
-		SimplePage = 5
+		SimplePage = 5,
+		// a picture (gallery post)
+		GraphicFile = 6,
+		// names the web services (032) use: same meanings as above; appended values are new
+		Normal = HTML,
+		MediaGalleryComment = Comment,
+		// a file (file gallery entry); the control panel (030) names it File
+		FileUpload = 7,
+		File = FileUpload
 	}
     
     public enum PostFilterType
@@ -372,7 +449,9 @@ namespace CommunityServer.Components
 		// names the controls (007) use: same meanings as above; appended values are new
 		Text = Empty,
 		// the wikis (033) use it: content a viewer embeds as a web page
-		Web = 16
+		Web = 16,
+		// the media galleries (018) use it: an uploaded file of no other media type
+		File = 32
 	}
 
 	[Flags]
@@ -423,13 +502,18 @@ namespace CommunityServer.Components
 		None = Ignore,
 		IsLive = Approved,
 		// names the controls (007) use: same meanings as above; appended values are new
-		Active = Approved
+		Active = Approved,
+		// names the web services (032) use: same meanings as above; appended values are new
+		Published = Approved
 	}
     
     public enum PostSearchStatus
     {
         NotIndexed = 0,
-        Indexed
+        Indexed,
+        // names the enterprise search (010, 011) uses: same meanings as above
+        Ready = NotIndexed,
+        LocallyIndexed = Indexed
     }
     
     public enum PostTarget
@@ -473,6 +557,9 @@ namespace CommunityServer.Components
 		// names the controls (007) use: same meanings as above; appended values are new
 		Edit = EditPost,
 		ContentExcerpt = 12,
+		// names the galleries (013) use
+		Gallery = Web,
+		Feed = Syndication,
 		CMS = 13,
 		External = 14,
 		Link = 15,
@@ -482,7 +569,16 @@ namespace CommunityServer.Components
 		SameWindow = 19,
 		Selected = 20,
 		ToWindow = 21,
-		ViewPost = 22
+		ViewPost = 22,
+		// names the web services (032) use: same meanings as above; appended values are new
+		Api = Web,
+		ApiPost = Web,
+		ForumsPost = Web,
+		Post = Web,
+		WebService = Web,
+		TitleOnly = ContentExcerpt,
+		// the name the file gallery (012) uses
+		Normal = Web
 	}
 
 
@@ -538,7 +634,15 @@ namespace CommunityServer.Components
     	// names the forums (009) use: same meanings as above; appended values are new
     	Item = Thread,
 		// names the blogs (004) use: same meanings as above
-		PostRating = Post
+		PostRating = Post,
+		// names the media galleries (018) use: their posts are rated by thread ID, blog posts by post ID
+		MediaGalleryFilePost = Thread,
+		WeblogPost = Thread,
+		Blog = Post,
+		// names the web services (032) use: same meanings as above; appended values are new
+		Default = Thread,
+		Forum = Thread,
+		ForumThread = Thread
 	}
 
 	public struct RssPingback
@@ -554,7 +658,11 @@ namespace CommunityServer.Components
         Success,
         DuplicateUserName,
         DisallowedUserName,
-        InsufficientPermissions
+        InsufficientPermissions,
+        // names the web services (032) use: same meanings as above; appended values are new
+        Unknown = UnknownFailure,
+        DuplicateUsername = DuplicateUserName,
+        DisallowedUsername = DisallowedUserName
     }
 
 	public enum SearchMode
@@ -579,7 +687,11 @@ namespace CommunityServer.Components
 		// names the blogs (004) use: same meanings as above; appended values are new
 		TagRank = Relevance,
 		// names the controls (007) use: same meanings as above; appended values are new
-		Newest = DateDescending
+		Newest = DateDescending,
+		// names the search barrel (006) uses: same meanings as above (Index is the order of creation)
+		CreationDateAscending = Index,
+		LastUpdatedDateOldestFirst = DateAscending,
+		LastUpdatedDateMostRecentFirst = DateDescending
 	}
 
 
@@ -602,7 +714,9 @@ namespace CommunityServer.Components
 		MembershipType,
 		MembershipDate,
 		// names the blogs (004) use: same meanings as above; appended values are new
-		JoinDate = MembershipDate
+		JoinDate = MembershipDate,
+		// the name the media galleries (018) use: same meaning
+		LastModified = MembershipDate
 	}
 
 
@@ -632,7 +746,13 @@ namespace CommunityServer.Components
 		// names the controls (007) use: same meanings as above; appended values are new
 		SectionParticipant = Member,
 		Regular = Member,
-		ModeratedPending = PendingMember
+		ModeratedPending = PendingMember,
+		// the name the media galleries (018) use for a gallery's owners
+		EditAccess = Owner,
+		// names the web services (032) use: same meanings as above; appended values are new
+		IsOwner = Owner,
+		IsModerator = Manager,
+		IsPendingApproval = PendingMember
 	}
 
 	public enum SectionRatingType
@@ -643,7 +763,9 @@ namespace CommunityServer.Components
 		Stars = ThreadRating,
 		StarRating = ThreadRating,
 		Post = PostRating,
-		None = 2
+		None = 2,
+		// the name the media galleries (018) use: blog posts rated one by one
+		Blog = PostRating
 	}
 
 	public enum SectionSortBy
@@ -666,7 +788,17 @@ namespace CommunityServer.Components
 		NumberOfPosts = TotalPosts,
 		NumberOfThreads = Thread,
 		ParentName = Name,
-		Sort = SortOrder
+		Sort = SortOrder,
+		// names the media galleries (018) use: same meanings as above
+		Recency = LastPost,
+		ModificationDate = LastPost,
+		TotalResources = TotalPosts,
+		TotalGroups = Thread,
+		CreateDate = DateCreated,
+		// names the SQL provider (008) uses: same meanings as above; Rank is new
+		MostRecentPostDate = LastPost,
+		TotalThreads = Thread,
+		Rank = 8
 	}
 
     public enum SerializationType
@@ -676,7 +808,15 @@ namespace CommunityServer.Components
         User,
         Other,
     	// names the forums (009) use: same meanings as above; appended values are new
-    	ExtendedAttributesPost = Post
+    	ExtendedAttributesPost = Post,
+    	// names the mail parts (015, 016) use
+    	ForumGroup = Section,
+    	ApplicationExtendedAttributes = Section,
+    	// the name the media galleries (018) use
+    	ExtendedAttributesSection = Section,
+    	// names the SQL provider (008) uses
+    	ThemeConfigurationData = Other,
+    	AddonDataConfiguration = Other
     }
 
     public struct SerializerData
@@ -742,7 +882,12 @@ namespace CommunityServer.Components
 		UserName = Username,
 		LastActivity = LastActiveDate,
 		JoinDate = JoinedDate,
-		Date = JoinedDate
+		Date = JoinedDate,
+		// names the SQL provider (008) uses: same meanings as above; Karma is new
+		DateJoined = JoinedDate,
+		LastPost = LastActiveDate,
+		PostCount = Posts,
+		Karma = 7
 	}
 
 	public enum SpamStatus
@@ -817,7 +962,10 @@ namespace CommunityServer.Components
 		Past2Months = TwoMonths,
 		Past3Months = ThreeMonths,
 		Past6Months = SixMonths,
-		Past12Months = OneYear
+		Past12Months = OneYear,
+		// the web services' (032) "not supplied" value
+		Inherit,
+		Unspecified = Inherit
 	}
 
 	public enum ThreadStatus

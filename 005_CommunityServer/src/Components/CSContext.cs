@@ -1274,6 +1274,26 @@ namespace CommunityServer.Components
 			set { _postID = value; }
 		}
 
+		/// <summary>The post name the request names (query string "PostName"); null when absent.</summary>
+		public string PostName
+		{
+			get { return _postName ?? (_postName = QueryString["PostName"]); }
+			set { _postName = value; }
+		}
+		private string _postName;
+
+		/// <summary>The category the request names (query string "CategoryID"; -1 when absent).</summary>
+		public int CategoryID
+		{
+			get { return GetIntFromQueryString("CategoryID", -1); }
+		}
+
+		/// <summary>The ID of the user making the request.</summary>
+		public int UserID
+		{
+			get { return User.UserID; }
+		}
+
 		/// <summary>
 		/// The section the request names (query string "SectionID"; -1 when absent), read on first use.
 		/// </summary>

@@ -15,6 +15,11 @@ namespace CommunityServer.Components
         // names the BlogML import/export (003) uses: same meanings as above
         Always = All,
         Moderate = Anonymous,
-        Disabled = None
+        Disabled = None,
+        // names the web services (032) use: same meanings as above; appended values are new
+        Off = None,
+        On = All,
+        Closed = Ignore,
+        SiteDefault = 5
     }
 }

@@ -240,7 +240,7 @@ namespace CommunityServer.Components
 				DataRecordHelper.GetString(dr, "ExceptionMessage", string.Empty));
 		}
 
-		public static Friendship PopulateFriendshipFromIDataReader(IDataRecord dr)
+		public Friendship PopulateFriendshipFromIDataReader(IDataRecord dr)
 		{
 			Friendship friendship = new Friendship();
 			friendship.FriendshipID = DataRecordHelper.GetInt32(dr, "ID");

@@ -11,6 +11,8 @@ namespace CommunityServer.Components
 		Create, 
 		Update, 
 		Delete, 
-		NotSet
+		NotSet,
+		// the name the SQL provider (008) uses for an update that sends its new values
+		Save = Update
 	}
 }

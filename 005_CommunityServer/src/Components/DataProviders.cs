@@ -18,7 +18,7 @@ namespace CommunityServer.Components
 		{
 		}
 
-		public static object Invoke(Provider dataProvider)
+		public static object Invoke(Valbeto.Common.Components.Provider dataProvider)
 		{
 			if (dataProvider == null)
 				throw new CSException(CSExceptionType.NullProvider, "No provider is configured.");
@@ -34,7 +34,7 @@ namespace CommunityServer.Components
 			return Activator.CreateInstance(type);
 		}
 
-		public static object CreateInstance(Provider dataProvider)
+		public static object CreateInstance(Valbeto.Common.Components.Provider dataProvider)
 		{
 			return Invoke(dataProvider);
 		}
@@ -47,7 +47,7 @@ namespace CommunityServer.Components
 			get { return CommonDataProvider.Instance(); }
 		}
 
-		public static string GetConnectionString(Provider dataProvider)
+		public static string GetConnectionString(Valbeto.Common.Components.Provider dataProvider)
 		{
 			string name = dataProvider.Attributes["connectionStringName"];
 			if (Globals.IsNullorEmpty(name))
@@ -63,7 +63,7 @@ namespace CommunityServer.Components
 			return value;
 		}
 
-		public static string GetDatabaseOwner(Provider dataProvider)
+		public static string GetDatabaseOwner(Valbeto.Common.Components.Provider dataProvider)
 		{
 			string name = dataProvider.Attributes["databaseOwnerStringName"];
 			string owner = Globals.IsNullorEmpty(name) ? null : ConfigurationManager.AppSettings[name];

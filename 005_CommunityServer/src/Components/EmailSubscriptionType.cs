@@ -21,6 +21,10 @@ namespace CommunityServer.Components
 		// names the controls (007) use: same meanings as above; appended values are new
 		NoEmail = None,
 		NotifyAndBecomeParticipant = 15,
+		// names the galleries (013) use: no mail, new pictures, new pictures and comments
+		Never = None,
+		Instant = Thread,
+		TrackReplies = Post,
 		UseForumDefault = -1
 	}
 }

@@ -16,6 +16,8 @@ namespace CommunityServer.Components
 		Forum = Section,
 		ForumPost = Post,
 		// names the controls (007) use: same meanings as above; appended values are new
-		Sections = Section
+		Sections = Section,
+		// the name the media galleries (018) use
+		MediaGallery = Section
 	}
 }

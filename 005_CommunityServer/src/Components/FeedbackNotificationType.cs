@@ -10,6 +10,8 @@ namespace CommunityServer.Components
         AllComments,
 		// names the blogs (004) use: same meanings as above; appended values are new
 		All = AllFeedback,
-		Comments = AllComments
+		Comments = AllComments,
+		// names the web services (032) use: same meanings as above; appended values are new
+		Summary = 3
 	}
 }

@@ -9,6 +9,10 @@ namespace CommunityServer.Components
 		/// <summary>
 		/// Global navigation thumbnail size.
 		/// </summary>
-		Small = 1
+		Small = 1,
+		/// <summary>
+		/// Full-size icon (the file gallery's entry thumbnails, 012).
+		/// </summary>
+		Original = 2
 	}
 }

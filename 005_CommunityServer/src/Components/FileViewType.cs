@@ -21,6 +21,11 @@ namespace CommunityServer.Components
 		Embed = 6,
 		// names the wikis (033) use: the viewer's default (full) view
 		Dynamic = View,
-		Rendered = View
+		Rendered = View,
+		// names the media galleries (018) use: same meanings as above
+		HighRes = View,
+		Auto = View,
+		IconSmall = Preview,
+		Attachment = PostAttachment
 	}
 }

@@ -12,6 +12,11 @@ namespace CommunityServer.Components
 		Accepted = Approved,
 		// names the controls (007) use: same meanings as above; appended values are new
 		Rejected = 3,
-		AllStatuses = 9999
+		AllStatuses = 9999,
+		// the name the SQL provider (008) uses: same meaning
+		All = AllStatuses,
+		// names the web services (032) use: same meanings as above; appended values are new
+		Requested = Pending,
+		Broken = Rejected
 	}
 }

@@ -7,6 +7,8 @@ namespace CommunityServer.Components
 		/// </summary>
 		NotSet,
 		Male,
-		Female
+		Female,
+		// names the web services (032) use: same meanings as above; appended values are new
+		Unspecified = NotSet
 	}
 }

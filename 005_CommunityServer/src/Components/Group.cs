@@ -52,6 +52,19 @@ namespace CommunityServer.Components
 		/// </summary>
 		public bool HideSections { get; set; }
 
+		/// <summary>The groups of the same application whose parent is this group.</summary>
+		public List<Group> SubGroups
+		{
+			get
+			{
+				List<Group> subGroups = new List<Group>();
+				foreach (Group group in CommonDataProvider.Instance().GetGroups(ApplicationType, false).Values)
+					if (group.ParentGroupID == GroupID && group.GroupID != GroupID)
+						subGroups.Add(group);
+				return subGroups;
+			}
+		}
+
 		public bool HasSections
 		{
 			get { return sections.Count > 0; }

@@ -46,6 +46,22 @@ namespace CommunityServer.Components
 		}
 
 		/// <summary>
+		/// Leaves out the groups the current user has hidden (User.GroupIgnoreFilter, set by the group
+		/// visibility toggle). Only narrows the given set; the cached dictionary stays whole.
+		/// </summary>
+		public static Dictionary<int, Group> HideGroups(Dictionary<int, Group> groups)
+		{
+			int[] ignored = CSContext.Current.User.GroupIgnoreFilter;
+			Dictionary<int, Group> visible = new Dictionary<int, Group>();
+			foreach (KeyValuePair<int, Group> entry in groups)
+			{
+				if (Array.IndexOf(ignored, entry.Value.GroupID) < 0)
+					visible.Add(entry.Key, entry.Value);
+			}
+			return visible;
+		}
+
+		/// <summary>
 		/// Stores the group's changes (009 forum groups, group editing in place).
 		/// </summary>
 		public static void UpdateGroup(Group group)

@@ -123,6 +123,11 @@ namespace CommunityServer.Components
 			set { roleID = value; }
 		}
 
+		public string RoleIDString
+		{
+			get { return roleID.ToString(); }
+		}
+
 		/// <summary>
 		/// The name of the role.
 		/// </summary>
@@ -188,6 +193,16 @@ namespace CommunityServer.Components
 				context.Response.Redirect(Globals.GetSiteUrls().Message(exceptionType), true);
 			else
 				throw new CSException(exceptionType, applicationType, key);
+		}
+
+		/// <summary>As above; outside a web request the exception carries the message.</summary>
+		public static void RedirectOrException(CSExceptionType exceptionType, string message)
+		{
+			HttpContext context = HttpContext.Current;
+			if (context != null && CSContext.Current.IsWebRequest)
+				context.Response.Redirect(Globals.GetSiteUrls().Message(exceptionType), true);
+			else
+				throw new CSException(exceptionType, message);
 		}
 
 		#endregion

@@ -14,6 +14,17 @@ namespace CommunityServer.Components
 	{
 		private Permissions() {}
 
+		// the names the media galleries (018) give the permissions they check
+		public const Permission RESPOND_TO_POSTS = Permission.Reply;
+		public const Permission MANAGE_POSTS = Permission.Moderate;
+		public const Permission AccessPermissionKey = Permission.View;
+		public const Permission Read = Permission.Read;
+		// the name the mail gateway (016) gives the permission it checks
+		public const Permission CREATE_POSTS = Permission.Post;
+		// the names the file gallery (012) gives the permissions it checks
+		public const Permission FILE_GALLERY_DELETE = Permission.Delete;
+		public const Permission FILE_GALLERY_READ = Permission.View;
+
 		private static List<String> _hiddenRoles;
 		/// <summary>
 		/// Built-in role names, filled lazily on first access. The list is shared and can be

@@ -293,10 +293,23 @@ namespace CommunityServer.Components
 			set { SetExtendedAttribute("VideoImageUrl", value); }
 		}
 
+		public string VideoFileFormat
+		{
+			get { return GetExtendedAttribute("VideoFileFormat"); }
+			set { SetExtendedAttribute("VideoFileFormat", value); }
+		}
+
 		public string VideoDuration
 		{
 			get { return GetExtendedAttribute("VideoDuration"); }
 			set { SetExtendedAttribute("VideoDuration", value); }
+		}
+
+		/// <summary>A short summary of the post (the extended attribute WeblogPost also reads).</summary>
+		public string Excerpt
+		{
+			get { return GetExtendedAttribute("Excerpt"); }
+			set { SetExtendedAttribute("Excerpt", value); }
 		}
 
 		public int VideoWidth

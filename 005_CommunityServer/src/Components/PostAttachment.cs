@@ -19,6 +19,17 @@ namespace CommunityServer.Components
 			this.FileName = fileName;
 		}
 
+		/// <summary>An attachment whose data is in the given stream (an upload through a web service).</summary>
+		public PostAttachment( string fileName, string contentType, Stream content ) : this( fileName, contentType, content.Length )
+		{
+			this.Content = content;
+		}
+
+		/// <summary>
+		/// The attachment's data while it is uploaded or read from a file storage; null otherwise.
+		/// </summary>
+		public Stream Content { get; set; }
+
 		/// <summary>
 		/// Builds a remote attachment by requesting the URL. The URL itself is kept as FileName,
 		/// and dimensions are left at zero.
@@ -68,6 +79,7 @@ namespace CommunityServer.Components
 			this.IsRemote = postAttachment.IsRemote;
 			this.PostID = postAttachment.PostID;
 			this.UserID = postAttachment.UserID;
+			this.Content = postAttachment.Content;
 
 			// Copies the date only when HasDateCreated reports one.
 			if( postAttachment.HasDateCreated )
@@ -80,6 +92,7 @@ namespace CommunityServer.Components
 		{
 			this.Length = postedFile.ContentLength;
 			this.ContentType = postedFile.ContentType;
+			this.Content = postedFile.InputStream;
 			// Keeps only the part after the last backslash, which drops a client-side folder path:
 			// "C:\docs\a.png" becomes "a.png". With no backslash, LastIndexOf gives -1, so the
 			// whole name is kept.

@@ -5,9 +5,31 @@ namespace CommunityServer.Components
 	/// <summary>
 	/// A category (tag) of the posts of a section; categories nest by ParentID and Path.
 	/// </summary>
-	public class PostCategory
+	public class PostCategory : IComparable
 	{
 		private Section section;
+
+		/// <summary>
+		/// The order List.Sort puts categories in: by name, or with the most threads or the newest
+		/// post first.
+		/// </summary>
+		public static PostCategorySortBy SortBy = PostCategorySortBy.Name;
+
+		public int CompareTo(object obj)
+		{
+			PostCategory other = obj as PostCategory;
+			if (other == null)
+				return 1;
+			switch (SortBy)
+			{
+				case PostCategorySortBy.TotalThreads:
+					return other.TotalThreads.CompareTo(TotalThreads);
+				case PostCategorySortBy.MostRecentPostDate:
+					return other.MostRecentPostDate.CompareTo(MostRecentPostDate);
+				default:
+					return string.Compare(Name, other.Name, StringComparison.CurrentCultureIgnoreCase);
+			}
+		}
 
 		public PostCategory()
 		{

@@ -21,6 +21,21 @@ namespace CommunityServer.Components
 		/// Stores the user's rating of the item (replacing an earlier one of the same user) and
 		/// gives the item's new number of ratings and their sum.
 		/// </summary>
+		/// <summary>The user's rating of the item, or -1 when he has not rated it.</summary>
+		public static int GetRating(RatingType ratingType, int itemID, int userID)
+		{
+			foreach (Rating rating in GetRatings(ratingType, itemID))
+				if (rating.UserID == userID)
+					return rating.Value;
+			return -1;
+		}
+
+		public static void Rate(Rating rating)
+		{
+			int ratingCount, ratingSum;
+			Rate(rating, out ratingCount, out ratingSum);
+		}
+
 		public static void Rate(Rating rating, out int ratingCount, out int ratingSum)
 		{
 			CommonDataProvider.Instance().Rate(rating, out ratingCount, out ratingSum);

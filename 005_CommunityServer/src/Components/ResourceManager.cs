@@ -122,7 +122,7 @@ namespace CommunityServer.Components
 			}
 		}
 
-		private static string LanguagesPath
+		internal static string LanguagesPath
 		{
 			get
 			{
@@ -132,7 +132,7 @@ namespace CommunityServer.Components
 			}
 		}
 
-		private static XmlDocument LoadFile(string path, string cacheKey)
+		internal static XmlDocument LoadFile(string path, string cacheKey)
 		{
 			XmlDocument doc = HttpRuntime.Cache[cacheKey] as XmlDocument;
 			if (doc == null)

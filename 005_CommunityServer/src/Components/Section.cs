@@ -100,6 +100,28 @@ namespace CommunityServer.Components
 		}
 
 		/// <summary>
+		/// What the role may do in this section: its allowed bits less its denied ones; nothing
+		/// for a role the section does not list.
+		/// </summary>
+		public Permission RolePermission(string role)
+		{
+			PermissionBase p = permissionSet[role] as PermissionBase;
+			return p == null ? 0 : p.AllowMask & ~p.DenyMask;
+		}
+
+		/// <summary>
+		/// The roles that may do any of the given things in this section.
+		/// </summary>
+		public string[] AllowedRoles(Permission permission)
+		{
+			ArrayList roles = new ArrayList();
+			foreach (string role in permissionSet.Keys)
+				if ((RolePermission(role) & permission) != 0)
+					roles.Add(role);
+			return (string[])roles.ToArray(typeof(string));
+		}
+
+		/// <summary>
 		/// A section is private when the Everyone role may not view it.
 		/// </summary>
 		public virtual bool IsPrivate

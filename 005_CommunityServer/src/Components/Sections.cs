@@ -507,7 +507,7 @@ namespace CommunityServer.Components
 			return GetRandomSection(applicationSections, ensureHasThreads);
 		}
 
-		internal static Section GetRandomSection(List<Section> sections, bool ensureHasThreads)
+		public static Section GetRandomSection(List<Section> sections, bool ensureHasThreads)
 		{
 			// When ensureHasThreads is set, only sections with at least one thread are eligible.
 			// If none have threads, the result is null.

@@ -38,7 +38,10 @@ namespace CommunityServer.Components
 
 		public int TotalRecords { get; set; }
 
-		public int PageIndex { get; set; }
+		/// <summary>
+		/// The page each listed thread starts on (PostID to page index), when the query asks for it.
+		/// </summary>
+		public Dictionary<int, int> PageIndex { get; set; } = new Dictionary<int, int>();
 
 		public bool HasResults
 		{

@@ -437,6 +437,18 @@ namespace CommunityServer.Components
 
 		public int TotalPosts { get; set; }
 
+		/// <summary>The name of the rank whose post count range holds the user's posts; empty when none fits.</summary>
+		public string UserRank
+		{
+			get
+			{
+				foreach (Rank rank in Ranks.GetRanks())
+					if (TotalPosts >= rank.PostingCountMinimum && TotalPosts <= rank.PostingCountMaximum)
+						return rank.RankName;
+				return string.Empty;
+			}
+		}
+
 		/// <summary>
 		/// The post count shown when the real count is hidden (a minimum set by an administrator).
 		/// </summary>

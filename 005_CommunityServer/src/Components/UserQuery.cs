@@ -17,7 +17,7 @@ namespace CommunityServer.Components
 		public UserAccountStatus Status = UserAccountStatus.Approved;
 		public bool IncludeRecordCount = true;
 		public bool IncludeHiddenUsers = false;
-		public int[] UserIDs;
+		public int[] UserIDs = new int[0];
 		public string[] Usernames;
 
 		public string SearchText;

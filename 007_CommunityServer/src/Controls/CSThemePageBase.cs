@@ -175,6 +175,12 @@ namespace CommunityServer.Controls
 			query.SortOrder = SortOrder.Descending;
 		}
 
+		/// <summary>Records where the current user is, for the users online list.</summary>
+		protected virtual void SetLocation(string text)
+		{
+			UsersOnline.SetLocation(text, CurrentCSContext.RawUrl);
+		}
+
 		protected virtual void AddTrackback(string title, string permalink, string pingUrl)
 		{
 			CSControlUtility.Instance().AddTrackback(this, title, permalink, pingUrl);

@@ -1333,7 +1333,9 @@ namespace CommunityServer.Controls
         /// </summary>
         Unknown,
         // the wikis (033) use it: no tag (033 PageMerger then renders its title in h2); not in WrappedControlTagHelper's table
-        None
+        None,
+        // the media galleries (018) use it: a list whose wrapper is not shown; not in WrappedControlTagHelper's table
+        Hidden
     }
 
     /// <summary>

@@ -11,6 +11,20 @@ namespace CommunityServer.Discussions.Components
 	/// </summary>
 	public class Forum : Section, CommunityServer.Components.IFavorableContent, IViewableContent, ITagsContainer, IContentContainer
 	{
+		/// <summary>KB of the forum's attachments in the attachment storage folder ("{site}.{forum}.*").</summary>
+		public long DiskUsage
+		{
+			get
+			{
+				string location = ForumConfiguration.Instance().AttachmentSettings.CalculateFileSystemStorageLocation();
+				long bytes = 0;
+				if (System.IO.Directory.Exists(location))
+					foreach (string file in System.IO.Directory.GetFiles(location, string.Format("{0}.{1}.*", SettingsID, SectionID)))
+						bytes += new System.IO.FileInfo(file).Length;
+				return bytes / 1024;
+			}
+		}
+
 		/// <summary>
 		/// Built on first read from the extended attribute and cleared when a new value is set.
 		/// </summary>

@@ -72,5 +72,16 @@ namespace CommunityServer.Discussions.Components
             ForumDataProvider dp = ForumDataProvider.Instance();
             return dp.GetGroupForumPermissions(groupID);
         }
+
+        // the forum permissions by the names the web services (032) use
+        public const CommunityServer.Components.Permission ViewPosts = CommunityServer.Components.Permission.View;
+        public const CommunityServer.Components.Permission UpdatePosts = CommunityServer.Components.Permission.Edit;
+        public const CommunityServer.Components.Permission CreateNewThread = CommunityServer.Components.Permission.Post;
+
+        public static class OriginalForumPermissions
+        {
+            public const CommunityServer.Components.Permission NEW_THREAD = CommunityServer.Components.Permission.Post;
+            public const CommunityServer.Components.Permission DEL_THREAD = CommunityServer.Components.Permission.Delete;
+        }
     }
 }

@@ -8,6 +8,13 @@ namespace CommunityServer.Discussions.Components
 	/// </summary>
 	public class ForumPost : Post, IFavorableContent, IRateableContent, ITaggableContent, IViewableContent
 	{
+        /// <summary>The post's place in its thread (its sort order), as the web services (032) name it.</summary>
+        public int IndexInThread
+        {
+            get { return SortOrder; }
+            set { SortOrder = value; }
+        }
+
         #region Fields
         private Section section = null;
         private string threadStarterUsername = "";

@@ -20,6 +20,17 @@ namespace CommunityServer.Discussions.Components
 		public bool IgnoreStickyPosts = false;
 		public DateTime ThreadsNewerThan = DateTime.MinValue;
 		public List<int> FilterBySectionList;
+		public List<int> ExcludeSectionList;
+
+		public bool HasFilterBySectionList
+		{
+			get { return FilterBySectionList != null && FilterBySectionList.Count > 0; }
+		}
+
+		public bool HasExcludeSectionList
+		{
+			get { return ExcludeSectionList != null && ExcludeSectionList.Count > 0; }
+		}
 
 		/// <summary>
 		/// The sort direction (the query's SortOrder).

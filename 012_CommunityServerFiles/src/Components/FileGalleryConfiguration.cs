@@ -147,7 +147,7 @@ namespace CommunityServer.Files.Components
 
 				if(attributes["aggregatePostCount"] != null)
 				{
-					this.aggregatePostCount = int.Parse(attributes["aggregatePostCount"].ToString());
+					this.aggregatePostCount = int.Parse(attributes["aggregatePostCount"].Value);
 				}
 				
 			}

@@ -1,5 +1,6 @@
 using CommunityServer.Components;
 using System.Resources;
+using ResourceManager = CommunityServer.Components.ResourceManager;
 
 namespace CommunityServer.Files.Components
 {

@@ -84,7 +84,7 @@ namespace CommunityServer.Files.Components
                 string tmp = GetExtendedAttribute("EnableRssSyndication");
                 // An unset attribute defaults to true. A value that is not a bool throws from
                 // bool.Parse.
-                return tmp != string.Empty ? bool.Parse(tmp) : true;
+                return !string.IsNullOrEmpty(tmp) ? bool.Parse(tmp) : true;
             }
             set { this.SetExtendedAttribute("EnableRssSyndication", value.ToString()); }
         }
@@ -98,7 +98,7 @@ namespace CommunityServer.Files.Components
             get
             {
                 string tmp = GetExtendedAttribute("EnableTagsRss");
-                return tmp != string.Empty ? bool.Parse(tmp) : true;
+                return !string.IsNullOrEmpty(tmp) ? bool.Parse(tmp) : true;
             }
             set { this.SetExtendedAttribute("EnableTagsRss", value.ToString()); }
         }
@@ -112,7 +112,7 @@ namespace CommunityServer.Files.Components
             get
             {
                 string tmp = GetExtendedAttribute("EnableComments");
-                return tmp != string.Empty ? bool.Parse(tmp) : true;
+                return !string.IsNullOrEmpty(tmp) ? bool.Parse(tmp) : true;
             }
             set { this.SetExtendedAttribute("EnableComments", value.ToString()); }
         }
@@ -127,7 +127,7 @@ namespace CommunityServer.Files.Components
             {
                 string tmp = GetExtendedAttribute("ModerateComments");
                 // An unset attribute defaults to false.
-                return tmp != string.Empty && bool.Parse(tmp);
+                return !string.IsNullOrEmpty(tmp) && bool.Parse(tmp);
             }
             set { this.SetExtendedAttribute("ModerateComments", value.ToString()); }
         }
@@ -141,7 +141,7 @@ namespace CommunityServer.Files.Components
             get
             {
                 string tmp = GetExtendedAttribute("EnableCommentNotification");
-                return tmp != string.Empty && bool.Parse(tmp);
+                return !string.IsNullOrEmpty(tmp) && bool.Parse(tmp);
             }
             set { this.SetExtendedAttribute("EnableCommentNotification", value.ToString()); }
         }
@@ -155,7 +155,7 @@ namespace CommunityServer.Files.Components
             get
             {
                 string tmp = GetExtendedAttribute("EnableEntryNotification");
-                return tmp != string.Empty && bool.Parse(tmp);
+                return !string.IsNullOrEmpty(tmp) && bool.Parse(tmp);
             }
             set { this.SetExtendedAttribute("EnableEntryNotification", value.ToString()); }
         }
@@ -169,7 +169,7 @@ namespace CommunityServer.Files.Components
             get
             {
                 string tmp = GetExtendedAttribute("EnableRatings");
-                return tmp != string.Empty ? bool.Parse(tmp) : true;
+                return !string.IsNullOrEmpty(tmp) ? bool.Parse(tmp) : true;
             }
             set { this.SetExtendedAttribute("EnableRatings", value.ToString()); }
         }
@@ -183,7 +183,7 @@ namespace CommunityServer.Files.Components
             get
             {
                 string tmp = GetExtendedAttribute("EnableDisclaimer");
-                return tmp != string.Empty && bool.Parse(tmp);
+                return !string.IsNullOrEmpty(tmp) && bool.Parse(tmp);
             }
             set { this.SetExtendedAttribute("EnableDisclaimer", value.ToString()); }
         }
@@ -195,7 +195,7 @@ namespace CommunityServer.Files.Components
         public string RestrictedFileExtensions
         {
             // Dots, whitespace and pipes are removed. For example, ".exe, .bat" becomes "exe,bat".
-            get { return badextensionchars.Replace(GetExtendedAttribute("RestrictedFileExtensions"), ""); }
+            get { return badextensionchars.Replace(GetExtendedAttribute("RestrictedFileExtensions") ?? "", ""); }
             set { this.SetExtendedAttribute("RestrictedFileExtensions", value); }
         }
 
@@ -205,7 +205,7 @@ namespace CommunityServer.Files.Components
         /// </summary>
         public string AllowedFileExtensions
         {
-            get { return badextensionchars.Replace(GetExtendedAttribute("AllowedFileExtensions"), ""); }
+            get { return badextensionchars.Replace(GetExtendedAttribute("AllowedFileExtensions") ?? "", ""); }
             set { this.SetExtendedAttribute("AllowedFileExtensions", value); }
         }
 
@@ -218,7 +218,7 @@ namespace CommunityServer.Files.Components
             get
             {
                 string tmp = GetExtendedAttribute("EnableExternalLinks");
-                return tmp != string.Empty ? bool.Parse(tmp) : true;
+                return !string.IsNullOrEmpty(tmp) ? bool.Parse(tmp) : true;
             }
             set { this.SetExtendedAttribute("EnableExternalLinks", value.ToString()); }
         }

@@ -1,6 +1,5 @@
 using System.Web.UI;
 using CommunityServer.Files.Components;
-using CommunityServer.Files.Data;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using System.Web.UI.WebControls;

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.Files.Components;
+using SectionQuery = CommunityServer.Controls.SectionQuery;
 
 namespace CommunityServer.Files.Controls
 {

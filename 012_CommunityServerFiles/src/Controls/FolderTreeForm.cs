@@ -8,6 +8,7 @@ using CommunityServer.Components;
 using CommunityServer.Files.Components;
 using ComponentArt.Web.UI;
 using System.Text.RegularExpressions;
+using Group = CommunityServer.Components.Group;
 
 namespace CommunityServer.Files.Controls
 {

@@ -8,6 +8,7 @@ namespace CommunityServer.Galleries.Components
 
 
     using CommunityServer.Components;
+    using Group = CommunityServer.Components.Group;
 
     using cscommon = CommunityServer.Components.CommonDataProvider;
 
@@ -43,7 +44,7 @@ namespace CommunityServer.Galleries.Components
             get { return CSContext.Current.SiteSettings.SiteName; }
         }
 
-        protected override string EnclosureUrl(PostAttachmentMetaData pa)
+        protected override string EnclosureUrl(PostAttachment pa)
         {
             // Remote attachments store their URL in FileName and are linked as is.
             if (pa.IsRemote)

@@ -34,7 +34,12 @@ namespace CommunityServer.Galleries.Components
             get { return Globals.HostPath(this.Context.Request.Url); }
         }
 
-        protected override Section GetCurrentSection
+        public override IViewableContent ContentForSyndication
+        {
+            get { return CurrentGallery; }
+        }
+
+        protected Section CurrentSection
         {
             get
             {
@@ -46,7 +51,7 @@ namespace CommunityServer.Galleries.Components
 					gallery = Galleries.GetGallery(context.ApplicationKey);
 					// The access check runs only on the first resolve, and it needs View
 					// permission for the current user.
-					Permissions.AccessCheck(gallery, PermissionSet.View_Permission, context.User);
+					Permissions.AccessCheck(gallery, Permission.View, context.User);
 				}
                 return gallery;
             }

@@ -1,7 +1,7 @@
 using System.Web;
 using System.Xml.Serialization;
 using Valbeto.Components;
-using Valbeto.CommunityServer.Metadata.Extractor;
+using Valbeto.CommunityServer.MetadataExtractor;
 using Valbeto.Tasks;
 
 using CommunityServer;

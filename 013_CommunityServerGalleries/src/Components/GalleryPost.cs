@@ -8,6 +8,7 @@ using CommunityServer.Galleries.Components;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using Valbeto.CommunityServer.MetadataExtractor;
+using Tag = Valbeto.CommunityServer.MetadataExtractor.Tag;
 using Valbeto.CommunityServer.MetadataExtractor.Exif;
 using Valbeto.CommunityServer.MetadataExtractor.Imaging.Jpeg;
 
@@ -39,7 +40,7 @@ namespace CommunityServer.Galleries.Components
 
 				string Temp;
 				Temp = GetExtendedAttribute("Width");
-				if(Temp != string.Empty)
+				if(!string.IsNullOrEmpty(Temp))
 					return int.Parse(Temp);
 				return 0;
 			}
@@ -56,7 +57,7 @@ namespace CommunityServer.Galleries.Components
 
 				string Temp;
 				Temp = GetExtendedAttribute("Height");
-				if(Temp != string.Empty)
+				if(!string.IsNullOrEmpty(Temp))
 					return int.Parse(Temp);
 				return 0;
 			}
@@ -80,7 +81,7 @@ namespace CommunityServer.Galleries.Components
 			{
 				string Temp;
 				Temp = GetExtendedAttribute("ImageSize");
-				if(Temp != string.Empty)
+				if(!string.IsNullOrEmpty(Temp))
 					return int.Parse(Temp);
 				return 0;
 			}
@@ -97,7 +98,7 @@ namespace CommunityServer.Galleries.Components
 				Temp = GetExtendedAttribute("EnableExif");
 				// A per-post value overrides the gallery default; a stored value that is not
 				// "True" or "False" makes bool.Parse throw.
-				if(Temp != string.Empty)
+				if(!string.IsNullOrEmpty(Temp))
 					return bool.Parse(Temp);
 				return Galleries.GetGallery(SectionID).EnableExif;
 			}
@@ -589,6 +590,11 @@ namespace CommunityServer.Galleries.Components
 		
 		
 		
+		public bool HasExcerpt
+		{
+			get { return !Globals.IsNullorEmpty(Excerpt); }
+		}
+
 		public bool HasTitleUrl
 		{
 			get
@@ -666,6 +672,10 @@ namespace CommunityServer.Galleries.Components
 			{
 				ThreadID = value;
 			}
+		}
+		IList IThread.Ratings
+		{
+			get { return Ratings.GetRatings(RatingType.Post, ThreadID); }
 		}
 		public Gallery Gallery
 		{

@@ -104,11 +104,11 @@ namespace CommunityServer.Galleries.Components
 						dp.UpdatePictureMetadata(post.PostID, metadata);
 
 					// Add picture data
-					CSEvents.BeforePostAttachment(post, pictureData, ObjectState.Create, ApplicationType.Gallery);
+					pictureData.Content = CSEvents.BeforePostAttachment(pictureData, pictureData.Content, ObjectState.Create, ApplicationType.Gallery);
 					// Attachment data is written only after the post row exists because the file
 					// name and the attachment row both key on the post.
 					CreatePictureData(post, pictureData);
-					CSEvents.AfterPostAttachment(post, pictureData, ObjectState.Create, ApplicationType.Gallery);
+					CSEvents.AfterPostAttachment(pictureData, ObjectState.Create, ApplicationType.Gallery);
 
 					// Clears the gallery's picture lists and this picture's cached entry so
 					// readers see the new picture at once.

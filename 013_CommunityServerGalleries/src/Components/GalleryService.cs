@@ -196,7 +196,7 @@ namespace CommunityServer.Galleries.Components
 			LoginSetSection();
 
 			// Category names come from the current gallery only.
-			ArrayList categories = GalleryPostCategories.GetCategories( currentGallery.SectionID, true, true, -1, false );
+			ArrayList categories = new ArrayList( PostCategories.GetCategories( currentGallery.SectionID, true, true, -1, false ) );
 			string[] categoryNames = new string[categories.Count];
 			for( int n = 0; n < categories.Count; n++ )
 			{

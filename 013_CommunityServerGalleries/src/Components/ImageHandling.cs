@@ -10,6 +10,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 
 using CommunityServer;
+using Valbeto.CommunityServer.MetadataExtractor.Imaging.Jpeg;
 using CommunityServer.Components;
 using CommunityServer.Galleries.Components;
 

@@ -12,6 +12,7 @@ using System.Web.UI.WebControls.WebParts;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.Galleries.Components;
+using SearchForm = CommunityServer.Controls.SearchForm;
 
 namespace CommunityServer.Galleries.Controls
 {
@@ -56,7 +57,7 @@ namespace CommunityServer.Galleries.Controls
                     }
                     else if (!String.IsNullOrEmpty(GalleryConfiguration.DefautApplicationKey))
                     {
-                        _gallery = Galleries.Components.Galleries.GetGallery(GalleryConfiguration.DefautApplicationKey);
+                        _gallery = CommunityServer.Galleries.Galleries.GetGallery(GalleryConfiguration.DefautApplicationKey);
                     }
                 }
 
@@ -85,7 +86,7 @@ namespace CommunityServer.Galleries.Controls
 
         public string GetPostUrl(GalleryPost post)
         {
-            return GalleryUrls.Instance().ViewPicture((post.Section ?? Galleries.Components.Galleries.GetGallery(post.SectionID)).ApplicationKey, post);
+            return GalleryUrls.Instance().ViewPicture((post.Section ?? CommunityServer.Galleries.Galleries.GetGallery(post.SectionID)).ApplicationKey, post);
         }
 
         public GalleryConfiguration GalleryConfiguration

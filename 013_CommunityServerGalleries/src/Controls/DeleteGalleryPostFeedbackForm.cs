@@ -155,7 +155,7 @@ namespace CommunityServer.Galleries.Controls
             }
 
             // Falls back to loading the gallery by SectionID when the post does not carry it.
-            Gallery gallery = galleryPost.Gallery ?? CommunityServer.Galleries.Components.Galleries.GetGallery(galleryPost.SectionID);
+            Gallery gallery = galleryPost.Gallery ?? CommunityServer.Galleries.Galleries.GetGallery(galleryPost.SectionID);
             CSContext context = GalleryControlUtility.Instance().GetCurrentCSContext(this.Page);
 
             // Non-owners get no form at all. This is only a display check, and the click handler
@@ -193,7 +193,7 @@ namespace CommunityServer.Galleries.Controls
             if (galleryPost == null)
                 return;
 
-            Gallery gallery = galleryPost.Gallery ?? CommunityServer.Galleries.Components.Galleries.GetGallery(galleryPost.SectionID);
+            Gallery gallery = galleryPost.Gallery ?? CommunityServer.Galleries.Galleries.GetGallery(galleryPost.SectionID);
             CSContext context = GalleryControlUtility.Instance().GetCurrentCSContext(this.Page);
 
             // Repeats the owner check at postback time, so a forged click from a non-owner fails

@@ -40,17 +40,17 @@ namespace CommunityServer.Galleries.Controls
             CSControlUtility.DataContainer container = GetParentDataContainer(currentControl);
             while (container != null)
             {
-                if( container.GetObject<GalleryPost>() != null )
+                if( container.Get<GalleryPost>() != null )
                 {
-                    GalleryPost dataItem = container.GetObject<GalleryPost>();
+                    GalleryPost dataItem = container.Get<GalleryPost>();
                     if (dataItem.GalleryPostType == GalleryPostType.Image)
                     {
                         return dataItem;
                     }
                 }
-                if( container.GetObject<IndexPost>() != null )
+                if( container.Get<IndexPost>() != null )
                 {
-                    IndexPost indexPost = container.GetObject<IndexPost>();
+                    IndexPost indexPost = container.Get<IndexPost>();
                     if( indexPost.ApplicationType == ApplicationType.Gallery )
                     {
                         // Index (search) items carry only an ID, so the photo is reloaded; a
@@ -68,7 +68,7 @@ namespace CommunityServer.Galleries.Controls
 
                 container = GetParentDataContainer(container.Control);
             }
-            GalleryPost inPost = GetCSThemePage(currentControl.Page).CurrentPost as GalleryPost;
+            GalleryPost inPost = GetPageContext(currentControl.Page).GetCurrent<Post>() as GalleryPost;
             if (inPost != null)
             {
                 if (inPost.GalleryPostType == GalleryPostType.Image)
@@ -90,9 +90,9 @@ namespace CommunityServer.Galleries.Controls
             CSControlUtility.DataContainer container = GetParentDataContainer(currentControl);
             while (container != null)
             {
-                if (container.GetObject<GalleryPost>() != null)
+                if (container.Get<GalleryPost>() != null)
                 {
-                    GalleryPost dataItem = container.GetObject<GalleryPost>();
+                    GalleryPost dataItem = container.Get<GalleryPost>();
                     if (dataItem.GalleryPostType == GalleryPostType.Comment || dataItem.GalleryPostType == GalleryPostType.Trackback)
                     {
                         return dataItem;
@@ -101,7 +101,7 @@ namespace CommunityServer.Galleries.Controls
                 container = GetParentDataContainer(container.Control);
             }
 
-            GalleryPost inPost = GetCSThemePage(currentControl.Page).CurrentPost as GalleryPost;
+            GalleryPost inPost = GetPageContext(currentControl.Page).GetCurrent<Post>() as GalleryPost;
             if (inPost != null)
             {
                 if (inPost.GalleryPostType == GalleryPostType.Comment || inPost.GalleryPostType == GalleryPostType.Trackback)
@@ -122,41 +122,41 @@ namespace CommunityServer.Galleries.Controls
             CSControlUtility.DataContainer  container = GetParentDataContainer( currentControl );
             while( container != null )
             {
-                if( container.GetObject<Gallery>() != null )
+                if( container.Get<Gallery>() != null )
                 {
-                    return container.GetObject<Gallery>();
+                    return container.Get<Gallery>();
                 }
-                if (container.GetObject<GalleryPost>() != null)
+                if (container.Get<GalleryPost>() != null)
                 {
-                    GalleryPost post = container.GetObject<GalleryPost>();
+                    GalleryPost post = container.Get<GalleryPost>();
                     if (post.Section != null && post.Section as Gallery != null)
                         return post.Section as Gallery;
                     else
-                        return Components.Galleries.GetGallery( post.SectionID );
+                        return CommunityServer.Galleries.Galleries.GetGallery( post.SectionID );
                 }
-                if( container.GetObject<IndexPost>() != null )
+                if( container.Get<IndexPost>() != null )
                 {
-                    IndexPost post = container.GetObject<IndexPost>();
+                    IndexPost post = container.Get<IndexPost>();
                     if( post.ApplicationType == ApplicationType.Gallery )
                     {
-                        return Components.Galleries.GetGallery( post.SectionName );
+                        return CommunityServer.Galleries.Galleries.GetGallery( post.SectionName );
                     }
                 }
-                if( container.GetObject<PostCategory>() != null )
+                if( container.Get<PostCategory>() != null )
                 {
-                    PostCategory post = container.GetObject<PostCategory>();
-                    return Components.Galleries.GetGallery( post.SectionID );
+                    PostCategory post = container.Get<PostCategory>();
+                    return CommunityServer.Galleries.Galleries.GetGallery( post.SectionID );
                 }
 
                 container = GetParentDataContainer( container.Control );
             }
 
-            Gallery gallery = GetCSThemePage( currentControl.Page ).CurrentSection as Gallery;
+            Gallery gallery = GetPageContext(currentControl.Page).GetCurrent<Section>() as Gallery;
             // With no page section, the configured default application key is used, when it is
             // set.
             if ( gallery == null && !String.IsNullOrEmpty(GalleryConfiguration.Instance().DefautApplicationKey) )
             {
-                gallery = Components.Galleries.GetGallery( GalleryConfiguration.Instance().DefautApplicationKey );
+                gallery = CommunityServer.Galleries.Galleries.GetGallery( GalleryConfiguration.Instance().DefautApplicationKey );
             }
 
             return gallery;
@@ -171,39 +171,39 @@ namespace CommunityServer.Galleries.Controls
 
             while (container != null)
             {
-                if (container.GetObject<Group>() != null)
+                if (container.Get<Group>() != null)
                 {
-                    Group group = container.GetObject<Group>();
+                    Group group = container.Get<Group>();
                     if (group.ApplicationType == ApplicationType.Gallery)
                         return group;
                 }
-                if (container.GetObject<GalleryPost>() != null)
+                if (container.Get<GalleryPost>() != null)
                 {
-                    GalleryPost post = container.GetObject<GalleryPost>();
+                    GalleryPost post = container.Get<GalleryPost>();
                     Gallery section;
                     if (post.Section != null && post.Section as Gallery != null)
                         section = post.Section as Gallery;
                     else
-                        section = Components.Galleries.GetGallery(post.SectionID);
+                        section = CommunityServer.Galleries.Galleries.GetGallery(post.SectionID);
                     // Throws if the post's gallery cannot be found, since section is used without
                     // a null check.
                     return GalleryGroups.GetGroup(section.GroupID, true, false, false);
                 }
-                if (container.GetObject<IndexPost>() != null)
+                if (container.Get<IndexPost>() != null)
                 {
-                    IndexPost post = container.GetObject<IndexPost>();
+                    IndexPost post = container.Get<IndexPost>();
                     if (post.ApplicationType == ApplicationType.Gallery)
                     { return GalleryGroups.GetGroup(post.GroupID, true, false, false); }
                 }
-                if (container.GetObject<Gallery>() != null)
+                if (container.Get<Gallery>() != null)
                 {
-                    Gallery gallery = container.GetObject<Gallery>();
+                    Gallery gallery = container.Get<Gallery>();
                     return GalleryGroups.GetGroup(gallery.GroupID, true, false, false); 
                 }
                 container = GetParentDataContainer(container.Control);
             }
 
-            Group group2 = GetCSThemePage(currentControl.Page).CurrentGroup;
+            Group group2 = GetPageContext(currentControl.Page).GetCurrent<Group>();
             if (group2 != null && group2.ApplicationType == ApplicationType.Gallery)
                 return group2;
             else

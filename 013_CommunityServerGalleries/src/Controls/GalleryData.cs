@@ -87,7 +87,7 @@ namespace CommunityServer.Galleries.Controls
                         case GalleryLinkTo.ControlPanel:
                             // The control panel, new post and category links all require Moderate
                             // permission on the gallery.
-                            if (Permissions.ValidatePermissions(gallery, PermissionSet.Moderate_Permission, csContext.User))
+                            if (Permissions.ValidatePermissions(gallery, Permission.Moderate, csContext.User))
                             {
                                 link = new HyperLink();
                                 link.NavigateUrl = GalleryUrls.Instance().ControlPanel_Photos_Gallery(gallery.SectionID);
@@ -98,7 +98,7 @@ namespace CommunityServer.Galleries.Controls
                             break;
 
                         case GalleryLinkTo.AddGalleryPost:
-                            if (Permissions.ValidatePermissions(gallery, PermissionSet.Moderate_Permission, csContext.User))
+                            if (Permissions.ValidatePermissions(gallery, Permission.Moderate, csContext.User))
                             {
                                 link = new HyperLink();
                                 link.NavigateUrl = GalleryUrls.Instance().ControlPanel_Photos_NewPost(gallery.SectionID);
@@ -109,7 +109,7 @@ namespace CommunityServer.Galleries.Controls
                             break;
 
                         case GalleryLinkTo.ManagePostCategories:
-                            if (Permissions.ValidatePermissions(gallery, PermissionSet.Moderate_Permission, csContext.User))
+                            if (Permissions.ValidatePermissions(gallery, Permission.Moderate, csContext.User))
                             {
                                 link = new HyperLink();
                                 link.NavigateUrl = GalleryUrls.Instance().ControlPanel_Photos_CategoryManager_Gallery(gallery.SectionID);
@@ -134,7 +134,7 @@ namespace CommunityServer.Galleries.Controls
                             // A public feed URL is used when anonymous users can view the gallery;
                             // otherwise a user-token URL is used only when secure syndication is
                             // enabled.
-                            if (gallery.EnableRss && Permissions.ValidatePermissions(gallery, PermissionSet.View_Permission, Users.GetAnonymousUser(true)))
+                            if (gallery.EnableRss && Permissions.ValidatePermissions(gallery, Permission.View, Users.GetAnonymousUser(true)))
                             {
                                 link = new HyperLink();
                                 link.NavigateUrl = GalleryUrls.Instance().Rss(RssType.Categories, gallery.ApplicationKey);
@@ -150,7 +150,7 @@ namespace CommunityServer.Galleries.Controls
                             break;
 
                         case GalleryLinkTo.RssPictures:
-                            if (gallery.EnableRss && Permissions.ValidatePermissions(gallery, PermissionSet.View_Permission, Users.GetAnonymousUser(true)))
+                            if (gallery.EnableRss && Permissions.ValidatePermissions(gallery, Permission.View, Users.GetAnonymousUser(true)))
                             {
                                 link = new HyperLink();
                                 link.NavigateUrl = GalleryUrls.Instance().Rss(RssType.Pictures, gallery.ApplicationKey);
@@ -168,7 +168,7 @@ namespace CommunityServer.Galleries.Controls
                         case GalleryLinkTo.TagsHome:
                             // The tags home link is offered only for galleries with flat tag
                             // categorization.
-                            if (gallery.CategorizationType == TagCategorization.Flat)
+                            if (gallery.CategorizationType == CategorizationType.Tag)
                             {
                                 link = new HyperLink();
                                 link.NavigateUrl = GalleryUrls.Instance().TagsHome(gallery.ApplicationKey);

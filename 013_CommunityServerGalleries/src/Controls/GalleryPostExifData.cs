@@ -1,6 +1,7 @@
 using System;
 using System.Web.UI.WebControls;
 using Valbeto.CommunityServer.MetadataExtractor;
+using Tag = Valbeto.CommunityServer.MetadataExtractor.Tag;
 using CommunityServer.Controls;
 using CommunityServer.Components;
 
@@ -45,7 +46,7 @@ namespace CommunityServer.Galleries.Controls
 			get
 			{
 				if (_tag == null)
-					_tag = GalleryControlUtility.Instance().GetCurrentBoundObject<Tag>(this);
+					_tag = GalleryControlUtility.Instance().GetCurrent<Tag>(this);
 
 				return _tag;
 			}

@@ -9,6 +9,7 @@ using System.Web.UI;
 using CommunityServer.Galleries.Components;
 
 using Valbeto.CommunityServer.MetadataExtractor;
+using Tag = Valbeto.CommunityServer.MetadataExtractor.Tag;
 
 namespace CommunityServer.Galleries.Controls
 {

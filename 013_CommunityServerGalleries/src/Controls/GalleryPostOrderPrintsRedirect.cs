@@ -47,7 +47,7 @@ namespace CommunityServer.Galleries.Controls
                 AutomatedVisible = false;
                 return;
             }
-            Gallery gallery = post.Gallery ?? Galleries.Components.Galleries.GetGallery(post.SectionID);
+            Gallery gallery = post.Gallery ?? CommunityServer.Galleries.Galleries.GetGallery(post.SectionID);
             CommunityServer.Components.CSContext csContext = GalleryControlUtility.Instance().GetCurrentCSContext(this.Page);
 
             string gappKey = gallery.ApplicationKey;

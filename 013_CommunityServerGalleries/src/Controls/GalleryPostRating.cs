@@ -134,7 +134,7 @@ namespace CommunityServer.Galleries.Controls
                     if (DataSource != null)
                     {
                         GalleryPost post = DataSource as GalleryPost;
-    		            Gallery gallery = post.Gallery ?? Components.Galleries.GetGallery( post.SectionID );
+    		            Gallery gallery = post.Gallery ?? CommunityServer.Galleries.Galleries.GetGallery( post.SectionID );
                         CSContext context = GalleryControlUtility.Instance().GetCurrentCSContext( this.Page );
 
                         if (!gallery.ValidateRatings(post) || context.User.IsAnonymous)
@@ -158,7 +158,8 @@ namespace CommunityServer.Galleries.Controls
                 // first ratings.
                 int previousUserRating = Ratings.GetRating(RatingType.Post, post.ThreadID, context.User.UserID);
                 Rating rating = new Rating(RatingType.Post, post.ThreadID, context.User, (int)value);
-                Ratings.Rate(rating);
+                int ratingCount, ratingSum;
+                Ratings.Rate(rating, out ratingCount, out ratingSum);
                 if (previousUserRating == -1)
                 {
                     _currentVotes = post.TotalRatings + 1;

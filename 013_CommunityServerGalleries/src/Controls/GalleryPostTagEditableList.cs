@@ -73,7 +73,7 @@ namespace CommunityServer.Galleries.Controls
             // Editors of any other type are left unconfigured and keep resolving their gallery
             // from the current context.
             if (inlineTagEditor is InlineTagEditor)
-                ((InlineTagEditor)inlineTagEditor).DataSource = CommunityServer.Galleries.Components.Galleries.GetGallery(sectionID);
+                ((InlineTagEditor)inlineTagEditor).DataSource = CommunityServer.Galleries.Galleries.GetGallery(sectionID);
         }
     }
 }

@@ -80,7 +80,7 @@ namespace CommunityServer.Galleries.Controls
                         QueryOverrides.ApplyQueryOverrides(groupQuery);
 
                     //Galleries that the user can see
-                    List<Group> unfilteredGroups = CommunityServer.Galleries.Components.Galleries.GetGalleryGroups(true, false, false);
+                    List<Group> unfilteredGroups = CommunityServer.Galleries.Galleries.GetGalleryGroups(true, false, false);
 
                     int totalRecords = 0;
 

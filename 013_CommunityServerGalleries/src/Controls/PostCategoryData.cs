@@ -37,7 +37,7 @@ namespace CommunityServer.Galleries.Controls
                 PostCategory c = this.DataSource as PostCategory;
                 if (c != null)
                 {
-                    Gallery g = Galleries.Components.Galleries.GetGallery(c.SectionID);
+                    Gallery g = CommunityServer.Galleries.Galleries.GetGallery(c.SectionID);
                     CSContext context = GalleryControlUtility.Instance().GetCurrentCSContext(Page);
 
                     switch (LinkTo)

@@ -9,7 +9,7 @@ namespace CommunityServer.Galleries.Controls
     /// <summary>
     /// Summary description for TagCloud.
     /// </summary>
-    public class TagCloud : CommunityServer.Controls.BaseTagCloud
+    public class TagCloud : CommunityServer.Controls.TagCloud
     {
         private List<Tag> _tags;
         public TagCloud()

@@ -27,7 +27,7 @@ namespace CommunityServer.Galleries.Controls
 
                 CSContext csContext = GalleryControlUtility.Instance().GetCurrentCSContext(Page);
                 // Anonymous View permission decides between a public URL and a user-token URL.
-                bool hasAnonymousRss = Permissions.ValidatePermissions(g, PermissionSet.View_Permission, Users.GetAnonymousUser(true));
+                bool hasAnonymousRss = Permissions.ValidatePermissions(g, Permission.View, Users.GetAnonymousUser(true));
 
                 if (hasAnonymousRss)
                     return GalleryUrls.Instance().Rss(g.ApplicationKey, tags, true);

@@ -40,7 +40,7 @@ namespace CommunityServer.Galleries.HttpHandler
                     if (picture != null) csContext.PostID = picture.PostID;
                 }
 
-                Gallery gallery = Galleries.Components.Galleries.GetGallery(csContext.ApplicationKey);
+                Gallery gallery = CommunityServer.Galleries.Galleries.GetGallery(csContext.ApplicationKey);
 
                 int sectionId = gallery.SectionID;
 
@@ -120,7 +120,7 @@ namespace CommunityServer.Galleries.HttpHandler
                 {
                     // Execution continues after this call. Whether the request stops here depends
                     // on what Return404 does.
-                    Valbeto.Components.WebHelper.Return404(context);
+                    Valbeto.Common.Components.WebHelper.Return404(context);
                 }
 
                 // Get Post Height and Width

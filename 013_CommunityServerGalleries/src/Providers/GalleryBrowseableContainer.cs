@@ -14,6 +14,7 @@ using CommunityServer.Galleries;
 using CommunityServer.Galleries.Components;
 using CommunityServer.Configuration;
 using Valbeto.Glow;
+using DropDownList = System.Web.UI.WebControls.DropDownList;
 
 namespace CommunityServer.Galleries.Providers
 {

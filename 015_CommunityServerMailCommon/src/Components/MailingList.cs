@@ -28,6 +28,10 @@ namespace CommunityServer.Mail.Common.Components
 			set { _emailAddress = value; }
 		}
 
+        public bool EnableAutoDelete { get; set; }
+
+        public int AutoDeleteThreshold { get; set; }
+
         public bool PassiveMode
 		{
             get { return GetBool("PassiveMode", false); }

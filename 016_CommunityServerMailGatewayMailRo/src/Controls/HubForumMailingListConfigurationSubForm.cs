@@ -84,7 +84,7 @@ namespace CommunityServer.MailGateway.MailRoom.Controls
 			Hub currentHub = DataSource as Hub;
 
 			//Check for the permissions for manage_applications for the classification hub.
-			if (currentHub == null || !CommunityServer.Components.Permissions.ValidatePermissions(currentHub, CommunityServer.Hubs.Components.Permissions.MANAGE_APPLICATION, HubControlUtility.Instance().GetCurrentCSContext(Page).User))
+			if (currentHub == null || !CommunityServer.Components.Permissions.ValidatePermissions(currentHub, Permission.ManageApplicationSettings_Access, HubControlUtility.Instance().GetCurrentCSContext(Page).User))
 				return false;
 
 			//Check for the sitesettings enablemailgateway is false, don't show the form

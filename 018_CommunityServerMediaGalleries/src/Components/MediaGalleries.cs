@@ -6,6 +6,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Text.RegularExpressions;
 using CommunityServer.Components;
+using Group = CommunityServer.Components.Group;
 using Valbeto.Common;
 using Valbeto.Common.Caching;
 
@@ -13,6 +14,9 @@ namespace CommunityServer.MediaGalleries.Components
 {
     public static class MediaGalleries
     {
+        /// <summary>The application the galleries' sections and groups belong to.</summary>
+        public static readonly ApplicationType ApplicationType = CommunityServer.Components.ApplicationType.MediaGallery;
+
         #region Persistence-backed Methods
 
         public static int Create(MediaGallery mediaGallery)

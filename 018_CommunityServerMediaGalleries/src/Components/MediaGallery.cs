@@ -87,6 +87,31 @@ namespace CommunityServer.MediaGalleries.Components
             }
         }
 
+        /// <summary>
+        /// Bytes taken by the gallery's files: the sum of the sizes of its file posts, read page by
+        /// page from the data provider (approved or not).
+        /// </summary>
+        public long DiskUsage
+        {
+            get
+            {
+                long usage = 0;
+                MediaGalleryThreadQuery query = new MediaGalleryThreadQuery();
+                query.SectionID = SectionID;
+                query.IgnorePermissions = true;
+                query.OnlyApproved = false;
+                query.PageSize = 100;
+                for (query.PageIndex = 0; ; query.PageIndex++)
+                {
+                    ThreadSet threads = MediaGalleryPosts.GetMediaGalleryPosts(query, false);
+                    foreach (Post post in threads.Threads)
+                        usage += ((MediaGalleryPost)post).FileSize;
+                    if (threads.Threads.Count < query.PageSize)
+                        return usage;
+                }
+            }
+        }
+
         public override PermissionBase DefaultRolePermission
         {
             get { return new MediaGalleryPermission(); }

@@ -1,10 +1,8 @@
 using System;
 using System.Text;
 using System.Xml;
-using CommunityServer.Activities.Messages;
 using CommunityServer.MediaGalleries.Components;
 using CommunityServer.Messages;
-using CommunityServer.Messages.Components;
 using CommunityServer.Components;
 
 namespace CommunityServer.MediaGalleries.Components

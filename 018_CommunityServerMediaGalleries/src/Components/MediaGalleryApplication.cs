@@ -7,9 +7,8 @@ using System.Xml;
 
 using CommunityServer.Components;
 using CommunityServer.Controls;
-using CommunityServer.Navigation.Components;
+using SectionQuery = CommunityServer.Components.SectionQuery;
 using CommunityServer.MediaGalleries.Controls;
-using CommunityServer.Messages.Components;
 
 namespace CommunityServer.MediaGalleries.Components
 {

@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using CommunityServer;
 using CommunityServer.Components;
+using Group = CommunityServer.Components.Group;
 using CommunityServer.Configuration;
 using System.Text.RegularExpressions;
 

@@ -6,6 +6,7 @@ using CommunityServer.Configuration;
 using System.Xml;
 using System.IO;
 using Valbeto.CommunityServer.MetadataExtractor;
+using Tag = Valbeto.CommunityServer.MetadataExtractor.Tag;
 using System.Collections.Generic;
 using Valbeto.CommunityServer.MetadataExtractor.Lang;
 using Valbeto.CommunityServer.MetadataExtractor.Jpeg;
@@ -351,7 +352,7 @@ namespace CommunityServer.MediaGalleries.Components
 
                 // Directory types are resolved by name in the named assembly; a type that no
                 // longer resolves gives null, and the resulting exception is swallowed below.
-                Type directoryType = Type.GetType(type + ", Valbeto.CommunityServer.Metadata.Extractor");
+                Type directoryType = Type.GetType(type + ", " + typeof(Valbeto.CommunityServer.MetadataExtractor.Metadata).Assembly.FullName);
                 Valbeto.CommunityServer.MetadataExtractor.Directory directory = metadata.GetDirectory(directoryType);
                 // Every failure, whether parse, type lookup or conversion, is ignored, so one bad
                 // row drops only that entry and loading continues.
@@ -395,7 +396,7 @@ namespace CommunityServer.MediaGalleries.Components
                 // System.Int32[] resolve without it.
                 if (type.EndsWith("Rational[]"))
                 {
-                    type += ", Valbeto.CommunityServer.Metadata.Extractor";
+                    type += ", " + typeof(Valbeto.CommunityServer.MetadataExtractor.Metadata).Assembly.FullName;
                 }
                 
                 Type t = Type.GetType(type);

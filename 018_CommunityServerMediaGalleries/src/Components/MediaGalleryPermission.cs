@@ -5,6 +5,9 @@ namespace CommunityServer.MediaGalleries.Components
 {
 	public class MediaGalleryPermission : PermissionBase
 	{
+		// the permission the web services (032) name MediaGalleryPermission.Respond (commenting)
+		public const Permission Respond = Permission.Reply;
+
 		public virtual bool View
 		{
 			get

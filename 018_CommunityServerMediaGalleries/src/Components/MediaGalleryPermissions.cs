@@ -8,6 +8,9 @@ namespace CommunityServer.MediaGalleries.Components
 	/// </summary>
 	public static class MediaGalleryPermissions
 	{
+		/// <summary>The right to edit any post of a gallery (moderators): approves a user's uploads at once.</summary>
+		public const CommunityServer.Components.Permission EditPosts = CommunityServer.Components.Permission.Moderate;
+
 		/// <summary>
 		/// Gets the permissions associated with a specific mediagallery.
 		/// </summary>

@@ -40,7 +40,7 @@ namespace CommunityServer.MediaGalleries.Components
 
         IList IThread.Ratings
         {
-            get { return Ratings; }
+            get { return CommunityServer.Components.Ratings.GetRatings(RatingType.MediaGalleryFilePost, ThreadID); }
         }
 
         #endregion

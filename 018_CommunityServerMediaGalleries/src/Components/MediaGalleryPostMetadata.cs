@@ -7,8 +7,9 @@ using System.Runtime.Serialization.Formatters;
 using System.Timers;
 using CommunityServer;
 using CommunityServer.Components;
-using CommunityServer.Instrumentation;
+using SortOrder = CommunityServer.Components.SortOrder;
 using Valbeto.CommunityServer.MetadataExtractor;
+using Tag = Valbeto.CommunityServer.MetadataExtractor.Tag;
 using Valbeto.CommunityServer.MetadataExtractor.Imaging.Jpeg;
 
 namespace CommunityServer.MediaGalleries.Components

@@ -11,6 +11,8 @@ namespace CommunityServer.MediaGalleries.Components
         Views = 3,
         PostDate = 4,
         Rating = 5,
-        Downloads = 6
+        Downloads = 6,
+        // the name the SQL provider (008) uses: same meaning
+        Date = PostDate
     }
 }

@@ -5,7 +5,6 @@ using CommunityServer.Components;
 using System.IO;
 using System.Web.Caching;
 using Valbeto.Glow;
-using Glow=CommunityServer.Controls.Glow;
 
 
 namespace CommunityServer.MediaGalleries.Components

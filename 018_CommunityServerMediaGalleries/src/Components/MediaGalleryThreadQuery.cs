@@ -19,6 +19,21 @@ namespace CommunityServer.MediaGalleries.Components
 		[CacheKey("PT", MediaGalleryPostType.File)]
 		public MediaGalleryPostType ApplicationPostType = MediaGalleryPostType.File;
 
+		/// <summary>The gallery's application key (posts found by name within that gallery).</summary>
+		[CacheKey("AK")]
+		public string ApplicationKey;
+
+		/// <summary>The query spans all galleries (aggregate lists and feeds), not one gallery.</summary>
+		[CacheKey("AG")]
+		public bool IsAggregate = false;
+
+		/// <summary>The galleries (several) or the group whose posts are wanted, as the web services (032) ask.</summary>
+		[CacheKey(false)]
+		public System.Collections.Generic.List<int> FilterBySectionList;
+
+		[CacheKey("HUB", -1)]
+		public int HubSectionID = -1;
+
 		#endregion
 
 		#region Properties
@@ -59,6 +74,13 @@ namespace CommunityServer.MediaGalleries.Components
 			{
 				return ApplicationType.MediaGallery;
 			}
+		}
+
+		/// <summary>The base key with the gallery fields marked [CacheKey] above.</summary>
+		public override string Key(int settingsID, ApplicationType applicationType)
+		{
+			return string.Format("{0}-ESB:{1}-ELT:{2}-PT:{3}-AK:{4}-AG:{5}", base.Key(settingsID, applicationType),
+				SortBy, ThreadType, ApplicationPostType, ApplicationKey, IsAggregate);
 		}
 
 		#endregion

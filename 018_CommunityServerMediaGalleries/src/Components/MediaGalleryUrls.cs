@@ -213,7 +213,7 @@ namespace CommunityServer.MediaGalleries.Components
         /// <summary>
         /// Same tag joining as the site-wide TagsBrowser, scoped to one gallery.
         /// </summary>
-        public virtual string TagsBrowser(string applicationKey, string[] tagNames)
+        public virtual string TagsBrowser(string applicationKey, params string[] tagNames)
         {
 
             StringBuilder sb = new StringBuilder();
@@ -237,7 +237,7 @@ namespace CommunityServer.MediaGalleries.Components
         /// <summary>
         /// Tag list is joined like TagsBrowser; see the overload with andTags for the match mode.
         /// </summary>
-        public virtual string Rss(string applicationKey, string[] tagNames)
+        public virtual string Rss(string applicationKey, params string[] tagNames)
         {
             StringBuilder sb = new StringBuilder();
             foreach(string one in tagNames)

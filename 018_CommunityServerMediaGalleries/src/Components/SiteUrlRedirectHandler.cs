@@ -162,7 +162,6 @@ namespace CommunityServer.MediaGalleries.Components
                     MediaGalleryThreadQuery query = new MediaGalleryThreadQuery();
                     query.PostName = cs.QueryString["PostName"];
                     query.ApplicationKey = cs.QueryString["App"];
-                    query.ApplicationType = ApplicationType.MediaGallery;
                     ThreadSet ts = MediaGalleryPosts.GetMediaGalleryPosts(query);
                     // When no post matches the name, the redirect falls back to the gallery page
                     // instead of failing.

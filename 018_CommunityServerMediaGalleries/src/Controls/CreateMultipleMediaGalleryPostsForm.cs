@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.MediaGalleries.Components;
-using CommunityServer.Text;
 using Valbeto.Glow;
 
 namespace CommunityServer.MediaGalleries.Controls

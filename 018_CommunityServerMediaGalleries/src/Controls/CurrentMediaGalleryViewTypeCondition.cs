@@ -6,6 +6,7 @@ namespace CommunityServer.MediaGalleries.Controls
     using System.Collections.Generic;
     using Valbeto.Common.Caching;
     using CommunityServer.Components;
+    using SectionQuery = CommunityServer.Components.SectionQuery;
 
     /// <summary>
     /// True when the view type to show for the current page equals ViewType. Precedence: config

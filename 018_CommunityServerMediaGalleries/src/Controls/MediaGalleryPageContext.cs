@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.UI;
 using CommunityServer.Components;
 using CommunityServer.Controls;
+using SearchForm = CommunityServer.Controls.SearchForm;
 using CommunityServer.MediaGalleries.Components;
 
 namespace CommunityServer.MediaGalleries.Controls

@@ -4,7 +4,6 @@ using Valbeto.Glow;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.MediaGalleries.Components;
-using Glow=CommunityServer.Controls.Glow;
 
 namespace CommunityServer.MediaGalleries.Controls
 {

@@ -4,7 +4,6 @@ using System.Web.UI.WebControls;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.MediaGalleries.Components;
-using CommunityServer.Text;
 
 
 namespace CommunityServer.MediaGalleries.Controls

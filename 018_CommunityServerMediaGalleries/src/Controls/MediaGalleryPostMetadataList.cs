@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using CommunityServer.Components;
 using CommunityServer.Controls;
-using CommunityServer.Services;
 using CommunityServer.MediaGalleries.Components;
 using System.Web;
 using CommunityServer;

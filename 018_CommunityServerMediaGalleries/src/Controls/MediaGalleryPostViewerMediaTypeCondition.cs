@@ -2,7 +2,6 @@ using System;
 using CommunityServer.MediaGalleries.Components;
 using CommunityServer.Components;
 using CommunityServer.Controls;
-using CommunityServer.Controls.Providers;
 using System.Web.UI;
 
 namespace CommunityServer.MediaGalleries.Controls

@@ -6,6 +6,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using CommunityServer.Controls;
 using CommunityServer.Components;
+using Group = CommunityServer.Components.Group;
 using CommunityServer.MediaGalleries;
 using CommunityServer.MediaGalleries.Components;
 

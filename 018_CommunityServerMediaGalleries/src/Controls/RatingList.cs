@@ -81,7 +81,7 @@ namespace CommunityServer.MediaGalleries.Controls
 						}
 						else
 							ratings = new List<Rating>();
-						_ratings = Ratings.Filter(ratings, postQuery, ref totalRecords);
+						_ratings = Ratings.Filter(ratings, postQuery, out totalRecords);
 					}
 
 					// The pager is fed the query's final page index and size, which may come from

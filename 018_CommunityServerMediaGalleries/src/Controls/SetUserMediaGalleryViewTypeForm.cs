@@ -3,7 +3,6 @@ using System.ComponentModel;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.MediaGalleries.Components;
-using Glow = CommunityServer.Controls.Glow;
 using System.Web.UI;
 
 namespace CommunityServer.MediaGalleries.Controls 

@@ -1,7 +1,6 @@
 using System.Web.UI;
 using System.Collections.Generic;
 using CommunityServer.Components;
-using Tags = CommunityServer.Tags.Components;
 using CommunityServer.MediaGalleries.Components;
 
 namespace CommunityServer.MediaGalleries.Controls

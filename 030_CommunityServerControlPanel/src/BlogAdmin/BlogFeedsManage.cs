@@ -10,9 +10,9 @@ using CommunityServer.Blogs.Components;
 using CommunityServer.Controls;
 using CommunityServer.Components;
 using CommunityServer.ControlPanel.UI;
-using CommunityServer.Blogs.Events;
 using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.Controls;
+using ResourceControl = CommunityServer.ControlPanel.Controls.ResourceControl;
 
 namespace CommunityServer.ControlPanel.BlogAdmin
 {

@@ -6,6 +6,7 @@ using CommunityServer.ControlPanel.Controls;
 using CommunityServer.Controls;
 using CommunityServer.Blogs.Components;
 using CommunityServer.Components;
+using ResourceButton = CommunityServer.ControlPanel.Controls.ResourceButton;
 
 namespace CommunityServer.ControlPanel.BlogAdmin {
 

@@ -4,6 +4,7 @@ using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Controls;
+using ResourceControl = CommunityServer.ControlPanel.Controls.ResourceControl;
 
 namespace CommunityServer.ControlPanel.BlogAdmin
 {

@@ -12,6 +12,7 @@ using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Components;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 namespace CommunityServer.ControlPanel.BlogAdmin
 {

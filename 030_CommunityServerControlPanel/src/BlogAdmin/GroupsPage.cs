@@ -8,6 +8,7 @@ using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Controls;
+using ResourceButton = CommunityServer.ControlPanel.Controls.ResourceButton;
 
 namespace CommunityServer.ControlPanel.BlogAdmin
 {

@@ -16,6 +16,8 @@ using CommunityServer.Discussions.Components;
 using CommunityServer.MailGateway.MailRoom;
 using Valbeto.Glow;
 using Group=CommunityServer.Components.Group;
+using DropDownList = System.Web.UI.WebControls.DropDownList;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 namespace CommunityServer.ControlPanel.BlogAdmin
 {

@@ -11,8 +11,9 @@ using CommunityServer.Controls;
 using CommunityServer.Blogs.Controls;
 using CommunityServer.Blogs.Components;
 using CommunityServer.ControlPanel.Controls;
-using CommunityServerWeb.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
+using FormLabel = CommunityServer.ControlPanel.Controls.FormLabel;
+using ResourceControl = CommunityServer.ControlPanel.Controls.ResourceControl;
 
 namespace CommunityServer.ControlPanel.BlogAdmin
 {

@@ -12,6 +12,11 @@ using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Controls;
 using Valbeto.Glow;
+using DropDownList = System.Web.UI.WebControls.DropDownList;
+using ResourceControl = CommunityServer.ControlPanel.Controls.ResourceControl;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
+using PostConfigHelper = CommunityServer.Blogs.Components.PostConfigHelper;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 namespace CommunityServer.ControlPanel.Blogs
 {
@@ -100,6 +105,12 @@ namespace CommunityServer.ControlPanel.Blogs
                 return CurrentWeblogPost as T;
 
             return null;
+        }
+
+        /// <summary>The weblog and the post, for the subforms that read IDataItemsContainer.</summary>
+        public object[] DataItems
+        {
+            get { return new object[] { CurrentWeblog, CurrentWeblogPost }; }
         }
 
         #endregion

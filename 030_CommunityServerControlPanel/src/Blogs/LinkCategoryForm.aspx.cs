@@ -8,6 +8,7 @@ using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.ControlPanel.Components;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 namespace CommunityServer.ControlPanel.Blogs
 {

@@ -5,6 +5,8 @@ using CommunityServer.Components;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Controls;
+using ResourceControl = CommunityServer.ControlPanel.Controls.ResourceControl;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
 
 namespace CommunityServer.ControlPanel.Blogs
 {

@@ -10,6 +10,8 @@ using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
+using Modal = CommunityServer.ControlPanel.Controls.Modal;
 
 namespace CommunityServer.ControlPanel.Blogs {
 	/// <summary>

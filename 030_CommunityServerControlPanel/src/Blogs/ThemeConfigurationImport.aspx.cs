@@ -9,6 +9,7 @@ using CommunityServer.Controls;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Hubs.Components;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
 
 namespace CommunityServer.ControlPanel.Blogs {
 

@@ -11,6 +11,7 @@ namespace CommunityServer.ControlPanel.Blogs
     using System.Web;
     using System.Web.UI;
     using System.Web.UI.WebControls;
+    using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
 
     public class TokenForm : BaseBlogPage
     {

@@ -1,6 +1,7 @@
 using System.Web.UI.WebControls;
 using System.Web.UI;
 using CommunityServer.Components;
+using CommunityServer.Controls;
 
 
 namespace CommunityServer.ControlPanel.Controls

@@ -1,3 +1,4 @@
+using CommunityServer.Controls;
 namespace CommunityServer.ControlPanel.Controls
 {
 	/// <summary>

@@ -1,4 +1,5 @@
 using CommunityServer.Components;
+using CommunityServer.Controls;
 using CommunityServer.Configuration;
 
 namespace CommunityServer.ControlPanel.Controls

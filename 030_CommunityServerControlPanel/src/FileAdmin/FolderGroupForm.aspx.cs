@@ -8,7 +8,6 @@ using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Files.Components;
-using Button=CommunityServer.ControlPanel.Controls.Button;
 using Style=CommunityServer.Controls.Style;
 
 namespace CommunityServer.ControlPanel.FileAdmin

@@ -14,7 +14,6 @@ using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Discussions.Components;
 using CommunityServer.Controls;
-using CommunityServer.Reporting.Components;
 using CommunityServer.Components;
 using CommunityServer.Urls;
 

@@ -10,6 +10,8 @@ using CommunityServer.ControlPanel.UI;
 using System.Collections.Generic;
 using CommunityServer.Discussions.Components;
 using System.Collections.ObjectModel;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
+using ResourceButton = CommunityServer.ControlPanel.Controls.ResourceButton;
 
 namespace CommunityServer.ControlPanel.Forums
 {

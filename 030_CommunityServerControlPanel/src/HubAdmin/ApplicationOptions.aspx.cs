@@ -8,6 +8,8 @@ using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Hubs.Components;
+using PlaceHolder = System.Web.UI.WebControls.PlaceHolder;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
 
 namespace CommunityServer.ControlPanel.HubAdmin
 {

@@ -5,6 +5,8 @@ using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Controls;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
+using Modal = CommunityServer.ControlPanel.Controls.Modal;
 
 namespace CommunityServer.ControlPanel.HubAdmin
 {

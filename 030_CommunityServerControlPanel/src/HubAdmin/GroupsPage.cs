@@ -11,6 +11,7 @@ using CommunityServer.Controls;
 
 using Valbeto.Glow;
 using System.Web.UI;
+using ResourceManager = CommunityServer.Components.ResourceManager;
 
 namespace CommunityServer.ControlPanel.HubAdmin {
     /// <summary>

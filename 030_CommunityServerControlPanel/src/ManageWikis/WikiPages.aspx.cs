@@ -12,7 +12,6 @@ using CommunityServer.ControlPanel.UI;
 using CommunityServer.Components;
 using CommunityServer.Wikis.Components;
 
-using Resources;
 
 
 namespace CommunityServer.ControlPanel.ManageWikis

@@ -4,6 +4,7 @@ using CommunityServer.Wikis.Components;
 using CommunityServer.Components;
 using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.Controls;
+using CommunityServer.Controls;
 namespace CommunityServer.ControlPanel.ManageWikis
 {
 	public class WikiSwitchPage : BaseWikiPage

@@ -11,6 +11,7 @@ using CommunityServer.Controls;
 using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
+using ResourceButton = CommunityServer.ControlPanel.Controls.ResourceButton;
 
 namespace CommunityServer.ControlPanel.MediaGalleryAdmin
 {

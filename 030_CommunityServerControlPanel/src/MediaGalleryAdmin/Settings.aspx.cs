@@ -5,6 +5,7 @@ using CommunityServer.Controls;
 using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.MediaGalleries.Components;
+using PlaceHolder = System.Web.UI.WebControls.PlaceHolder;
 
 namespace CommunityServer.ControlPanel.MediaGalleryAdmin
 {

@@ -5,9 +5,9 @@ using System.IO;
 using CommunityServer.Controls;
 using CommunityServer.Components;
 using CommunityServer.ControlPanel.Components;
-using CommunityServer.ControlPanel.PropertyEditors;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.ControlPanel.Controls;
+using ResourceButton = CommunityServer.ControlPanel.Controls.ResourceButton;
 
 namespace CommunityServer.ControlPanel.Membership
 {

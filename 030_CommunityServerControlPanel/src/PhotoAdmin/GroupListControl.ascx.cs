@@ -8,10 +8,10 @@ using ComponentArt.Web.UI;
 using CommunityServer.Controls;
 using CommunityServer.ControlPanel.Components;
 using CommunityServer.Galleries;
-using CommunityServer.Galleries.Configuration;
 using CommunityServer.Galleries.Components;
 using CommunityServer.Components;
 using CommunityServer;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 namespace CommunityServer.ControlPanel.PhotoAdmin
 {

@@ -9,6 +9,7 @@ using CommunityServer.ControlPanel.UI;
 using CommunityServer.Discussions.Components;
 using CommunityServer.Galleries;
 using CommunityServer.Galleries.Components;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 namespace CommunityServer.ControlPanel.PhotoAdmin
 {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using CommunityServer.Components;
 using CommunityServer.ControlPanel.Components;
 using System.Data;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 namespace CommunityServer.ControlPanel.Photos
 {

@@ -16,13 +16,14 @@ using CommunityServer.Controls;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.Galleries;
 using CommunityServer.Galleries.Components;
-using CommunityServer.Galleries.Configuration;
 
 using Valbeto.MailGateway.Common;
-using Valbeto.Registration.Licensing;
+using static Valbeto.Registration.Licensing;
 
 using ComponentArt.Web;
 using ComponentArt.Web.UI;
+using DropDownList = System.Web.UI.WebControls.DropDownList;
+using PlaceHolder = System.Web.UI.WebControls.PlaceHolder;
 
 namespace CommunityServer.ControlPanel.Photos
 {

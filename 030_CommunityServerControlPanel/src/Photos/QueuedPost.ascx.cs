@@ -7,7 +7,7 @@ using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Galleries.Components;
 using CommunityServer.Blogs.Components;
-using Button=CommunityServer.Controls.Button;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 namespace CommunityServer.ControlPanel.Photos
 {

@@ -9,7 +9,6 @@ using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.Reader.Components;
 using CommunityServer.Reader.Controls;
-using CommunityServer.Reader.Configuration;
 using ComponentArt.Web.UI;
 
 namespace CommunityServer.ControlPanel.Reader

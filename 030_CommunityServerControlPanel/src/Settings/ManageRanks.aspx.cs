@@ -4,6 +4,7 @@ using CommunityServer.Components;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
 using Forum=CommunityServer.Discussions.Components.Forum;
+using Modal = CommunityServer.ControlPanel.Controls.Modal;
 
 namespace CommunityServer.ControlPanel.Settings
 {

@@ -36,7 +36,7 @@ namespace CommunityServer.ControlPanel.Settings {
         static readonly string CommandKey = "Command";
 
         protected SettingsCommand Command() {
-            SettingsCommand command = commands[CommandKey] as SettingsCommand;
+            SettingsCommand command = commands[Request.QueryString[CommandKey]] as SettingsCommand;
             if (command == null) {
                 // Type.GetType resolves types outside the calling assembly only by an
                 // assembly-qualified name.

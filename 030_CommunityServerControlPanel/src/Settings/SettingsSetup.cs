@@ -7,7 +7,7 @@ using CommunityServer.ControlPanel.Controls;
 using CommunityServer.Configuration;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Components;
-using Valbeto.Registration.Licensing;
+using static Valbeto.Registration.Licensing;
 
 
 

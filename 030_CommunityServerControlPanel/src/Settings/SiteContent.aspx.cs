@@ -7,6 +7,9 @@ using CommunityServer.ControlPanel.UI;
 using CommunityServer.Components;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.Components;
+using Content = CommunityServer.ControlPanel.Controls.Content;
+using ResourceControl = CommunityServer.ControlPanel.Controls.ResourceControl;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
 
 namespace CommunityServer.ControlPanel.Settings
 {

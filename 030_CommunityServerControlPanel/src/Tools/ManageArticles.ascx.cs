@@ -9,7 +9,6 @@ namespace CommunityServer.ControlPanel.Tools
     using System.Web.UI.HtmlControls;
     using CommunityServer.Components;
 	using CommunityServer.ControlPanel.UI;
-	using Resources;
 	
 	using CommunityServer.ControlPanel.Components;
 	using CommunityServer.ControlPanel.Controls;

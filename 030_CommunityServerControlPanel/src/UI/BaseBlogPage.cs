@@ -5,6 +5,7 @@ using CommunityServer.Controls;
 using CommunityServerWeb.ControlPanel.UI;
 using System.Web;
 using System.Collections.Generic;
+using SectionQuery = CommunityServer.Components.SectionQuery;
 
 namespace CommunityServer.ControlPanel.UI
 {

@@ -22,7 +22,7 @@ namespace CommunityServer.ControlPanel.UI
             get { return this.PanelPage as BaseBlogPage; }
         }
 
-        protected Blogs.Components.Weblog CurrentWeblog
+        protected CommunityServer.Blogs.Components.Weblog CurrentWeblog
         {
             get 
             {
@@ -30,7 +30,7 @@ namespace CommunityServer.ControlPanel.UI
             }            
         }
 
-        public virtual Blogs.Components.BlogPostType BlogPostType
+        public virtual CommunityServer.Blogs.Components.BlogPostType BlogPostType
         {
             get
             {

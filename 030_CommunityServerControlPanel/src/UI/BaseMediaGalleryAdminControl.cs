@@ -1,4 +1,3 @@
-using Resources;
 using CommunityServer.Controls;
 using CommunityServer;
 using CommunityServer.Components;

@@ -1,7 +1,6 @@
 using CommunityServer.Components;
 using System.Web.UI;
 using CommunityServer.Controls;
-using Menu = CommunityServer.Controls.Menu;
 
 namespace CommunityServer.ControlPanel.UI
 {

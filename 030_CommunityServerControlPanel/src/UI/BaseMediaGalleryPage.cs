@@ -5,6 +5,7 @@ using CommunityServer.Components;
 using System.Collections.Generic;
 using CommunityServerWeb.ControlPanel.UI;
 using System.Web;
+using SectionQuery = CommunityServer.Components.SectionQuery;
 
 namespace CommunityServer.ControlPanel.UI
 {

@@ -8,6 +8,7 @@ using CommunityServer.ControlPanel.UI;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using CommunityServer.Wikis.Components;
+using ResourceButton = CommunityServer.ControlPanel.Controls.ResourceButton;
 
 namespace CommunityServer.ControlPanel.WikiAdmin
 {

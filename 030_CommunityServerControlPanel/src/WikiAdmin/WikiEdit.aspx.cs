@@ -16,6 +16,7 @@ using CommunityServer.Controls;
 using CommunityServer.Wikis.Components;
 using System.Collections.Generic;
 using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
+using ResourceButton = CommunityServer.ControlPanel.Controls.ResourceButton;
 
 namespace CommunityServer.ControlPanel.WikiAdmin
 {

@@ -7,6 +7,8 @@ using CommunityServer.ControlPanel.UI;
 using CommunityServer.Controls;
 using CommunityServer.Wikis.Components;
 using Globals = CommunityServer.Components.Globals;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
+using ResourceButton = CommunityServer.ControlPanel.Controls.ResourceButton;
 
 namespace CommunityServer.ControlPanel.WikiAdmin
 {

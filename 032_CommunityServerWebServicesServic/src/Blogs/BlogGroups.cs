@@ -7,7 +7,6 @@ namespace CommunityServer.WebServices.Services.Blogs
 	using CommunityServer.Blogs.Components;
 	using CommunityServer.Components;
 	using CommunityServer.WebServices;
-	using CommunityServer.WebServices.Configuration;
 
 	/// <summary>
 	/// Static helpers that map blog groups to their web-service forms, and submitted groups back to

@@ -6,6 +6,7 @@ using CommunityServer.Components;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Services.Common;
 using CommunityServer.WebServices.Services.Membership;
+using Valbeto.Common.Components;
 
 namespace CommunityServer.WebServices.Services.Blogs
 {
@@ -51,7 +52,6 @@ namespace CommunityServer.WebServices.Services.Blogs
         {
             BlogThreadQuery csThreadQuery = new BlogThreadQuery();
 
-            csThreadQuery.ApplicationType = ApplicationType.Weblog;
             csThreadQuery.BlogThreadType = BlogThreadType.Post;
             csThreadQuery.SortBy = query.BlogThreadSortBy;
             csThreadQuery.SortOrder = SortOrder.Descending;

@@ -121,7 +121,7 @@ namespace CommunityServer.WebServices.Services.Blogs
             // BlogFilesQuota is cast to long, unlike the other size and count fields, which are
             // cast to int.
             if (settings.BlogFilesQuota != null)
-                config.BlogFilesQuota = (long) settings.BlogFilesQuota;
+                config.BlogFilesQuota = (int) settings.BlogFilesQuota;
 
             if (settings.BlogFileStorageExtensions != null)
                 config.BlogFileStorageExtensions =

@@ -5,10 +5,9 @@ using System.Collections.Generic;
 using CommunityServer.Blogs.Components;
 using CommunityServer.Components;
 using sC = CommunityServer.Blogs.Components;
-using CommunityServer.WebServices.Exceptions;
+using SectionQuery = CommunityServer.Components.SectionQuery;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Serialization.Blogs;
-using CommunityServer.Messages.Components;
 using CommunityServer.Controls;
 
 namespace CommunityServer.WebServices.Services.Blogs
@@ -725,7 +724,7 @@ namespace CommunityServer.WebServices.Services.Blogs
 			if (baseSection.Settings != null)
 			{
 				// The enum fields use Unspecified, not null, to mean that no value was sent.
-				if (baseSection.Settings.DefaultThreadDateFilter != CommunityServer.WebServices.Serialization.Common.ThreadDateFilterMode.Unspecified)
+				if (baseSection.Settings.DefaultThreadDateFilter != CommunityServer.Components.ThreadDateFilterMode.Unspecified)
 				{
 					csSection.DefaultThreadDateFilter = baseSection.Settings.DefaultThreadDateFilter;
 				}
@@ -790,7 +789,7 @@ namespace CommunityServer.WebServices.Services.Blogs
 					csSection.EnableThreadStatus = (bool)baseSection.Settings.EnableThreadStatus;
 				}
 				// Same Unspecified rule as DefaultThreadDateFilter above.
-				if (baseSection.Settings.CategorySortBy != CommunityServer.WebServices.Serialization.Common.PostCategorySortBy.Unspecified)
+				if (baseSection.Settings.CategorySortBy != CommunityServer.Components.PostCategorySortBy.Unspecified)
 				{
 					csSection.CategorySortBy = baseSection.Settings.CategorySortBy;
 				}

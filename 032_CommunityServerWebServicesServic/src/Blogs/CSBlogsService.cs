@@ -10,6 +10,7 @@ using CommunityServer.WebServices.Services.Common;
 using CommunityServer.WebServices.Services.Common.Base;
 using CommunityServer.WebServices.Services.Common.Rest;
 using c = CommunityServer.Components;
+using Users = CommunityServer.Components.Users;
 
 namespace CommunityServer.WebServices.Services.Blogs
 {
@@ -945,7 +946,7 @@ namespace CommunityServer.WebServices.Services.Blogs
 			CommunityServer.Blogs.Components.WeblogPost post = CommunityServer.Blogs.Components.WeblogPosts.GetPost(temp.ParentID, false, false, true);
 
 			// do moderation checks
-			if (!cs.IsPublished.HasValue || (!parentBlog.IsOwner(c.CSContext.Current.User.UserID) && !c.CSContext.Current.User.IsBlogAdministrator))
+			if (!cs.IsPublished.HasValue || (!parentBlog.IsOwner(c.CSContext.Current.User.Username) && !c.CSContext.Current.User.IsBlogAdministrator))
 				temp.IsApproved = !parentBlog.IsPostModerated(post, c.CSContext.Current.User);
 
 			// can't have a body AND link for posts

@@ -11,7 +11,6 @@ using CommunityServer.WebServices;
 using CommunityServer.WebServices.Serialization;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Serialization.Blogs;
-using CommunityServer.WebServices.Exceptions;
 
 
 

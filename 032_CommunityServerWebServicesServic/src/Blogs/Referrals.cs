@@ -4,7 +4,6 @@ namespace CommunityServer.WebServices.Services.Blogs
 	using System.Web.SessionState;
 	using System.Xml.XPath;
 	using CommunityServer.WebServices;
-	using CommunityServer.WebServices.Configuration;
 	using CommunityServer.Components;
 	using CommunityServer.Blogs.Components;
 	using CommunityServer.Controls;

@@ -4,7 +4,6 @@ using CommunityServer.WebServices.Serialization.Blogs;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.Blogs.Components;
 using CommunityServer.Components;
-using CommunityServer.Text;
 using CommunityServer.WebServices.Services.Membership;
 
 namespace CommunityServer.WebServices.Services.Blogs

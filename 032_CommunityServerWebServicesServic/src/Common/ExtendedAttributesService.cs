@@ -3,6 +3,7 @@ using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Services.Common.Rest;
 using System.Net;
 using CommunityServer.Components;
+using Serializer = CommunityServer.WebServices.Serialization.Common.Serializer;
 
 namespace CommunityServer.WebServices.Services.Common
 {

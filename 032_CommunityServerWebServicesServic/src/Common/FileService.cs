@@ -5,6 +5,7 @@ using System.Security.Permissions;
 using CommunityServer.WebServices.Services.Common.Rest;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.Components;
+using Serializer = CommunityServer.WebServices.Serialization.Common.Serializer;
 
 namespace CommunityServer.WebServices.Services.Common
 {

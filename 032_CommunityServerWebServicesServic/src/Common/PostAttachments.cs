@@ -5,19 +5,16 @@ namespace CommunityServer.WebServices.Services.Common
 	using System.Xml.XPath;
 	using System.Xml.Serialization;
 	using System.Data.SqlClient;
-	using FreeTextBoxControls;
 
 	using CommunityServer;
 	using CommunityServer.Configuration;
 	using CommunityServer.Components;
 	using CommunityServer.Blogs.Components;
-	using CommunityServer.Calendars.Components;
 	using CommunityServer.WebServices;
 	using CommunityServer.WebServices.Serialization.Common;
 	using CommunityServer.Discussions.Components;
 	using CommunityServer.MediaGalleries.Components;
 	
-	using BlogServices = CommunityServer.CommWeb.Services.WebService1;
 	using Serialization = CommunityServer.WebServices.Serialization;
 	#endregion
 

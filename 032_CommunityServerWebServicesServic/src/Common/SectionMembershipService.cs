@@ -8,12 +8,15 @@ using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Serialization.Membership;
 using CommunityServer.WebServices.Services.Common.Rest;
 using CommunityServer.WebServices.Services.Membership;
+using Serializer = CommunityServer.WebServices.Serialization.Common.Serializer;
 
 using RequestType = CommunityServer.WebServices.Serialization.Common.RequestType;
 
 
 namespace CommunityServer.WebServices.Services.Common
 {
+    using MembershipType = CommunityServer.Components.SectionMembershipType;
+
 	/// <summary>
 	/// Base for REST endpoints that manage one section's members and invitations; subclasses supply
 	/// section lookup, member URLs and validation rules.

@@ -5,7 +5,6 @@ using System.Text;
 using System.Web;
 using CommunityServer.Components;
 using CommunityServer.Controls;
-using CommunityServer.Messages.Components;
 using CommunityServer.WebServices.Serialization;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Serialization.Forums;
@@ -17,6 +16,7 @@ using CommunityServer.WebServices.Services.Membership;
 using CommunityServer.Blogs.Components;
 using CommunityServer.Discussions.Components;
 using CommunityServer.Configuration;
+using Serializer = CommunityServer.WebServices.Serialization.Common.Serializer;
 using Permissions = CommunityServer.WebServices.Services.Common.Base.Permissions;
 
 namespace CommunityServer.WebServices.Services.Forums

@@ -7,6 +7,7 @@ using CommunityServer.WebServices.Forums;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Serialization.Forums;
 using CommunityServer.WebServices.Services.Common;
+using ForumCollection = CommunityServer.Components.PagedSet<CommunityServer.Discussions.Components.Forum>;
 
 namespace CommunityServer.WebServices.Services.Forums
 {
@@ -57,7 +58,7 @@ namespace CommunityServer.WebServices.Services.Forums
         public static Thread PopulateForumThreadFromThread(Thread csThread, ThreadSerialized threadSerialized)
         {
             if (threadSerialized.Status != null)
-                csThread.Status = (CommunityServer.Discussions.Components.ThreadStatus)threadSerialized.Status;
+                csThread.Status = (CommunityServer.Components.ThreadStatus)threadSerialized.Status;
             
             if (threadSerialized.IsSticky != null)
                 csThread.IsSticky = (bool)threadSerialized.IsSticky;

@@ -5,28 +5,24 @@ using System.Net;
 using CommunityServer.Blogs.Components;
 using CommunityServer.Components;
 using CommunityServer.Discussions.Components;
-using CommunityServer.Messages.Components;
 using CommunityServer.WebServices.Services.Blogs;
 using CommunityServer.WebServices.Services.Common;
 using CommunityServer.WebServices.Services.Forums;
-using CommunityServer.WebServices.Services.Media;
 using CommunityServer.WebServices.Services.Membership;
-using CommunityServer.WebServices.Services.Messaging;
-using CommunityServer.WebServices.Services.Skin;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Serialization.Membership;
 using CommunityServer.WebServices.Serialization.Groups;
 using CommunityServer.WebServices.Serialization.Blogs;
 using CommunityServer.WebServices.Serialization.Forums;
-using CommunityServer.WebServices.Serialization.Media;
-using CommunityServer.WebServices.Serialization.Messaging;
-using CommunityServer.WebServices.Serialization.Skin;
 using CommunityServer.WebServices.Services.Common.Rest;
 using CommunityServer.MediaGalleries.Components;
 using CommunityServer.Controls;
+using Serializer = CommunityServer.WebServices.Serialization.Common.Serializer;
 
 namespace CommunityServer.WebServices.Services.Groups
 {
+	using Moderate = CommunityServer.Discussions.Components.Moderate;
+
 	/// <summary>
 	/// Implements the Main Collection of Community Server Groups
 	/// REST resources handled by the current API.

@@ -14,6 +14,7 @@ using CommunityServer.WebServices.Serialization.Membership;
 using CommunityServer.WebServices.Services.Common;
 using CommunityServer.WebServices.Services.Common.Rest;
 using CommunityServer.WebServices.Services.Membership;
+using Serializer = CommunityServer.WebServices.Serialization.Common.Serializer;
 
 namespace CommunityServer.WebServices.Services.Groups {
     public partial class CSGroupsService : SectionMembershipService {
@@ -125,7 +126,7 @@ namespace CommunityServer.WebServices.Services.Groups {
         public virtual ResourceResponse GroupBlogGet(RequestInfo ri) {
             if (ri.PreConditions.Count > 0 && ri.PreConditions.Contains("groups")) {
                 RequestInfo si = this.ParseSubRequest(ri);
-                Hub h = this.GetHub(si);
+                Hub h = GetHub(si);
                 if (h != null) {
                     if (!HubPermission.Validate(h, Permission.FullAccess, CSContext.Current.User, null))
                         return CommunityServer.WebServices.Services.Common.Rest.RequestHandler.ErrorResponse(HttpStatusCode.Forbidden, "You do not have access to this group");
@@ -147,7 +148,7 @@ namespace CommunityServer.WebServices.Services.Groups {
 
             if (ri.PreConditions.Count > 0 && ri.PreConditions.Contains("groups")) {
                 RequestInfo si = this.ParseSubRequest(ri);
-                Hub h = this.GetHub(si);
+                Hub h = GetHub(si);
                 if (h != null) {
                     if (!HubPermission.Validate(h, Permission.AdministerGroup, CSContext.Current.User, null))
                         return CommunityServer.WebServices.Services.Common.Rest.RequestHandler.ErrorResponse(HttpStatusCode.Forbidden, "You do not have access to edit this group");
@@ -335,7 +336,7 @@ namespace CommunityServer.WebServices.Services.Groups {
             int groupBlogPostId = 0;
             Exception ex = null;
             try {
-                result = WeblogPosts.Add(p, CSContext.Current.User, ref groupBlogPostId);
+                result = WeblogPosts.Add(p, CSContext.Current.User, out groupBlogPostId);
             } catch (Exception ex2) {
                 result = BlogPostResults.Unknown;
                 ex = ex2;

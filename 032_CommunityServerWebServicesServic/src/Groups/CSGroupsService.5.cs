@@ -7,13 +7,16 @@ using CommunityServer.MediaGalleries.Components;
 using CommunityServer.Components;
 using CommunityServer.MediaGalleries.Controls;
 using CommunityServer.WebServices.Serialization.Common;
-using CommunityServer.WebServices.Serialization.ControlPanel;
 using CommunityServer.WebServices.Serialization.Groups;
 using CommunityServer.WebServices.Services.Common.Rest;
 using CommunityServer.WebServices.Services.Membership;
 using CommunityServer.Blogs.Components;
+using Serializer = CommunityServer.WebServices.Serialization.Common.Serializer;
 
 namespace CommunityServer.WebServices.Services.Groups {
+	using MediaGalleries = CommunityServer.MediaGalleries;
+	using ForumPermissions = CommunityServer.Discussions.Components.ForumPermissions;
+
 
 	/// <summary>
 	/// CommunityServer groups service.

@@ -12,6 +12,7 @@ namespace CommunityServer.WebServices.Services.Groups {
     using CommunityServer.Messages;
     using CommunityServer.MediaGalleries.Components;
     using System.Net;
+    using Serializer = CommunityServer.WebServices.Serialization.Common.Serializer;
 
     public partial class CSGroupsService : SectionMembershipService
     {
@@ -24,7 +25,7 @@ namespace CommunityServer.WebServices.Services.Groups {
                 return RequestHandler.ErrorResponse(HttpStatusCode.NotFound, "The specified Post does not exist to be deleted");
             }
             // Deleting needs the delete permission on the gallery section that holds the post.
-            if (!MediaGalleryPermission.Validate(post.Section, Permission.Delete, CSContext.Current.User))
+            if (!MediaGalleryPermission.Validate(post.Section, Permission.Delete, CSContext.Current.User, null))
             {
                 return RequestHandler.ErrorResponse(HttpStatusCode.Forbidden, "You are not allowed to delete this post");
             }
@@ -94,7 +95,7 @@ namespace CommunityServer.WebServices.Services.Groups {
             else if (group != null)
             {
                 // The group itself must be readable before its pages are listed.
-                if (!HubPermission.Validate((Section)group, Permission.Read, CSContext.Current.User))
+                if (!HubPermission.Validate((Section)group, Permission.Read, CSContext.Current.User, null))
                 {
                     return RequestHandler.ErrorResponse(HttpStatusCode.Forbidden, "You do not have access to view this group's pages");
                 }

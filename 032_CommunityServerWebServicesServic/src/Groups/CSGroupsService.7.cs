@@ -9,7 +9,6 @@ using CommunityServer.WebServices.Services.Common;
 using CommunityServer.WebServices.Services.Common.Rest;
 using CommunityServer.WebServices.Services.Forums;
 using CommunityServer.WebServices.Services.Membership;
-using CommunityServer.WebServices.Violations;
 using System.Web;
 using System.Web.SessionState;
 using CommunityServer.Blogs.Components;
@@ -24,10 +23,7 @@ using DiscussionPosts = CommunityServer.Discussions.Components.Posts;
 using DiscussionPost = CommunityServer.Discussions.Components.ForumPost;
 using Hub = CommunityServer.Hubs.Components.Hub;
 using Hubs = CommunityServer.Hubs.Components.Hubs;
-using HubsSecurity = CommunityServer.Hubs.Components.Security;
-using MediaGalleryPosts = CommunityServer.MediaGalleries.Components.Posts;
 using MediaGalleryPost = CommunityServer.MediaGalleries.Components.MediaGalleryPost;
-using CommunityServer.Messages.Components;
 
 namespace CommunityServer.WebServices.Services.Groups
 {

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Net;
 
 namespace CommunityServer.WebServices.Services.Groups {
+	using Blogs = CommunityServer.Blogs;
+	using Users = CommunityServer.Components.Users;
+
 	/// <summary>
 	/// The services to manage Groups web services
 	/// </summary>
@@ -60,14 +63,14 @@ namespace CommunityServer.WebServices.Services.Groups {
 						// we have to get the hub as we will need it to get the containing Blog, as well as use it for validation
 						grp = GetHub(ri);
 						// get the Group's Blog (Apps will be updated at the Initial Context Validation
-						csBlog = (Blogs.Components.Weblog)grp.GetSubApplicationContainer(Blogs.Components.Weblog.ApplicationType, false);
+						csBlog = (Blogs.Components.Weblog)grp.GetSubApplicationContainer(CommunityServer.Components.ApplicationType.Weblog, false);
 					}
 				}
 				else if (ri.PreConditions.Contains("groups")) { 
 					// get the Group by ID
 					grp = GetHub(ri);
 					// get the Group's Blog
-					csBlog = (Blogs.Components.Weblog)grp.GetSubApplicationContainer(Blogs.Components.Weblog.ApplicationType, false);
+					csBlog = (Blogs.Components.Weblog)grp.GetSubApplicationContainer(CommunityServer.Components.ApplicationType.Weblog, false);
 				} 
 				// Perform the Group Validation checks ... to ensure we always have a Group
 				if (c.GroupInfo == null || c.GroupInfo.Id == 0) {
@@ -210,7 +213,7 @@ namespace CommunityServer.WebServices.Services.Groups {
 			// The section and parent of the new post come from the comment fields that were
 			// validated above.
 			Blogs.Components.Weblog blog = (Blogs.Components.Weblog)csPost.Section;
-			Blogs.Components.WeblogPost parentPost = Blogs.Components.WeblogPosts.GetPost(csPost.ParentID);
+			Blogs.Components.WeblogPost parentPost = Blogs.Components.WeblogPosts.GetPost(csPost.ParentID, true, false, true);
 
 			// calc if this needs to be moderated
 			csPost.IsApproved = !blog.IsPostModerated(parentPost, Components.CSContext.Current.User);
@@ -259,7 +262,7 @@ namespace CommunityServer.WebServices.Services.Groups {
 				case Blogs.Components.BlogPostResults.OK:
 					// The post is reloaded by its new id to build the response body and the
 					// Location url.
-					csPost = Blogs.Components.WeblogPosts.GetPost(postID, true);
+					csPost = Blogs.Components.WeblogPosts.GetPost(postID, true, false, true);
 					var response = new Common.Rest.ResourceResponse();
 					response.StatusCode = HttpStatusCode.Created;
 					response.NewLocation = urls.BlogCommentUrl(csPost.SectionID, csPost.ParentID, csPost.PostID);
@@ -301,7 +304,7 @@ namespace CommunityServer.WebServices.Services.Groups {
 					// we have to get the hub as we will need it to get the containing Blog, as well as use it for validation
 					hub = GetHub(ri);
 					// get the Group's Blog (Apps will be updated at the Initial Context Validation
-					csBlog = (Blogs.Components.Weblog)hub.GetSubApplicationContainer(Blogs.Components.Weblog.ApplicationType, false);
+					csBlog = (Blogs.Components.Weblog)hub.GetSubApplicationContainer(CommunityServer.Components.ApplicationType.Weblog, false);
 					// Get the actual Post to use with the validation
 					Blogs.Components.WeblogPosts.GetPost(int.Parse(subRi.QueryOptions[0]), false, false, false);
 				}
@@ -345,7 +348,7 @@ namespace CommunityServer.WebServices.Services.Groups {
 				return false;
 			}
 			if (csBlog == null && c.BlogInfo != null) {
-				csBlog = (Blogs.Components.Weblog)hub.GetSubApplicationContainer(Blogs.Components.Weblog.ApplicationType, false);
+				csBlog = (Blogs.Components.Weblog)hub.GetSubApplicationContainer(CommunityServer.Components.ApplicationType.Weblog, false);
 			}
 			if (hub != null && c.GroupInfo != null) { 
 				// csBlog cannot be null here: the check above ensured csPost exists, so csBlog was
@@ -409,7 +412,7 @@ namespace CommunityServer.WebServices.Services.Groups {
 				return Common.Rest.RequestHandler.ErrorDeleteWithoutID;
 			}
 
-			return this.BlogPostDelete(int.Parse(ri.QueryOptions[0]));
+			return BlogPostDelete(int.Parse(ri.QueryOptions[0]));
 		}
 		#endregion
 
@@ -492,7 +495,7 @@ namespace CommunityServer.WebServices.Services.Groups {
 			// We can Actually get here in the case of a user and a group, but we dont need anything
 			//   more that the post ... posts are Global correct!  All the Post/Group ids would act as a check
 			//   to ensure that deletes cannot happen outside of a groups context that was not requested.  But we dont need that now
-			return this.BlogPostDelete(int.Parse(ri.QueryOptions[0]));
+			return BlogPostDelete(int.Parse(ri.QueryOptions[0]));
 		}
 		#endregion
 
@@ -560,7 +563,7 @@ namespace CommunityServer.WebServices.Services.Groups {
 			}
 
 			// check the blog to see if ratings are enabled
-			Blogs.Components.Weblog blog = (Blogs.Components.Weblog)csPost.Section.Hub.GetSubApplicationContainer(Blogs.Components.Weblog.ApplicationType, false);
+			Blogs.Components.Weblog blog = (Blogs.Components.Weblog)csPost.Section.Hub.GetSubApplicationContainer(CommunityServer.Components.ApplicationType.Weblog, false);
 			if (blog == null || !blog.IsActive) {
 				message.Add("The current blog is not enabled");
 				return false;

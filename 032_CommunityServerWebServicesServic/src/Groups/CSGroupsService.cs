@@ -1,5 +1,6 @@
 namespace CommunityServer.WebServices.Services.Groups
 {
+	using Group = CommunityServer.Components.Group;
 	using System;
 	using System.Net;
 	using System.Text.RegularExpressions;
@@ -14,8 +15,7 @@ namespace CommunityServer.WebServices.Services.Groups
 	using CommunityServer.WebServices.Services.Common.Rest;
 	using CommunityServer.Blogs.Components;
 	using CommunityServer.Hubs.Components;
-	using CommunityServer.Galleries.Components;
-    using CommunityServer.Galleries.Utility;
+	using Serializer = CommunityServer.WebServices.Serialization.Common.Serializer;
 
 	public partial class CSGroupsService : SectionMembershipService
 	{

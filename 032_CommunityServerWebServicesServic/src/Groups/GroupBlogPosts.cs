@@ -7,6 +7,7 @@ using CommunityServer.WebServices.Serialization.Blogs;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.Hubs.Components;
 using CommunityServer.WebServices.Serialization.Groups;
+using Valbeto.Common.Components;
 
 namespace CommunityServer.WebServices.Services.Groups
 {

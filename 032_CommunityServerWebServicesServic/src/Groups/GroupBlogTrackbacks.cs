@@ -5,7 +5,6 @@ namespace CommunityServer.WebServices.Services.Groups
 	using System.Web.SessionState;
 	using System.Xml.XPath;
 	using CommunityServer.WebServices;
-	using CommunityServer.WebServices.Configuration;
 	using CommunityServer.Components;
 	using CommunityServer.Blogs.Components;
 	using CommunityServer.WebServices.Serialization.Blogs;

@@ -7,11 +7,12 @@ using CommunityServer.WebServices.Serialization.Groups;
 using CommunityServer.WebServices.Serialization.Membership;
 using CommunityServer.WebServices.Services.Common;
 using CommunityServer.WebServices.Services.Forums;
-using Discussions = CommunityServer.Discussions.Components;
-using Hubs = CommunityServer.Hubs.Components;
 
 namespace CommunityServer.WebServices.Services.Groups
 {
+	using Discussions = CommunityServer.Discussions.Components;
+	using Hubs = CommunityServer.Hubs.Components;
+
 	public class GroupForumPosts
 	{
 		private GroupForumPosts()
@@ -117,7 +118,7 @@ namespace CommunityServer.WebServices.Services.Groups
 
             if (csForumPost.SectionID >= 0 && postSerialized.ForumInfo != null)
             {
-                csForumPost.SectionID = (int) group.GetSubApplicationContainer(ApplicationType.Forum, false).SectionID;
+                csForumPost.SectionID = ((Section) group.GetSubApplicationContainer(ApplicationType.Forum, false)).SectionID;
             }
 
             if (postSerialized.Thread != null)
@@ -159,7 +160,7 @@ namespace CommunityServer.WebServices.Services.Groups
 
             if (csPost.SectionID >= 0 && basePostSerialized.ForumInfo != null)
             {
-                csPost.SectionID = group.GetSubApplicationContainer(ApplicationType.Forum, false).SectionID;
+                csPost.SectionID = ((Section) group.GetSubApplicationContainer(ApplicationType.Forum, false)).SectionID;
             }
 
             if (basePostSerialized.Body != null)

@@ -78,7 +78,7 @@ namespace CommunityServer.WebServices.Services.Groups
             // result is dereferenced directly.
             if ((csThread.SectionID >= 0) && threadSerialized.ForumInfo != null)
             {
-                csThread.SectionID = group.GetSubApplicationContainer(ApplicationType.DiscussionBoard, false).SectionID;
+                csThread.SectionID = ((Section) group.GetSubApplicationContainer(ApplicationType.DiscussionBoard, false)).SectionID;
             }
 
             return csThread;

@@ -5,7 +5,6 @@ using CommunityServer;
 using CommunityServer.WebServices;
 using CommunityServer.WebServices.Serialization;
 using CommunityServer.WebServices.Serialization.Common;
-using CommunityServer.WebServices.Serialization.Discussions;
 using CommunityServer.WebServices.Serialization.Forums;
 using CommunityServer.WebServices.Serialization.Groups;
 using CommunityServer.Hubs.Components;

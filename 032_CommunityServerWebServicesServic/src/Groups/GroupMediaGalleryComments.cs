@@ -2,7 +2,6 @@ using System;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Serialization.Groups;
 using CommunityServer.WebServices.Serialization.MediaGalleries;
-using CommunityServer.WebServices.Services.Common.Tools;
 using CommunityServer.Blogs.Components;
 using CommunityServer.Components;
 using CommunityServer.MediaGalleries.Components;

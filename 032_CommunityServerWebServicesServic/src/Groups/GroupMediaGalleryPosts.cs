@@ -10,14 +10,13 @@ using CommunityServer.Blogs.Components;
 using CommunityServer.Discussions;
 using CommunityServer.Discussions.Components;
 using CommunityServer.Components;
-using CommunityServer.WebServices.Serialization.Core.Blogs;
 using CommunityServer.Discussions.Controls;
 using CommunityServer.MediaGalleries.Components;
 using CommunityServer.WebServices.Services.Blogs;
 using CommunityServer.WebServices.Services.Common;
 using CommunityServer.WebServices.Services.Forums;
-using CommunityServer.Discussions.Providers;
 using CommunityServer.WebServices.Services.MediaGalleries;
+using Valbeto.Common.Components;
 
 namespace CommunityServer.WebServices.Services.Groups
 {

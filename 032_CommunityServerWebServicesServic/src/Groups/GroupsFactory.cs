@@ -13,7 +13,6 @@ using CommunityServer.Hubs;
 using CommunityServer.Hubs.Controls;
 using CommunityServer.Hubs.Components;
 using CommunityServer.Components;
-using CommunityServer.WebServices.Exceptions;
 
 
 

@@ -5,7 +5,6 @@ using System.Net;
 using CommunityServer.Components;
 using CommunityServer.MediaGalleries.Components;
 using CommunityServer.Hubs.Components;
-using CommunityServer.Messages.Components;
 using CommunityServer.WebServices.Services.Common;
 using CommunityServer.WebServices.Services.Common.Rest;
 using CommunityServer.WebServices.Serialization.Common;
@@ -13,6 +12,7 @@ using CommunityServer.WebServices.Serialization.MediaGalleries;
 using CommunityServer.WebServices.Serialization.Groups;
 using CommunityServer.WebServices.Serialization.Membership;
 using CommunityServer.WebServices.Services.Membership;
+using Serializer = CommunityServer.WebServices.Serialization.Common.Serializer;
 
 namespace CommunityServer.WebServices.Services.Groups
 {
@@ -476,7 +476,7 @@ namespace CommunityServer.WebServices.Services.Groups
 
             #region Validate {New, Retrieved} Context
             //Does the logged in user still have edit permissions on underlying post?
-            if (!MediaGalleryPermission.Validate(newPost.Section, MediaGalleryPermission.Edit, CSContext.Current.User, null))
+            if (!MediaGalleryPermission.Validate(newPost.Section, Permission.Edit, CSContext.Current.User, null))
             {
                 return RequestHandler.ErrorResponse(System.Net.HttpStatusCode.Forbidden, "You are not allowed to update this post");
             }

@@ -11,6 +11,7 @@ using CommunityServer.WebServices.Services.Common;
 using CommunityServer.WebServices.Services.Common.Base;
 using CommunityServer.WebServices.Services.Common.Rest;
 using CommunityServer.WebServices.Services.Membership;
+using Serializer = CommunityServer.WebServices.Serialization.Common.Serializer;
 
 namespace CommunityServer.WebServices.Services.MediaGalleries
 {
@@ -200,7 +201,7 @@ namespace CommunityServer.WebServices.Services.MediaGalleries
             }
 
             var key = string.Empty;
-            Globals.ValidateApplicationKey(b.Key, ref key);
+            Globals.ValidateApplicationKey(b.Key, out key);
             if (key != b.Key.ToLower())
             {
                 message = "MediaGallery Key is not in a URL-friendly format";
@@ -312,7 +313,7 @@ namespace CommunityServer.WebServices.Services.MediaGalleries
             }
 
             var key = string.Empty;
-            Globals.ValidateApplicationKey(g.Key, ref key);
+            Globals.ValidateApplicationKey(g.Key, out key);
             if (key != g.Key.ToLower())
             {
                 message = "MediaGallery Key is not in a URL-friendly format";

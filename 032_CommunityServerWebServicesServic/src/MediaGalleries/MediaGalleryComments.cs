@@ -7,13 +7,10 @@ namespace CommunityServer.WebServices.Services.MediaGalleries
 	using System.Xml.Serialization;
 	using System.Collections.Generic;
 	using System.Data.SqlClient;
-	using FreeTextBoxControls;
 	
 	using CommunityServer;
 	using CommunityServer.Configuration;
 	using CommunityServer.Components;
-	using CommunityServer.CSExceptions;
-	using CommunityServer.Calendars.Components;
 	using CommunityServer.Blogs.Components;
 	using CommunityServer.WebServices;
 	using CommunityServer.WebServices.Serialization.Common;
@@ -23,7 +20,6 @@ namespace CommunityServer.WebServices.Services.MediaGalleries
 	using CommunityServer.Discussions.Components;
 	using CommunityServer.MediaGalleries.Components;
 	
-	using BlogServices = CommunityServer.CommWeb.Services.WebService1;
 	using Serialization = CommunityServer.WebServices.Serialization;
 	#endregion
 

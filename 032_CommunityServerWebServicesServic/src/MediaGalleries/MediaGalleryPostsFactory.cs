@@ -5,6 +5,7 @@ using CommunityServer.MediaGalleries.Components;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Serialization.MediaGalleries;
 using CommunityServer.WebServices.Services.Membership;
+using Valbeto.Common.Components;
 
 namespace CommunityServer.WebServices.Services.MediaGalleries
 {

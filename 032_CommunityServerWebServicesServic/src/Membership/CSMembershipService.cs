@@ -9,9 +9,9 @@ using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Serialization.Membership;
 using CommunityServer.WebServices.Services.Common;
 using CommunityServer.WebServices.Services.Common.Rest;
-using CommunityServer.WebServices.Services.Common.OAuth;
 using CommunityServer.Messages;
 using CommunityServer.Discussions.Components;
+using Valbeto.Common.Components;
 
 namespace CommunityServer.WebServices.Services.Membership
 {
@@ -748,7 +748,7 @@ namespace CommunityServer.WebServices.Services.Membership
                 }
 
                 // Verify the request isn't pending
-                if (requestedFriend.FriendshipState == Serialization.Membership.FriendshipState.Requested)
+                if (requestedFriend.FriendshipState == Components.FriendshipState.Requested)
                 {
                     return RequestHandler.ErrorObjectNotFound;
                 }
@@ -935,7 +935,7 @@ namespace CommunityServer.WebServices.Services.Membership
                 switch (friendUpdate.FriendshipState)
                 {
                     // Accept the friend request
-                    case Serialization.Membership.FriendshipState.Accepted:
+                    case Components.FriendshipState.Accepted:
                         // Verify permission - only valid if they are a membership admin or tyring to delete their own friend requests
                         if ((CSContext.Current.User.UserID == friendship.RequestorID) && (!CSContext.Current.User.IsMembershipAdministrator))
                         {
@@ -945,7 +945,7 @@ namespace CommunityServer.WebServices.Services.Membership
                         break;
 
                     // Break the friend request
-                    case Serialization.Membership.FriendshipState.Broken:
+                    case Components.FriendshipState.Broken:
                         // Delete the request
                         Components.Friendships.DeleteFriendship(friendship);
                         break;
@@ -1122,7 +1122,7 @@ namespace CommunityServer.WebServices.Services.Membership
                     foreach (string who in userList)
                     {
                         User user = null;
-                        if (TypeHelper.SafeInt(who, -1) > 0)
+                        if (Globals.SafeInt(who, -1) > 0)
                         {
                             user = Users.GetUser(int.Parse(who), false);
                         }
@@ -2082,6 +2082,16 @@ namespace CommunityServer.WebServices.Services.Membership
 			return RequestHandler.GetGuid(ri, "conversations");
 		}
 		#endregion
+
+		/// <summary>
+		/// The id of the user a request names: by the id when one is given, else by the name; 0 when no
+		/// such user exists.
+		/// </summary>
+		private static int GetUserId(string name, int userId)
+		{
+			User user = userId > 0 ? Users.GetUser(userId, false) : (string.IsNullOrEmpty(name) ? null : Users.GetUser(name));
+			return user == null ? 0 : user.UserID;
+		}
 
     }
 }

@@ -6,7 +6,6 @@ using CommunityServer.WebServices.Forums;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Serialization.Forums;
 using CommunityServer.WebServices.Serialization.Groups;
-using CommunityServer.WebServices.Serialization.Media;
 using CommunityServer.WebServices.Serialization.Membership;
 using CommunityServer.WebServices.Services.Common;
 
@@ -86,7 +85,7 @@ namespace CommunityServer.WebServices.Services.Membership
 
 			List<FriendshipSerialized> items = new List<FriendshipSerialized>();
 			int pending = 0;
-			foreach (Friendship friend in (Collection<Friendship>)friends)
+			foreach (Friendship friend in friends)
 			{
 				if (friend.FriendshipState == FriendshipState.Pending) pending++;
 				items.Add(GetFriendship(friend));

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CommunityServer.WebServices.Serialization.Search;
 using CommunityServer.Components;
-using CommunityServer.WebServices.Search;
 using System.Security.Authentication;
 using CommunityServer.WebServices.Serialization.Forums;
 using CommunityServer.WebServices.Services.Forums;

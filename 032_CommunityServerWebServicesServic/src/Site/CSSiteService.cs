@@ -10,6 +10,7 @@ using CommunityServer.WebServices.Services.Common.Rest;
 using CommunityServer.WebServices.Services.Site;
 using CommunityServer.Components;
 using CommunityServer.Messages;
+using Serializer = CommunityServer.WebServices.Serialization.Common.Serializer;
 
 namespace CommunityServer.WebServices.Services.Site
 {

@@ -2,7 +2,6 @@ using CommunityServer.Blogs.Components;
 using CommunityServer.Components;
 using CommunityServer.Discussions.Components;
 using CommunityServer.MediaGalleries.Components;
-using CommunityServer.Messages.Components;
 using CommunityServer.WebServices.Serialization.Common;
 using CommunityServer.WebServices.Serialization.Site;
 
@@ -260,10 +259,10 @@ namespace CommunityServer.WebServices.Services.Site
 			if (settingsSerialized.EnableEmoticons != null) csSettings.EnableEmoticons = (bool)settingsSerialized.EnableEmoticons;
 
 			// Enable section ratings
-			if (settingsSerialized.SectionRatingType != null) csSettings.SectionRatingType = (int)settingsSerialized.SectionRatingType;
+			if (settingsSerialized.SectionRatingType != null) csSettings.SectionRatingType = (SectionRatingType)settingsSerialized.SectionRatingType;
 
 			// Performance of posting activity by user
-			if (settingsSerialized.UserPostingPerformance != null) csSettings.PostingActivityDisplay = (int)settingsSerialized.UserPostingPerformance;
+			if (settingsSerialized.UserPostingPerformance != null) csSettings.PostingActivityDisplay = (UserActivityDisplayMode)settingsSerialized.UserPostingPerformance;
 
 			// Display user rank as picture
 			if (settingsSerialized.EnableDisplayUserRankAsPicture != null) csSettings.DisplayUserRankAsPicture = (bool)settingsSerialized.EnableDisplayUserRankAsPicture;
@@ -331,7 +330,7 @@ namespace CommunityServer.WebServices.Services.Site
 
 			// Enable applications
 			var applications = ApplicationSet.Applications;
-			foreach (var application in applications)
+			foreach (CSApplicationData application in applications)
 			{
 				// Application types other than forums, blogs and media galleries are not reported.
 				switch (application.ApplicationType)
@@ -366,7 +365,7 @@ namespace CommunityServer.WebServices.Services.Site
 			// a type that is not listed is silently ignored, and other application types fall
 			// through the switch untouched.
 			var applications = ApplicationSet.Applications;
-			foreach (var application in applications)
+			foreach (CSApplicationData application in applications)
 			{
 				switch (application.ApplicationType)
 				{

@@ -9,6 +9,7 @@ using Minonex.Lib.UI;
 using Minonex.Lib.UI.I18N;
 using Minonex.Lib.UI.Controls;
 using Minonex.WVH;
+using Minonex.Lib.WVH;
 using Minonex.WVH.ServiceFrontendPlugin;
 
 

@@ -21,6 +21,7 @@ namespace Minonex.CP.login
     using Minonex.Lib.UI.I18N;
     using Minonex.Lib.UI.Controls;
     using Minonex.WVH;
+    using License = Minonex.WVH.License;
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Naming", "CA1724:TypeNamesShouldNotMatchNamespaces")]
     public partial class LoginPage : BaseWebForm

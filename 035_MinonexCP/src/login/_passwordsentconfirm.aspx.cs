@@ -10,8 +10,6 @@ using Minonex.CP.Lib;
 using Minonex.WVH;
 using Minonex.Lib.UI.PasswordHint;
 using Minonex.Lib.UI.FormTable;
-using Banner=Minonex.Lib.UI.FormTable.BannerRow;
-using Content=Minonex.Lib.UI.FormTable.Content;
 using FormTable=Minonex.Lib.UI.FormTable.FormTable;
 using FormTableRow=Minonex.Lib.UI.FormTable.FormTableRow;
 using FormTableRowCollection=Minonex.Lib.UI.FormTable.FormTableRowCollection;

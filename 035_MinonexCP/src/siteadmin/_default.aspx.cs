@@ -1,5 +1,4 @@
 using Minonex.CP.Lib;
-using MinonexLib;
 using System;
 using System.Web.UI;
 using Minonex.WVH;

@@ -18,6 +18,8 @@ namespace CommunityServer.Hubs.Components
 		Views,
 		PostDate,
 		// names the controls (007) use: same meanings as above; appended values are new
-		LastActivity = 4
+		LastActivity = 4,
+		// the name the search barrel (006) uses: pages are ordered by date
+		DisplayOrder = PostDate
 	}
 }

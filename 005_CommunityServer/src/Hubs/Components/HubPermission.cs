@@ -10,6 +10,9 @@ namespace CommunityServer.Hubs.Components
 	/// </summary>
 	public class HubPermission : PermissionBase
 	{
+		// the permission the web services (032) name HubPermission.View
+		public const Permission View = Permission.View;
+
 		private const Permission memberMask = Permission.View | Permission.Read | Permission.Post | Permission.Reply | Permission.Edit | Permission.Delete | Permission.Vote;
 		private const Permission managerMask = memberMask | Permission.Moderate | Permission.EditOthers | Permission.LocalAttachment | Permission.RemoteAttachment;
 		private const Permission ownerMask = managerMask | Permission.Administer;

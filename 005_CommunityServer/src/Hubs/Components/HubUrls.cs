@@ -236,7 +236,7 @@ namespace CommunityServer.Hubs.Components
         /// Returns the URL to the specific tag
         /// </summary>
         /// <param name="tagNames">Tags (or tag delimited by / (not encoded) or either 'and' or 'or')</param>
-        public virtual string TagsBrowser(string applicationKey, string[] tagNames)
+        public virtual string TagsBrowser(string applicationKey, params string[] tagNames)
         {
             // Each tag is encoded on its own before joining, so only the joining slashes separate
             // tags: {"news", "events"} gives "news/events". An empty array gives an empty tag

@@ -20,6 +20,10 @@ namespace CommunityServer.Components
         /// Post has been ignored
         /// </summary>
         IsIgnoredPost = 2,
+        /// <summary>
+        /// Post was received by e-mail from a sender who is not a member (mail gateway, 016)
+        /// </summary>
+        EmailPost = 4,
         // names ForumPost uses (same meanings)
         AnonymousPost = IsAnonymousPost,
         IgnoredPost = IsIgnoredPost

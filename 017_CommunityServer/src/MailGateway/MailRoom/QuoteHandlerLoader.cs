@@ -8,7 +8,6 @@ using System.Security.Cryptography;
 using Valbeto.Common.Components;
 
 using CommunityServer.Components;
-using CommunityServer.Messages.Components;
 using CommunityServer.MailGateway;
 
 namespace CommunityServer.MailGateway.MailRoom

@@ -10,7 +10,6 @@ using CommunityServer.Configuration;
 using Valbeto.MailGateway.Common.Components;
 using Valbeto.MailGateway.Common.Queue;
 using Valbeto.MailGateway.Common.MailRoom;
-using CommunityServer.MailGateway.Configuration;
 using System.Collections;
 using System.Web;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using CommunityServer.MediaGalleries.Components;
 using CommunityServer.Components;
-using CommunityServer.Tags.Components;
 using Valbeto.MailGateway.Common.Components;
 
 namespace CommunityServer.MailRoom.Components

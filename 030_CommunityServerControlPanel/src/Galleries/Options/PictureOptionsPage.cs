@@ -13,6 +13,7 @@ using CommunityServer.ControlPanel.Controls;
 using CommunityServer.Controls;
 using Valbeto.Components;
 using Valbeto.Tasks;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 namespace CommunityServer.ControlPanel.Galleries.Options
 {

@@ -4,6 +4,7 @@ using CommunityServer.Components;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.ControlPanel.Components;
 using System.Web.UI.WebControls;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 
 namespace CommunityServer.ControlPanel.Galleries.Options

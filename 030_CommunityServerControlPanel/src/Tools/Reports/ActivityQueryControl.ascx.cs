@@ -8,6 +8,8 @@ using CommunityServer.Controls;
 using CommunityServer.Components;
 using CommunityServer.ControlPanel.Controls;
 using Glow = Valbeto.Glow;
+using ResourceControl = CommunityServer.ControlPanel.Controls.ResourceControl;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
 
 namespace CommunityServer.ControlPanel.Tools.Reports {
 

@@ -10,6 +10,8 @@ using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.Components;
 using CommunityServer.Reporting;
+using Content = CommunityServer.ControlPanel.Controls.Content;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 namespace CommunityServer.ControlPanel.Tools.Reports
 {

@@ -9,7 +9,8 @@ using ComponentArt.Web.UI;
 using CommunityServer.ControlPanel.Components;
 using CommunityServer.Components;
 using CommunityServer.Controls;
-using Valbeto.Registration.Licensing;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
+using static Valbeto.Registration.Licensing;
 
 
 namespace CommunityServer.ControlPanel.Tools.Reports

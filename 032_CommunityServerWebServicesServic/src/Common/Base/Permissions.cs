@@ -230,7 +230,7 @@ namespace CommunityServer.WebServices.Services.Common.Base
                     // never turn a deny back into an allow.
                     if (null == permission.GetBit(permissionBit))
                     {
-                        permission.SetBit(permissionBit, existingPermission.GetBit(permissionBit));
+                        permission.SetBit(permissionBit, existingPermission.GetBit((CommunityServer.Components.Permission)permissionBit));
                     }
                 }
             }

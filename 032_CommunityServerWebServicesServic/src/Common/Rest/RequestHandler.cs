@@ -543,7 +543,7 @@ namespace CommunityServer.WebServices.Services.Common.Rest
             {
                 int idindex = ri.Parameters.IndexOf(keyword.ToLower());
                 if (idindex >= 0 && idindex < ri.Parameters.Count - 1)
-                    id = TypeHelper.SafeInt(ri.Parameters[idindex + 1], id);
+                    id = Globals.SafeInt(ri.Parameters[idindex + 1], id);
             }
             return id;
         }

@@ -53,6 +53,17 @@ namespace CommunityServer.WebServices.Services.Common.Rest
     }
 
     /// <summary>
+    /// gets/sets whether callers of an application not registered with the site may use this method
+    /// (this site registers no applications: every caller is such a one)
+    /// </summary>
+    bool allowUnregisteredApps;
+    public bool AllowUnregisteredApps
+    {
+      get { return allowUnregisteredApps; }
+      set { allowUnregisteredApps = value; }
+    }
+
+    /// <summary>
     /// gets/sets the method for this rest method definition
     /// </summary>
     MethodInfo methodInfo;

@@ -5,14 +5,13 @@ using Minonex.Lib;
 using Minonex.Lib.UI;
 using Minonex.Lib.Configuration;
 using Minonex.CP.Lib;
-using User = Minonex.WVH.User;
 using Connection = Minonex.CP.ConnectionManager;
 using Minonex.WVH;
 using Minonex.CP;
 
 namespace Minonex.CP.ispadmin.admins
 {
-	public class AdminBasePage : Minonex.CP.ISPAdminPage
+	public class AdminBasePage : Minonex.CP.Lib.ISPAdminPage
 	{
 		protected string AdminName = "";
 		protected string AdminFullName = "";

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ActionImgLink = Minonex.Lib.UI.Fliplist.ActionImgLink;
 
 using Minonex.WVH;
 using Minonex.Lib.UI;

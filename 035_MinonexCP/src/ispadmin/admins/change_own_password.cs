@@ -10,7 +10,6 @@ namespace Minonex.CP.ispadmin.admins
 	using Minonex.Lib.UI.FormTable;
 	using Minonex.Lib.Configuration;
 	using Minonex.CP.Lib;
-	using User = Minonex.WVH.User;
 	using Connection = Minonex.CP.ConnectionManager;
 	using Minonex.WVH;
 	using Minonex.CP;

@@ -1,5 +1,4 @@
 using System;
-using MinonexLib;
 using System.ComponentModel;
 using System.Data;
 using System.Resources;
@@ -14,7 +13,6 @@ using Minonex.CP.Lib;
 using Minonex.CP;
 using Minonex.WVH;
 using Minonex.Lib.UI.FormTable;
-using Content=Minonex.Lib.UI.FormTable.Content;
 
 namespace Minonex.CP.ispadmin.appliance
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Web.UI.WebControls;
-using ListEntry = Minonex.Lib.UI.DropDown.ListEntry;
 using Minonex.WVH;
 using Minonex.Lib.UI;
 using Minonex.CP.Lib;

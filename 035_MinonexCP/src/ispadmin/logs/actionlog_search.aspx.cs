@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using Minonex.CP.common.adminuieletement;
 using Minonex.CP.common.widgets;
 using Minonex.CP;
+using Minonex.CP.Lib;
 
 namespace Minonex.CP.ispadmin.logs
 {

@@ -6,6 +6,9 @@ namespace Minonex.CP.ispadmin.reseller
 {
 	public class ResellerBasePage : Minonex.CP.Lib.ISPAdminPage
 	{
+		/// <summary>The rights the pages that change a reseller's resources ask for.</summary>
+		public const Minonex.WVH.SecondaryLoginRole RequiredRoles = Minonex.WVH.SecondaryLoginRole.ResellerAdmin;
+
 		bool _error = false;
 		protected string ResellerName = "";
 		protected string DefaultReturnUrl = "overview.aspx";

@@ -10,6 +10,7 @@ using Minonex.Lib.WVH;
 using Minonex.Lib.Web.WVH;
 using Minonex.WVH;
 using Minonex.CP;
+using Minonex.CP.Lib;
 using Minonex.CP.UI;
 using System.Diagnostics;
 using Minonex.Lib.Backend;

@@ -10,6 +10,8 @@ using Minonex.ResourceManager;
 using Minonex.CP.Web;
 using Minonex.CP.Lib;
 using Minonex.CP.Lib.UI;
+using Minonex.CP.ispadmin.rm;
+using Minonex.CP.ispadmin.rm.server;
 
 namespace Minonex.CP.ispadmin.sdpmgmt
 {

@@ -14,6 +14,7 @@ namespace Minonex.CP.ispadmin.settings
 
 
     using Minonex.WVH;
+    using Minonex.CP.Lib;
     using Minonex.CP.ispadmin.reseller;
 
     /// <summary>

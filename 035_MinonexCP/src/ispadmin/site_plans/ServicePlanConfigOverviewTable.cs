@@ -78,7 +78,7 @@ namespace Minonex.CP.ispadmin.site_plans
 			return _componentDisplayNames[scpcdata.ComponentID.ID] as String;
 		}
 		
-		private ServiceFrontendPlugin.ServiceComponentForm CreateServiceOptionsForm(ComponentBundle service)
+		private ServiceComponentForm CreateServiceOptionsForm(ComponentBundle service)
 		{
 			ServiceComponentID svccompid = new ServiceComponentID(
 				ServicePlanConfigInfo.ServicePlanConfig.Name,
@@ -95,7 +95,7 @@ namespace Minonex.CP.ispadmin.site_plans
 			return orgplan.OverviewSitePlan();
 		}
 
-		private ServiceFrontendPlugin.ServiceComponentForm CreateServiceComponentOptionsForm(ComponentData svccomp)
+		private ServiceComponentForm CreateServiceComponentOptionsForm(ComponentData svccomp)
 		{
 			ServiceComponentID svccompid = new ServiceComponentID(
 				svccomp.ComponentName,

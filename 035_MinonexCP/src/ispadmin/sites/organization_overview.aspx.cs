@@ -282,7 +282,7 @@ namespace Minonex.CP.ispadmin.reseller
 	/// <summary>
 	/// This class sets up the layout of the list of services
 	/// </summary>
-	public class ServiceList : Fliplist.Fliplist
+	public class ServiceList : Minonex.Lib.UI.Fliplist.Fliplist
 	{
 		public ServiceList()
 		{

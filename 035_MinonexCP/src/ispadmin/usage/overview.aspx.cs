@@ -12,7 +12,7 @@ namespace Minonex.CP.ispadmin.usage
     using Minonex.Lib.DataBase;
     using Minonex.Lib.WVH;
     using Minonex.Lib.UI;
-    using Minonex.Lib.UI.IEToolbar;
+    using static Minonex.Lib.UI.IEToolbar;
 
     using Minonex.ResourceManager;
     

@@ -18,7 +18,6 @@ using Minonex.CP.Lib.UI.Controls;
 using Minonex.CP.Lib.UI.FormTable;
 using Minonex.CP.CommonPages;
 using Minonex.CP.domains;
-using GlobalTable = Minonex.CP.domains.GlobalTable;
 
 using Minonex.CP.control;
 using Minonex.CP.services;

@@ -5,6 +5,7 @@ namespace Minonex.CP.siteadmin.usertemplates
 
     using Minonex.Lib.UI;
 	using Minonex.Lib.UI.TreeWizard;
+	using Minonex.Lib.UI.FormTable;
     
 	using Minonex.WVH;
     using Minonex.CP.services;

@@ -6,6 +6,7 @@ using Minonex.Lib.DataBase;
 using Minonex.Lib.UI.Fliplist;
 using Minonex.Lib.WVH;
 using Minonex.WVH;
+using Minonex.WVH.ServiceFrontendPlugin;
 
 namespace Minonex.CP.siteadmin.usertemplates
 {

@@ -13,12 +13,12 @@ using Minonex.Lib.Backend;
 using Minonex.Lib.WVH;
 using Minonex.Remoting;
 using Minonex.Remoting.Urchin;
-using Minonex.Remoting.Urchin.ExceptionCodes;
-using Minonex.WinSvcCore;
+// using Minonex.Remoting.Urchin.ExceptionCodes; (nothing of it is used here)
+// using Minonex.WinSvcCore; (nothing of it is used here)
 using MinonexBackendLib;
 using Minonex.WVH;
-using Minonex.WVH.BackendInterfaces;
-using Minonex.WVH.BackendInterfaces.Collections;
+// using Minonex.WVH.BackendInterfaces; (nothing of it is used here)
+// using Minonex.WVH.BackendInterfaces.Collections; (nothing of it is used here)
 using Minonex.WVH.ServicePlugin;
 using Minonex.WVH.ServiceBackendPlugin;
 #endregion
@@ -441,7 +441,7 @@ namespace Minonex.Services.Urchin.backend.PE
 		public EDictionary GetUrchinUser()
 		{
 
-			Hashtable table = new Hashtable();
+			EDictionary table = new EDictionary();
 			 table.Add("user", GetUser());
 			 return table;
 		}
@@ -453,7 +453,7 @@ namespace Minonex.Services.Urchin.backend.PE
 		[SvcMethod(UpdateMode.View)]
 		public EDictionary GetUrchinPassword()
 		{
-			Hashtable table = new Hashtable();
+			EDictionary table = new EDictionary();
 			string password = GetPassword();
 			// The password is returned under the key "user", the same key GetUrchinUser uses.
 			table.Add("user", password);
@@ -490,7 +490,7 @@ namespace Minonex.Services.Urchin.backend.PE
 				urchinUrlString = site.Name + ":9999";
 			}
 			
-			Hashtable table = new Hashtable();
+			EDictionary table = new EDictionary();
 			table.Add("url", urchinUrlString);
 			return table;
 		}

@@ -15,24 +15,68 @@ namespace Minonex.CP
 		public static Type ProvEngineType;
 
 		private const string SessionKey = "Minonex.CP.ProvEngine";
-		private static IProvEngineConn processConnection;
+		private static Stack processConnections = new Stack();
+
+		/// <summary>
+		/// The session's logins, the latest on top: the login of the login page, then one per automatic
+		/// login into a lower level (AutoLogin), which Logout leaves again.
+		/// </summary>
+		private static Stack Connections
+		{
+			get
+			{
+				HttpContext context = HttpContext.Current;
+				if (context == null || context.Session == null)
+					return processConnections;
+				Stack stack = context.Session[SessionKey] as Stack;
+				if (stack == null)
+				{
+					stack = new Stack();
+					context.Session[SessionKey] = stack;
+				}
+				return stack;
+			}
+		}
 
 		public static IProvEngineConn CurrentProvEngine()
 		{
-			HttpContext context = HttpContext.Current;
-			if (context != null && context.Session != null)
-			{
-				IProvEngineConn conn = context.Session[SessionKey] as IProvEngineConn;
-				if (conn == null)
-				{
-					conn = CreateConnection();
-					context.Session[SessionKey] = conn;
-				}
-				return conn;
-			}
-			if (processConnection == null)
-				processConnection = CreateConnection();
-			return processConnection;
+			Stack stack = Connections;
+			if (stack.Count == 0)
+				stack.Push(CreateConnection());
+			return (IProvEngineConn)stack.Peek();
+		}
+
+		/// <summary>The session acts as a lower level's login that a higher login entered.</summary>
+		public static bool IsAutoLoggedIn
+		{
+			get { return Connections.Count > 1; }
+		}
+
+		/// <summary>No login is left in the session.</summary>
+		public static bool IsStackEmpty
+		{
+			get { return Connections.Count == 0; }
+		}
+
+		/// <summary>
+		/// Enters the account of a lower level (a site's administrator or user) with the current login's
+		/// credentials, acting as that account (the engine checks the login may).
+		/// </summary>
+		public static void AutoLogin(string userName)
+		{
+			IProvEngineConn current = CurrentProvEngine();
+			AuthInfoHeader credentials = current.Credentials;
+			IProvEngineConn conn = CreateConnection();
+			conn.SetLoginInfo(credentials.username, credentials.password, userName, true);
+			Connections.Push(conn);
+		}
+
+		/// <summary>Leaves the current login (back to the login that entered it, if any).</summary>
+		public static void Logout()
+		{
+			Stack stack = Connections;
+			if (stack.Count > 0)
+				((IProvEngineConn)stack.Pop()).Logout();
 		}
 
 		private static IProvEngineConn CreateConnection()

@@ -14,6 +14,19 @@ namespace Minonex.Lib
 		protected int itemCount = -1;
 
 		private DataView rows;
+		private Comparison[] comparisons;
+
+		/// <summary>What the rows must meet (a list's chosen filter); setting it fetches the rows anew.</summary>
+		public Comparison[] Comparisons
+		{
+			get { return comparisons; }
+			set
+			{
+				if (value != comparisons)
+					rows = null;
+				comparisons = value;
+			}
+		}
 
 		/// <summary>The rows matching the search; a source that searches nothing has none.</summary>
 		protected virtual DataView GetData(SearchObject search)
@@ -24,7 +37,13 @@ namespace Minonex.Lib
 		protected internal override DataView GetData()
 		{
 			if (rows == null)
-				rows = GetData(new SearchObject());
+			{
+				SearchObject search = new SearchObject();
+				if (comparisons != null)
+					foreach (Comparison comparison in comparisons)
+						search.AddComparison(comparison);
+				rows = GetData(search);
+			}
 			return rows;
 		}
 

@@ -62,6 +62,7 @@ namespace Minonex.Lib
 		public virtual DataView GetPage(int page)
 		{
 			DataView all = GetData();
+			DataView = all;
 			if (m_PageSize <= 0)
 				return all;
 			DataTable table = all.Table.Clone();
@@ -69,6 +70,15 @@ namespace Minonex.Lib
 			for (int i = start; i < start + m_PageSize && i < all.Count; i++)
 				table.ImportRow(all[i].Row);
 			return table.DefaultView;
+		}
+
+		/// <summary>The rows the source served last.</summary>
+		public DataView DataView;
+
+		/// <summary>The page of the item, when the source has only one (a source whose items have no page gives null).</summary>
+		public virtual string GetSingleItemViewURL()
+		{
+			return null;
 		}
 	}
 }

@@ -14,6 +14,12 @@ namespace Minonex.Lib
 			Write("Info", message);
 		}
 
+		/// <summary>A line from the named source (empty: none).</summary>
+		public static void Log(string message, string source)
+		{
+			Write("Info", source == null || source == "" ? message : source + ": " + message);
+		}
+
 		public static void Info(string message)
 		{
 			Write("Info", message);

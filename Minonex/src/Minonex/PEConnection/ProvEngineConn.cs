@@ -39,6 +39,9 @@ namespace Minonex.PEConnection
 		/// <summary>What the engine's last login check answered (null before one).</summary>
 		public LoginInfo Login { get { return login; } }
 
+		/// <summary>The credentials sent with the calls.</summary>
+		public AuthInfoHeader Credentials { get { return AuthInfoHeaderValue; } }
+
 		/// <summary>Drops the credentials; later calls go without them.</summary>
 		public void Logout()
 		{
@@ -237,6 +240,132 @@ namespace Minonex.PEConnection
 		public DataTable GetDBToolsList(string tooltype, SearchObject search)
 		{
 			return (DataTable)Invoke("GetDBToolsList", new object[] { tooltype, search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AddPool")]
+		public Minonex.ResourceManager.PoolData AddPool(Minonex.ResourceManager.PoolData pool)
+		{
+			return (Minonex.ResourceManager.PoolData)Invoke("AddPool", new object[] { pool })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetPool")]
+		public Minonex.ResourceManager.PoolData GetPool(Minonex.ResourceManager.PoolData pool)
+		{
+			return (Minonex.ResourceManager.PoolData)Invoke("GetPool", new object[] { pool })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "RegisterServer")]
+		public Minonex.ResourceManager.ResourceData RegisterServer(Minonex.ResourceManager.ResourceData resourceData, ServiceComponentKey[] serviceComponents, Minonex.Lib.WVH.EDictionary[] configs, Minonex.ResourceManager.QuotaData[] quotas)
+		{
+			return (Minonex.ResourceManager.ResourceData)Invoke("RegisterServer", new object[] { resourceData, serviceComponents, configs, quotas })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetSiteTemplateInfoList")]
+		public SitePlanInfoList GetSiteTemplateInfoList(SearchObject search)
+		{
+			return (SitePlanInfoList)Invoke("GetSiteTemplateInfoList", new object[] { search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncAddSite")]
+		public string AsyncAddSite(SiteInfo siteInfo, UserData adminInfo)
+		{
+			return (string)Invoke("AsyncAddSite", new object[] { siteInfo, adminInfo })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetSystemServer")]
+		public SystemServerData GetSystemServer(SystemServerKey server)
+		{
+			return (SystemServerData)Invoke("GetSystemServer", new object[] { server })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "SetSystemServerData")]
+		public void SetSystemServerData(SystemServerData server)
+		{
+			Invoke("SetSystemServerData", new object[] { server });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "RebootSystemServer")]
+		public void RebootSystemServer(SystemServerKey server)
+		{
+			Invoke("RebootSystemServer", new object[] { server });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "SuspendSystemServer")]
+		public void SuspendSystemServer(SystemServerKey server)
+		{
+			Invoke("SuspendSystemServer", new object[] { server });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ResumeSystemServer")]
+		public void ResumeSystemServer(SystemServerKey server)
+		{
+			Invoke("ResumeSystemServer", new object[] { server });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetScopeInfoList")]
+		public ScopeInfoList GetScopeInfoList(SearchObject search, bool available)
+		{
+			return (ScopeInfoList)Invoke("GetScopeInfoList", new object[] { search, available })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetScopeInfoArray")]
+		public ScopeInfo[] GetScopeInfoArray(ScopeKey sKey)
+		{
+			return (ScopeInfo[])Invoke("GetScopeInfoArray", new object[] { sKey })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "UpdateScope")]
+		public void UpdateScope(ScopeInfo sd)
+		{
+			Invoke("UpdateScope", new object[] { sd });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncAddScope")]
+		public string AsyncAddScope(ScopeInfo sd, bool addIPs, bool completeRange)
+		{
+			return (string)Invoke("AsyncAddScope", new object[] { sd, addIPs, completeRange })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncDeleteScope")]
+		public string AsyncDeleteScope(ScopeKey sKey)
+		{
+			return (string)Invoke("AsyncDeleteScope", new object[] { sKey })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "DeleteIPs")]
+		public void DeleteIPs(string[] ip)
+		{
+			Invoke("DeleteIPs", new object[] { ip });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ReserveIPAddresses")]
+		public void ReserveIPAddresses(string[] ips, string description)
+		{
+			Invoke("ReserveIPAddresses", new object[] { ips, description });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "UnReserveIPAddresses")]
+		public void UnReserveIPAddresses(string[] ips, string description)
+		{
+			Invoke("UnReserveIPAddresses", new object[] { ips, description });
 		}
 	}
 }

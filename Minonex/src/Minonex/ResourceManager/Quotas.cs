@@ -7,13 +7,19 @@ namespace Minonex.ResourceManager
 	/// </summary>
 	public class QuotaData
 	{
+		/// <summary>The quota's record.</summary>
+		public int id;
 		public string quotaTypeId;
 		public string quotaGroupId;
 		public QuotaTypeData quotaTypeData;
 		public object limit;
-		public object isFinite;
+		public bool isFinite;
 		public object usage;
 		public object subAllocated;
+		/// <summary>What is given of it to this owner (a server's share of a pool, a reseller's of the provider's).</summary>
+		public object allocated;
+		/// <summary>The limit the server itself has (a resource's real capacity), beside the limit sold from it.</summary>
+		public object realLimit;
 	}
 
 	/// <summary>A kind of quota (disk space, bandwidth, ...); its id is a GUID string.</summary>
@@ -21,6 +27,8 @@ namespace Minonex.ResourceManager
 	{
 		public string id;
 		public string name;
+		/// <summary>Message id of the quota's text.</summary>
+		public string description;
 	}
 
 	/// <summary>A group of quota types; its id is a GUID string.</summary>
@@ -41,6 +49,8 @@ namespace Minonex.ResourceManager
 	{
 		public int id;
 		public string name;
+		/// <summary>The pool new servers and capacity go to unless another is chosen.</summary>
+		public bool isDefault;
 
 		public PoolData() {}
 		public PoolData(int id) { this.id = id; }

@@ -15,6 +15,18 @@ namespace Minonex.ResourceManager
 		public int numAllocations;
 		public int? childId;
 		public string childName;
+		/// <summary>The role of the child the resource is dedicated to.</summary>
+		public string childRoleName;
+		/// <summary>The resource a child's share was taken from.</summary>
+		public int? parentId;
+		public string description;
+		/// <summary>Percent of use at which the resource warns.</summary>
+		public int warningLevel;
+		/// <summary>The service the resource runs, and the quota group of its capacity.</summary>
+		public string serviceName;
+		public string quotaGroupId;
+		/// <summary>Addresses the statistics of the resource are gathered from.</summary>
+		public string[] statisticsAddresses;
 
 		public ResourceData() {}
 		public ResourceData(int id) { this.id = id; }

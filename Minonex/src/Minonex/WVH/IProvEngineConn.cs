@@ -46,6 +46,28 @@ namespace Minonex.WVH
 		UserInfoList GetUserInfoList(SearchObject search, bool fullDetail);
 		ServiceInfo GetServiceInfo(ServiceKey service);
 		object InvokeSvcMethodOnServer(string server, ServiceComponentKey scKey, string method, object[] args);
+		UserInfo GetUserInfo(UserKey user);
+		void SetUserData(UserData user, string oldPassword);
+		Minonex.ResourceManager.PoolDataList ListPools(SearchObject search);
+		ServiceInfo[] GetServiceInfoList();
+		Minonex.ResourceManager.PoolData AddPool(Minonex.ResourceManager.PoolData pool);
+		Minonex.ResourceManager.PoolData GetPool(Minonex.ResourceManager.PoolData pool);
+		Minonex.ResourceManager.ResourceData RegisterServer(Minonex.ResourceManager.ResourceData resourceData, ServiceComponentKey[] serviceComponents, Minonex.Lib.WVH.EDictionary[] configs, Minonex.ResourceManager.QuotaData[] quotas);
+		SitePlanInfoList GetSiteTemplateInfoList(SearchObject search);
+		string AsyncAddSite(SiteInfo siteInfo, UserData adminInfo);
+		SystemServerData GetSystemServer(SystemServerKey server);
+		void SetSystemServerData(SystemServerData server);
+		void RebootSystemServer(SystemServerKey server);
+		void SuspendSystemServer(SystemServerKey server);
+		void ResumeSystemServer(SystemServerKey server);
+		ScopeInfoList GetScopeInfoList(SearchObject search, bool available);
+		ScopeInfo[] GetScopeInfoArray(ScopeKey sKey);
+		void UpdateScope(ScopeInfo sd);
+		string AsyncAddScope(ScopeInfo sd, bool addIPs, bool completeRange);
+		string AsyncDeleteScope(ScopeKey sKey);
+		void DeleteIPs(string[] ip);
+		void ReserveIPAddresses(string[] ips, string description);
+		void UnReserveIPAddresses(string[] ips, string description);
 		Minonex.Lib.WVH.EDictionary GetOUBandwidthData(OUKey o, BandwidthAggregationType t, DateTime fromDate, DateTime toDate);
 	}
 
@@ -53,7 +75,7 @@ namespace Minonex.WVH
 	/// The session's connection to the provisioning engine (the connection class the panel loads,
 	/// Minonex.PEConnection.ProvEngineConn, implements it).
 	/// </summary>
-	public interface IProvEngineConn : IProvEngine
+	public interface IProvEngineConn : IProvEngine, IPanelLogin
 	{
 	}
 
@@ -63,7 +85,11 @@ namespace Minonex.WVH
 	{
 		public bool IsGracePeriod;
 		public Minonex.Lib.WVH.EDictionary Addons = new Minonex.Lib.WVH.EDictionary();
-		/// <summary>The engine's answer text to SetLicenseInformation.</summary>
+		/// <summary>The engine's answer text to SetLicenseInformation (the licence server's answer to a call home).</summary>
 		public string ResponseMessage;
+		/// <summary>What a call home to the licence server sends: the number of sites, the master key, "Register" for a new key.</summary>
+		public string ActualDomainCount;
+		public string MasterLicenseKey;
+		public string CallhomeMethod;
 	}
 }

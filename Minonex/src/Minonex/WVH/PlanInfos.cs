@@ -6,3 +6,13 @@ namespace Minonex.WVH
 	/// <summary>A reseller template.</summary>
 	public class ResellerPlanInfo : PlanDefInfo {}
 }
+
+namespace Minonex.WVH
+{
+	/// <summary>The site templates a search found.</summary>
+	public class SitePlanInfoList
+	{
+		public SitePlanInfo[] plans;
+		public int totalCount;
+	}
+}

@@ -28,24 +28,26 @@ namespace Minonex.WVH
 	}
 
 	/// <summary>One service of a template with its config and its components' configs.</summary>
-	public class ServicePlanConfigInfo
+	public class ServicePlanConfigInfo : ComponentBundle
 	{
 		public ServicePlanConfigData ServicePlanConfig = new ServicePlanConfigData();
 		public ServiceComponentPlanConfigData[] ServiceComponentPlanConfigs;
 
-		[XmlIgnore] public ServiceKey ServiceID { get { return ServicePlanConfig.ServiceID; } }
-		[XmlIgnore] public ServiceComponentPlanConfigData[] ComponentList { get { return ServiceComponentPlanConfigs; } }
+		[XmlIgnore] public new ServiceKey ServiceID { get { return ServicePlanConfig.ServiceID; } }
+		[XmlIgnore] public new ServiceComponentPlanConfigData[] ComponentList { get { return ServiceComponentPlanConfigs; } }
+		protected override ServiceKey BundleServiceID { get { return ServicePlanConfig.ServiceID; } }
+		protected override ConfigData BundleData { get { return ServicePlanConfig; } }
+		protected override ComponentData[] Components { get { return ServiceComponentPlanConfigs; } }
 	}
 
-	public class ServicePlanConfigData
+	public class ServicePlanConfigData : ConfigData
 	{
 		public ServiceKey ServiceID;
 		public string ServiceName;
 		public string ServiceVersion;
-		public EDictionary config;
 	}
 
-	public class ServiceComponentPlanConfigData
+	public class ServiceComponentPlanConfigData : ComponentData
 	{
 		public string PlanName;
 		public ServiceKey ServiceID;
@@ -54,9 +56,10 @@ namespace Minonex.WVH
 		public ServiceComponentKey ServiceComponentID;
 		public string Name;
 		public string Version;
-		public EDictionary config;
 
-		[XmlIgnore] public ServiceComponentKey ComponentID { get { return ServiceComponentID; } }
+		[XmlIgnore] public override ServiceComponentKey ComponentID { get { return ServiceComponentID; } }
+		[XmlIgnore] public override string ComponentName { get { return Name; } }
+		[XmlIgnore] public override string ComponentVersion { get { return Version; } }
 	}
 
 	/// <summary>The templates a search found.</summary>

@@ -10,6 +10,13 @@ namespace Minonex.WVH
 		LoginInfo Login { get; }
 	}
 
+	/// <summary>A panel session's engine connection: its credentials (to enter lower levels with) and leaving it.</summary>
+	public interface IPanelLogin : ILogin
+	{
+		AuthInfoHeader Credentials { get; }
+		void Logout();
+	}
+
 	/// <summary>
 	/// An engine connection the web services forward their calls through: the engine operation
 	/// named by method, with its arguments in order; returns what the operation returns.

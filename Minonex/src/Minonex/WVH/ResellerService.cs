@@ -5,31 +5,42 @@ using Minonex.ResourceManager;
 namespace Minonex.WVH
 {
 	/// <summary>A service a reseller may sell, with its quotas and those of its components.</summary>
-	public class ResellerServiceInfo
+	public class ResellerServiceInfo : ComponentBundle
 	{
-		public ResellerServiceData Data;
+		public new ResellerServiceData Data;
 		public QuotaData[] Quotas;
 		public ResellerServiceComponentData[] ServiceComponents;
 
 		[XmlIgnore] public ResellerServiceData Service { get { return Data; } }
+		[XmlIgnore] public new ServiceKey ServiceID { get { return Data.ServiceID; } }
+		protected override ServiceKey BundleServiceID { get { return Data.ServiceID; } }
+		[XmlIgnore] public new ResellerServiceComponentData[] ComponentList { get { return ServiceComponents; } }
+		protected override ConfigData BundleData { get { return Data; } }
+		protected override ComponentData[] Components { get { return ServiceComponents; } }
 		[XmlIgnore] public string Name { get { return Data.ServiceName; } }
 		[XmlIgnore] public string Version { get { return Data.ServiceVersion; } }
 	}
 
-	public class ResellerServiceData
+	public class ResellerServiceData : ConfigData
 	{
 		public ServiceKey ServiceID;
 		public string ServiceName;
 		public string ServiceVersion;
-		public EDictionary config;
 	}
 
-	public class ResellerServiceComponentData
+	public class ResellerServiceComponentData : ComponentData
 	{
 		public string UID;
 		public ServiceComponentKey ServiceComponentID;
-		public EDictionary config;
 		public QuotaData[] Quotas;
+		public bool IsMandatory;
+		public string Name;
+		public string Version;
+		public string DisplayName;
+
+		[XmlIgnore] public override ServiceComponentKey ComponentID { get { return ServiceComponentID; } }
+		[XmlIgnore] public override string ComponentName { get { return Name; } }
+		[XmlIgnore] public override string ComponentVersion { get { return Version; } }
 	}
 
 	/// <summary>A service given to a reseller when it is created or updated.</summary>
@@ -40,20 +51,28 @@ namespace Minonex.WVH
 	}
 
 	/// <summary>A service the engine offers, with the quota groups (and their quota types) it has.</summary>
-	public class ServiceInfo
+	public class ServiceInfo : ComponentBundle
 	{
-		public ServiceKey ServiceID;
+		public new ServiceKey ServiceID;
 		public ServiceData Service;
 		public QuotaGroupDetails[] QuotaGroups;
+		public ServiceComponentData[] ServiceComponents;
+
+		protected override ServiceKey BundleServiceID { get { return ServiceID; } }
+		[XmlIgnore] public new ServiceComponentData[] ComponentList { get { return ServiceComponents; } }
+		protected override ConfigData BundleData { get { return Service; } }
+		protected override ComponentData[] Components { get { return ServiceComponents; } }
 
 		[XmlIgnore] public string Name { get { return Service.Name; } }
 		[XmlIgnore] public string Version { get { return Service.Version; } }
 	}
 
 	/// <summary>A service's name and version.</summary>
-	public class ServiceData
+	public class ServiceData : ConfigData
 	{
 		public string Name;
 		public string Version;
+		/// <summary>Message id of the service's name as shown.</summary>
+		public string DisplayName;
 	}
 }

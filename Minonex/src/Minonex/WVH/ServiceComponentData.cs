@@ -1,7 +1,7 @@
 namespace Minonex.WVH
 {
 	/// <summary>A component of a service as the engine registers it: its name, version, server, what it supports, and its configuration (ConfigData).</summary>
-	public class ServiceComponentData : ConfigData
+	public class ServiceComponentData : ComponentData
 	{
 		public ServiceComponentKey ServiceComponentID;
 		public ServiceKey ServiceID;
@@ -13,7 +13,14 @@ namespace Minonex.WVH
 		public bool IsConfigurable;
 		public bool IsRemotelyManagable;
 		public bool IsMandatory;
+		/// <summary>The quota group of the component's own quotas, and the quota types in it.</summary>
+		public string QuotaGroupID;
+		public Minonex.ResourceManager.QuotaTypeData[] QuotaTypes;
 
 		public ServiceComponentData() {}
+
+		[System.Xml.Serialization.XmlIgnore] public override ServiceComponentKey ComponentID { get { return ServiceComponentID; } }
+		[System.Xml.Serialization.XmlIgnore] public override string ComponentName { get { return Name; } }
+		[System.Xml.Serialization.XmlIgnore] public override string ComponentVersion { get { return Version; } }
 	}
 }

@@ -3,15 +3,18 @@ using System.Xml.Serialization;
 namespace Minonex.WVH
 {
 	/// <summary>A service as a site has it, with the components the site uses.</summary>
-	public class VirtualServiceInfo
+	public class VirtualServiceInfo : ComponentBundle
 	{
 		public VirtualServiceData VirtualService;
 		public VirtualServiceComponentData[] VirtualServiceComponents;
 
-		[XmlIgnore] public VirtualServiceData Data { get { return VirtualService; } }
+		[XmlIgnore] public new VirtualServiceData Data { get { return VirtualService; } }
 		[XmlIgnore] public string Name { get { return VirtualService.ServiceName; } }
-		[XmlIgnore] public ServiceKey ServiceID { get { return VirtualService.ServiceID; } }
-		[XmlIgnore] public VirtualServiceComponentData[] ComponentList { get { return VirtualServiceComponents; } }
+		[XmlIgnore] public new ServiceKey ServiceID { get { return VirtualService.ServiceID; } }
+		protected override ServiceKey BundleServiceID { get { return VirtualService.ServiceID; } }
+		[XmlIgnore] public new VirtualServiceComponentData[] ComponentList { get { return VirtualServiceComponents; } }
+		protected override ConfigData BundleData { get { return VirtualService; } }
+		protected override ComponentData[] Components { get { return VirtualServiceComponents; } }
 	}
 
 	/// <summary>The site's instance of a service: which service, whether it runs, its config (ConfigData).</summary>
@@ -25,12 +28,12 @@ namespace Minonex.WVH
 		public string ServiceDisplayName;
 		public string ServiceVersion;
 		public bool Status;
-		public string CurrentStatus;
+		public bool CurrentStatus;
 		public bool EnableServices;
 	}
 
 	/// <summary>A component of a service as a site has it: which site, on which server, what it supports.</summary>
-	public class VirtualServiceComponentData : ConfigData
+	public class VirtualServiceComponentData : ComponentData
 	{
 		public VirtualServiceComponentKey VirtualServiceComponentID;
 		public VirtualServiceKey VirtualServiceID;
@@ -41,7 +44,7 @@ namespace Minonex.WVH
 		public string Name;
 		public string Version;
 		public string DisplayName;
-		public string CurrentStatus;
+		public bool CurrentStatus;
 		public string ServerName;
 		public string SiteName;
 		public string SiteShortName;
@@ -49,10 +52,11 @@ namespace Minonex.WVH
 		public bool IsStartable;
 		public bool IsConfigurable;
 		public bool IsRemotelyManagable;
+		public bool IsMandatory;
 
-		[XmlIgnore] public string ComponentName { get { return Name; } }
-		[XmlIgnore] public string ComponentVersion { get { return Version; } }
-		[XmlIgnore] public ServiceComponentKey ComponentID { get { return ServiceComponentID; } }
+		[XmlIgnore] public override string ComponentName { get { return Name; } }
+		[XmlIgnore] public override string ComponentVersion { get { return Version; } }
+		[XmlIgnore] public override ServiceComponentKey ComponentID { get { return ServiceComponentID; } }
 	}
 
 	/// <summary>A service as a user has it, with the user's components.</summary>

@@ -7,6 +7,8 @@ using CommunityServer.ControlPanel.UI;
 using CommunityServer.Components;
 using CommunityServer.Controls;
 using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
+using Modal = CommunityServer.ControlPanel.Controls.Modal;
 
 namespace CommunityServerWeb.ControlPanel.Blogs
 {

@@ -7,6 +7,8 @@ using CommunityServer.ControlPanel.Components;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.Controls;
 using CommunityServer.Discussions.Components;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
+using Modal = CommunityServer.ControlPanel.Controls.Modal;
 
 namespace CommunityServerWeb.ControlPanel.Moderation
 {

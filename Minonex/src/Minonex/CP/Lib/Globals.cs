@@ -10,7 +10,7 @@ namespace Minonex.CP.Lib
 	/// selected, icon path ...), kept in the session (in the program when there is no web session), and
 	/// paths derived from it and from the application.
 	/// </summary>
-	public class Globals
+	public partial class Globals
 	{
 		private const string LoginLevelKey = "Minonex.CP.LoginLevelData";
 		private static Hashtable processLoginLevelData = new Hashtable();

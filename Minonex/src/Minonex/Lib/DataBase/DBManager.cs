@@ -66,6 +66,11 @@ namespace Minonex.Lib.DataBase
 		{
 			SqlCommand command = Command();
 			command.CommandText = "SELECT * FROM " + table + where.Where(command);
+			return Rows(command);
+		}
+
+		private static Hashtable[] Rows(SqlCommand command)
+		{
 			ArrayList rows = new ArrayList();
 			using (SqlDataReader reader = command.ExecuteReader())
 			{
@@ -78,6 +83,29 @@ namespace Minonex.Lib.DataBase
 				}
 			}
 			return (Hashtable[])rows.ToArray(typeof(Hashtable));
+		}
+
+		/// <summary>The rows of the table that the search matches, each as a table of column name to value.</summary>
+		public Hashtable[] select(string table, SearchObject search)
+		{
+			SqlCommand command = Command();
+			command.CommandText = "SELECT * FROM " + table + Where(search, command);
+			return Rows(command);
+		}
+
+		/// <summary>Sets the columns (name to new value) of the rows of the table that the search matches.</summary>
+		public void update(string table, Hashtable setColumnValue, SearchObject search)
+		{
+			SqlCommand command = Command();
+			ArrayList sets = new ArrayList();
+			foreach (DictionaryEntry e in setColumnValue)
+			{
+				string p = "@s" + sets.Count;
+				command.Parameters.AddWithValue(p, e.Value == null ? DBNull.Value : e.Value);
+				sets.Add("[" + e.Key + "] = " + p);
+			}
+			command.CommandText = "UPDATE " + table + " SET " + string.Join(", ", (string[])sets.ToArray(typeof(string))) + Where(search, command);
+			command.ExecuteNonQuery();
 		}
 
 		/// <summary>Deletes the matching rows of the table at once.</summary>

@@ -21,6 +21,14 @@ namespace Minonex.Lib.UI
 			Controls.Add(control);
 		}
 
+		/// <summary>The controls the content is made of (to place them in another container).</summary>
+		public System.Collections.ICollection RenderToControls()
+		{
+			Control[] controls = new Control[Controls.Count];
+			Controls.CopyTo(controls, 0);
+			return controls;
+		}
+
 		public static Html operator +(Html html, Control control)
 		{
 			html.Add(control);

@@ -66,7 +66,7 @@ namespace Minonex.Lib.UI
 			MenuPosition = position;
 		}
 
-		public static string _(string str)
+		public string _(string str)
 		{
 			return GlobalStrings.GetString(str);
 		}

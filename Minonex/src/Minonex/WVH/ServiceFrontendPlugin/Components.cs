@@ -64,6 +64,7 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 	{
 		ServiceComponentID PluginID { get; }
 		string Icon { get; }
+		string IconURL { get; }
 		string OverviewPage { get; }
 		string EditPage { get; }
 		ShortcutLink[] Shortcuts { get; }
@@ -76,8 +77,15 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 		ServiceComponentForm OverviewSitePlan();
 	}
 
+	/// <summary>What the panel's lists and home pages show of a plug-in: its icon and its shortcut links.</summary>
+	public interface IPageNavigation
+	{
+		string IconURL { get; }
+		ShortcutLink[] ShortcutURLs { get; }
+	}
+
 	/// <summary>Common part of the front-end plug-in classes.</summary>
-	public abstract class FrontendPluginComponent : IVirtualServiceComponent
+	public abstract class FrontendPluginComponent : IVirtualServiceComponent, IPageNavigation
 	{
 		public static string _(string str)
 		{
@@ -91,6 +99,9 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 		public virtual string OverviewPage { get { return null; } }
 		public virtual string EditPage { get { return null; } }
 		public virtual ShortcutLink[] Shortcuts { get { return null; } }
+
+		public string IconURL { get { return Icon; } }
+		public ShortcutLink[] ShortcutURLs { get { return Shortcuts; } }
 
 		/// <summary>Quotas the plug-in adds to a plan; none unless the plug-in names them.</summary>
 		public virtual QuotaObject[] QuotaObjects
@@ -116,7 +127,7 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 	}
 
 	/// <summary>A service's plug-in at the level of a server (its instance on one machine).</summary>
-	public abstract class ServiceComponentInstance : FrontendPluginComponent { }
+	public abstract class ServiceComponentInstance : FrontendPluginComponent, IServiceComponentInstance { }
 
 	/// <summary>A service's plug-in at the level of the whole service.</summary>
 	public abstract class ServiceComponent : FrontendPluginComponent { }
@@ -132,16 +143,28 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 	}
 
 	/// <summary>A service's plug-in at the level of one user of a site.</summary>
-	public abstract class VirtualServiceComponentUser : FrontendPluginComponent { }
+	public abstract class VirtualServiceComponentUser : FrontendPluginComponent, IVirtualServiceComponentUser { }
 
 	/// <summary>A whole service's plug-in at the level of the ISP (the service on all its servers).</summary>
 	public abstract class Service : FrontendPluginComponent { }
 
 	/// <summary>A whole service's plug-in at the level of one site (the service that holds the components).</summary>
-	public abstract class VirtualService : FrontendPluginComponent { }
+	public abstract class VirtualService : FrontendPluginComponent, IVirtualService { }
 
 	/// <summary>A whole service's plug-in at the level of one user of a site.</summary>
-	public abstract class VirtualServiceUser : FrontendPluginComponent { }
+	public abstract class VirtualServiceUser : FrontendPluginComponent, IVirtualServiceUser { }
+
+	/// <summary>The quotas a plug-in adds to an organization's plan.</summary>
+	public interface IOrganizationPlan
+	{
+		QuotaObject[] QuotaObjects { get; }
+	}
+
+	/// <summary>The kinds of plug-in object the panel asks for (ServiceManager finds them by plug-in ID).</summary>
+	public interface IVirtualService : IVirtualServiceComponent, IPageNavigation, IOrganizationPlan { }
+	public interface IServiceComponentInstance : IVirtualServiceComponent, IPageNavigation { }
+	public interface IVirtualServiceComponentUser : IVirtualServiceComponent, IPageNavigation { }
+	public interface IVirtualServiceUser : IVirtualServiceComponent, IPageNavigation { }
 
 	/// <summary>The service cannot be moved to another server once a site has it.</summary>
 	[AttributeUsage(AttributeTargets.Class)]

@@ -38,6 +38,25 @@ namespace Valbeto.MailGateway.Common.MailRoom
 
         public static MailRoomApplication Instance() { return instance; }
 
+        /// <summary>
+        /// Initializes each &lt;add type="..."/&gt; module under modulesNode (the site's mail room
+        /// modules); a type that cannot be loaded or is no IMailRoomModule throws.
+        /// </summary>
+        public void LoadModules(XmlNode modulesNode)
+        {
+            if (modulesNode == null)
+                return;
+            foreach (XmlNode node in modulesNode.ChildNodes)
+            {
+                if (node.NodeType != XmlNodeType.Element || node.Attributes["type"] == null)
+                    continue;
+                IMailRoomModule module = Activator.CreateInstance(Type.GetType(node.Attributes["type"].Value, true)) as IMailRoomModule;
+                if (module == null)
+                    throw new InvalidOperationException("The mail room module type " + node.Attributes["type"].Value + " does not implement IMailRoomModule.");
+                module.Init(this, node);
+            }
+        }
+
         public event SecurityTokenEventHandler SecurityTokenValidateEvent;
         public event SiteConfigurationEventHandler ConfigurationRequestEvent;
         public event AddressListEventHandler HandleAddressListEvent;

@@ -9,6 +9,7 @@ namespace CommunityServerWeb.ControlPanel.Tools.Reports
 	using CommunityServer.ControlPanel.Components;
 	using CommunityServer.ControlPanel.UI;
 	using CommunityServer.Components;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 	public class PollVotingReport : BaseToolsPage
 	{

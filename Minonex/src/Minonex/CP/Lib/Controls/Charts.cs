@@ -137,3 +137,15 @@ namespace Minonex.CP.Lib.Controls
 		}
 	}
 }
+
+namespace Minonex.CP.Lib.Controls
+{
+	/// <summary>One slice of a pie chart image: its name, its share of the whole (0..1) and its colour.</summary>
+	[System.Serializable]
+	public class Pie
+	{
+		public string name;
+		public double percentage;
+		public System.Drawing.Color color;
+	}
+}

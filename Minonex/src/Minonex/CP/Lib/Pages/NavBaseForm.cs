@@ -4,6 +4,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.I18N;
+using Minonex.WVH;
 
 namespace Minonex.CP.Lib.Pages
 {
@@ -20,6 +21,113 @@ namespace Minonex.CP.Lib.Pages
 		private Label pageName;
 
 		public string HelpId;
+
+		private LoginInfo login;
+
+		/// <summary>The session's login (set by the application before the page runs; else asked of the engine connection).</summary>
+		public LoginInfo Login
+		{
+			get
+			{
+				if (login == null)
+					login = Minonex.CP.ConnectionManager.CurrentProvEngine().Login;
+				return login;
+			}
+			set { login = value; }
+		}
+
+		/// <summary>
+		/// Sends a login without the rights the page class asks for (SecRoleAccess) back to its home
+		/// page with the page's message kept for it.
+		/// </summary>
+		public virtual void CheckAccess()
+		{
+			object[] attributes = GetType().GetCustomAttributes(typeof(Minonex.CP.Lib.SecRoleAccessAttribute), true);
+			foreach (Minonex.CP.Lib.SecRoleAccessAttribute access in attributes)
+			{
+				if (Login == null || !Login.HasRole(access.Roles))
+				{
+					Session[SessionErrorKey] = _("MSGID_ACCESS_DENIED");
+					Response.Redirect(Globals.ApplicationPath + "/default.aspx", true);
+				}
+			}
+		}
+
+		/// <summary>The login holds one of the rights (a page shows its parts for those rights only).</summary>
+		public bool RequireRole(SecondaryLoginRole roles)
+		{
+			return Login != null && Login.HasRole(roles);
+		}
+
+		/// <summary>Site administration rights (the user and plan pages of a site).</summary>
+		protected const SecondaryLoginRole WebAdminRole = SecondaryLoginRole.Admin;
+
+		/// <summary>The frame the page is drawn in (built with the page's controls).</summary>
+		protected TwoColumnPageFrame Frame;
+
+		/// <summary>Where the page's links open (a frame's pages open them in the whole window).</summary>
+		protected virtual string DefaultTarget
+		{
+			get { return null; }
+		}
+
+		/// <summary>Lets the page hide or fill areas of its frame once its content is built.</summary>
+		protected virtual void PrepareFrame(IBasePageFrame frame, Html html) { }
+
+		/// <summary>Fills the banner area (the login level's banner).</summary>
+		protected virtual void PrepareBannerCanvas(Panel parent) { }
+
+		/// <summary>Fills the top navigation area.</summary>
+		protected virtual void PrepareTopNavigation(Panel parent) { }
+
+		/// <summary>Puts the page's content into the content area.</summary>
+		protected virtual void PrepareSecondLevelNav(Control parent, Html content)
+		{
+			parent.Controls.Add(content);
+		}
+
+		/// <summary>Shows who is logged in, at which level.</summary>
+		protected void PrepareLoginInfo(Control parent)
+		{
+			if (Login == null)
+				return;
+			parent.Controls.Add(new LiteralControl(HtmlUtil.Encode(Login.user)));
+		}
+
+		/// <summary>The task boxes of the left column: the page's help topic when it names one.</summary>
+		protected void PrepareTaskboxes(Control parent)
+		{
+			if (HelpId != null)
+				parent.Controls.Add(new ContextHelp(HelpId).CreateControl());
+		}
+
+		/// <summary>The page's commands (buttons of its forms and lists) come here; a page without commands ignores them.</summary>
+		public virtual void Action_Handler(object sender, System.Web.UI.WebControls.CommandEventArgs e) { }
+
+		/// <summary>The login levels a page's file lists are kept for (one folder each).</summary>
+		public virtual string[] GetUserList()
+		{
+			return new string[0];
+		}
+
+		/// <summary>An object the page keeps between its requests (AddToCache); null once it has expired.</summary>
+		public object GetFromCache(string key)
+		{
+			string cachedKey = ViewState["cache:" + key] as string;
+			return cachedKey == null ? null : Cache.Get(cachedKey);
+		}
+
+		/// <summary>Keeps an object for the page's next requests: in the application cache for 30 minutes, its key in the page.</summary>
+		public void AddToCache(string key, object obj)
+		{
+			string cachedKey = ViewState["cache:" + key] as string;
+			if (cachedKey == null)
+			{
+				cachedKey = Guid.NewGuid().ToString();
+				ViewState["cache:" + key] = cachedKey;
+			}
+			Cache.Insert(cachedKey, obj, null, DateTime.Now.AddMinutes(30), TimeSpan.Zero);
+		}
 
 		/// <summary>The page's form posts files (enctype multipart/form-data).</summary>
 		public bool IsMultipart;
@@ -60,10 +168,13 @@ namespace Minonex.CP.Lib.Pages
 			toolbarArea = new PlaceHolder();
 			pageName = new Label();
 			pageName.CssClass = "pageName";
-			form.Controls.Add(pageName);
-			form.Controls.Add(toolbarArea);
-			form.Controls.Add(errorLabel);
-			form.Controls.Add(content);
+			Frame = new TwoColumnPageFrame();
+			PrepareBannerCanvas(Frame.Banner);
+			PrepareTopNavigation(Frame.TopNavigation);
+			Frame.Content.Controls.Add(pageName);
+			Frame.Content.Controls.Add(toolbarArea);
+			Frame.Content.Controls.Add(errorLabel);
+			form.Controls.Add(Frame);
 			Controls.Add(form);
 			// A message a previous page kept for this one (SetSessionErrorMessage, failed list sources).
 			System.Web.SessionState.HttpSessionState session = Context == null ? null : Context.Session;
@@ -73,6 +184,18 @@ namespace Minonex.CP.Lib.Pages
 				session.Remove(SessionErrorKey);
 			}
 			RenderForm();
+			Html page = new Html();
+			page.Add(content);
+			PrepareSecondLevelNav(Frame.Content, page);
+			PrepareFrame(Frame, page);
+			if (DefaultTarget != null)
+				Header_Base(DefaultTarget);
+		}
+
+		/// <summary>Makes the page's links open in the target (a base element in the page).</summary>
+		private void Header_Base(string target)
+		{
+			Controls.AddAt(0, new LiteralControl("<base target=\"" + HtmlUtil.Encode(target) + "\" />"));
 		}
 
 		protected override void OnLoad(EventArgs e)

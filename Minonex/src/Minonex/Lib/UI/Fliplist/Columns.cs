@@ -158,3 +158,141 @@ namespace Minonex.Lib.UI.Fliplist
 		}
 	}
 }
+
+namespace Minonex.Lib.UI.Fliplist
+{
+	/// <summary>
+	/// A column of check boxes, one a row, all under one form name: each box's value is the row's
+	/// KeyField; SelectedValue gives the values of the boxes ticked when the page was posted.
+	/// </summary>
+	public class MultiSelectColumn : DataGridColumn
+	{
+		public string Name;
+		public string KeyField;
+		/// <summary>The boxes start ticked.</summary>
+		public bool Checked;
+
+		public MultiSelectColumn(string name, string keyField, string headerText, bool isChecked)
+		{
+			Name = name;
+			KeyField = keyField;
+			HeaderText = headerText;
+			Checked = isChecked;
+		}
+
+		/// <summary>The keys of the ticked rows (none when nothing was posted).</summary>
+		public string[] SelectedValue
+		{
+			get
+			{
+				string[] values = System.Web.HttpContext.Current.Request.Form.GetValues(Name);
+				return values == null ? new string[0] : values;
+			}
+		}
+
+		public override void InitializeCell(TableCell cell, int columnIndex, ListItemType itemType)
+		{
+			base.InitializeCell(cell, columnIndex, itemType);
+			if (itemType == ListItemType.Item || itemType == ListItemType.AlternatingItem || itemType == ListItemType.SelectedItem)
+			{
+				LiteralControl box = new LiteralControl();
+				box.DataBinding += new EventHandler(Box_DataBinding);
+				cell.Controls.Add(box);
+			}
+		}
+
+		private void Box_DataBinding(object sender, EventArgs e)
+		{
+			LiteralControl box = (LiteralControl)sender;
+			DataGridItem item = (DataGridItem)box.NamingContainer;
+			string key = Convert.ToString(DataBinder.Eval(item.DataItem, KeyField));
+			box.Text = "<input type=\"checkbox\" name=\"" + HtmlUtil.Encode(Name) + "\" value=\"" + HtmlUtil.Encode(key) + "\""
+				+ (Checked ? " checked=\"checked\"" : "") + " />";
+		}
+	}
+}
+
+namespace Minonex.Lib.UI.Fliplist
+{
+	/// <summary>An icon with its tool tip, as a list cell shows it.</summary>
+	public class MinonexIcon
+	{
+		public string Url;
+		public string ToolTip;
+
+		public MinonexIcon(string url, string toolTip)
+		{
+			Url = url;
+			ToolTip = toolTip;
+		}
+
+		public override string ToString()
+		{
+			string tip = HtmlUtil.Encode(ToolTip);
+			return "<img src=\"" + HtmlUtil.Encode(Url) + "\" alt=\"" + tip + "\" title=\"" + tip + "\" border=\"0\" />";
+		}
+	}
+
+	/// <summary>Icons side by side in a list cell; the cell's value is the list's markup (ToString).</summary>
+	public class MinonexIconsList
+	{
+		private System.Collections.ArrayList icons = new System.Collections.ArrayList();
+
+		public static MinonexIconsList operator +(MinonexIconsList list, MinonexIcon icon)
+		{
+			list.icons.Add(icon);
+			return list;
+		}
+
+		public override string ToString()
+		{
+			System.Text.StringBuilder html = new System.Text.StringBuilder();
+			foreach (MinonexIcon icon in icons)
+				html.Append(icon.ToString()).Append("&nbsp;");
+			return html.ToString();
+		}
+	}
+}
+
+namespace Minonex.Lib.UI.Fliplist
+{
+	/// <summary>A named search of a list: the comparisons the rows must meet (none: all rows).</summary>
+	public class Filter
+	{
+		public string Name;
+		public Minonex.Lib.DataBase.Comparison[] Comparisons;
+
+		public Filter(string name, Minonex.Lib.DataBase.Comparison[] comparisons)
+		{
+			Name = name;
+			Comparisons = comparisons;
+		}
+	}
+
+	/// <summary>The searches a list offers, in order (the first is chosen at first).</summary>
+	public class FilterCollection
+	{
+		private System.Collections.ArrayList filters = new System.Collections.ArrayList();
+
+		public Filter[] Values
+		{
+			get { return (Filter[])filters.ToArray(typeof(Filter)); }
+			set { filters = new System.Collections.ArrayList(value); }
+		}
+
+		public void Add(Filter filter)
+		{
+			filters.Add(filter);
+		}
+
+		public int Count
+		{
+			get { return filters.Count; }
+		}
+
+		public Filter this[int index]
+		{
+			get { return (Filter)filters[index]; }
+		}
+	}
+}

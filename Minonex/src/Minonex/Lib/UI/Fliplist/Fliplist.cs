@@ -27,6 +27,10 @@ namespace Minonex.Lib.UI.Fliplist
 
 		public event CommandEventHandler Command;
 
+		/// <summary>Named searches the list offers (a choice above it); the chosen one's comparisons select the rows of a DBDataSource.</summary>
+		public FilterCollection Filters = new FilterCollection();
+		private DropDownList filterChoice;
+
 		private DataGrid grid = new DataGrid();
 		private ArrayList searchable = new ArrayList();
 		private string defaultSort;
@@ -123,6 +127,11 @@ namespace Minonex.Lib.UI.Fliplist
 			if (DataSource == null)
 				return new DataTable("Fliplist Data Table").DefaultView;
 			DataSource.PageSize = ShowAlwaysAllItems ? 0 : PageSize;
+			if (Filters.Count > 0 && DataSource is DBDataSource)
+			{
+				int chosen = filterChoice == null || filterChoice.SelectedIndex < 0 ? 0 : filterChoice.SelectedIndex;
+				((DBDataSource)DataSource).Comparisons = Filters[chosen].Comparisons;
+			}
 			DataSource.SetActualDataSource();
 			DataView view = DataSource.GetPage(ShowAlwaysAllItems ? 0 : grid.CurrentPageIndex);
 			if (Filter != null && Filter != "")
@@ -187,6 +196,16 @@ namespace Minonex.Lib.UI.Fliplist
 				if (i > 0)
 					toolbar.Controls.Add(new LiteralControl(" | "));
 				toolbar.Controls.Add(((ToolbarLink)links[i]).CreateControl());
+			}
+			if (Filters.Count > 0)
+			{
+				filterChoice = new DropDownList();
+				filterChoice.ID = "filter";
+				filterChoice.AutoPostBack = true;
+				foreach (Filter filter in Filters.Values)
+					filterChoice.Items.Add(filter.Name);
+				toolbar.Controls.Add(new LiteralControl(" "));
+				toolbar.Controls.Add(filterChoice);
 			}
 			Controls.Add(toolbar);
 			Controls.Add(grid);

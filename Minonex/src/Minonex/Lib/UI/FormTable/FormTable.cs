@@ -162,15 +162,21 @@ namespace Minonex.Lib.UI.FormTable
 		/// <summary>The values of the form's fields by row ID.</summary>
 		public virtual IDictionary GetFormProperties()
 		{
-			EnsureChildControls();
 			Hashtable values = new Hashtable();
+			GetFormProperties(values);
+			return values;
+		}
+
+		/// <summary>Puts the values of the form's fields into the table, by row ID.</summary>
+		public virtual void GetFormProperties(IDictionary values)
+		{
+			EnsureChildControls();
 			foreach (FormTableRow row in rows)
 			{
 				FormTableDataRow data = row as FormTableDataRow;
 				if (data != null && data.ID != null)
 					values[data.ID] = data.DataItem;
 			}
-			return values;
 		}
 
 		/// <summary>Fills the fields whose row ID is a key of the table; other rows keep their values.</summary>

@@ -462,7 +462,7 @@ namespace Minonex.Lib.UI.FormTable
 			base.AddValidators(cell, text_control);
 			if (!Validate)
 				return;
-			RangeValidator range = new RangeValidator();
+			System.Web.UI.WebControls.RangeValidator range = new System.Web.UI.WebControls.RangeValidator();
 			range.ControlToValidate = text_control.ID;
 			range.Type = ValidationDataType.Integer;
 			range.MinimumValue = Min.ToString();
@@ -867,6 +867,66 @@ namespace Minonex.Lib.UI.FormTable
 			same.Text = "*";
 			same.Display = ValidatorDisplay.Dynamic;
 			cell.Controls.Add(same);
+		}
+	}
+}
+
+namespace Minonex.Lib.UI.FormTable
+{
+	/// <summary>A row that only shows (the same in every mode) and holds no value: subclasses build it in CreateOverviewRow.</summary>
+	public abstract class FormTableStaticRow : FormTableRow
+	{
+		protected FormTableStaticRow() : base(null, FormTableFlags.None) { }
+
+		public override void CreateEditRow(TableRow row)
+		{
+			CreateOverviewRow(row);
+		}
+
+		public override void CreateRightEditColumn(TableCell cell) { }
+
+		public override void CreateRightOverviewColumn(TableCell cell) { }
+	}
+
+	/// <summary>Two date fields, from and to; FromDate and ToDate are what was entered (yyyy-mm-dd).</summary>
+	public class DateRangeRow : FormTableDataRow
+	{
+		private TextBox from;
+		private TextBox to;
+
+		public DateRangeRow(string id, string label) : base(id, label, FormTableFlags.None) { }
+
+		public string FromDate
+		{
+			get { return from == null ? null : from.Text; }
+		}
+
+		public string ToDate
+		{
+			get { return to == null ? null : to.Text; }
+		}
+
+		public override void CreateRightEditColumn(TableCell cell)
+		{
+			from = new TextBox();
+			from.ID = ID + "_from";
+			to = new TextBox();
+			to.ID = ID + "_to";
+			cell.Controls.Add(from);
+			cell.Controls.Add(new LiteralControl(" - "));
+			cell.Controls.Add(to);
+			m_dataControl = from;
+			foreach (TextBox box in new TextBox[] { from, to })
+			{
+				CompareValidator date = new CompareValidator();
+				date.ControlToValidate = box.ID;
+				date.Operator = ValidationCompareOperator.DataTypeCheck;
+				date.Type = ValidationDataType.Date;
+				date.ErrorMessage = Label + ": not a date.";
+				date.Text = "*";
+				date.Display = ValidatorDisplay.Dynamic;
+				cell.Controls.Add(date);
+			}
 		}
 	}
 }
