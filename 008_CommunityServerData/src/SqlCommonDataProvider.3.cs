@@ -17,6 +17,8 @@ using CommunityServer.Components;
 
 using CommunityServer.Configuration;
 
+using CommunityServer.Files.Components;
+using CommunityServer.Galleries.Components;
 using CommunityServer.Hubs.Components;
 
 

@@ -107,6 +107,22 @@ namespace CommunityServer.Data
 		}
 
 		/// <summary>
+		/// Runs a create/update/delete procedure (@Action, the object's int ID in and out, its values,
+		/// @SettingsID); returns the ID, the new one on create.
+		/// </summary>
+		protected int CreateUpdateDelete(string sprocName, string idName, int id, DataProviderAction action, params SqlParameter[] values)
+		{
+			SqlParameter idParameter = Param(idName, SqlDbType.Int, id);
+			idParameter.Direction = ParameterDirection.InputOutput;
+			List<SqlParameter> parameters = new List<SqlParameter>(values);
+			parameters.Insert(0, idParameter);
+			parameters.Insert(0, Param("@Action", SqlDbType.Int, (int)action));
+			parameters.Add(SettingsIDParameter());
+			ExecuteNonQuery(sprocName, parameters.ToArray());
+			return (int)idParameter.Value;
+		}
+
+		/// <summary>
 		/// One object per row of the procedure's first result set.
 		/// </summary>
 		protected List<T> ExecuteList<T>(string sprocName, Converter<IDataRecord, T> populate, params SqlParameter[] parameters)

@@ -252,17 +252,11 @@ namespace CommunityServer.Data
 
 		public override int CreateUpdateDeleteRank(Rank rank, DataProviderAction action)
 		{
-			SqlParameter rankID = Param("@RankID", SqlDbType.Int, rank.RankId);
-			rankID.Direction = ParameterDirection.InputOutput;
-			ExecuteNonQuery("cs_Rank_CreateUpdateDelete",
-				Param("@Action", SqlDbType.Int, (int)action),
-				rankID,
+			return CreateUpdateDelete("cs_Rank_CreateUpdateDelete", "@RankID", rank.RankId, action,
 				Param("@RankName", SqlDbType.NVarChar, rank.RankName),
 				Param("@PostingCountMin", SqlDbType.Int, rank.PostingCountMinimum),
 				Param("@PostingCountMax", SqlDbType.Int, rank.PostingCountMaximum),
-				Param("@RankIconUrl", SqlDbType.NVarChar, rank.RankIconUrl),
-				SettingsIDParameter());
-			return (int)rankID.Value;
+				Param("@RankIconUrl", SqlDbType.NVarChar, rank.RankIconUrl));
 		}
 
 		private static UrlRedirect PopulateUrlRedirect(IDataRecord dr)
@@ -283,15 +277,9 @@ namespace CommunityServer.Data
 
 		public override int CreateUpdateDeleteUrlRedirect(UrlRedirect urlRedirect, DataProviderAction action)
 		{
-			SqlParameter urlID = Param("@UrlID", SqlDbType.Int, urlRedirect.ID);
-			urlID.Direction = ParameterDirection.InputOutput;
-			ExecuteNonQuery("cs_UrlRedirect_CreateUpdateDelete",
-				Param("@Action", SqlDbType.Int, (int)action),
-				urlID,
+			return CreateUpdateDelete("cs_UrlRedirect_CreateUpdateDelete", "@UrlID", urlRedirect.ID, action,
 				Param("@Url", SqlDbType.NVarChar, urlRedirect.Url),
-				Param("@Description", SqlDbType.NVarChar, urlRedirect.Description),
-				SettingsIDParameter());
-			return (int)urlID.Value;
+				Param("@Description", SqlDbType.NVarChar, urlRedirect.Description));
 		}
 
 		/// <summary>
@@ -487,17 +475,11 @@ namespace CommunityServer.Data
 
 		public override int CreateUpdateDeleteSmiley(Smiley smiley, DataProviderAction action)
 		{
-			SqlParameter smileyID = Param("@SmileyID", SqlDbType.Int, smiley.SmileyId);
-			smileyID.Direction = ParameterDirection.InputOutput;
-			ExecuteNonQuery("cs_Smiley_CreateUpdateDelete",
-				Param("@Action", SqlDbType.Int, (int)action),
-				smileyID,
+			return CreateUpdateDelete("cs_Smiley_CreateUpdateDelete", "@SmileyID", smiley.SmileyId, action,
 				Param("@SmileyCode", SqlDbType.NVarChar, smiley.SmileyCode),
 				Param("@SmileyUrl", SqlDbType.NVarChar, smiley.SmileyUrl),
 				Param("@SmileyText", SqlDbType.NVarChar, smiley.SmileyText),
-				Param("@BracketSafe", SqlDbType.Bit, smiley.BracketSafe),
-				SettingsIDParameter());
-			return (int)smileyID.Value;
+				Param("@BracketSafe", SqlDbType.Bit, smiley.BracketSafe));
 		}
 
 		#endregion

@@ -309,6 +309,8 @@ namespace CommunityServer.Data
 					return new Hub();
 				case ApplicationType.Gallery:
 					return new CommunityServer.Galleries.Components.Gallery();
+				case ApplicationType.FileGallery:
+					return new CommunityServer.Files.Components.Folder();
 				case ApplicationType.MediaGallery:
 					return new CommunityServer.MediaGalleries.Components.MediaGallery();
 				default:
@@ -322,12 +324,7 @@ namespace CommunityServer.Data
 		public override int CreateUpdateDeleteSection(Section section, DataProviderAction action)
 		{
 			SerializerData data = section.GetSerializerData();
-			SqlParameter sectionID = Param("@SectionID", SqlDbType.Int, section.SectionID);
-			sectionID.Direction = ParameterDirection.InputOutput;
-
-			ExecuteNonQuery("cs_Section_CreateUpdateDelete",
-				Param("@Action", SqlDbType.Int, (int)action),
-				sectionID,
+			return CreateUpdateDelete("cs_Section_CreateUpdateDelete", "@SectionID", section.SectionID, action,
 				Param("@ParentID", SqlDbType.Int, section.ParentID),
 				Param("@GroupID", SqlDbType.Int, section.GroupID),
 				Param("@ApplicationType", SqlDbType.SmallInt, (int)section.ApplicationType),
@@ -350,10 +347,7 @@ namespace CommunityServer.Data
 				Param("@DaysToView", SqlDbType.Int, (int)section.DefaultThreadDateFilter),
 				Param("@Owners", SqlDbType.NVarChar, section.Owners),
 				Param("@PropertyNames", SqlDbType.NText, data.Keys),
-				Param("@PropertyValues", SqlDbType.NText, data.Values),
-				SettingsIDParameter());
-
-			return (int)sectionID.Value;
+				Param("@PropertyValues", SqlDbType.NText, data.Values));
 		}
 
 		public override void SectionMoveOrReOrder(int groupID, int sectionID, int index)
@@ -397,19 +391,13 @@ namespace CommunityServer.Data
 
 		public override int CreateUpdateDeleteGroup(Group group, DataProviderAction action)
 		{
-			SqlParameter groupID = Param("@GroupID", SqlDbType.Int, group.GroupID);
-			groupID.Direction = ParameterDirection.InputOutput;
-			ExecuteNonQuery("cs_Group_CreateUpdateDelete",
-				Param("@Action", SqlDbType.Int, (int)action),
-				groupID,
+			return CreateUpdateDelete("cs_Group_CreateUpdateDelete", "@GroupID", group.GroupID, action,
 				Param("@ParentGroupID", SqlDbType.Int, group.ParentGroupID),
 				Param("@Name", SqlDbType.NVarChar, group.Name),
 				Param("@Description", SqlDbType.NVarChar, group.Description),
 				Param("@SortOrder", SqlDbType.Int, group.SortOrder),
 				Param("@ApplicationType", SqlDbType.SmallInt, (int)group.ApplicationType),
-				Param("@HideSections", SqlDbType.Bit, group.HideSections),
-				SettingsIDParameter());
-			return (int)groupID.Value;
+				Param("@HideSections", SqlDbType.Bit, group.HideSections));
 		}
 
 		/// <summary>

@@ -91,7 +91,7 @@ namespace CommunityServer.Spam
 		public virtual bool IsExemptFromSpamRating(Post post, CSPostEventArgs e)
 		{
 			// only rate content from forums, weblogs and group discussions
-			if(e.ApplicationType != ApplicationType.Forum && e.ApplicationType != ApplicationType.Weblog && e.ApplicationType != ApplicationType.GroupDiscussionService)
+			if(e.ApplicationType != ApplicationType.Forum && e.ApplicationType != ApplicationType.Weblog && e.ApplicationType != ApplicationType.ForumHub)
 				return true;
 
 			// do not count user posts for administrators of the forum

@@ -125,7 +125,7 @@ namespace CommunityServer.SqlDataProvider
 		{
 			// Unlike the file and gallery builders, this list is not looked up by the current
 			// user's ID.
-			List<Section> filteredForums = Forums.GetForums(false, true, false, false);
+			List<Section> filteredForums = new List<Section>(Forums.GetForums(false, true, false, false).Items);
 			return filteredForums;
 		}
 	}

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using CommunityServer.Components;
 using CommunityServer.Galleries.Components;
 using Valbeto.CommunityServer.MetadataExtractor.Exif;
+using Published = CommunityServer.Galleries.Components.GalleryPostPublishedFilter;
 
 namespace CommunityServer.SqlDataProvider
 {

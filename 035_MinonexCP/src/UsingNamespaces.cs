@@ -30,7 +30,6 @@ namespace Minonex.CP.desktop {}
 namespace Minonex.CP.domains {}
 namespace Minonex.CP.formTables {}
 namespace Minonex.CP.js_client {}
-namespace Minonex.CP.services {}
 namespace Minonex.CP.siteadmin.forms {}
 namespace Minonex.CP.siteadmin.items {}
 namespace Minonex.CP.siteadmin.organizations {}

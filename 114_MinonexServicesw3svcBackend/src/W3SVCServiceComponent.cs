@@ -197,7 +197,7 @@ namespace Minonex.Services.w3svc.Backend
             ActionLog.Err(_("MSGID_WVH_1B8E4D87"),new string[]{});
             throw new CatchAllW3SvcException(E.Message);
         }
-        return (EDictionary)table;
+        return new EDictionary(table);
     }
         private static bool IsDomainName(string name)
         {

@@ -53,7 +53,7 @@ namespace Minonex.Services.w3svc.Backend
 			// until the first call on them.
 			if (Minonex.WVH.Constants.APPLIANCE_MODE)
 			{
-				m_RemoteObject = new Minonex.Services.w3svc.BackendServer.w3svcBackendServer();
+				m_RemoteObject = new Minonex.Services.w3svc.Backend.w3svcBackendServer();
 				m_eblib_RemoteObject = new MinonexBackendLib.MinonexServiceBackend();
 				m_util_RemoteObject = new Minonex.RemoteService.Utilities();
 			}
@@ -159,16 +159,14 @@ namespace Minonex.Services.w3svc.Backend
 		public Minonex.Lib.WVH.EDictionary GetApplicationPoolList()
 		{
 			Hashtable ht = m_RemoteObject.GetApplicationPoolList();
-			// The cast works only if the returned Hashtable is an EDictionary at runtime.
-			// Otherwise it throws InvalidCastException.
-			return (Minonex.Lib.WVH.EDictionary)ht;
+			return new Minonex.Lib.WVH.EDictionary(ht);
 		}
 
 		[Minonex.WVH.ServiceBackendPlugin.SvcMethod(Minonex.WVH.UpdateMode.UNIFY)]
 		public Minonex.Lib.WVH.EDictionary GetApplicationPoolProperties(string poolname)
 		{
 			Hashtable ht = m_RemoteObject.GetApplicationPoolProperties(poolname);
-			return (Minonex.Lib.WVH.EDictionary)ht;
+			return new Minonex.Lib.WVH.EDictionary(ht);
 		}
 
 		[Minonex.WVH.ServiceBackendPlugin.SvcMethod(Minonex.WVH.UpdateMode.UNIFY)]
@@ -460,7 +458,7 @@ namespace Minonex.Services.w3svc.Backend
 				ActionLog.Err("MSGID_WVH_149FAAEC");
 				throw new Minonex.WVH.CatchAllW3SvcException(Err.Message);
 			}
-			return (Minonex.Lib.WVH.EDictionary) htblists;
+			return new Minonex.Lib.WVH.EDictionary(htblists);
 		}
 		/// <summary>
 		/// This function is dummy for localisation.

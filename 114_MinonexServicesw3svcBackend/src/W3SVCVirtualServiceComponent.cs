@@ -1171,7 +1171,7 @@ namespace Minonex.Services.w3svc.Backend
 				h.Add(i, vdlist[i]);
 			}
 
-			return (EDictionary)h;
+			return new EDictionary(h);
 		}
 
 		// normal param is string name , and string parentpath
@@ -1424,7 +1424,7 @@ namespace Minonex.Services.w3svc.Backend
 				ActionLog.Err (_("MSGID_WVH_238D5990"),m_site.Name);
 				throw new CatchAllW3SvcException(ex.Message);
 			}
-			return (EDictionary)h;
+			return new EDictionary(h);
 		}
 		#endregion Host Headers methods
 
@@ -1489,7 +1489,7 @@ namespace Minonex.Services.w3svc.Backend
 				throw new CatchAllW3SvcException(ex.Message);
 			}
 
-			return (EDictionary)h;
+			return new EDictionary(h);
 		}
 		#endregion Mime Types methods
 
@@ -1518,7 +1518,7 @@ namespace Minonex.Services.w3svc.Backend
 				h.Add(i, newinfo);
 				i++;
 			}
-			return (EDictionary)h;
+			return new EDictionary(h);
 		}
 		[SvcMethod(UpdateMode.Local)]
 		public void SetCustomError(string ErrorCode, string MessageType, string Path)
@@ -1580,7 +1580,7 @@ namespace Minonex.Services.w3svc.Backend
 				throw new CatchAllW3SvcException(_("MSGID_WVH_1A0BCDD1"));
 
 			string newpath = @"\\" + m_server + @"\" + config.HomeDir + @"\CustomErrorFiles";
-			m_eblib_RemoteObject.CreateCustomErrorFile(newpath, filename, Buffer);
+			m_RemoteObject.CreateCustomErrorFile(newpath, filename, Buffer);
 		}
 
 		#endregion Custom Errors
@@ -1772,7 +1772,7 @@ namespace Minonex.Services.w3svc.Backend
 				sdinfo.Name = x[1];
 				h.Add(i, sdinfo);
 			}
-			return (EDictionary)h;
+			return new EDictionary(h);
 		}
 		[SvcMethod(UpdateMode.Local)]
 		public void CreateSubDomain(EDictionary data)
@@ -2325,7 +2325,7 @@ namespace Minonex.Services.w3svc.Backend
 
 			foreach (Hashtable h in sdlist)
 			{
-				CreateSubDomain((EDictionary)h);
+				CreateSubDomain(new EDictionary(h));
 
 				string subdomainrootname = h["Name"].ToString();
 				// now copy the exported root path contents into the new vdir site for itself
@@ -2587,7 +2587,7 @@ namespace Minonex.Services.w3svc.Backend
 			{
 				HostHeaderInfo hhinfo = new HostHeaderInfo (h);
 				hhinfo.IP = m_siteip;
-				AddHostHeader((EDictionary)hhinfo.ToHashtable());
+				AddHostHeader(new EDictionary(hhinfo.ToHashtable()));
 			}
 		}
 
@@ -2628,7 +2628,7 @@ namespace Minonex.Services.w3svc.Backend
 			ArrayList mimetypes = (ArrayList)m_eblib_RemoteObject.DeserializeFromFile(mtfilepath);
 			foreach (Hashtable h in mimetypes)
 			{
-				this.AddMimeType((EDictionary)h);
+				this.AddMimeType(new EDictionary(h));
 			}
 		}
 		private void ImportConfig()

@@ -1582,13 +1582,13 @@ namespace Minonex.Services.w3svc.Backend
                             {
 
                                 defaultwebsitepath1 = "IIS://localhost/w3svc/" + (string)al[al.Count - 1] + "/ROOT/" + (string)vdname;
-                                m_eblib.SetASPNETMappings(defaultwebsitepath1, (bool)ht["EnableDotNet"], ht["NewASPNETVersion"].ToString(), ht["PreviousASPNETVersion"].ToString());
+                                SetASPNETMappings(defaultwebsitepath1, (bool)ht["EnableDotNet"], ht["NewASPNETVersion"].ToString(), ht["PreviousASPNETVersion"].ToString());
                             }
                         }
                         else
                         {
                             string path = "IIS://localhost/w3svc/" + (string)al[al.Count - 1] + "/ROOT";
-                            m_eblib.SetASPNETMappings(path, (bool)ht["EnableDotNet"], ht["NewASPNETVersion"].ToString(), ht["PreviousASPNETVersion"].ToString());
+                            SetASPNETMappings(path, (bool)ht["EnableDotNet"], ht["NewASPNETVersion"].ToString(), ht["PreviousASPNETVersion"].ToString());
                         }
 
                         //Map the listed virtual directories to ASP.NET 1.1
@@ -1600,7 +1600,7 @@ namespace Minonex.Services.w3svc.Backend
                                 if (ht["NewASPNETVersion"].ToString() != "1.1.4322.0")
                                 {
                                     string path = "IIS://localhost/w3svc/" + (string)al[al.Count - 1] + "/ROOT/" + vdirs[i];
-                                    m_eblib.SetASPNETMappings(path, (bool)ht["EnableDotNet"], "1.1.4322.0", ht["NewASPNETVersion"].ToString());
+                                    SetASPNETMappings(path, (bool)ht["EnableDotNet"], "1.1.4322.0", ht["NewASPNETVersion"].ToString());
                                 }
                             }
                         }

@@ -82,6 +82,22 @@ namespace Tests.Data
         }
 
         [Fact]
+        public void ForumQueryJoinsThreadsOnlyForTheThreadSorts()
+        {
+            CommunityServer.Discussions.Components.ForumThreadQuery query = new CommunityServer.Discussions.Components.ForumThreadQuery();
+            query.IgnorePermissions = true;
+            query.SortBy = SortThreadsBy.TotalReplies;
+
+            string sql = new CommunityServer.SqlDataProvider.ForumThreadQueryBuilder(query, "dbo").BuildQuery();
+
+            Assert.Contains("on S.SectionID = P.SectionID  right join dbo.cs_Threads t on (P.ThreadID = T.ThreadID)  where ", sql);
+            Assert.Contains(" and S.ApplicationType = 0 ", sql);
+            Assert.EndsWith(" order by T.TotalReplies desc", sql);
+            query.SortBy = SortThreadsBy.Subject;
+            Assert.DoesNotContain("cs_Threads", new CommunityServer.SqlDataProvider.ForumThreadQueryBuilder(query, "dbo").BuildQuery());
+        }
+
+        [Fact]
         public void MemberQueryQuotesNamesAndCountsWithoutSorting()
         {
             UserQuery query = new UserQuery();

@@ -94,6 +94,54 @@ namespace Tests.HostingUI2
         public void DeleteIPs(string[] ip) { Record(null, "DeleteIPs", new object[] { ip }); }
         public void ReserveIPAddresses(string[] ips, string description) { Record(null, "ReserveIPAddresses", new object[] { ips, description }); }
         public void UnReserveIPAddresses(string[] ips, string description) { Record(null, "UnReserveIPAddresses", new object[] { ips, description }); }
+        public void SetOUConfig(string name, string category, global::Minonex.Lib.WVH.EDictionary data) { Record(null, "SetOUConfig", new object[] { name, category, data }); }
+        public global::Minonex.Lib.WVH.EDictionary GetOUConfig(string name, string category) { return (global::Minonex.Lib.WVH.EDictionary)Record(null, "GetOUConfig", new object[] { name, category }); }
+        public void SetAdminUserData(UserData data, string oldpassword) { Record(null, "SetAdminUserData", new object[] { data, oldpassword }); }
+        public UserInfo GetAdminUserInfo(UserKey adminKey) { return (UserInfo)Record(null, "GetAdminUserInfo", new object[] { adminKey }); }
+        public global::Minonex.Lib.WVH.EDictionary GetResellerUsageSummary(OUKey oukey) { return (global::Minonex.Lib.WVH.EDictionary)Record(null, "GetResellerUsageSummary", new object[] { oukey }); }
+        public ResellerInfo GetResellerInfo(OUKey resellerKey) { return (ResellerInfo)Record(null, "GetResellerInfo", new object[] { resellerKey }); }
+        public void DeleteSkin(string id) { Record(null, "DeleteSkin", new object[] { id }); }
+        public int EditSkin(SkinsData data, string action) { return (int)Record(null, "EditSkin", new object[] { data, action }); }
+        public UserPlanInfoList GetUserTemplateInfoList(SearchObject search) { return (UserPlanInfoList)Record(null, "GetUserTemplateInfoList", new object[] { search }); }
+        public UserPlanInfo GetUserTemplateInfo(PlanDefKey templateKey) { return (UserPlanInfo)Record(null, "GetUserTemplateInfo", new object[] { templateKey }); }
+        public PlanDefInfo GetSiteTemplateInfo(PlanDefKey templateKey) { return (PlanDefInfo)Record(null, "GetSiteTemplateInfo", new object[] { templateKey }); }
+        public PlanDefInfo GetResellerTemplateInfo(PlanDefKey templateKey) { return (PlanDefInfo)Record(null, "GetResellerTemplateInfo", new object[] { templateKey }); }
+        public void SetResellerInfo(OUKey resellerKey, ResellerData data, CreateResellerServiceInfo[] newServices, ResellerServiceKey[] removeServices) { Record(null, "SetResellerInfo", new object[] { resellerKey, data, newServices, removeServices }); }
+        public void SetResellerData(OUKey resellerKey, ResellerData data) { Record(null, "SetResellerData", new object[] { resellerKey, data }); }
+        public void EditDatabaseTool(DatabaseToolsData data, string action) { Record(null, "EditDatabaseTool", new object[] { data, action }); }
+        public void DeleteUserTemplate(PlanDefKey templateKey) { Record(null, "DeleteUserTemplate", new object[] { templateKey }); }
+        public void DeleteUser(UserKey userKey, bool forced) { Record(null, "DeleteUser", new object[] { userKey, forced }); }
+        public OUData GetOUData(OUKey key) { return (OUData)Record(null, "GetOUData", new object[] { key }); }
+        public global::Minonex.Lib.WVH.EDictionary DownloadBrandingConfig(string filetype) { return (global::Minonex.Lib.WVH.EDictionary)Record(null, "DownloadBrandingConfig", new object[] { filetype }); }
+        public byte[] DownloadBrandingBlob(string filetype) { return (byte[])Record(null, "DownloadBrandingBlob", new object[] { filetype }); }
+        public void DeleteAdminUser(UserKey adminKey) { Record(null, "DeleteAdminUser", new object[] { adminKey }); }
+        public void UndelegateResource(global::Minonex.ResourceManager.ResourceData rd) { Record(null, "UndelegateResource", new object[] { rd }); }
+        public global::Minonex.ResourceManager.ResourceDetails GetResource(global::Minonex.ResourceManager.ResourceData resource, bool getQuotas) { return (global::Minonex.ResourceManager.ResourceDetails)Record(null, "GetResource", new object[] { resource, getQuotas }); }
+        public void SuspendUser(UserKey userKey) { Record(null, "SuspendUser", new object[] { userKey }); }
+        public void SuspendReseller(OUKey resellerKey) { Record(null, "SuspendReseller", new object[] { resellerKey }); }
+        public void ResumeUser(UserKey userKey) { Record(null, "ResumeUser", new object[] { userKey }); }
+        public void ResumeReseller(OUKey resellerKey) { Record(null, "ResumeReseller", new object[] { resellerKey }); }
+        public void SetUserTemplateInfo(UserPlanInfo info) { Record(null, "SetUserTemplateInfo", new object[] { info }); }
+        public void SetSiteTemplateInfo(SitePlanInfo info) { Record(null, "SetSiteTemplateInfo", new object[] { info }); }
+        public void SetResellerTemplateInfo(ResellerPlanInfo info) { Record(null, "SetResellerTemplateInfo", new object[] { info }); }
+        public void ResellerDeleteServices(OUKey resellerKey, ResellerServiceKey[] deleteServices) { Record(null, "ResellerDeleteServices", new object[] { resellerKey, deleteServices }); }
+        public void ResellerAddServices(OUKey resellerKey, CreateResellerServiceInfo[] newServices) { Record(null, "ResellerAddServices", new object[] { resellerKey, newServices }); }
+        public void UnregisterServer(global::Minonex.ResourceManager.ResourceData resource) { Record(null, "UnregisterServer", new object[] { resource }); }
+        public global::Minonex.ResourceManager.ResourceDetailsList ListResourcesInPool(SearchObject search, global::Minonex.ResourceManager.PoolData pool, bool returnServices, bool returnServiceComponents, bool returnQuotas) { return (global::Minonex.ResourceManager.ResourceDetailsList)Record(null, "ListResourcesInPool", new object[] { search, pool, returnServices, returnServiceComponents, returnQuotas }); }
+        public global::Minonex.ResourceManager.ResourceData DelegateResource(global::Minonex.ResourceManager.ResourceData resource, OUKey ou) { return (global::Minonex.ResourceManager.ResourceData)Record(null, "DelegateResource", new object[] { resource, ou }); }
+        public global::Minonex.ResourceManager.ResourceDetailsList ListResources(SearchObject search, bool returnServices, bool returnServiceComponents, bool returnQuotas) { return (global::Minonex.ResourceManager.ResourceDetailsList)Record(null, "ListResources", new object[] { search, returnServices, returnServiceComponents, returnQuotas }); }
+        public global::Minonex.ResourceManager.ResourceDetailsList ListOUResources(SearchObject search, OUKey ou, bool returnServices, bool returnServiceComponents, bool returnQuotas) { return (global::Minonex.ResourceManager.ResourceDetailsList)Record(null, "ListOUResources", new object[] { search, ou, returnServices, returnServiceComponents, returnQuotas }); }
+        public void ChangeUserPassword(UserKey userKey, string oldPassword, string newPassword) { Record(null, "ChangeUserPassword", new object[] { userKey, oldPassword, newPassword }); }
+        public void ChangePasswordHintData(UserData data) { Record(null, "ChangePasswordHintData", new object[] { data }); }
+        public ResellerServiceInfo[] GetPoolCapacity(global::Minonex.ResourceManager.PoolData pool) { return (ResellerServiceInfo[])Record(null, "GetPoolCapacity", new object[] { pool }); }
+        public UserInfoList GetAdminUserList(SearchObject search, bool fullDetails) { return (UserInfoList)Record(null, "GetAdminUserList", new object[] { search, fullDetails }); }
+        public void AddAdminUser(UserInfo info) { Record(null, "AddAdminUser", new object[] { info }); }
+        public void DeleteSiteTemplate(PlanDefKey templateKey) { Record(null, "DeleteSiteTemplate", new object[] { templateKey }); }
+        public void DeleteResellerTemplate(PlanDefKey templateKey) { Record(null, "DeleteResellerTemplate", new object[] { templateKey }); }
+        public bool CheckCompletion(string correlationId) { return (bool)Record(null, "CheckCompletion", new object[] { correlationId }); }
+        public SystemServerList GetSystemServerList(SearchObject search) { return (SystemServerList)Record(null, "GetSystemServerList", new object[] { search }); }
+        public CapacityDetails GetCapacity(global::Minonex.ResourceManager.CapacityData capacity, bool getQuotas) { return (CapacityDetails)Record(null, "GetCapacity", new object[] { capacity, getQuotas }); }
+        public global::Minonex.ResourceManager.ResourceData UpdateResource(global::Minonex.ResourceManager.ResourceData resource, global::Minonex.ResourceManager.QuotaData[] quotas) { return (global::Minonex.ResourceManager.ResourceData)Record(null, "UpdateResource", new object[] { resource, quotas }); }
         public LoginInfo Login { get { return null; } }
         public AuthInfoHeader Credentials { get { return null; } }
         public void SetLoginInfo(string username, string password, string childName, bool verify) { }

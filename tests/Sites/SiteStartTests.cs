@@ -70,10 +70,14 @@ namespace Tests.Sites
         }
 
         [Fact]
-        public void CommunitySiteShowsItsDatabaseErrorPage()
+        public void CommunitySiteStartsThroughGlobalAndStopsAtItsDatabase()
         {
-            // No database here: the request passes the platform's module and ends on its own error page.
-            Assert.Contains("cannot reach its database", Serve("CommunityServer", "http://127.0.0.1:8081/"));
+            // No database here: Global's Application_Start loads the SQL data provider (008), whose
+            // first query fails to connect.
+            string page = Serve("CommunityServer", "http://127.0.0.1:8081/");
+            Assert.Contains("CommunityServer.Global.Application_Start", page);
+            Assert.Contains("CommunityServer.Data.SqlCommonDataProvider", page);
+            Assert.Contains("System.Data.SqlClient.SqlException", page);
         }
 
         [Fact]

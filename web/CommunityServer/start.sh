@@ -10,7 +10,8 @@ ROOT="$SITE/../.."
 mkdir -p "$SITE/bin"
 # The platform parts that build, with their references: core (005), controls (007), member/role/profile
 # providers (002), OpenID (021, with the Janrain stand-in), points (022), reporting (025), url mapping (098),
-# blogs (004), roller blogs (026), add-ons (099), forums (009), messages (020), reader (023), wikis (033), media galleries (018), file gallery (012), enterprise search (010 with 011), guest books (050), web services (031, 032).
+# blogs (004), roller blogs (026), add-ons (099), forums (009), messages (020), reader (023), wikis (033), media galleries (018), SQL data providers (008), file gallery (012), enterprise search (010 with 011), search barrel (006), guest books (050), web services (031, 032), mail gateway (016, stubs/MailGateway), mail room (017), spam rules (027),
+# control panel (030: holds CommunityServer.Global, the site's Global.asax class).
 for project in 005_CommunityServer/CommunityServer.Components.csproj \
                007_CommunityServer/CommunityServer.Controls.csproj \
                002_CommunityServerASPNet20MemberRol/CommunityServer.ASPNet20MemberRole.csproj \
@@ -27,11 +28,18 @@ for project in 005_CommunityServer/CommunityServer.Components.csproj \
                023_CommunityServerReader/CommunityServer.Reader.csproj \
                033_CommunityServerWikis/CommunityServer.Wikis.csproj \
                018_CommunityServerMediaGalleries/CommunityServer.MediaGalleries.csproj \
+               008_CommunityServerData/CommunityServer.Data.csproj \
                012_CommunityServerFiles/CommunityServer.Files.csproj \
                010_CommunityServerEnterpriseSearch/CommunityServer.Enterprise.Search.csproj \
+               006_CommunityServerComponentsSearchB/CommunityServer.Components.SearchBarrel.csproj \
                050_CommunityServerGuestBooks/CommunityServer.GuestBooks.csproj \
                031_CommunityServerWebServicesCommon/CommunityServer.WebServices.Common.csproj \
-               032_CommunityServerWebServicesServic/CommunityServer.WebServices.Services.csproj; do
+               032_CommunityServerWebServicesServic/CommunityServer.WebServices.Services.csproj \
+               016_CommunityServerMailGatewayMailRo/CommunityServer.MailGateway.MailRoom.csproj \
+               stubs/MailGateway/Valbeto.MailGateway.csproj \
+               017_CommunityServer/CommunityServer.MailRoom.Components.csproj \
+               027_CommunityServerSpam/CommunityServer.Spam.csproj \
+               030_CommunityServerControlPanel/CommunityServer.ControlPanel.csproj; do
     dotnet build "$ROOT/$project" -v q -nologo -clp:ErrorsOnly
     cp "$ROOT/$(dirname "$project")"/bin/Debug/*.dll "$SITE/bin/"
 done

@@ -26,6 +26,7 @@ namespace CommunityServer.Blogs.Components
 		private bool _enableRss = true;
 		private bool _enableSkinCache = true;
 		private bool _enableThemes = true;
+		private bool _enableThemeConfiguration = true;
 		private bool _fileOnly = false;
 		private bool _isCached = true;
 		private bool _isLocked = false;
@@ -140,6 +141,7 @@ namespace CommunityServer.Blogs.Components
 			xn = col["enableRss"]; if (xn != null) _enableRss = bool.Parse(xn.Value);
 			xn = col["enableSkinCache"]; if (xn != null) _enableSkinCache = bool.Parse(xn.Value);
 			xn = col["enableThemes"]; if (xn != null) _enableThemes = bool.Parse(xn.Value);
+			xn = col["enableThemeConfiguration"]; if (xn != null) _enableThemeConfiguration = bool.Parse(xn.Value);
 			xn = col["fileOnly"]; if (xn != null) _fileOnly = bool.Parse(xn.Value);
 			xn = col["isCached"]; if (xn != null) _isCached = bool.Parse(xn.Value);
 			xn = col["isLocked"]; if (xn != null) _isLocked = bool.Parse(xn.Value);
@@ -174,6 +176,8 @@ namespace CommunityServer.Blogs.Components
 		public bool EnableRss { get { return _enableRss; } set { _enableRss = value; } }
 		public bool EnableSkinCache { get { return _enableSkinCache; } set { _enableSkinCache = value; } }
 		public bool EnableThemes { get { return _enableThemes; } set { _enableThemes = value; } }
+		/// <summary>Whether blog owners may change their theme's configurable options.</summary>
+		public bool EnableThemeConfiguration { get { return _enableThemeConfiguration; } set { _enableThemeConfiguration = value; } }
 		public bool FileOnly { get { return _fileOnly; } set { _fileOnly = value; } }
 		public bool IsCached { get { return _isCached; } set { _isCached = value; } }
 		public bool IsLocked { get { return _isLocked; } set { _isLocked = value; } }

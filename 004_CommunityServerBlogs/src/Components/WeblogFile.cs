@@ -38,5 +38,7 @@ namespace CommunityServer.Blogs.Components
 		public string URL { get { return url; } }
 		public string Path { get { return path; } }
 		public bool IsFolder { get { return isFolder; } }
+		/// <summary>Size in KB (0 for folders).</summary>
+		public double Size { get { return file == null ? 0 : file.ContentLength / 1024.0; } }
 	}
 }

@@ -51,6 +51,12 @@ namespace CommunityServer.Blogs.Components
 
 		#region Kind and configuration
 
+		/// <summary>A comment or trackback on a post.</summary>
+		public bool IsFeedback
+		{
+			get { return (BlogPostType & (BlogPostType.Comment | BlogPostType.Trackback)) != 0; }
+		}
+
 		public BlogPostType BlogPostType
 		{
 			get { return (BlogPostType)ApplicationPostTypeValue; }
@@ -239,6 +245,11 @@ namespace CommunityServer.Blogs.Components
 		{
 			get { return GetString("SubmittedUserName", null); }
 			set { SetExtendedAttribute("SubmittedUserName", value); }
+		}
+
+		public bool HasSubmittedUserName
+		{
+			get { return !Globals.IsNullorEmpty(SubmittedUserName); }
 		}
 
 		/// <summary>The signed-in author's display name, else the name typed, else the stored username.</summary>

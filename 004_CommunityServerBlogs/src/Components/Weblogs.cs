@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Web;
@@ -73,6 +74,21 @@ namespace CommunityServer.Blogs.Components
 			query.ApplicationType = ApplicationType.Weblog;
 			SectionSet sections = Sections.GetSections(query, csContext, cacheable, flush);
 			return new PagedSet<Weblog>(query.PageIndex, query.PageSize, sections.TotalRecords, sections.SectionList);
+		}
+
+		/// <summary>The permission to write in a blog (the control panel's blog pages require it).</summary>
+		public const Permission PermissionWriteID = Permission.Post;
+
+		/// <summary>The blogs of the group, as GetWeblogs gives them.</summary>
+		public static List<Section> GetWeblogsByGroupID(int groupID, bool cacheable, bool ignorePermissions, bool flush)
+		{
+			List<Section> sections = new List<Section>();
+			foreach (Weblog weblog in GetWeblogs(cacheable, ignorePermissions, flush).Items)
+			{
+				if (weblog.GroupID == groupID)
+					sections.Add(weblog);
+			}
+			return sections;
 		}
 
 		/// <summary>All blogs of the site (one page); those the current user may view unless ignorePermissions.</summary>

@@ -13,6 +13,9 @@ namespace CommunityServer.Components
         RequestText = 1,
         ResponseText = 2,
         Errors = 4,
-        All = 7
+        All = 7,
+        // names the control panel (030) uses: no tracing, and tracing of the page's call-backs
+        Default = None,
+        UICallbacks = 8
     }
 }

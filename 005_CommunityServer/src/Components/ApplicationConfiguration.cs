@@ -31,6 +31,11 @@ namespace CommunityServer.Components
 		}
 
 		/// <summary>
+		/// Whether the settings come from the configuration file only (the control panel shows them read-only).
+		/// </summary>
+		public bool FileOnly { get; set; }
+
+		/// <summary>
 		/// Whether aggregate lists of the application show public content only.
 		/// </summary>
 		public virtual bool IsAggregatePublicOnly
@@ -55,6 +60,10 @@ namespace CommunityServer.Components
 			XmlAttribute aggregatePublicOnly = node.Attributes["aggregatePublicOnly"];
 			if (aggregatePublicOnly != null)
 				_isAggregatePublicOnly = bool.Parse(aggregatePublicOnly.Value);
+
+			XmlAttribute fileOnly = node.Attributes["fileOnly"];
+			if (fileOnly != null)
+				FileOnly = bool.Parse(fileOnly.Value);
 		}
 
 		private static string CacheKey(Type type, int settingsID)

@@ -126,6 +126,7 @@ namespace CommunityServer.Components
 		// names the forums (009) use: same meanings as above; appended values are new
 		ForumThread = Forum,
 		Group = Hub,
+		GroupSpace = Hub,
 		None = Unknown,
 		ForumHub = 16,
 		ForumServer = 17,
@@ -155,6 +156,7 @@ namespace CommunityServer.Components
 		// of every taggable application is All; Page (hub pages) is new
 		UnsetOrAll = Unknown,
 		AllTaggableApplications = All,
+		Download = FileGallery,
 		Page = 19,
 		// names the web services (032) use: same meanings as above; appended values are new
 		BlogGroup = Weblog,

@@ -358,6 +358,21 @@ namespace CommunityServer.Components
 		ManagePublicPostDelete = Delete,
 		PostView = View,
 		PostEdit = Edit,
+		// names the control panel (030) uses: same meanings as above
+		EditRemovePost = Edit,
+		Manage_Apply_Spam_Score = Moderate,
+		CreateAttachments = LocalAttachment,
+		DeleteAttachments = Delete,
+		CreateInk = Ink,
+		CreateVideos = Video,
+		LOCAL_ATTACHMENT = LocalAttachment,
+		REMOTE_ATTACHMENT = RemoteAttachment,
+		Attachment_Upload = LocalAttachment,
+		Attachment_Remote = RemoteAttachment,
+		Move_Thread = Move,
+		Post_Split = Moderate,
+		ModerateThread_Access = Moderate,
+		Select = View,
 		FileGallery_Delete = Delete,
 		FileGallery_Edit = Edit,
 		AccessPublicLinks = View
@@ -504,7 +519,12 @@ namespace CommunityServer.Components
 		// names the controls (007) use: same meanings as above; appended values are new
 		Active = Approved,
 		// names the web services (032) use: same meanings as above; appended values are new
-		Published = Approved
+		Published = Approved,
+		// names the control panel (030) uses: same meanings as above (All: no filter)
+		All = Ignore,
+		PendingModeration = NeedsApproval,
+		BrogueCommentBayes = LikelySpam,
+		BrogueCommentGivenBenefitOfDoubt = NeedsApproval
 	}
     
     public enum PostSearchStatus
@@ -578,7 +598,10 @@ namespace CommunityServer.Components
 		WebService = Web,
 		TitleOnly = ContentExcerpt,
 		// the name the file gallery (012) uses
-		Normal = Web
+		Normal = Web,
+		// names the mail room (017) uses: same meanings as above
+		Thread = Web,
+		EmailHtml = Email
 	}
 
 
@@ -662,7 +685,10 @@ namespace CommunityServer.Components
         // names the web services (032) use: same meanings as above; appended values are new
         Unknown = UnknownFailure,
         DuplicateUsername = DuplicateUserName,
-        DisallowedUsername = DisallowedUserName
+        DisallowedUsername = DisallowedUserName,
+        // names the control panel (030) uses: same meanings as above
+        Failed = UnknownFailure,
+        UserWithSameNameExists = DuplicateUserName
     }
 
 	public enum SearchMode
@@ -752,7 +778,9 @@ namespace CommunityServer.Components
 		// names the web services (032) use: same meanings as above; appended values are new
 		IsOwner = Owner,
 		IsModerator = Manager,
-		IsPendingApproval = PendingMember
+		IsPendingApproval = PendingMember,
+		// the name the control panel (030) uses for a blog's own authors
+		User = Owner
 	}
 
 	public enum SectionRatingType
@@ -905,7 +933,10 @@ namespace CommunityServer.Components
 		Password,
 		// names the controls (007) use: same meanings as above; appended values are new
 		Required = Password,
-		Weak = All
+		Weak = All,
+		// names the control panel (030) uses: same meanings as above
+		On = Password,
+		Full = All
 	}
 
     public enum StyleRelativePosition

@@ -51,6 +51,19 @@ namespace CommunityServer.Components
 		/// This allows administrators to globally enable or disable a CS Application
 		/// </summary>
 		/// <returns></returns>
+		/// <summary>How many sections the application has on the site, whatever the user may see.</summary>
+		public virtual int SectionCount
+		{
+			get
+			{
+				SectionQuery query = new SectionQuery();
+				query.ApplicationType = ApplicationType;
+				query.IgnorePermissions = true;
+				query.PageSize = 1;
+				return Sections.GetSections(query, CSContext.Current, true, false).TotalRecords;
+			}
+		}
+
 		public virtual bool IsApplicationAdministrator()
 		{
 			// Needs CSContext.Current and its User; subclasses can override who counts as

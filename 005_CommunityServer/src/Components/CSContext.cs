@@ -1288,6 +1288,17 @@ namespace CommunityServer.Components
 			get { return GetIntFromQueryString("CategoryID", -1); }
 		}
 
+		/// <summary>The group the request names (query string "GroupID"; -1 when absent); pages may set it.</summary>
+		public int GroupID
+		{
+			get { return _groupID ?? GetIntFromQueryString("GroupID", -1); }
+			set { _groupID = value; }
+		}
+		private int? _groupID;
+
+		/// <summary>The post a page works on, handed to the controls that show it (null until set).</summary>
+		public Post Post { get; set; }
+
 		/// <summary>The ID of the user making the request.</summary>
 		public int UserID
 		{

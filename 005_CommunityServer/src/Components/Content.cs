@@ -39,6 +39,9 @@ namespace CommunityServer.Components
 
 		public DateTime Date { get; set; }
 
+		/// <summary>When the content was last saved (its Date).</summary>
+		public DateTime LastModified { get { return Date; } }
+
 		public bool Hidden { get; set; }
 
 		/// <summary>

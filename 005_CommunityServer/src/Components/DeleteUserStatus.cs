@@ -11,6 +11,8 @@ namespace CommunityServer.Components
         UnknownFailure = 0,
         Success = 1,
         InvalidReassignUserName = 2,
-        InsufficientPermissions = 3
+        InsufficientPermissions = 3,
+        // the name the control panel (030) uses
+        Failed = UnknownFailure
     }
 }

@@ -7,6 +7,8 @@ namespace CommunityServer.Components
         /// </summary>
         None,
         AdministratorsAndModerators,
-        Everyone
+        Everyone,
+        // the name the control panel (030) uses
+        AdminsAndModerators = AdministratorsAndModerators
     }
 }

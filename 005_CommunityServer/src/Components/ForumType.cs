@@ -43,6 +43,11 @@ namespace CommunityServer.Components
     	DeletedTopics = Deleted,
     	ReportedPosts = Reporting,
     	ReportAbuse = Reporting,
-    	SpecialForum = 80
+    	SpecialForum = 80,
+    	// names the control panel (030) uses for forums that hold other applications' comments; new values
+    	ForumSolution = 90,
+    	AlbumFeedbackForum = 100,
+    	Weblog = 110,
+    	Media = 120
     }
 }

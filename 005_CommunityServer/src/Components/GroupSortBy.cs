@@ -9,6 +9,8 @@ namespace CommunityServer.Components
         Name,
         ParentGroup,
     	// names the forums (009) use: same meanings as above; appended values are new
-    	Date = SortOrder
+    	Date = SortOrder,
+    	// the name the control panel (030) uses
+    	GroupName = Name
     }
 }

@@ -71,6 +71,21 @@ namespace CommunityServer.Components
 				CommunityServer.Hubs.Components.HubGroups.GetHubGroups(false, true, true);
 		}
 
+		/// <summary>Moves the group to the position index among its application's groups.</summary>
+		public static void ReOrder(int groupID, int index)
+		{
+			CommonDataProvider.Instance().ReOrderGroup(groupID, index);
+		}
+
+		/// <summary>baseName, or "baseName (2)", "(3)", ... the first that no group has (case ignored).</summary>
+		public static string NextGroupName(List<Group> groups, string baseName)
+		{
+			string name = baseName;
+			for (int next = 2; groups.Exists(g => string.Equals(g.Name, name, StringComparison.OrdinalIgnoreCase)); next++)
+				name = string.Format("{0} ({1})", baseName, next);
+			return name;
+		}
+
 		/// <summary>
 		/// Removes the group.
 		/// </summary>

@@ -89,6 +89,21 @@ namespace CommunityServer.Components
 			denyMask |= permission.DenyMask;
 		}
 
+		/// <summary>
+		/// The same rights: same role, same allowed and denied bits (the control panel compares the
+		/// stored permissions with the posted ones and with the defaults this way).
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			PermissionBase other = obj as PermissionBase;
+			return other != null && other.RoleID == roleID && other.AllowMask == allowMask && other.DenyMask == denyMask;
+		}
+
+		public override int GetHashCode()
+		{
+			return roleID.GetHashCode();
+		}
+
 		#endregion
 
 		#region Properties

@@ -113,6 +113,12 @@ namespace CommunityServer.Components
             get { return rolesConfig.WikiAdministrator; }
         }
 
+        /// <summary>The role of the gallery administrators (User.IsGalleryAdministrator).</summary>
+        public static string GalleryAdministrator
+        {
+            get { return "MediaGalleryAdministrator"; }
+        }
+
         public static string Owners
         {
             get { return rolesConfig.Owners; }

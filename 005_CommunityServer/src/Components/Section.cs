@@ -152,6 +152,16 @@ namespace CommunityServer.Components
 
 		public int GroupID { get; set; }
 
+		/// <summary>Name of the section's group among its application's groups (empty when none).</summary>
+		public string GroupName
+		{
+			get
+			{
+				Group group;
+				return CommonDataProvider.Instance().GetGroups(ApplicationType, false).TryGetValue(GroupID, out group) ? group.Name : string.Empty;
+			}
+		}
+
 		public ApplicationType ApplicationType { get; set; }
 
 		public string ApplicationKey { get; set; }

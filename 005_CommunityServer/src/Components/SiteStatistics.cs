@@ -33,6 +33,25 @@ namespace CommunityServer.Components
 		}
 
 		/// <summary>
+		/// Stand-in for the maker's update service: the latest release named by the appSetting
+		/// "LatestVersion", else the running version (so no update is reported).
+		/// </summary>
+		public static Version MostRecentVersion
+		{
+			get
+			{
+				string latest = System.Configuration.ConfigurationManager.AppSettings["LatestVersion"];
+				Version v;
+				return latest != null && Version.TryParse(latest, out v) ? v : version;
+			}
+		}
+
+		public static bool NewVersionAvailable(Version mostRecent)
+		{
+			return mostRecent != null && mostRecent > version;
+		}
+
+		/// <summary>
 		/// Name and version, as written into generated feeds.
 		/// </summary>
 		public static string CommunityServerVersionVersionInfo

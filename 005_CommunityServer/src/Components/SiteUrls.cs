@@ -114,6 +114,17 @@ namespace CommunityServer.Components
 		}
 
 		/// <summary>
+		/// As above; with usePrivateToken the url carries a temporary token that expires at the given time
+		/// (checked by CSContext.AllowTokenRequests(true)) instead of the public token.
+		/// </summary>
+		public static string FormatUrlWithUserNameToken(string url, User user, bool usePrivateToken, DateTime expires)
+		{
+			if (!usePrivateToken || url == null || user == null || user.IsAnonymous)
+				return FormatUrlWithUserNameToken(url, user);
+			return Globals.AppendQuerystring(url, "UserName=" + Globals.UrlEncode(user.Username) + "&PrivateToken=" + TemporaryUserTokens.Create(user.UserID, expires).ToString());
+		}
+
+		/// <summary>
 		/// Drops the cached urls, so the next request reads SiteUrls.config (and the navigation) again.
 		/// </summary>
 		public static void ForceRefresh()

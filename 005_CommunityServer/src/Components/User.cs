@@ -125,6 +125,12 @@ namespace CommunityServer.Components
 			}
 		}
 
+		/// <summary>The profile's common name when one is given, else the username.</summary>
+		public string CommonNameOrUserName
+		{
+			get { return HasProfile && !string.IsNullOrEmpty(Profile.CommonName) ? Profile.CommonName : Username; }
+		}
+
 		public Guid PublicToken { get; set; }
 
 		/// <summary>
@@ -501,6 +507,12 @@ namespace CommunityServer.Components
 		{
 			get { return GetBool("EnableInk", false); }
 			set { SetExtendedAttribute("EnableInk", value.ToString()); }
+		}
+
+		public bool EnableCommentNotifications
+		{
+			get { return GetBool("EnableCommentNotifications", true); }
+			set { SetExtendedAttribute("EnableCommentNotifications", value.ToString()); }
 		}
 
 		public bool EnableConversationNotifications

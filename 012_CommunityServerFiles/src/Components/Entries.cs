@@ -100,7 +100,6 @@ namespace CommunityServer.Files.Components
 			PostAttachments.Delete(entry.PostID);
 			FileGalleryDataProvider.Instance().DeleteEntry(entry.SectionID, entry.ThreadID);
 			ClearEntryCache(entry.PostID);
-			CSEvents.AfterPost(entry, ObjectState.Delete, ApplicationType.FileGallery);
 		}
 
 		public static Entry GetEntry(int postID)

@@ -11,6 +11,13 @@ namespace CommunityServer.Files.Components
         Views, 
         PostDate, 
         Rating, 
-        Downloads 
+        Downloads, 
+        // names the SQL query builder (028) uses: same meanings as above
+        PostedBy = Author,
+        TotalReplies = Comments,
+        TotalViews = Views,
+        LastPosted = PostDate,
+        AverageRating = Rating,
+        TotalDownloads = Downloads
     } 
 }

@@ -106,6 +106,11 @@ namespace CommunityServer.Galleries.Components
 			return new GalleryImageSettings(GalleryImageType.Slideshow, SlideshowX, SlideshowY, SlideshowQuality);
 		}
 
+		public GalleryImageSettings GetMaxSettings()
+		{
+			return new GalleryImageSettings(GalleryImageType.Original, MaxX, MaxY, Quality);
+		}
+
 		public int ThumbnailX { get { return GetInt("ThumbnailX", 100); } set { SetExtendedAttribute("ThumbnailX", value.ToString()); } }
 		public int ThumbnailY { get { return GetInt("ThumbnailY", 100); } set { SetExtendedAttribute("ThumbnailY", value.ToString()); } }
 		public int ThumbnailQuality { get { return GetInt("ThumbnailQuality", 75); } set { SetExtendedAttribute("ThumbnailQuality", value.ToString()); } }
@@ -166,6 +171,24 @@ namespace CommunityServer.Galleries.Components
 		public bool EnableRssCommentsDefault { get { return GetBool("EnableRssCommentsDefault", false); } set { SetExtendedAttribute("EnableRssCommentsDefault", value.ToString()); } }
 		public bool EnableOrderPrintsOverride { get { return GetBool("EnableOrderPrintsOverride", false); } set { SetExtendedAttribute("EnableOrderPrintsOverride", value.ToString()); } }
 		public bool EnableOrderPrintsDefault { get { return GetBool("EnableOrderPrintsDefault", false); } set { SetExtendedAttribute("EnableOrderPrintsDefault", value.ToString()); } }
+
+		public bool EnableCommentsDefault { get { return GetBool("EnableCommentsDefault", true); } set { SetExtendedAttribute("EnableCommentsDefault", value.ToString()); } }
+		/// <summary>Days after a picture's posting that it takes comments (0 = no limit).</summary>
+		public int CommentExpirationDays { get { return GetInt("CommentExpirationDays", 0); } set { SetExtendedAttribute("CommentExpirationDays", value.ToString()); } }
+		public string MetaTagDescription { get { return GetString("MetaTagDescription", null); } set { SetExtendedAttribute("MetaTagDescription", value); } }
+		public string MetaTagKeywords { get { return GetString("MetaTagKeywords", null); } set { SetExtendedAttribute("MetaTagKeywords", value); } }
+
+		public GalleryPostConfig DefaultPostConfig
+		{
+			get { return (GalleryPostConfig)GetInt("DefaultPostConfig", (int)(GalleryPostConfig.Aggregated | GalleryPostConfig.Syndicated)); }
+			set { SetExtendedAttribute("DefaultPostConfig", ((int)value).ToString()); }
+		}
+
+		public CommentModerationType ModerationTypeOverride
+		{
+			get { return (CommentModerationType)GetInt("ModerationTypeOverride", (int)CommentModerationType.None); }
+			set { SetExtendedAttribute("ModerationTypeOverride", ((int)value).ToString()); }
+		}
 
 		public CommentModerationType ModerationTypeDefault
 		{

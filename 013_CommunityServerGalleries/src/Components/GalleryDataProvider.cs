@@ -71,6 +71,9 @@ namespace CommunityServer.Galleries.Components
 
 		#endregion
 
+		/// <summary>Every picture of the gallery by PostID (for rebuilding its thumbnails).</summary>
+		public abstract Hashtable GetAllPictures(int sectionID);
+
 		/// <summary>The GalleryPermission of each role stored for a gallery (-1: the galleries' defaults).</summary>
 		public abstract ArrayList GetGalleryPermissions(int sectionID);
 	}

@@ -54,7 +54,9 @@ namespace CommunityServer.Galleries.Components
 	public enum GalleryPostPublishedFilter
 	{
 		All = 0,
-		Published = 1
+		Published = 1,
+		// the name the SQL query builder (028) uses: no publish filter
+		None = All
 	}
 
 	/// <summary>The sizes a picture is scaled to; each has its settings on the gallery.</summary>

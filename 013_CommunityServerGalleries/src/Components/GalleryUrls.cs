@@ -88,6 +88,11 @@ namespace CommunityServer.Galleries.Components
 
 		public virtual string ControlPanel_Photos_Gallery(int sectionID) { return FormatUrl("gallery_cp_Gallery", sectionID); }
 		public virtual string ControlPanel_Photos_NewPost(int sectionID) { return FormatUrl("gallery_cp_NewPost", sectionID); }
+		/// <summary>The post editor of the current gallery (the caller appends the query).</summary>
+		public virtual string ControlPanel_Photos_NewPost() { return FormatUrl("gallery_cp_PostEditor"); }
+		public virtual string ControlPanel_Photos_PostList { get { return FormatUrl("gallery_cp_PostList"); } }
+		public virtual string ControlPanel_Photos_CommentList { get { return FormatUrl("gallery_cp_CommentList"); } }
+		public virtual string ControlPanel_PhotosAdmin_GalleryList { get { return FormatUrl("gallery_cp_Admin_GalleryList"); } }
 		public virtual string ControlPanel_Photos_CategoryManager_Gallery(int sectionID) { return FormatUrl("gallery_cp_Categories", sectionID); }
 		public virtual string ControlPanel_Photos_CategoryManager_Category(int sectionID, int categoryID) { return FormatUrl("gallery_cp_Category", sectionID, categoryID); }
 

@@ -112,6 +112,9 @@ namespace CommunityServer.MediaGalleries.Components
             }
         }
 
+        /// <summary>The permission to add posts to a gallery (the control panel's gallery pages require it).</summary>
+        public const Permission Permission_CreatePosts = Permission.Post;
+
         public override PermissionBase DefaultRolePermission
         {
             get { return new MediaGalleryPermission(); }

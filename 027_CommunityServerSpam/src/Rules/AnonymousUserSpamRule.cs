@@ -83,7 +83,7 @@ namespace CommunityServer.Spam.Rules
 					// total -5 + -25 = -30.
 					if (context.User.IsAdministrator)
 						points += pointsAdmin;
-					else if (Permissions.ValidatePermissions(post.Section, Permission.Post_Manage, context.User))
+					else if (Permissions.ValidatePermissions(post.Section, Permission.Moderate, context.User))
 						points += pointsAdmin;
 				}
 			}

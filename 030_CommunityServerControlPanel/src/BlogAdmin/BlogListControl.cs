@@ -184,7 +184,7 @@ namespace CommunityServer.ControlPanel.BlogAdmin
 				return Weblogs.GetWeblogsByGroupID(groupID, true, true, IsEdit);
 			}
 
-			return Weblogs.GetWeblogs(true, true, IsEdit);
+			return new List<Section>(Weblogs.GetWeblogs(true, true, IsEdit).Items);
 		}
 
 		protected List<Group> GetGroups()

@@ -170,7 +170,7 @@ namespace CommunityServer.ControlPanel.BlogAdmin
             }
             else
             {
-                return Weblogs.GetWeblogs(true, true, IsEdit);                
+                return new List<Section>(Weblogs.GetWeblogs(true, true, IsEdit).Items);                
             }
         }
 

@@ -66,7 +66,7 @@ namespace CommunityServer.ControlPanel.BlogAdmin {
 					config.EnableBlogFileStorage = EnableBlogFileStorage.SelectedValue;
 					// Parse throws on empty or non-numeric text; the quota is parsed as a long and
 					// the maximum size as an int.
-					config.BlogFilesQuota = long.Parse(BlogFilesQuota.Text.Trim());
+					config.BlogFilesQuota = (int)long.Parse(BlogFilesQuota.Text.Trim());
 					config.BlogFilesMaxSize = int.Parse(BlogFilesMaxSize.Text.Trim());
 					// Semicolons are turned into commas, so "gif;jpg" is stored as "gif,jpg".
 					config.BlogFileStorageExtensions = BlogFileStorageExtensions.Text.Trim().Replace(";", ",");

@@ -216,7 +216,7 @@ namespace CommunityServer.ControlPanel.BlogAdmin
     public String GetNextName(int groupID)
     {
       string newSectionName = ResourceManager.GetString("CP_BlogAdmin_NewBlog");
-      List<Section> allSections = Weblogs.GetWeblogs(false, true, true);
+      List<Section> allSections = new List<Section>(Weblogs.GetWeblogs(false, true, true).Items);
       newSectionName = Sections.NextSectionName(allSections, newSectionName);
 
       return string.Format("{0}^{1}", groupID, newSectionName);
@@ -360,7 +360,7 @@ namespace CommunityServer.ControlPanel.BlogAdmin
       if (name.Trim() == string.Empty)
         return "-1";
 
-      List<Section> allSections = CommunityServer.Blogs.Components.Weblogs.GetWeblogs(true, true, true);
+      List<Section> allSections = new List<Section>(CommunityServer.Blogs.Components.Weblogs.GetWeblogs(true, true, true).Items);
       if (CommunityServer.Components.Sections.HasSection(allSections, name))
         return "0";
 
@@ -396,7 +396,7 @@ namespace CommunityServer.ControlPanel.BlogAdmin
       {
       }
 
-      allSections = CommunityServer.Blogs.Components.Weblogs.GetWeblogs(true, true, true);
+      allSections = new List<Section>(CommunityServer.Blogs.Components.Weblogs.GetWeblogs(true, true, true).Items);
 
       return string.Format("{0}^{1}^{2}", groupID, weblog.SectionID, name);
     }

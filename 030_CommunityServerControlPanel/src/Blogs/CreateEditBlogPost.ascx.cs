@@ -17,6 +17,7 @@ using ResourceControl = CommunityServer.ControlPanel.Controls.ResourceControl;
 using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
 using PostConfigHelper = CommunityServer.Blogs.Components.PostConfigHelper;
 using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
+using PostAttachmentMetaData = CommunityServer.Components.PostAttachment;
 
 namespace CommunityServer.ControlPanel.Blogs
 {
@@ -579,7 +580,7 @@ namespace CommunityServer.ControlPanel.Blogs
                 WeblogAttachmentSettings attachmentSettings = WeblogConfiguration.Instance().AttachmentSettings;
 
                 Guid saveId = new Guid(ServeruploadtempID.Value);
-                PostAttachment attachment = PostAttachments.ToggleTemporary(saveId, Serverfriendlyfilename.Value, !attachmentSettings.EnableDataStoreStorage, postID, CurrentWeblog.SectionID, context.User.UserID);
+                PostAttachment attachment = PostAttachments.ToggleTemporary(saveId, Serverfriendlyfilename.Value, postID, CurrentWeblog.SectionID, context.User.UserID);
 
                 if (attachmentSettings.EnableFileSystemStorage && attachment != null && !attachment.IsRemote)
                     attachmentSettings.SaveAttachmentToDisk(attachment, CurrentWeblog.SectionID, postID);

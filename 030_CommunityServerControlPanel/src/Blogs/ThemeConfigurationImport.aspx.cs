@@ -65,7 +65,7 @@ namespace CommunityServer.ControlPanel.Blogs {
 				}
 
 				if (data != null) {
-					CommunityServer.Blogs.Components.ThemeConfigurationDataImporter importer = new CommunityServer.Blogs.Components.ThemeConfigurationDataImporter(data, csContext);
+					CommunityServer.Components.ThemeConfigurationDataImporter importer = new CommunityServer.Components.ThemeConfigurationDataImporter(data, csContext);
 					importedCount = importer.Import(document);
 					// Commit runs only after Import returns, so a failing import leaves the theme
 					// data uncommitted.

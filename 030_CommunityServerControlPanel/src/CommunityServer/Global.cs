@@ -36,9 +36,8 @@ namespace CommunityServer {
             string message = "CS.Web Stopped";
             // Reads non-public HttpRuntime fields through reflection. If the runtime instance is
             // not found, the log holds only the plain stop message.
-            HttpRuntime runtime = (HttpRuntime)typeof(System.Web.HttpRuntime).InvokeMember("_theRuntime",
-                BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.GetField,
-                null, null, null);
+            FieldInfo theRuntime = typeof(System.Web.HttpRuntime).GetField("_theRuntime", BindingFlags.NonPublic | BindingFlags.Static);
+            HttpRuntime runtime = theRuntime == null ? null : (HttpRuntime)theRuntime.GetValue(null);
 
 			if (runtime != null)
 			{

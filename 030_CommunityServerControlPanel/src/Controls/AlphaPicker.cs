@@ -19,8 +19,8 @@ namespace CommunityServer.ControlPanel.Controls
     {
         public SortOrderDropDownList ()
         {
-            Items.Add(new ListItem(CommunityServer.Components.ResourceManager.GetString("CP_Member_SortOrderDropDownList_Asc", "ControlPanelResources.xml"), ((int)SortOrder.ascending).ToString()));
-            Items.Add(new ListItem(CommunityServer.Components.ResourceManager.GetString("CP_Member_SortOrderDropDownList_Desc", "ControlPanelResources.xml"), ((int)SortOrder.descending).ToString()));
+            Items.Add(new ListItem(CommunityServer.Components.ResourceManager.GetString("CP_Member_SortOrderDropDownList_Asc", "ControlPanelResources.xml"), ((int)SortOrder.Ascending).ToString()));
+            Items.Add(new ListItem(CommunityServer.Components.ResourceManager.GetString("CP_Member_SortOrderDropDownList_Desc", "ControlPanelResources.xml"), ((int)SortOrder.Descending).ToString()));
         }
 
         public new SortOrder SelectedValue

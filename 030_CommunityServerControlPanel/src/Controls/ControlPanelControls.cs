@@ -108,3 +108,11 @@ namespace CommunityServer.ControlPanel.Controls
 		}
 	}
 }
+
+namespace CommunityServer.ControlPanel.Controls
+{
+	/// <summary>A link whose text is written as markup (folder names in bold in the blog's file list).</summary>
+	public class Href : System.Web.UI.WebControls.HyperLink
+	{
+	}
+}

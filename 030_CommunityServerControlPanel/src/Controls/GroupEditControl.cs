@@ -63,6 +63,16 @@ namespace CommunityServer.ControlPanel.Controls
 
 		private bool IsEdit;
 
+		/// <summary>An existing group that holds no sections.</summary>
+		public bool AllowDelete
+		{
+			get
+			{
+				Group g = IsNew ? null : CurrentSectionGroup();
+				return g != null && !g.HasSections;
+			}
+		}
+
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 

@@ -98,7 +98,7 @@ namespace CommunityServer.ControlPanel.Controls
 			base.OnInit(e);
 			if (Items.Count > 0)
 				return;
-			foreach (Forum forum in Forums.GetForums(false, true, false, false).Items)
+			foreach (Forum forum in CommunityServer.Discussions.Components.Forums.GetForums(false, true, false, false).Items)
 				Items.Add(new ListItem(forum.Name, forum.SectionID.ToString()));
 		}
 

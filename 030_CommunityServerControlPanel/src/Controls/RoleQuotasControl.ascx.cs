@@ -97,7 +97,7 @@ namespace CommunityServer.ControlPanel.Controls
 				}
 			}
 
-            Grid.DataSource = CADataConverter.ToDataTable(hashRoleQuotas.Values, typeof(GalleryRoleQuota));
+            Grid.DataSource = CADataConverter.ToDataTable(new ArrayList(hashRoleQuotas.Values), typeof(GalleryRoleQuota));
             
 			RecordCount = hashRoleQuotas.Count;
 

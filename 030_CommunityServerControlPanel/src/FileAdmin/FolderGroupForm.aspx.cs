@@ -9,6 +9,10 @@ using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Files.Components;
 using Style=CommunityServer.Controls.Style;
+using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
+using ResourceLabel = CommunityServer.ControlPanel.Controls.ResourceLabel;
+using Content = CommunityServer.ControlPanel.Controls.Content;
+using FormLabel = CommunityServer.ControlPanel.Controls.FormLabel;
 
 namespace CommunityServer.ControlPanel.FileAdmin
 {

@@ -10,6 +10,7 @@ using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.Components;
 using CommunityServer.Files.Components;
 using CommunityServer.Components;
+using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;
 
 namespace CommunityServer.ControlPanel.FileAdmin
 {

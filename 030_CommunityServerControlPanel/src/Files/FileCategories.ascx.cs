@@ -16,8 +16,6 @@ using CommunityServer.Files.Components;
 using CommunityServer.Files.Controls;
 
 using CommunityServer.Controls;
-using CommunityServer.Reporting.Controls;
-using CommunityServer.Reporting.Components;
 
 namespace CommunityServer.ControlPanel.Files
 {

@@ -9,7 +9,6 @@ using CommunityServer.ControlPanel.UI;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.Controls;
 using CommunityServer.Files.Components;
-using CommunityServer.Files.Configuration;
 using CommunityServer.Components;
 
 using ResourceManager = CommunityServer.ControlPanel.Components.ResourceManager;

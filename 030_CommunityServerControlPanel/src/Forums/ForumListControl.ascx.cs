@@ -126,7 +126,7 @@ namespace CommunityServer.ControlPanel.Forums
 		protected List<Section> GetForums()
 		{
 
-			List<Section> forums = Discussions.Components.Forums.GetForums( true, false, false, false );
+			List<Section> forums = new List<Section>(Discussions.Components.Forums.GetForums( true, false, false, false ).Items);
 			List<Section> filteredForums = new List<Section>();
 
 			if ( groupID == -1 )

@@ -7,7 +7,7 @@ using CommunityServer.Controls;
 
 namespace CommunityServer.ControlPanel.Forums
 {
-    using Forums = CommunityServer.Discussions.Components.Forums;
+    using DiscussionForums = CommunityServer.Discussions.Components.Forums;
 
     /// <summary>
     /// Admin page that shows forum groups and forums as a tree and saves drag reorders and moves
@@ -24,11 +24,11 @@ namespace CommunityServer.ControlPanel.Forums
             AjaxManager.Register(this, "ForumsSortOrder");
 
             // The deleted and reported forum IDs stay "-1" when those forums are not found.
-            Forum f = Forums.GetDeleteForum();
+            Forum f = DiscussionForums.GetDeleteForum();
             if (f != null)
                 deletedForumId = f.SectionID.ToString();
 
-            f = Forums.GetReportedForum();
+            f = DiscussionForums.GetReportedForum();
             if (f != null)
                 reportingForumId = f.SectionID.ToString();
 
@@ -99,12 +99,12 @@ namespace CommunityServer.ControlPanel.Forums
             List<Section> sections;
             if (sectionID > 0)
             {
-                sections = Forums.GetForum(sectionID, false, isAdmin).Sections;
+                sections = DiscussionForums.GetForum(sectionID, false, isAdmin).Sections;
                 sections.Sort(new SectionSorter(SectionSortBy.SortOrder, SortOrder.Ascending));
             }
             else
             {
-                PagedSet<Forum> forums = Forums.GetForumsByForumGroupID(groupID, false, isAdmin, true, true);
+                PagedSet<Forum> forums = DiscussionForums.GetForumsByForumGroupID(groupID, false, isAdmin, true, true);
                 sections = new List<Section>();
                 foreach (Forum f in forums.Items)
                 {
@@ -152,7 +152,7 @@ namespace CommunityServer.ControlPanel.Forums
         [AjaxMethod(IncludeControlValuesWithCallBack = false)]
         public string MoveOrderForum(int sectionID, int toGroupId, int toSectionId, int index)
         {
-            Forum forum = Forums.GetForum(sectionID, false, isAdmin);
+            Forum forum = DiscussionForums.GetForum(sectionID, false, isAdmin);
             // is the Forum move is to the same level, just changing the order
             if (forum.GroupID != toGroupId || forum.ParentID != toSectionId)
             {
@@ -161,7 +161,7 @@ namespace CommunityServer.ControlPanel.Forums
                 forum.GroupID = toGroupId;
                 forum.ParentID = toSectionId;
 
-                Forums.Update(forum);
+                DiscussionForums.Update(forum);
 
                 // if child forums exist re-create the group
                 if (forum.Sections.Count > 0)
@@ -208,7 +208,7 @@ namespace CommunityServer.ControlPanel.Forums
         protected void MoveSubForum(Forum forum, int groupID)
         {
             forum.GroupID = groupID;
-            Forums.Update(forum);
+            DiscussionForums.Update(forum);
             if (forum.Sections.Count > 0)
             {
                 foreach (Forum f in forum.Sections)

@@ -50,12 +50,7 @@ namespace CommunityServer.ControlPanel.Forums
 			if (Page.IsPostBack || Section == null)
 				return;
 
-			AdminGroupList.Items.Clear();
-			foreach (Group g in ForumGroups.GetForumGroups(true, true, false))
-				AdminGroupList.Items.Add(new ListItem(g.Name, g.GroupID.ToString()));
-			ListItem selected = AdminGroupList.Items.FindByValue(GroupID.ToString());
-			if (selected != null)
-				AdminGroupList.SelectedValue = selected.Value;
+			SectionForms.BindGroups(AdminGroupList, ForumGroups.GetForumGroups(true, true, false), GroupID);
 
 			SectionName.Text = Globals.HtmlDecode(Section.Name);
 			SectionDesc.Text = Section.Description;

@@ -3,16 +3,12 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using CommunityServer.Components;
 using CommunityServer.Controls;
-using CommunityServer.Controls.AutoCompleteList;
 using CommunityServer.ControlPanel.Controls;
 using CommunityServer.ControlPanel.UI;
 using CommunityServer.Discussions.Components;
 using CommunityServer.Files.Components;
-using CommunityServer.Files.Utility;
-using CommunityServer.Users.Components;
 using CommunityServer.Wikis.Components;
 using Page = CommunityServer.Wikis.Components.Page;
-using PageUtility = CommunityServer.Controls.PageUtility;
 
 namespace CommunityServer.ControlPanel.ManageWikis
 {

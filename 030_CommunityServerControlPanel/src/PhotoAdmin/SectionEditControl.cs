@@ -33,12 +33,7 @@ namespace CommunityServer.ControlPanel.PhotoAdmin
 			if (Page.IsPostBack || Gallery == null)
 				return;
 
-			AdminGroupList.Items.Clear();
-			foreach (Group g in GalleryGroups.GetGroups(true, true, false))
-				AdminGroupList.Items.Add(new ListItem(g.Name, g.GroupID.ToString()));
-			ListItem selected = AdminGroupList.Items.FindByValue((SectionID > 0 ? Gallery.GroupID : GroupID).ToString());
-			if (selected != null)
-				AdminGroupList.SelectedValue = selected.Value;
+			SectionForms.BindGroups(AdminGroupList, GalleryGroups.GetGroups(true, true, false), SectionID > 0 ? Gallery.GroupID : GroupID);
 
 			SectionName.Text = Globals.HtmlDecode(Gallery.Name);
 			AppKey.Text = Gallery.ApplicationKey;
@@ -65,14 +60,9 @@ namespace CommunityServer.ControlPanel.PhotoAdmin
 
 			bool isNew = SectionID <= 0;
 			Gallery gallery = isNew ? new Gallery() : CommunityServer.Galleries.Galleries.GetGallery(SectionID, false);
-			string key;
-			Globals.ValidateApplicationKey(Globals.IsNullorEmpty(AppKey.Text) ? SectionName.Text : AppKey.Text, out key);
-			if (Globals.IsNullorEmpty(key) || (key != gallery.ApplicationKey && CommunityServer.Galleries.Galleries.Exists(key)))
-			{
-				if (AppKeyValidator != null)
-					AppKeyValidator.IsValid = false;
+			string key = SectionForms.ApplicationKey(AppKey.Text, SectionName.Text, gallery.ApplicationKey, CommunityServer.Galleries.Galleries.Exists, AppKeyValidator);
+			if (key == null)
 				return false;
-			}
 
 			gallery.ApplicationKey = key;
 			gallery.Name = SectionName.Text.Trim();

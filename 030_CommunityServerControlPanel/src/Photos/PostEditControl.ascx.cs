@@ -24,6 +24,7 @@ using ComponentArt.Web;
 using ComponentArt.Web.UI;
 using DropDownList = System.Web.UI.WebControls.DropDownList;
 using PlaceHolder = System.Web.UI.WebControls.PlaceHolder;
+using PostAttachmentMetaData = CommunityServer.Components.PostAttachment;
 
 namespace CommunityServer.ControlPanel.Photos
 {
@@ -276,9 +277,9 @@ namespace CommunityServer.ControlPanel.Photos
 
             EnableYesNo( "ynEnableReplies", allowReplies, true );
             EnableYesNo( "ynPublished", isPublished, true );
-            EnableYesNo( "ynAggregatePost", CommunityServer.Galleries.Components.PostConfigHelper.IsPostConfigSelected( gc, CommunityServer.Galleries.Components.GalleryPostConfig.Aggregated ), cotype );
-            EnableYesNo( "ynCommunity", CommunityServer.Galleries.Components.PostConfigHelper.IsPostConfigSelected( gc, CommunityServer.Galleries.Components.GalleryPostConfig.Featured ), cotype );
-            EnableYesNo( "ynSyndicateExcerpt", CommunityServer.Galleries.Components.PostConfigHelper.IsPostConfigSelected( gc, CommunityServer.Galleries.Components.GalleryPostConfig.Syndicated ), cotype );
+            EnableYesNo( "ynAggregatePost", CommunityServer.Components.PostConfigHelper.IsPostConfigSelected( gc, CommunityServer.Galleries.Components.GalleryPostConfig.Aggregated ), cotype );
+            EnableYesNo( "ynCommunity", CommunityServer.Components.PostConfigHelper.IsPostConfigSelected( gc, CommunityServer.Galleries.Components.GalleryPostConfig.Featured ), cotype );
+            EnableYesNo( "ynSyndicateExcerpt", CommunityServer.Components.PostConfigHelper.IsPostConfigSelected( gc, CommunityServer.Galleries.Components.GalleryPostConfig.Syndicated ), cotype );
             
             // Order prints always starts from the gallery default, even for existing posts.
             EnableYesNo( "ynEnableOrderPrints", CurrentGallery.EnableOrderPrintsDefault, CurrentGallery.EnableOrderPrintsOverride );
@@ -419,9 +420,7 @@ namespace CommunityServer.ControlPanel.Photos
 				
 				// Throws a FormatException if the hidden field is not a GUID.
 				Guid uid = new Guid( ServeruploadtempID.Value );
-				// The final argument, !EnableDataStoreStorage, chooses file-system storage when
-				// the data store is disabled.
-				tempAtt = PostAttachments.ToggleTemporary( uid, ServerFriendlyFileName.Text, !gset.EnableDataStoreStorage, post.PostID, CurrentGallery.SectionID, context.User.UserID, 0, 0, true );
+				tempAtt = PostAttachments.ToggleTemporary( uid, ServerFriendlyFileName.Text, post.PostID, CurrentGallery.SectionID, context.User.UserID, 0, 0, true );
 			}
 
 			/*******************************************

@@ -63,7 +63,7 @@ namespace CommunityServer.ControlPanel.Settings
 			bool flag = false;
 			if (this.ConfigurationForm.ConfigurationData.PropertyGroups != null)
 			{
-				System.Collections.Generic.List<Valbeto.DynamicConfiguration.Components.PropertyGroup>.Enumerator enumerator = this.ConfigurationForm.ConfigurationData.PropertyGroups.GetEnumerator();
+				System.Collections.Generic.List<Valbeto.DynamicConfiguration.Components.PropertyGroup>.Enumerator enumerator = new System.Collections.Generic.List<Valbeto.DynamicConfiguration.Components.PropertyGroup>(this.ConfigurationForm.ConfigurationData.PropertyGroups).GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
@@ -186,13 +186,13 @@ namespace CommunityServer.ControlPanel.Settings
 			CommunityServer.Components.ThemeConfigurationData themeConfigurationData = this.ConfigurationForm.ConfigurationData as CommunityServer.Components.ThemeConfigurationData;
 			if ((object)themeConfigurationData != null)
 			{
-				System.Collections.Generic.List<Valbeto.DynamicConfiguration.Components.PropertyGroup>.Enumerator enumerator = themeConfigurationData.PropertyGroups.GetEnumerator();
+				System.Collections.Generic.List<Valbeto.DynamicConfiguration.Components.PropertyGroup>.Enumerator enumerator = new System.Collections.Generic.List<Valbeto.DynamicConfiguration.Components.PropertyGroup>(themeConfigurationData.PropertyGroups).GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
 					{
 						Valbeto.DynamicConfiguration.Components.PropertyGroup current = enumerator.Current;
-						System.Collections.Generic.List<Valbeto.DynamicConfiguration.Components.Property>.Enumerator enumerator2 = current.GetAllProperties().GetEnumerator();
+						System.Collections.Generic.List<Valbeto.DynamicConfiguration.Components.Property>.Enumerator enumerator2 = new System.Collections.Generic.List<Valbeto.DynamicConfiguration.Components.Property>(current.GetAllProperties()).GetEnumerator();
 						try
 						{
 							while (enumerator2.MoveNext())

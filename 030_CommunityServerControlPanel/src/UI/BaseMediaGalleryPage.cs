@@ -130,6 +130,16 @@ namespace CommunityServer.ControlPanel.UI
             get { return _mediaGallery; }
         }
 
+        /// <summary>The current gallery's post named by the PostID query value, or null.</summary>
+        public MediaGalleryPost CurrentPost
+        {
+            get
+            {
+                int postID = CSContext.Current.GetIntFromQueryString("PostID", -1);
+                return _mediaGallery == null || postID < 1 ? null : MediaGalleryPosts.GetMediaGalleryPost(_mediaGallery.SectionID, postID);
+            }
+        }
+
         protected override void OnInit(EventArgs e)
         {
             CSContext.Current.ApplicationType = ApplicationType.MediaGallery;

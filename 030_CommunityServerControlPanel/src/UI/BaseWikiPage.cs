@@ -30,7 +30,7 @@ namespace CommunityServer.ControlPanel.UI
 
 			Wiki w = WikiLookUp();
 
-			WikiPermissions.AccessCheck(w, SecurityActions.ModerateContent, CSContext.Current.User);
+			WikiPermissions.AccessCheck(w, Permission.Moderate, CSContext.Current.User);
 
 			SetLocation();
 

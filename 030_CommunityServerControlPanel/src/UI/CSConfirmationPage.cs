@@ -5,8 +5,8 @@ using CommunityServer.Components;
 namespace CommunityServer.ControlPanel.UI
 {
 	/// <summary>
-	/// Base of the control panel pages: once a form field has changed, leaving the page asks for
-	/// confirmation; controls registered with RegisterControlForByPass (the save buttons) leave without it.
+	/// Base of the control panel pages: on an editor page (IsInEdit), once a form field has changed,
+	/// leaving the page asks for confirmation; controls registered with RegisterControlForByPass (the save buttons) leave without it.
 	/// </summary>
 	public class CSConfirmationPage : CSPage
 	{
@@ -14,6 +14,8 @@ namespace CommunityServer.ControlPanel.UI
 		{
 			get { return CSContext.Current.User; }
 		}
+
+		public bool IsInEdit { get; set; }
 
 		public static void RegisterControlForByPass(WebControl control)
 		{
@@ -23,6 +25,8 @@ namespace CommunityServer.ControlPanel.UI
 		protected override void OnPreRender(EventArgs e)
 		{
 			base.OnPreRender(e);
+			if (!IsInEdit)
+				return;
 			string message = JavaScript.Encode(CommunityServer.ControlPanel.Components.ResourceManager.GetString("CP_ConfirmLeave"));
 			ClientScript.RegisterClientScriptBlock(typeof(CSConfirmationPage), "Confirmation",
 				"var CSConfirmation_ByPass = false, CSConfirmation_Changed = false;\n" +

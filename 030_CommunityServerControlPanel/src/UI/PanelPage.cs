@@ -30,6 +30,16 @@ namespace CommunityServer.ControlPanel.UI
 		{
 			UsersOnline.PrivateLocation();
 		}
+
+		protected CSContext CurrentCSContext
+		{
+			get { return CSContext.Current; }
+		}
+
+		public void SetTitle(string title)
+		{
+			CSControlUtility.Instance().SetTitle(title, false, false, this);
+		}
 		public bool ShowHelpIcons
 		{
 			get { return Globals.SafeBool(CurrentUser.GetExtendedAttribute("CPShowHelpIcons"), true); }

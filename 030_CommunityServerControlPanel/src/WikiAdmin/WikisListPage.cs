@@ -7,6 +7,7 @@ using CommunityServer.ControlPanel.UI;
 using CommunityServer.Controls;
 using CommunityServer.Wikis.Components;
 using Globals = CommunityServer.Components.Globals;
+using CSContext = CommunityServer.Components.CSContext;
 using ResourceLinkButton = CommunityServer.ControlPanel.Controls.ResourceLinkButton;
 using ResourceButton = CommunityServer.ControlPanel.Controls.ResourceButton;
 

@@ -72,9 +72,7 @@ namespace CommunityServer.WebServices.Services.Search
             post.Title = ip.Title;
             post.Url = ip.Url;
             post.UserName = ip.UserName;
-            // The enum is mapped by name, so every platform application type that appears needs a
-            // member of the same name in the API enum.
-            post.ApplicationType = EnumUtility.Parse<CommunityServer.WebServices.Common.ApplicationType>(ip.ApplicationType.ToString());
+            post.ApplicationType = ip.ApplicationType;
 
             // A hub section id of 0 marks content outside any group; any other value is a group's
             // id.

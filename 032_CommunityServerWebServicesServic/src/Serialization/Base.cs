@@ -68,6 +68,13 @@ namespace CommunityServer.WebServices.Serialization.Common
         }
     }
 
+    /// <summary>A record named by its id, with the URL of its REST resource.</summary>
+    public class InfoSerialized : ItemSerialized
+    {
+        public int Id { get; set; }
+        public string Endpoint { get; set; }
+    }
+
     /// <summary>
     /// A list query from the options of a REST path: every "name=value" pair (pairs joined by ';', as
     /// RequestHandler hands on the query string) sets the public property of that name, case ignored.

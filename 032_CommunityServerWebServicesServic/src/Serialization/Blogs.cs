@@ -8,10 +8,8 @@ namespace CommunityServer.WebServices.Serialization.Blogs
     using CommunityServer.WebServices.Serialization.MediaGalleries;
     using CommunityServer.WebServices.Serialization.Membership;
 
-    public class BlogGroupInfoSerialized : ItemSerialized
+    public class BlogGroupInfoSerialized : InfoSerialized
     {
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
     }
 
     public class BlogGroupListSerialized : List<BlogGroupSerialized>
@@ -24,10 +22,8 @@ namespace CommunityServer.WebServices.Serialization.Blogs
         public string Name { get; set; }
     }
 
-    public class BlogInfoSerialized : ItemSerialized
+    public class BlogInfoSerialized : InfoSerialized
     {
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
     }
 
     public class BlogListSerialized : PagedListSerialized<BlogSerialized>
@@ -259,11 +255,9 @@ namespace CommunityServer.WebServices.Serialization.Blogs
     {
     }
 
-    public class ReferralSerialized : ItemSerialized
+    public class ReferralSerialized : InfoSerialized
     {
-        public string Endpoint { get; set; }
         public int Hits { get; set; }
-        public int Id { get; set; }
         public DateTime LastDate { get; set; }
         public PostInfoSerialized PostInfo { get; set; }
         public string Title { get; set; }

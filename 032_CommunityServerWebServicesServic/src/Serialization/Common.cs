@@ -42,9 +42,8 @@ namespace CommunityServer.WebServices.Serialization.Common
         public int? SectionId { get; set; }
 
         /// <summary>Whether the role is allowed the bit: true or false as the masks say, null when neither names it.</summary>
-        public bool? GetBit(CommunityServer.WebServices.Common.Permission bit)
+        public bool? GetBit(CommunityServer.Components.Permission permission)
         {
-            CommunityServer.Components.Permission permission = (CommunityServer.Components.Permission)bit;
             if ((AllowMask & permission) == permission)
                 return true;
             if ((DenyMask & permission) == permission)
@@ -53,9 +52,8 @@ namespace CommunityServer.WebServices.Serialization.Common
         }
 
         /// <summary>Allowing a bit clears it from the deny mask, refusing it sets it there.</summary>
-        public void SetBit(CommunityServer.WebServices.Common.Permission bit, bool allow)
+        public void SetBit(CommunityServer.Components.Permission permission, bool allow)
         {
-            CommunityServer.Components.Permission permission = (CommunityServer.Components.Permission)bit;
             if (allow)
             {
                 AllowMask |= permission;
@@ -89,10 +87,8 @@ namespace CommunityServer.WebServices.Serialization.Common
         public string Endpoint { get; set; }
     }
 
-    public class PostInfoSerialized : ItemSerialized
+    public class PostInfoSerialized : InfoSerialized
     {
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
     }
 
     /// <summary>A message (profile comment, announcement, activity message) named by id in a REST path.</summary>

@@ -8,10 +8,8 @@ namespace CommunityServer.WebServices.Serialization.Forums
     using CommunityServer.WebServices.Serialization.MediaGalleries;
     using CommunityServer.WebServices.Serialization.Membership;
 
-    public class ForumGroupInfoSerialized : ItemSerialized
+    public class ForumGroupInfoSerialized : InfoSerialized
     {
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
     }
 
     public class ForumGroupListSerialized : List<ForumGroupSerialized>
@@ -24,10 +22,8 @@ namespace CommunityServer.WebServices.Serialization.Forums
         public string Name { get; set; }
     }
 
-    public class ForumInfoSerialized : ItemSerialized
+    public class ForumInfoSerialized : InfoSerialized
     {
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
     }
 
     public class ForumListSerialized : PagedListSerialized<ForumSerialized>
@@ -187,10 +183,8 @@ namespace CommunityServer.WebServices.Serialization.Forums
         public int RecentPosts { get; set; }
     }
 
-    public class ThreadInfoSerialized : ItemSerialized
+    public class ThreadInfoSerialized : InfoSerialized
     {
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
     }
 
     public class ThreadListSerialized : PagedListSerialized<ThreadSerialized>

@@ -72,10 +72,8 @@ namespace CommunityServer.WebServices.Serialization.Groups
         public PostInfoSerialized PostInfo { get; set; }
     }
 
-    public class GroupCategoryInfoSerialized : ItemSerialized
+    public class GroupCategoryInfoSerialized : InfoSerialized
     {
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
     }
 
     public class GroupCategoryListSerialized : List<GroupCategorySerialized>
@@ -143,10 +141,8 @@ namespace CommunityServer.WebServices.Serialization.Groups
         public EndpointSerialized Threads { get; set; }
     }
 
-    public class GroupForumThreadInfoSerialized : ItemSerialized
+    public class GroupForumThreadInfoSerialized : InfoSerialized
     {
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
     }
 
     public class GroupForumThreadListSerialized : PagedListSerialized<GroupForumThreadSerialized>
@@ -173,10 +169,8 @@ namespace CommunityServer.WebServices.Serialization.Groups
     {
     }
 
-    public class GroupInfoSerialized : ItemSerialized
+    public class GroupInfoSerialized : InfoSerialized
     {
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
     }
 
     public class GroupListSerialized : List<GroupSerialized>
@@ -242,11 +236,9 @@ namespace CommunityServer.WebServices.Serialization.Groups
     {
     }
 
-    public class GroupPageSerialized : ItemSerialized
+    public class GroupPageSerialized : InfoSerialized
     {
         public string Body { get; set; }
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
         public string Title { get; set; }
     }
 

@@ -36,10 +36,8 @@ namespace CommunityServer.WebServices.Serialization.MediaGalleries
         public string Title { get; set; }
     }
 
-    public class MediaGalleryGroupInfoSerialized : ItemSerialized
+    public class MediaGalleryGroupInfoSerialized : InfoSerialized
     {
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
     }
 
     public class MediaGalleryGroupListSerialized : List<MediaGalleryGroupSerialized>
@@ -52,10 +50,8 @@ namespace CommunityServer.WebServices.Serialization.MediaGalleries
         public string Name { get; set; }
     }
 
-    public class MediaGalleryInfoSerialized : ItemSerialized
+    public class MediaGalleryInfoSerialized : InfoSerialized
     {
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
     }
 
     public class MediaGalleryListSerialized : PagedListSerialized<MediaGallerySerialized>

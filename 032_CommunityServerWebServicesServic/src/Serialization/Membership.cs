@@ -192,11 +192,9 @@ namespace CommunityServer.WebServices.Serialization.Membership
     {
     }
 
-    public class UserInfoSerialized : ItemSerialized
+    public class UserInfoSerialized : InfoSerialized
     {
         public string DisplayName { get; set; }
-        public string Endpoint { get; set; }
-        public int Id { get; set; }
         public string ProfileUrl { get; set; }
         public string Username { get; set; }
         public string Name { get; set; }

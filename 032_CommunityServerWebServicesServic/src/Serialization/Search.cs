@@ -18,7 +18,7 @@ namespace CommunityServer.WebServices.Serialization.Search
     {
         public IndexPostQuerySerialized(List<string> queryOptions) : base(queryOptions) { }
 
-        public CommunityServer.WebServices.Common.ApplicationType[] ApplicationTypes { get; set; }
+        public CommunityServer.Components.ApplicationType[] ApplicationTypes { get; set; }
         public int? BestMatchSize { get; set; }
         public DateTime? EndDate { get; set; }
         public int? GroupId { get; set; }
@@ -35,7 +35,7 @@ namespace CommunityServer.WebServices.Serialization.Search
     public class IndexPostSerialized
     {
         public string ApplicationKey { get; set; }
-        public CommunityServer.WebServices.Common.ApplicationType ApplicationType { get; set; }
+        public CommunityServer.Components.ApplicationType ApplicationType { get; set; }
         public string ApplicationUrl { get; set; }
         public string BestMatch { get; set; }
         public BlogGroupInfoSerialized BlogGroupInfo { get; set; }

@@ -427,6 +427,9 @@ namespace CommunityServer.Wikis.Components
 		/// <summary>
 		/// Sorted by the highest Average Rating 
 		/// </summary>
-		RatingAverage
+		RatingAverage,
+
+		// the name the control panel (030) uses
+		DateCreated = PublishedDate
 	};
 }

@@ -1779,9 +1779,8 @@ namespace CommunityServer.Wikis.Components
             /// <summary>
             /// Splits a key made by CacheKey(wikiId, pageKey). For example, "WikiPage-ID:5-PK:home"
             /// splits on '-' into "WikiPage", "ID:5" and "PK:home", and the three-character prefix
-            /// is dropped from the second and third parts, giving 5 and "home". Only parts 1 and 2
-            /// are read, so a page key that itself holds a '-' keeps only the text before its first
-            /// '-'.
+            /// is dropped from the second part, giving 5; the page key is all that follows "-PK:",
+            /// so a key that itself holds a '-' stays whole.
             /// </summary>
             private static void SplitKey(string key, out int wikiId, out string pageKey)
             {
@@ -1793,7 +1792,7 @@ namespace CommunityServer.Wikis.Components
                     if (parts != null && parts.Length >= 2)
                     {
                         wikiId = Convert.ToInt32(parts[1].Substring(3));
-                        pageKey = parts[2].Substring(3);
+                        pageKey = key.Substring(key.IndexOf("-PK:") + 4);
                         return;
                     }
                 }

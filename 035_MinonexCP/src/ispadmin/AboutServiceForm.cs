@@ -5,6 +5,7 @@ namespace Minonex.CP.ispadmin
 	using Minonex.Lib.UI;
 	using Minonex.Lib.UI.FormTable;
 	using Minonex.WVH;
+	using ServicePlugin = Minonex.WVH.ServicePlugin;
 	using Minonex.CP.Lib;
 
 	/// <summary>

@@ -4,6 +4,7 @@ namespace Minonex.CP.siteadmin
 	using Minonex.Lib.UI.FormTable;
 	using Minonex.CP.services;
 	using Minonex.WVH;
+	using ServicePlugin = Minonex.WVH.ServicePlugin;
 
 	using System;
 	using System.Collections;

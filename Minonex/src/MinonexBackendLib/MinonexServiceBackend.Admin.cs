@@ -75,14 +75,16 @@ namespace MinonexBackendLib
 			}
 		}
 
-		/// <summary>Grants (or takes back) an account right such as SeIncreaseQuotaPrivilege, with the ntrights tool.</summary>
-		public void SetRight(string username, string right, bool grant)
+		/// <summary>
+		/// Grants (or takes back) an account right such as SeIncreaseQuotaPrivilege, with the ntrights tool;
+		/// gives its exit code (0 when done).
+		/// </summary>
+		public long SetRight(string username, string right, bool grant)
 		{
 			int exitcode;
 			string stdout, stderr;
 			ExecuteCommand("ntrights.exe", "-u \"" + username + "\" " + (grant ? "+r " : "-r ") + right, out exitcode, out stdout, out stderr);
-			if (exitcode != 0)
-				throw new Exception("ntrights " + right + " " + username + " failed: " + stdout + stderr);
+			return exitcode;
 		}
 
 		/// <summary>Makes the folder link a junction to target.</summary>

@@ -17,6 +17,7 @@ namespace ComponentArt.Web.UI
 	public enum GridRunningMode { Client, Server, Callback }
 	public enum GridPagerStyle { Numbered, Buttons, Slider }
 	public enum GridScrollBarMode { Off, On, Auto }
+	public enum TextAlign { Left, Center, Right }
 	public enum GridRelativePosition { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight }
 
 	public class ClientTemplate

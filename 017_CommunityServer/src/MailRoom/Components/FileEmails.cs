@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Net.Mail;
 using CommunityServer.Components;
+using static CommunityServer.MailRoom.Components.Emails;
 using CommunityServer.Files.Components;
 using Valbeto.MailGateway.Common.Components;
 

@@ -84,7 +84,7 @@ namespace CommunityServer.MailRoom.Components {
 			{
 				// Pages from 0 to Int32.MaxValue so every member of the role is returned in one
 				// call.
-				UserSet users = Roles.UsersInRole(0, Int32.MaxValue, SortUsersBy.DateCreated, SortOrder.Ascending, role.RoleID);
+				UserSet users = Roles.UsersInRole(0, Int32.MaxValue, SortUsersBy.JoinedDate, SortOrder.Ascending, role.RoleID);
 				// for each user, send them an email if they are not in the unique list
 				foreach (User user in users.Users)
 				{
@@ -400,7 +400,7 @@ namespace CommunityServer.MailRoom.Components {
 			// get the post from address
 			CommunityServer.Components.SiteSettings settings = CSContext.Current.SiteSettings;
 			// if we don't have CS.Evolution or we are in old address mode return the legacy value
-			if ((!PackagesConfiguration.IsPackageInstalled("Evolution")) || settings.FromAdressType == FromAddressType.LegacyAddress)
+			if ((!PackagesConfiguration.IsPackageInstalled("Evolution")) || settings.FromAdressType == FromAddressType.Fake)
 			{
 				// Spaces become underscores, then anything outside letters, digits, '_' and '-' is
 				// removed. For example, "Jo Ann!" becomes "Jo_Ann".
@@ -410,7 +410,7 @@ namespace CommunityServer.MailRoom.Components {
 			}
 
 			// if we are here, we have CS.E installed and we are in one of the new address types
-			if (settings.FromAdressType == FromAddressType.PublicEmailAddress)
+			if (settings.FromAdressType == FromAddressType.PublicEmail)
 			{
 				// if they have a public email address, use that.
 				if (!string.IsNullOrEmpty(user.Profile.PublicEmail))

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Mail;
 using CommunityServer.Components;
+using static CommunityServer.MailRoom.Components.Emails;
 using CommunityServer.Galleries.Components;
 using Valbeto.MailGateway.Common.Components;
 
@@ -157,9 +158,9 @@ namespace CommunityServer.MailRoom.Components
 
             // Spam wins over possible spam. The prefix keeps its trailing space so it can go right
             // before a subject, e.g. "[Spam] Hello".
-            if ((post.PostStatus & PostStatus.FlaggedSpam) == PostStatus.FlaggedSpam)
+            if ((post.PostStatus & PostStatus.Spam) == PostStatus.Spam)
                 tokens.Add(new EmailTextToken("spamStatus", "[Spam] "));
-            else if ((post.PostStatus & PostStatus.FlaggedAsPossibleSpam) == PostStatus.FlaggedAsPossibleSpam)
+            else if ((post.PostStatus & PostStatus.LikelySpam) == PostStatus.LikelySpam)
                 tokens.Add(new EmailTextToken("spamStatus", "[Possible Spam] "));
             else
                 tokens.Add(new EmailTextToken("spamStatus", string.Empty));

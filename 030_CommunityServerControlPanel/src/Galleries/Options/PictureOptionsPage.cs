@@ -466,7 +466,7 @@ namespace CommunityServer.ControlPanel.Galleries.Options
 
 			// The import folder is the physical path of the "galleries" location plus this
 			// gallery's application key. A trailing separator is then ensured.
-			string importPath = CSContext.Current.MapPath(Globals.GetSiteUrls().Locations.FindLocationByName("galleries").PhysicalPath + CurrentGallery.ApplicationKey);
+			string importPath = CSContext.Current.MapPath(Globals.GetSiteUrls().Locations["galleries"] + CurrentGallery.ApplicationKey);
 			if (!importPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
 				importPath = importPath + Path.DirectorySeparatorChar;
 

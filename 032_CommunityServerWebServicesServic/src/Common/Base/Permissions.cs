@@ -214,23 +214,22 @@ namespace CommunityServer.WebServices.Services.Common.Base
         /// </summary>
         private static void MergeNulls(BasePermissionSerialized permission, PermissionBase existingPermission)
         {
-            // Names come from the core Permission enum but are parsed into the web service enum,
-            // so every core name must exist there too; otherwise Enum.Parse throws.
+            // Every name of the core Permission enum is walked; aliases give the same bit again.
             string[] names = Enum.GetNames(typeof(CommunityServer.Components.Permission));
             for (int index = 0; index < names.Length; index++)
             {
                 string name = names[index];
 
-                CommunityServer.WebServices.Common.Permission permissionBit = (CommunityServer.WebServices.Common.Permission)Enum.Parse(typeof(CommunityServer.WebServices.Common.Permission), name);
+                CommunityServer.Components.Permission permissionBit = (CommunityServer.Components.Permission)Enum.Parse(typeof(CommunityServer.Components.Permission), name);
 
                 // None is the empty flag and has no bit of its own to merge.
-                if (permissionBit != CommunityServer.WebServices.Common.Permission.None)
+                if (permissionBit != CommunityServer.Components.Permission.Undefined)
                 {
                     // An explicit false from the caller is not null and is kept, so a merge can
                     // never turn a deny back into an allow.
                     if (null == permission.GetBit(permissionBit))
                     {
-                        permission.SetBit(permissionBit, existingPermission.GetBit((CommunityServer.Components.Permission)permissionBit));
+                        permission.SetBit(permissionBit, existingPermission.GetBit(permissionBit));
                     }
                 }
             }
@@ -244,9 +243,9 @@ namespace CommunityServer.WebServices.Services.Common.Base
         {
             foreach (string name in Enum.GetNames(typeof(CommunityServer.Components.Permission)))
             {
-                CommunityServer.WebServices.Common.Permission permissionBit = (CommunityServer.WebServices.Common.Permission)Enum.Parse(typeof(CommunityServer.WebServices.Common.Permission), name);
+                CommunityServer.Components.Permission permissionBit = (CommunityServer.Components.Permission)Enum.Parse(typeof(CommunityServer.Components.Permission), name);
 
-                if (permissionBit != CommunityServer.WebServices.Common.Permission.None)
+                if (permissionBit != CommunityServer.Components.Permission.Undefined)
                 {
                     if (null == permission.GetBit(permissionBit))
                     {

@@ -19,7 +19,7 @@ namespace Minonex.CP.ispadmin.appliance
 	public class service_components : ISPAdminPage
 	{
 		private Minonex.CP.ispadmin.rm.server.ServiceInstanceFliplist servicelist;
-		private Minonex.WVH.ResourceDetails _resource;
+		private Minonex.ResourceManager.ResourceDetails _resource;
 
 		public override void RenderForm()
 		{
@@ -94,7 +94,7 @@ namespace Minonex.CP.ispadmin.appliance
 		/// Fetched once per page instance and cached; on failure the error is kept in session and
 		/// the user is redirected to the resources overview.
 		/// </summary>
-		protected Minonex.WVH.ResourceDetails ResourceDetails {
+		protected Minonex.ResourceManager.ResourceDetails ResourceDetails {
 			get {
 				if (_resource != null)
 					return _resource;

@@ -28,6 +28,12 @@ namespace Minonex.Lib
 			}
 		}
 
+		/// <summary>Drops the rows fetched, so the next request for them asks the engine again (after a change).</summary>
+		public void Invalidate()
+		{
+			rows = null;
+		}
+
 		/// <summary>The rows matching the search; a source that searches nothing has none.</summary>
 		protected virtual DataView GetData(SearchObject search)
 		{

@@ -367,5 +367,222 @@ namespace Minonex.PEConnection
 		{
 			Invoke("UnReserveIPAddresses", new object[] { ips, description });
 		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetOUData")]
+		public OUData GetOUData(OUKey key)
+		{
+			return (OUData)Invoke("GetOUData", new object[] { key })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "DownloadBrandingConfig")]
+		public Minonex.Lib.WVH.EDictionary DownloadBrandingConfig(string filetype)
+		{
+			return (Minonex.Lib.WVH.EDictionary)Invoke("DownloadBrandingConfig", new object[] { filetype })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "DownloadBrandingBlob")]
+		public byte[] DownloadBrandingBlob(string filetype)
+		{
+			return (byte[])Invoke("DownloadBrandingBlob", new object[] { filetype })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "DeleteAdminUser")]
+		public void DeleteAdminUser(UserKey adminKey)
+		{
+			Invoke("DeleteAdminUser", new object[] { adminKey });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "UndelegateResource")]
+		public void UndelegateResource(Minonex.ResourceManager.ResourceData rd)
+		{
+			Invoke("UndelegateResource", new object[] { rd });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetResource")]
+		public Minonex.ResourceManager.ResourceDetails GetResource(Minonex.ResourceManager.ResourceData resource, bool getQuotas)
+		{
+			return (Minonex.ResourceManager.ResourceDetails)Invoke("GetResource", new object[] { resource, getQuotas })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "SuspendUser")]
+		public void SuspendUser(UserKey userKey)
+		{
+			Invoke("SuspendUser", new object[] { userKey });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "SuspendReseller")]
+		public void SuspendReseller(OUKey resellerKey)
+		{
+			Invoke("SuspendReseller", new object[] { resellerKey });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ResumeUser")]
+		public void ResumeUser(UserKey userKey)
+		{
+			Invoke("ResumeUser", new object[] { userKey });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ResumeReseller")]
+		public void ResumeReseller(OUKey resellerKey)
+		{
+			Invoke("ResumeReseller", new object[] { resellerKey });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "SetUserTemplateInfo")]
+		public void SetUserTemplateInfo(UserPlanInfo info)
+		{
+			Invoke("SetUserTemplateInfo", new object[] { info });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "SetSiteTemplateInfo")]
+		public void SetSiteTemplateInfo(SitePlanInfo info)
+		{
+			Invoke("SetSiteTemplateInfo", new object[] { info });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "SetResellerTemplateInfo")]
+		public void SetResellerTemplateInfo(ResellerPlanInfo info)
+		{
+			Invoke("SetResellerTemplateInfo", new object[] { info });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ResellerDeleteServices")]
+		public void ResellerDeleteServices(OUKey resellerKey, ResellerServiceKey[] deleteServices)
+		{
+			Invoke("ResellerDeleteServices", new object[] { resellerKey, deleteServices });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ResellerAddServices")]
+		public void ResellerAddServices(OUKey resellerKey, CreateResellerServiceInfo[] newServices)
+		{
+			Invoke("ResellerAddServices", new object[] { resellerKey, newServices });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "UnregisterServer")]
+		public void UnregisterServer(Minonex.ResourceManager.ResourceData resource)
+		{
+			Invoke("UnregisterServer", new object[] { resource });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ListResourcesInPool")]
+		public Minonex.ResourceManager.ResourceDetailsList ListResourcesInPool(SearchObject search, Minonex.ResourceManager.PoolData pool, bool returnServices, bool returnServiceComponents, bool returnQuotas)
+		{
+			return (Minonex.ResourceManager.ResourceDetailsList)Invoke("ListResourcesInPool", new object[] { search, pool, returnServices, returnServiceComponents, returnQuotas })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "DelegateResource")]
+		public Minonex.ResourceManager.ResourceData DelegateResource(Minonex.ResourceManager.ResourceData resource, OUKey ou)
+		{
+			return (Minonex.ResourceManager.ResourceData)Invoke("DelegateResource", new object[] { resource, ou })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ListResources")]
+		public Minonex.ResourceManager.ResourceDetailsList ListResources(SearchObject search, bool returnServices, bool returnServiceComponents, bool returnQuotas)
+		{
+			return (Minonex.ResourceManager.ResourceDetailsList)Invoke("ListResources", new object[] { search, returnServices, returnServiceComponents, returnQuotas })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ListOUResources")]
+		public Minonex.ResourceManager.ResourceDetailsList ListOUResources(SearchObject search, OUKey ou, bool returnServices, bool returnServiceComponents, bool returnQuotas)
+		{
+			return (Minonex.ResourceManager.ResourceDetailsList)Invoke("ListOUResources", new object[] { search, ou, returnServices, returnServiceComponents, returnQuotas })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ChangeUserPassword")]
+		public void ChangeUserPassword(UserKey userKey, string oldPassword, string newPassword)
+		{
+			Invoke("ChangeUserPassword", new object[] { userKey, oldPassword, newPassword });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ChangePasswordHintData")]
+		public void ChangePasswordHintData(UserData data)
+		{
+			Invoke("ChangePasswordHintData", new object[] { data });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetPoolCapacity")]
+		public ResellerServiceInfo[] GetPoolCapacity(Minonex.ResourceManager.PoolData pool)
+		{
+			return (ResellerServiceInfo[])Invoke("GetPoolCapacity", new object[] { pool })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetAdminUserList")]
+		public UserInfoList GetAdminUserList(SearchObject search, bool fullDetails)
+		{
+			return (UserInfoList)Invoke("GetAdminUserList", new object[] { search, fullDetails })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AddAdminUser")]
+		public void AddAdminUser(UserInfo info)
+		{
+			Invoke("AddAdminUser", new object[] { info });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "DeleteSiteTemplate")]
+		public void DeleteSiteTemplate(PlanDefKey templateKey)
+		{
+			Invoke("DeleteSiteTemplate", new object[] { templateKey });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "DeleteResellerTemplate")]
+		public void DeleteResellerTemplate(PlanDefKey templateKey)
+		{
+			Invoke("DeleteResellerTemplate", new object[] { templateKey });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "CheckCompletion")]
+		public bool CheckCompletion(string correlationId)
+		{
+			return (bool)Invoke("CheckCompletion", new object[] { correlationId })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetSystemServerList")]
+		public SystemServerList GetSystemServerList(SearchObject search)
+		{
+			return (SystemServerList)Invoke("GetSystemServerList", new object[] { search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetCapacity")]
+		public CapacityDetails GetCapacity(Minonex.ResourceManager.CapacityData capacity, bool getQuotas)
+		{
+			return (CapacityDetails)Invoke("GetCapacity", new object[] { capacity, getQuotas })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "UpdateResource")]
+		public Minonex.ResourceManager.ResourceData UpdateResource(Minonex.ResourceManager.ResourceData resource, Minonex.ResourceManager.QuotaData[] quotas)
+		{
+			return (Minonex.ResourceManager.ResourceData)Invoke("UpdateResource", new object[] { resource, quotas })[0];
+		}
 	}
 }

@@ -51,6 +51,8 @@ namespace Minonex.ResourceManager
 		public string name;
 		/// <summary>The pool new servers and capacity go to unless another is chosen.</summary>
 		public bool isDefault;
+		/// <summary>The role (organisation unit) that owns the pool.</summary>
+		public RoleData roleData;
 
 		public PoolData() {}
 		public PoolData(int id) { this.id = id; }

@@ -19,6 +19,8 @@ namespace Minonex.ResourceManager
 		public string childRoleName;
 		/// <summary>The resource a child's share was taken from.</summary>
 		public int? parentId;
+		/// <summary>The machine the resource is a share of (null: it is a machine itself).</summary>
+		public int? rootId;
 		public string description;
 		/// <summary>Percent of use at which the resource warns.</summary>
 		public int warningLevel;
@@ -37,6 +39,8 @@ namespace Minonex.ResourceManager
 	{
 		public ResourceData Resource;
 		public ServiceInfo Service;
+		/// <summary>The resource's quotas (when asked for).</summary>
+		public QuotaData[] Quotas;
 	}
 
 	/// <summary>One page of a resource listing; totalCount is the number of items.</summary>
@@ -50,6 +54,9 @@ namespace Minonex.ResourceManager
 	public class RoleData
 	{
 		public int id;
+		/// <summary>The role's name (the organisation unit's) and its kind ("reseller", ...).</summary>
+		public string name;
+		public RoleTypeData roleTypeData;
 
 		public RoleData() {}
 		public RoleData(int id) { this.id = id; }
@@ -58,7 +65,17 @@ namespace Minonex.ResourceManager
 	/// <summary>Capacity delegated from a pool: the pool and, for a dedicated resource, its id.</summary>
 	public class CapacityData
 	{
+		public int id;
 		public PoolData poolData;
 		public int? resourceId;
+
+		public CapacityData() {}
+		public CapacityData(int id) { this.id = id; }
+	}
+
+	/// <summary>A kind of role (the kind of organisation unit: "reseller", ...).</summary>
+	public class RoleTypeData
+	{
+		public string name;
 	}
 }

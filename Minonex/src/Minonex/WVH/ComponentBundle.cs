@@ -11,11 +11,11 @@ namespace Minonex.WVH
 		[XmlIgnore] public ServiceKey ServiceID { get { return BundleServiceID; } }
 		/// <summary>The service's own data and configuration.</summary>
 		[XmlIgnore] public ConfigData Data { get { return BundleData; } }
-		[XmlIgnore] public ComponentData[] ComponentList { get { return Components; } }
+		[XmlIgnore] public ComponentData[] ComponentList { get { return BundleComponents; } }
 
 		protected abstract ServiceKey BundleServiceID { get; }
 		protected abstract ConfigData BundleData { get; }
-		protected abstract ComponentData[] Components { get; }
+		protected abstract ComponentData[] BundleComponents { get; }
 	}
 
 	/// <summary>A component of a ComponentBundle, with its configuration.</summary>

@@ -36,5 +36,13 @@ namespace Minonex.WVH
 
 		/// <summary>The configuration database every part reads (OU, OUConfig, VirtualService, User, ...).</summary>
 		public const string WVHDB = "Minonex_WVH_Configuration";
+
+		/// <summary>The skin (its folder under styles/) the panel shows where none is chosen.</summary>
+		public const string SYSTEMS_DEFAULT_SKIN = "default";
+
+		/// <summary>The skin settings a skin page sets or reads: the level's own, the one the levels below start with, a preview kept in the session.</summary>
+		public const string SKIN_CONFIG_CURRENT = "current";
+		public const string SKIN_CONFIG_DEFAULT = "default";
+		public const string SKIN_CONFIG_PREVIEW = "preview";
 	}
 }

@@ -22,5 +22,7 @@ namespace Minonex.WVH
 	public class SiteInfoList
 	{
 		public SiteInfo[] sites;
+		/// <summary>The number of all sites the search matches (sites holds one page of them).</summary>
+		public int totalCount;
 	}
 }

@@ -68,6 +68,54 @@ namespace Minonex.WVH
 		void DeleteIPs(string[] ip);
 		void ReserveIPAddresses(string[] ips, string description);
 		void UnReserveIPAddresses(string[] ips, string description);
+		void SetOUConfig(string name, string category, Minonex.Lib.WVH.EDictionary data);
+		Minonex.Lib.WVH.EDictionary GetOUConfig(string name, string category);
+		void SetAdminUserData(UserData data, string oldpassword);
+		UserInfo GetAdminUserInfo(UserKey adminKey);
+		Minonex.Lib.WVH.EDictionary GetResellerUsageSummary(OUKey oukey);
+		ResellerInfo GetResellerInfo(OUKey resellerKey);
+		void DeleteSkin(string id);
+		int EditSkin(SkinsData data, string action);
+		UserPlanInfoList GetUserTemplateInfoList(SearchObject search);
+		UserPlanInfo GetUserTemplateInfo(PlanDefKey templateKey);
+		PlanDefInfo GetSiteTemplateInfo(PlanDefKey templateKey);
+		PlanDefInfo GetResellerTemplateInfo(PlanDefKey templateKey);
+		void SetResellerInfo(OUKey resellerKey, ResellerData data, CreateResellerServiceInfo[] newServices, ResellerServiceKey[] removeServices);
+		void SetResellerData(OUKey resellerKey, ResellerData data);
+		void EditDatabaseTool(DatabaseToolsData data, string action);
+		void DeleteUserTemplate(PlanDefKey templateKey);
+		void DeleteUser(UserKey userKey, bool forced);
+		OUData GetOUData(OUKey key);
+		Minonex.Lib.WVH.EDictionary DownloadBrandingConfig(string filetype);
+		byte[] DownloadBrandingBlob(string filetype);
+		void DeleteAdminUser(UserKey adminKey);
+		void UndelegateResource(Minonex.ResourceManager.ResourceData rd);
+		Minonex.ResourceManager.ResourceDetails GetResource(Minonex.ResourceManager.ResourceData resource, bool getQuotas);
+		void SuspendUser(UserKey userKey);
+		void SuspendReseller(OUKey resellerKey);
+		void ResumeUser(UserKey userKey);
+		void ResumeReseller(OUKey resellerKey);
+		void SetUserTemplateInfo(UserPlanInfo info);
+		void SetSiteTemplateInfo(SitePlanInfo info);
+		void SetResellerTemplateInfo(ResellerPlanInfo info);
+		void ResellerDeleteServices(OUKey resellerKey, ResellerServiceKey[] deleteServices);
+		void ResellerAddServices(OUKey resellerKey, CreateResellerServiceInfo[] newServices);
+		void UnregisterServer(Minonex.ResourceManager.ResourceData resource);
+		Minonex.ResourceManager.ResourceDetailsList ListResourcesInPool(SearchObject search, Minonex.ResourceManager.PoolData pool, bool returnServices, bool returnServiceComponents, bool returnQuotas);
+		Minonex.ResourceManager.ResourceData DelegateResource(Minonex.ResourceManager.ResourceData resource, OUKey ou);
+		Minonex.ResourceManager.ResourceDetailsList ListResources(SearchObject search, bool returnServices, bool returnServiceComponents, bool returnQuotas);
+		Minonex.ResourceManager.ResourceDetailsList ListOUResources(SearchObject search, OUKey ou, bool returnServices, bool returnServiceComponents, bool returnQuotas);
+		void ChangeUserPassword(UserKey userKey, string oldPassword, string newPassword);
+		void ChangePasswordHintData(UserData data);
+		ResellerServiceInfo[] GetPoolCapacity(Minonex.ResourceManager.PoolData pool);
+		UserInfoList GetAdminUserList(SearchObject search, bool fullDetails);
+		void AddAdminUser(UserInfo info);
+		void DeleteSiteTemplate(PlanDefKey templateKey);
+		void DeleteResellerTemplate(PlanDefKey templateKey);
+		bool CheckCompletion(string correlationId);
+		SystemServerList GetSystemServerList(SearchObject search);
+		CapacityDetails GetCapacity(Minonex.ResourceManager.CapacityData capacity, bool getQuotas);
+		Minonex.ResourceManager.ResourceData UpdateResource(Minonex.ResourceManager.ResourceData resource, Minonex.ResourceManager.QuotaData[] quotas);
 		Minonex.Lib.WVH.EDictionary GetOUBandwidthData(OUKey o, BandwidthAggregationType t, DateTime fromDate, DateTime toDate);
 	}
 
@@ -91,5 +139,13 @@ namespace Minonex.WVH
 		public string ActualDomainCount;
 		public string MasterLicenseKey;
 		public string CallhomeMethod;
+		/// <summary>The installation the licence is for, and its dates: the grace period (days) runs from ActivationDate.</summary>
+		public string ProductVersion;
+		public string HostName;
+		public string IPAddress;
+		public string MACAddress;
+		public string ActivationDate;
+		public int GracePeriod;
+		public string ExpiryDate;
 	}
 }

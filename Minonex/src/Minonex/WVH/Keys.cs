@@ -4,6 +4,7 @@ namespace Minonex.WVH
 	/// The numeric id every key of an engine object carries. A key of a stored record also names
 	/// the record's table and key column (the base names none).
 	/// </summary>
+	[System.Serializable]
 	public class Key
 	{
 		public int ID;
@@ -40,6 +41,7 @@ namespace Minonex.WVH
 	}
 
 	/// <summary>Identifies a user by id or by login name (name@site).</summary>
+	[System.Serializable]
 	public class UserKey : Key
 	{
 		public string UserName;

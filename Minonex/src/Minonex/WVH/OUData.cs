@@ -45,6 +45,8 @@ namespace Minonex.WVH
 	public class ResellerData : OUData
 	{
 		public bool EnableSubResellers;
+		/// <summary>The kind of organisation unit ("ISP" for the top one, which owns the resellers).</summary>
+		public string Type;
 
 		public ResellerData() {}
 		public ResellerData(EXMLNode node) : base(node) {}

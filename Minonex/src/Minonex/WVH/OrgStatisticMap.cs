@@ -12,9 +12,17 @@ namespace Minonex.WVH
 		protected StatisticMap(SerializationInfo info, StreamingContext context) : base(info, context) {}
 	}
 
+	/// <summary>Statistics keyed by name (organisation or statistic).</summary>
+	[Serializable]
+	public class BaseStatisticMap : Hashtable
+	{
+		public BaseStatisticMap() {}
+		protected BaseStatisticMap(SerializationInfo info, StreamingContext context) : base(info, context) {}
+	}
+
 	/// <summary>The statistics a service collected, by organisation name (each a StatisticMap).</summary>
 	[Serializable]
-	public class OrgStatisticMap : Hashtable
+	public class OrgStatisticMap : BaseStatisticMap
 	{
 		public OrgStatisticMap() {}
 		protected OrgStatisticMap(SerializationInfo info, StreamingContext context) : base(info, context) {}

@@ -16,8 +16,12 @@ namespace Minonex.WVH
 	}
 
 	/// <summary>A user template.</summary>
-	public class UserPlanInfo : PlanDefInfo {}
+	public class UserPlanInfo : PlanDefInfo
+	{
+		[XmlIgnore] public PlanDefData UserPlan { get { return Plan; } }
+	}
 
+	[XmlInclude(typeof(ResellerPlanData))]
 	public class PlanDefData
 	{
 		public PlanDefKey PlanDefID;
@@ -37,7 +41,7 @@ namespace Minonex.WVH
 		[XmlIgnore] public new ServiceComponentPlanConfigData[] ComponentList { get { return ServiceComponentPlanConfigs; } }
 		protected override ServiceKey BundleServiceID { get { return ServicePlanConfig.ServiceID; } }
 		protected override ConfigData BundleData { get { return ServicePlanConfig; } }
-		protected override ComponentData[] Components { get { return ServiceComponentPlanConfigs; } }
+		protected override ComponentData[] BundleComponents { get { return ServiceComponentPlanConfigs; } }
 	}
 
 	public class ServicePlanConfigData : ConfigData
@@ -45,6 +49,11 @@ namespace Minonex.WVH
 		public ServiceKey ServiceID;
 		public string ServiceName;
 		public string ServiceVersion;
+		/// <summary>Message id of the service's name as shown.</summary>
+		public string DisplayName;
+
+		[XmlIgnore] public string Name { get { return ServiceName; } }
+		[XmlIgnore] public string Version { get { return ServiceVersion; } }
 	}
 
 	public class ServiceComponentPlanConfigData : ComponentData

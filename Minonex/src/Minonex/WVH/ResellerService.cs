@@ -16,7 +16,7 @@ namespace Minonex.WVH
 		protected override ServiceKey BundleServiceID { get { return Data.ServiceID; } }
 		[XmlIgnore] public new ResellerServiceComponentData[] ComponentList { get { return ServiceComponents; } }
 		protected override ConfigData BundleData { get { return Data; } }
-		protected override ComponentData[] Components { get { return ServiceComponents; } }
+		protected override ComponentData[] BundleComponents { get { return ServiceComponents; } }
 		[XmlIgnore] public string Name { get { return Data.ServiceName; } }
 		[XmlIgnore] public string Version { get { return Data.ServiceVersion; } }
 	}
@@ -26,6 +26,8 @@ namespace Minonex.WVH
 		public ServiceKey ServiceID;
 		public string ServiceName;
 		public string ServiceVersion;
+		/// <summary>Message id of the service's name as shown.</summary>
+		public string ServiceDisplayName;
 	}
 
 	public class ResellerServiceComponentData : ComponentData
@@ -61,7 +63,7 @@ namespace Minonex.WVH
 		protected override ServiceKey BundleServiceID { get { return ServiceID; } }
 		[XmlIgnore] public new ServiceComponentData[] ComponentList { get { return ServiceComponents; } }
 		protected override ConfigData BundleData { get { return Service; } }
-		protected override ComponentData[] Components { get { return ServiceComponents; } }
+		protected override ComponentData[] BundleComponents { get { return ServiceComponents; } }
 
 		[XmlIgnore] public string Name { get { return Service.Name; } }
 		[XmlIgnore] public string Version { get { return Service.Version; } }

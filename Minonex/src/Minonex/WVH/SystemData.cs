@@ -19,6 +19,13 @@ namespace Minonex.WVH
 		public bool IsEnabled;
 	}
 
+	/// <summary>The system machines a search found; totalCount counts all of them.</summary>
+	public class SystemServerList
+	{
+		public SystemServerData[] list;
+		public int totalCount;
+	}
+
 	/// <summary>A range of IP addresses the engine hands out.</summary>
 	public class ScopeKey : Key
 	{
@@ -71,5 +78,16 @@ namespace Minonex.WVH
 	{
 		public IPAddressData[] items;
 		public int totalCount;
+	}
+}
+
+namespace Minonex.WVH
+{
+	/// <summary>A capacity with the service it is of and its quotas.</summary>
+	public class CapacityDetails
+	{
+		public Minonex.ResourceManager.CapacityData CapacityData;
+		public ServiceInfo Service;
+		public Minonex.ResourceManager.QuotaData[] Quotas;
 	}
 }

@@ -10,6 +10,7 @@ namespace Minonex.WVH
 	[Serializable]
 	public class UserData
 	{
+		public UserKey UserID;
 		public string UserName;
 		/// <summary>Short name of the user's site (organisation unit).</summary>
 		public string OUName;

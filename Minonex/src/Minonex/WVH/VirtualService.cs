@@ -14,7 +14,7 @@ namespace Minonex.WVH
 		protected override ServiceKey BundleServiceID { get { return VirtualService.ServiceID; } }
 		[XmlIgnore] public new VirtualServiceComponentData[] ComponentList { get { return VirtualServiceComponents; } }
 		protected override ConfigData BundleData { get { return VirtualService; } }
-		protected override ComponentData[] Components { get { return VirtualServiceComponents; } }
+		protected override ComponentData[] BundleComponents { get { return VirtualServiceComponents; } }
 	}
 
 	/// <summary>The site's instance of a service: which service, whether it runs, its config (ConfigData).</summary>
@@ -60,7 +60,7 @@ namespace Minonex.WVH
 	}
 
 	/// <summary>A service as a user has it, with the user's components.</summary>
-	public class VirtualServiceUserInfo
+	public class VirtualServiceUserInfo : ComponentBundle
 	{
 		public VirtualServiceUserData Service;
 		public VirtualServiceComponentUserData[] Components;
@@ -74,16 +74,26 @@ namespace Minonex.WVH
 		}
 
 		[XmlIgnore] public string Name { get { return Service.ServiceName; } }
+		/// <summary>The user's service (Service).</summary>
+		[XmlIgnore] public VirtualServiceUserData User { get { return Service; } }
+		[XmlIgnore] public new ServiceKey ServiceID { get { return Service.ServiceID; } }
+		protected override ServiceKey BundleServiceID { get { return Service.ServiceID; } }
+		protected override ConfigData BundleData { get { return Service; } }
+		protected override ComponentData[] BundleComponents { get { return Components; } }
 	}
 
 	public class VirtualServiceUserData : ConfigData
 	{
 		public VirtualServiceKey VirtualServiceID;
+		public ServiceKey ServiceID;
 		public string ServiceName;
 		public string ServiceVersion;
+		public string ServiceDisplayName;
+		/// <summary>The site's service is running (not suspended).</summary>
+		public bool Status;
 	}
 
-	public class VirtualServiceComponentUserData : ConfigData
+	public class VirtualServiceComponentUserData : ComponentData
 	{
 		public string UserName;
 		public string SiteName;
@@ -96,5 +106,9 @@ namespace Minonex.WVH
 		public string Name;
 		public string Version;
 		public string DisplayName;
+
+		[XmlIgnore] public override ServiceComponentKey ComponentID { get { return ServiceComponentID; } }
+		[XmlIgnore] public override string ComponentName { get { return Name; } }
+		[XmlIgnore] public override string ComponentVersion { get { return Version; } }
 	}
 }

@@ -42,7 +42,7 @@ namespace Minonex.CP.ispadmin.usage
 		{
 			Hashtable values = new Hashtable();
 			// loads data into rows ....
-			if(usage == null || usage.Keys.Length==0)
+			if(usage == null || usage.Keys.Count == 0)
 			{
 				values["timeintervalw3svc"] = 0;
 				values["timeintervalmsftpsvc"] = 0;

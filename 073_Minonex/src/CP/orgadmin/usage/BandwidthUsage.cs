@@ -59,7 +59,7 @@ namespace Minonex.CP.orgadmin.usage {
         {
             Hashtable hash = new Hashtable();
             // With no data, every row is shown as zero.
-            if (h == null || h.Keys.Length == 0)
+            if (h == null || h.Keys.Count == 0)
             {
                 hash["timeintervalw3svc"] = 0;
                 hash["timeintervalmsftpsvc"] = 0;

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Web.UI;
 using Minonex.WVH;
+using ServiceFrontendPlugin = Minonex.WVH.ServiceFrontendPlugin;
 using Minonex.CP.services;
 using Minonex.Services.WebHosting;
 namespace Minonex.CP.usage.sites {

@@ -17,6 +17,19 @@ namespace Minonex.CP.siteadmin
 		{
 			get { return Minonex.CP.Lib.Globals.WorkingDomain; }
 		}
+
+		private Minonex.Lib.WVH.EDictionary settings;
+
+		/// <summary>The site's own settings (its OU configuration "Settings", e.g. the alert addresses), read once per page.</summary>
+		public Minonex.Lib.WVH.EDictionary Settings
+		{
+			get
+			{
+				if (settings == null)
+					settings = ProvEngine.GetOUConfig("Settings", "None");
+				return settings;
+			}
+		}
 	}
 
 	/// <summary>Site administrator's pages of one of the site's services.</summary>

@@ -66,6 +66,12 @@ namespace Minonex.Lib.UI
 			MenuPosition = position;
 		}
 
+		/// <summary>The panel page the toolbar is on (its messages go to that page's error line).</summary>
+		public new Minonex.CP.Lib.Pages.NavBaseForm Page
+		{
+			get { return base.Page as Minonex.CP.Lib.Pages.NavBaseForm; }
+		}
+
 		public string _(string str)
 		{
 			return GlobalStrings.GetString(str);

@@ -63,6 +63,7 @@ namespace Minonex.WVH.ServiceBackendPlugin
 		public ServiceComponent(ServiceComponentData data)
 		{
 			this.data = data;
+			ConfigBinder.Bind(this, data);
 		}
 
 		public ServiceComponentData Data { get { return data; } }
@@ -115,7 +116,7 @@ namespace Minonex.WVH.ServiceBackendPlugin
 	/// </summary>
 	public class VirtualServiceComponent : IVirtualServiceComponent
 	{
-		private VirtualServiceComponentData data;
+		protected VirtualServiceComponentData data;
 		/// <summary>The site's service the component belongs to.</summary>
 		protected IVirtualService virtualService;
 		private SiteData site;

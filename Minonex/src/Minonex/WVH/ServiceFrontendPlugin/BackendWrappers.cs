@@ -168,6 +168,18 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 			return Globals.LoginLevelData["SelectedVirtualService"] != null;
 		}
 
+		/// <summary>The selected service's configuration as the working site holds it (the engine sends it with the site).</summary>
+		protected override EDictionary LoadConfigData(IProvEngineConn engine)
+		{
+			VirtualServiceKey key = Selected<VirtualServiceKey>("SelectedVirtualService");
+			SiteInfo site = Globals.WorkingSiteInfo();
+			if (site != null && site.Services != null)
+				foreach (VirtualServiceInfo service in site.Services)
+					if (service.VirtualService.VirtualServiceID.ID == key.ID)
+						return service.VirtualService.config;
+			return null;
+		}
+
 		protected override object InvokeOn(IProvEngineConn engine, string method, object[] args)
 		{
 			return engine.InvokeSvcMethodOnVirtualService(Selected<VirtualServiceKey>("SelectedVirtualService"), method, args);

@@ -60,15 +60,13 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 	/// What every front-end plug-in class tells the panel: its ID, icon, pages, shortcut links, quotas and
 	/// the forms it shows to create, edit and view its settings (for a site and for a site plan).
 	/// </summary>
-	public interface IVirtualServiceComponent
+	public interface IVirtualServiceComponent : IPageNavigation, IOrganizationPlan
 	{
 		ServiceComponentID PluginID { get; }
 		string Icon { get; }
-		string IconURL { get; }
 		string OverviewPage { get; }
 		string EditPage { get; }
 		ShortcutLink[] Shortcuts { get; }
-		QuotaObject[] QuotaObjects { get; }
 		ServiceComponentForm CreateForm();
 		ServiceComponentForm EditForm();
 		ServiceComponentForm OverviewForm();
@@ -85,7 +83,7 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 	}
 
 	/// <summary>Common part of the front-end plug-in classes.</summary>
-	public abstract class FrontendPluginComponent : IVirtualServiceComponent, IPageNavigation
+	public abstract class FrontendPluginComponent : IVirtualServiceComponent
 	{
 		public static string _(string str)
 		{
@@ -143,7 +141,17 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 	}
 
 	/// <summary>A service's plug-in at the level of one user of a site.</summary>
-	public abstract class VirtualServiceComponentUser : FrontendPluginComponent, IVirtualServiceComponentUser { }
+	public abstract class VirtualServiceComponentUser : FrontendPluginComponent, IVirtualServiceComponentUser
+	{
+		private VirtualServiceComponentData virtualServiceComponentData;
+
+		/// <summary>The site's component (with its configuration) the user's component belongs to.</summary>
+		public VirtualServiceComponentData VirtualServiceComponentData
+		{
+			get { return virtualServiceComponentData; }
+			set { virtualServiceComponentData = value; }
+		}
+	}
 
 	/// <summary>A whole service's plug-in at the level of the ISP (the service on all its servers).</summary>
 	public abstract class Service : FrontendPluginComponent { }
@@ -161,10 +169,13 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 	}
 
 	/// <summary>The kinds of plug-in object the panel asks for (ServiceManager finds them by plug-in ID).</summary>
-	public interface IVirtualService : IVirtualServiceComponent, IPageNavigation, IOrganizationPlan { }
-	public interface IServiceComponentInstance : IVirtualServiceComponent, IPageNavigation { }
-	public interface IVirtualServiceComponentUser : IVirtualServiceComponent, IPageNavigation { }
-	public interface IVirtualServiceUser : IVirtualServiceComponent, IPageNavigation { }
+	public interface IVirtualService : IVirtualServiceComponent { }
+	public interface IServiceComponentInstance : IVirtualServiceComponent { }
+	public interface IVirtualServiceComponentUser : IVirtualServiceComponent
+	{
+		VirtualServiceComponentData VirtualServiceComponentData { get; set; }
+	}
+	public interface IVirtualServiceUser : IVirtualServiceComponent { }
 
 	/// <summary>The service cannot be moved to another server once a site has it.</summary>
 	[AttributeUsage(AttributeTargets.Class)]

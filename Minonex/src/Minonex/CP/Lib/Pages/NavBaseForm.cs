@@ -129,6 +129,9 @@ namespace Minonex.CP.Lib.Pages
 			Cache.Insert(cachedKey, obj, null, DateTime.Now.AddMinutes(30), TimeSpan.Zero);
 		}
 
+		/// <summary>The address the page's history trail names for the page (a page whose address carries its state sets it).</summary>
+		public string HistoryTrailUrl;
+
 		/// <summary>The page's form posts files (enctype multipart/form-data).</summary>
 		public bool IsMultipart;
 

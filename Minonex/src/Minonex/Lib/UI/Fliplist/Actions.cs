@@ -121,6 +121,13 @@ namespace Minonex.Lib.UI.Fliplist
 			UrlFormat = urlFormat;
 		}
 
+		/// <summary>Names the link's command and text.</summary>
+		public void Init(string commandName, string text)
+		{
+			CommandName = commandName;
+			Text = text;
+		}
+
 		/// <summary>The address pattern ({0} = the row's key); the same as UrlFormat.</summary>
 		public string NavigateUrl
 		{

@@ -296,3 +296,45 @@ namespace Minonex.Lib.UI.Fliplist
 		}
 	}
 }
+
+namespace Minonex.Lib.UI.Fliplist
+{
+	/// <summary>A yes/no field shown as an icon with its tool tip (the panel's status_up / status_down icons unless others are given).</summary>
+	public class StatusColumn : System.Web.UI.WebControls.BoundColumn
+	{
+		public string ImageStatusOn;
+		public string ImageStatusOff;
+		public string StatusOnToolTip = "";
+		public string StatusOffToolTip = "";
+
+		public StatusColumn(string dataField, string headerText, string iconPath)
+		{
+			DataField = dataField;
+			HeaderText = headerText;
+			ImageStatusOn = iconPath + "/status_up.gif";
+			ImageStatusOff = iconPath + "/status_down.gif";
+		}
+
+		protected override string FormatDataValue(object dataValue)
+		{
+			bool on = dataValue != null && dataValue != System.DBNull.Value && System.Convert.ToBoolean(dataValue);
+			string tip = HtmlUtil.Encode(on ? StatusOnToolTip : StatusOffToolTip);
+			return "<img src=\"" + HtmlUtil.Encode(on ? ImageStatusOn : ImageStatusOff) + "\" alt=\"" + tip + "\" title=\"" + tip + "\" border=\"0\" />";
+		}
+	}
+
+	/// <summary>A field holding icons (a MinonexIconsList's markup), shown as they are.</summary>
+	public class IconsColumn : System.Web.UI.WebControls.BoundColumn
+	{
+		public IconsColumn(string dataField, string headerText)
+		{
+			DataField = dataField;
+			HeaderText = headerText;
+		}
+
+		protected override string FormatDataValue(object dataValue)
+		{
+			return System.Convert.ToString(dataValue);
+		}
+	}
+}

@@ -103,6 +103,14 @@ namespace Minonex.Lib.UI.Fliplist
 			return null;
 		}
 
+		/// <summary>The rows are asked of the source again (a command changed them).</summary>
+		public void InvalidateCache()
+		{
+			DBDataSource source = DataSource as DBDataSource;
+			if (source != null)
+				source.Invalidate();
+		}
+
 		/// <summary>Passes a column's command (a row action) on to the list's Command handlers.</summary>
 		protected void ParentCommandHandler(object sender, CommandEventArgs e)
 		{

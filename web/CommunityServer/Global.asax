@@ -1,0 +1,1 @@
+<%@ Application Inherits="CommunityServer.Global" Language="C#" %>
