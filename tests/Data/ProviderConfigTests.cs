@@ -44,6 +44,8 @@ namespace Tests.Data
                 Assert.IsType<CommunityServer.Data.WeblogSqlDataProvider>(Create(WeblogDataProvider.WeblogDataProviderName));
                 Assert.IsType<CommunityServer.Data.WikiSqlDataProvider>(Create(CommunityServer.Wikis.Components.Wikis.WikiDataProviderName));
                 Assert.IsType<CommunityServer.Data.MediaGallerySqlDataProvider>(Create(MediaGalleryDataProvider.MediaGalleryDataProviderName));
+                Assert.IsType<CommunityServer.Data.GallerySqlDataProvider>(CommunityServer.Galleries.Components.GalleryDataProvider.Instance());
+                Assert.IsType<CommunityServer.Data.FileGallerySqlDataProvider>(CommunityServer.Files.Components.FileGalleryDataProvider.Instance());
                 MessagesDataProvider messages = (MessagesDataProvider)Create("MessagesDataProvider");
                 Assert.Equal("dbo", messages.DatabaseOwner);
                 Assert.Contains("SQLEXPRESS", messages.ConnectionString);

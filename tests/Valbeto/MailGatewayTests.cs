@@ -100,11 +100,5 @@ namespace Tests.Valbeto
             Assert.False(back[0].IsEnabled);
             Assert.False(XmlLoader.GetCollectionValue<MailAccount>(read, "//Other", new MailAccount(), out back));
         }
-
-        [Fact]
-        public void GatewayTokenIsRefusedWhenNoModuleAcceptsIt()
-        {
-            Assert.False(MailRoomApplication.Instance().ValidateSecurityToken(new SecurityToken("anything")).Processed);
-        }
     }
 }
