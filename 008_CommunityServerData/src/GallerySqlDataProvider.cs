@@ -42,29 +42,12 @@ namespace CommunityServer.Data
 
 		protected SqlConnection GetSqlConnection()
 		{
-			try
-			{
-				return new SqlConnection(connectionString);
-			}
-			catch
-			{
-				throw new CSException(CSExceptionType.UnknownError, "SQL Connection String is invalid.");
-			}
+			return GalleryPostSql.Connect(connectionString);
 		}
 
 		private SqlCommand Command(string procedure, SqlConnection conn)
 		{
-			SqlCommand cmd = new SqlCommand(databaseOwner + "." + procedure, conn);
-			cmd.CommandType = CommandType.StoredProcedure;
-			return cmd;
-		}
-
-		private void ExecuteNonQuery(SqlCommand cmd)
-		{
-			cmd.Parameters.Add(SettingsIDParameter());
-			cmd.Connection.Open();
-			cmd.ExecuteNonQuery();
-			cmd.Connection.Close();
+			return GalleryPostSql.Command(databaseOwner, procedure, conn);
 		}
 
 		public override Dictionary<string, Section> GetGalleries(bool mergePermissions)
@@ -95,7 +78,7 @@ namespace CommunityServer.Data
 			{
 				SqlCommand cmd = Command("cs_Post_CreateUpdate", conn);
 				GalleryPostSql.AddCreateParameters(cmd, post, (int)post.GalleryPostType, post.IsSticky, post.StickyDate);
-				ExecuteNonQuery(cmd);
+				GalleryPostSql.ExecuteNonQuery(cmd);
 				GalleryPostSql.ReadCreated(cmd, post);
 			}
 		}
@@ -106,7 +89,7 @@ namespace CommunityServer.Data
 			{
 				SqlCommand cmd = Command("cs_Post_Update", conn);
 				GalleryPostSql.AddUpdateParameters(cmd, post, userID, post.IsSticky, post.StickyDate);
-				ExecuteNonQuery(cmd);
+				GalleryPostSql.ExecuteNonQuery(cmd);
 			}
 		}
 
@@ -293,7 +276,7 @@ namespace CommunityServer.Data
 				cmd.Parameters.Add("@RoleID", SqlDbType.UniqueIdentifier).Value = quota.RoleID;
 				cmd.Parameters.Add("@ImageQuota", SqlDbType.Int).Value = quota.ImageQuota;
 				cmd.Parameters.Add("@DiskQuota", SqlDbType.Int).Value = quota.DiskQuota;
-				ExecuteNonQuery(cmd);
+				GalleryPostSql.ExecuteNonQuery(cmd);
 			}
 		}
 
