@@ -15,6 +15,14 @@ namespace Minonex.CP.Lib
 			HttpContext.Current.Response.Redirect(Globals.ISPAdminPath + "/logs/async_status.aspx?ueid="
 				+ HttpUtility.UrlEncode(jobId) + "&returnUrl=" + HttpUtility.UrlEncode(returnUrl), true);
 		}
+
+		/// <summary>The same, going on to failUrl instead when the engine reports the job failed.</summary>
+		public static void RedirectToAsyncStatusPage(string jobId, string returnUrl, string failUrl)
+		{
+			HttpContext.Current.Response.Redirect(Globals.ISPAdminPath + "/logs/async_status.aspx?ueid="
+				+ HttpUtility.UrlEncode(jobId) + "&returnUrl=" + HttpUtility.UrlEncode(returnUrl)
+				+ "&failUrl=" + HttpUtility.UrlEncode(failUrl), true);
+		}
 	}
 
 	/// <summary>What the pages of a reseller's level (the ISP being the top reseller) share.</summary>

@@ -23,6 +23,8 @@ using Minonex.Lib.UI.I18N;
 
 namespace Minonex.CP
 {
+	using ResourceManager = System.Resources.ResourceManager;
+
 	/// <summary>
 	/// Summary description for Global.
 	/// </summary>
@@ -161,7 +163,7 @@ namespace Minonex.CP
 
 		protected void Application_End(Object sender, EventArgs e)
 		{
-        	ResourceManager dbResource = (ResourceManager)Application["Resources"];
+        	ResourceManager dbResource = (ResourceManager)Application[ResConsts.ResourceManager];
         	dbResource.ReleaseAllResources();
 		}
 

@@ -1,3 +1,6 @@
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using Microsoft.Win32;
 using Minonex.WVH;
 
@@ -24,6 +27,24 @@ namespace QuaviRa
 		public void CallHome(ref License license, string[] addons)
 		{
 			license.ResponseMessage = server.Request(license.CallhomeMethod ?? "CallHome", license.MasterLicenseKey, license.ActualDomainCount);
+		}
+
+		/// <summary>Fills in the installation the licence is for: this machine's name, IPv4 address and network card address.</summary>
+		public void GetClientData(ref License license)
+		{
+			license.HostName = Dns.GetHostName();
+			foreach (IPAddress address in Dns.GetHostAddresses(license.HostName))
+				if (address.AddressFamily == AddressFamily.InterNetwork)
+				{
+					license.IPAddress = address.ToString();
+					break;
+				}
+			foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
+				if (nic.NetworkInterfaceType != NetworkInterfaceType.Loopback && nic.GetPhysicalAddress().GetAddressBytes().Length > 0)
+				{
+					license.MACAddress = nic.GetPhysicalAddress().ToString();
+					break;
+				}
 		}
 
 		/// <summary>

@@ -6,16 +6,13 @@ namespace Minonex.Services.WebHosting
 
 	public class WVHConfig
 	{
-		static RegistryKey hKey;
-
 		private static readonly string ENSIMKEY = @"SOFTWARE\Minonex";
 		private static string WWP_REGISTRY_STR = @"WEBppliance";
 
-		static WVHConfig()
+		// Opened writable at each use (Mono drops a key held open once another handle to it is closed).
+		static RegistryKey hKey
 		{
-			// Opened writable once at type load, so the key chosen by APPLIANCE_MODE at that
-			// moment is used for all later reads and writes.
-			hKey = Registry.LocalMachine.OpenSubKey(SDPKEY, true);
+			get { return Registry.LocalMachine.OpenSubKey(SDPKEY, true); }
 		}
 
 		public static bool APPLIANCE_MODE
@@ -27,8 +24,7 @@ namespace Minonex.Services.WebHosting
 
 				foreach(string subkey in ensSubKeys)
 				{
-					// The comparison is case-sensitive, so the subkey name must match exactly.
-					if(subkey == WWP_REGISTRY_STR)
+					if(string.Compare(subkey, WWP_REGISTRY_STR, true) == 0)
 					{
 						return true;
 					}

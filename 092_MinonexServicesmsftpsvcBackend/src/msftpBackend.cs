@@ -318,7 +318,7 @@ namespace Minonex.Services.msftpsvc.Backend
 			: base(innerException, message, description, user) {}
 	}
 
-	public class msftpServiceComponentInstance : ServiceComponentInstance
+	public partial class msftpServiceComponentInstance : ServiceComponentInstance
 	{
 		private msftpsvc.msftpRemotingInterface m_RemoteObject;		
 		private MinonexBackendLib.MinonexServiceBackend m_eblib_RemoteObject;

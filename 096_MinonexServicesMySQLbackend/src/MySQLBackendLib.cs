@@ -22,7 +22,7 @@ namespace Minonex.Services.MySQL.backend
 		/// Built when the type initializes, so the null check in Credential only matters if this
 		/// field is cleared later.
 		/// </summary>
-		static string credential = "-uensim -p" + GetRootPassword() + " "; 
+		static string credential = "-u" + MYSQLROOTUSER + " -p" + GetRootPassword() + " "; 
 		const string MYSQLROOTUSER="minonex";
 		static string mysql = null;
 		static string mysqlDataDir = null;
@@ -68,7 +68,7 @@ namespace Minonex.Services.MySQL.backend
 			{
 				if(credential == null)
 				{
-					credential = "-uensim -p" + GetRootPassword() + " "; ;
+					credential = "-u" + MYSQLROOTUSER + " -p" + GetRootPassword() + " "; ;
 				}
 				return credential; 
 			}
@@ -198,10 +198,10 @@ namespace Minonex.Services.MySQL.backend
 				Util.Run(MySQL, Credential + 
 					"--execute=\"use mysql;" + 
 					"Delete from user where user='" + EscapeString(username) + "';"
-					+ "Flush PRIVILEGES");
+					+ "Flush PRIVILEGES\"");
 			}
 			// "if exists" lets the removal be repeated without an error.
-			Util.Run(MySQL, Credential + "--execute=\"drop database if exists `" + EscapeName(dbname) + "`");
+			Util.Run(MySQL, Credential + "--execute=\"drop database if exists `" + EscapeName(dbname) + "`\"");
 		}
 
 		/// <summary>
@@ -215,24 +215,24 @@ namespace Minonex.Services.MySQL.backend
 				"--execute=\"GRANT Select ON `tmp`.* to '" 
 				+ EscapeString(username) + "'@localhost "
 				+ "IDENTIFIED BY '"
-				+ EscapeString(password) + "'");
+				+ EscapeString(password) + "'\"");
 			Util.Run(MySQL, Credential + 
 				"--execute=\"GRANT Select ON `tmp`.* to '" 
 				+ EscapeString(username) + "'@'"
 				+ GetServerFQDN() + "' "
 				+ "IDENTIFIED BY '"
-				+ EscapeString(password) + "'");
+				+ EscapeString(password) + "'\"");
 			Util.Run(MySQL, Credential + 
 				"--execute=\"use mysql;" + 
 				"Delete from db where user='" + EscapeString(username) + "';" +
-				"Flush PRIVILEGES");
+				"Flush PRIVILEGES\"");
 			Util.Run(MySQL, Credential + 
 				"--execute=\"Revoke all on *.* from '" 
-				+ EscapeString(username) + "'@localhost;Flush PRIVILEGES");
+				+ EscapeString(username) + "'@localhost;Flush PRIVILEGES\"");
 			Util.Run(MySQL, Credential + 
 				"--execute=\"Revoke all on *.* from '" 
 				+ EscapeString(username) + "'@'"
-				+ GetServerFQDN() + "';Flush PRIVILEGES"
+				+ GetServerFQDN() + "';Flush PRIVILEGES\""
 				);
 			
 		}
@@ -242,14 +242,14 @@ namespace Minonex.Services.MySQL.backend
 			Util.Run(MySQL, Credential + 
 				"--execute=\"use mysql;" + 
 				"Delete from user where user='" + EscapeString(username) + "';"
-				+ "Flush PRIVILEGES");
+				+ "Flush PRIVILEGES\"");
 		}
 
 		public static void Start(string sourceDir, string dbname, string username)
 		{
 			FileSystemManager.Linkd(sourceDir, DataPathFor(dbname), false);
 			Util.Run(MySQL, Credential 
-				+ "--execute=\"grant all on `" + EscapeName(GetUpdatedDBName(dbname)) + "`.* to '" + EscapeString(username) + "'@localhost");
+				+ "--execute=\"grant all on `" + EscapeName(GetUpdatedDBName(dbname)) + "`.* to '" + EscapeString(username) + "'@localhost\"");
 		}
 
 		public static void Stop(string sourceDir, string dbname, string username)
@@ -261,7 +261,7 @@ namespace Minonex.Services.MySQL.backend
 				FileSystemManager.Linkd(sourceDir, null, true);
 
 				Util.Run(MySQL, Credential 
-					+ "--execute=\"revoke all on `" + EscapeName(GetUpdatedDBName(dbname)) + "`.* from '" + EscapeString(username) + "'@localhost");
+					+ "--execute=\"revoke all on `" + EscapeName(GetUpdatedDBName(dbname)) + "`.* from '" + EscapeString(username) + "'@localhost\"");
 			}
 		}
 
@@ -269,7 +269,7 @@ namespace Minonex.Services.MySQL.backend
 		{
             Util.Run(MySQL, Credential 
 				+ "--execute=\"use mysql;Update user set Password=password('" + EscapeString(password) 
-				+ "') where user='" + EscapeString(admin) + "';Flush PRIVILEGES");
+				+ "') where user='" + EscapeString(admin) + "';Flush PRIVILEGES\"");
 		}
 
 		/// <summary>
@@ -342,7 +342,7 @@ namespace Minonex.Services.MySQL.backend
 		public static void UpdateDB(string dbname, string sql)
 		{
 			Util.Run(MySQL, Credential 
-				+ "--execute=\"use `" + EscapeName(dbname) + "`;" + sql);
+				+ "--execute=\"use `" + EscapeName(dbname) + "`;" + sql + "\"");
 		}
 
 		static string GetUpdatedDBName(string dbname)

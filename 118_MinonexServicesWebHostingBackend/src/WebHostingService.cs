@@ -23,7 +23,7 @@ namespace Minonex.Services.WebHosting.Backend
 			return str;
 		}
 
-		public WebHostingService(ServiceInfo info, ServiceBackendPlugin.SCInstantiator i) : base (info, i)
+		public WebHostingService(ServiceInfo info, SCInstantiator i) : base (info, i)
 		{
 		}
 		
@@ -118,11 +118,11 @@ namespace Minonex.Services.WebHosting.Backend
 		{
 			switch (si)
 			{
-				case StatisticInterval.Daily:
+				case StatisticInterval.OneDay:
 					return new DateTime(dt.Year, dt.Month, dt.Day);
-				case StatisticInterval.Hourly:
+				case StatisticInterval.OneHour:
 					return new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, 0, 0);
-				case StatisticInterval.Monthly:
+				case StatisticInterval.OneMonth:
 					return new DateTime(dt.Year, dt.Month, 1);
 				case StatisticInterval.Weekly:
 					dt = dt.AddDays(-1 * (int)dt.DayOfWeek);
@@ -400,7 +400,7 @@ namespace Minonex.Services.WebHosting.Backend
 						// prevent the stop.
 						if (bStopOrganization)
 						{
-							pe.InvokeSvcMethodOnVirtualService(vsi.VirtualService.VirtualServiceID, "StopOrgOnExeedingBandwidth");
+							pe.InvokeSvcMethodOnVirtualService(vsi.VirtualService.VirtualServiceID, "StopOrgOnExeedingBandwidth", new object[0]);
 						}
 
 						if (bSendMail)
@@ -555,7 +555,7 @@ namespace Minonex.Services.WebHosting.Backend
 			{
 				if (m_RemoteObject == null)
 				{
-					if (Constants.APPLIANCE_MODE)
+					if (Minonex.WVH.Constants.APPLIANCE_MODE)
 					{
 						m_RemoteObject = new WebHostingRemoteService();
 					}

@@ -28,7 +28,7 @@ using Minonex.Remoting.WebHosting;
 namespace Minonex.Services.WebHosting.Backend
 {
 	#region WebHostingVirtualService
-	public class WebHostingVirtualService : VirtualService
+	public partial class WebHostingVirtualService : VirtualService
 	{
 		// The constant value is used in the import/export modules to refer to the 
 		// folder that contains the required files.
@@ -229,8 +229,8 @@ namespace Minonex.Services.WebHosting.Backend
 				serverIP = IPAddress.Parse( m_RemoteObject.GetServerIPAddress() );
 			}                                    
 			
-			long srvrip = serverIP.GetHashCode();
-			long subnetmask = subnetMask.GetHashCode();
+			long srvrip = serverIP.Address;
+			long subnetmask = subnetMask.Address;
 			serverip = srvrip & subnetmask;
 			subnet = new IPAddress( serverip);
 			
@@ -246,14 +246,14 @@ namespace Minonex.Services.WebHosting.Backend
                                     
 			IPAddress mip = new IPAddress(dt.IPAddress);
 			IPAddress adminip = new IPAddress(dt.SubnetMask);
-			long kip = mip.GetHashCode();
-			long jip = adminip.GetHashCode();
+			long kip = mip.Address;
+			long jip = adminip.Address;
 			allocatedip = kip & jip;
 
 			//If AdminIP Mismatch the Current server's IP Subnet release allocated IP and log error message.
 			if( serverip != allocatedip)
 			{
-				this.Release( dt.IPAddress.ToString());
+				this.Release( mip.ToString());
 				String text = String.Format( _("MSGID_WVH_2C5A381B"), m_site.Name, mip.ToString(), subnet.ToString());
 				ActionLog.Err( text );
 				throw new Exception( text   );
@@ -497,7 +497,7 @@ namespace Minonex.Services.WebHosting.Backend
 				ht.Add("ftpin", 0);
 				ht.Add("ftpout", 0);
 				ht.Add("timeintervalw3svc", 0);
-				ht.Add("timeintervalftpsvc", 0);
+				ht.Add("timeintervalmsftpsvc", 0);
 				return ht;
 			}
 		}
@@ -751,13 +751,13 @@ namespace Minonex.Services.WebHosting.Backend
 			DateTime dtn;
 			switch( si)
 			{
-				case StatisticInterval.Daily:
+				case StatisticInterval.OneDay:
 					dtn = new DateTime( dt.Year, dt.Month, dt.Day ); 
 					break;
-				case StatisticInterval.Hourly:
+				case StatisticInterval.OneHour:
 					dtn = new DateTime( dt.Year, dt.Month, dt.Day, dt.Hour, 0, 0 );
 					break;
-				case StatisticInterval.Monthly:
+				case StatisticInterval.OneMonth:
 					dtn = new DateTime( dt.Year, dt.Month, 1 ); 
 					break;
 				case StatisticInterval.Weekly:

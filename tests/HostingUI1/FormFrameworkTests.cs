@@ -149,11 +149,11 @@ namespace Tests.HostingUI1
             DataView view = list.CurrentView();
             Assert.Equal("a.com", view[0]["name"]);
 
-            list.Filter = "b.com";
+            list.SearchText = "b.com";
             view = list.CurrentView();
             Assert.Equal(2, view.Count);
             Assert.Equal("shop.b.com", view[0]["name"]);
-            list.Filter = "80";
+            list.SearchText = "80";
             Assert.Equal(0, list.CurrentView().Count);
         }
 

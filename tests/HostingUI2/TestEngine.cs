@@ -104,8 +104,8 @@ namespace Tests.HostingUI2
         public int EditSkin(SkinsData data, string action) { return (int)Record(null, "EditSkin", new object[] { data, action }); }
         public UserPlanInfoList GetUserTemplateInfoList(SearchObject search) { return (UserPlanInfoList)Record(null, "GetUserTemplateInfoList", new object[] { search }); }
         public UserPlanInfo GetUserTemplateInfo(PlanDefKey templateKey) { return (UserPlanInfo)Record(null, "GetUserTemplateInfo", new object[] { templateKey }); }
-        public PlanDefInfo GetSiteTemplateInfo(PlanDefKey templateKey) { return (PlanDefInfo)Record(null, "GetSiteTemplateInfo", new object[] { templateKey }); }
-        public PlanDefInfo GetResellerTemplateInfo(PlanDefKey templateKey) { return (PlanDefInfo)Record(null, "GetResellerTemplateInfo", new object[] { templateKey }); }
+        public SitePlanInfo GetSiteTemplateInfo(PlanDefKey templateKey) { return (SitePlanInfo)Record(null, "GetSiteTemplateInfo", new object[] { templateKey }); }
+        public ResellerPlanInfo GetResellerTemplateInfo(PlanDefKey templateKey) { return (ResellerPlanInfo)Record(null, "GetResellerTemplateInfo", new object[] { templateKey }); }
         public void SetResellerInfo(OUKey resellerKey, ResellerData data, CreateResellerServiceInfo[] newServices, ResellerServiceKey[] removeServices) { Record(null, "SetResellerInfo", new object[] { resellerKey, data, newServices, removeServices }); }
         public void SetResellerData(OUKey resellerKey, ResellerData data) { Record(null, "SetResellerData", new object[] { resellerKey, data }); }
         public void EditDatabaseTool(DatabaseToolsData data, string action) { Record(null, "EditDatabaseTool", new object[] { data, action }); }
@@ -142,9 +142,54 @@ namespace Tests.HostingUI2
         public SystemServerList GetSystemServerList(SearchObject search) { return (SystemServerList)Record(null, "GetSystemServerList", new object[] { search }); }
         public CapacityDetails GetCapacity(global::Minonex.ResourceManager.CapacityData capacity, bool getQuotas) { return (CapacityDetails)Record(null, "GetCapacity", new object[] { capacity, getQuotas }); }
         public global::Minonex.ResourceManager.ResourceData UpdateResource(global::Minonex.ResourceManager.ResourceData resource, global::Minonex.ResourceManager.QuotaData[] quotas) { return (global::Minonex.ResourceManager.ResourceData)Record(null, "UpdateResource", new object[] { resource, quotas }); }
+        public long GetOUStatisticDiff(OUKey ou, StatisticInstanceKey stat, DateTime from, DateTime to) { return (long)Record(null, "GetOUStatisticDiff", new object[] { ou, stat, from, to }); }
+        public SiteDataList GetGlobalSiteDataList(SearchObject search) { return (SiteDataList)Record(null, "GetGlobalSiteDataList", new object[] { search }); }
+        public DataTable GetSkinsList(SearchObject search) { return (DataTable)Record(null, "GetSkinsList", new object[] { search }); }
+        public DataTable GetSkinsListConfig(SearchObject search) { return (DataTable)Record(null, "GetSkinsListConfig", new object[] { search }); }
+        public bool ValidateSkinName(SkinsData skin) { return (bool)Record(null, "ValidateSkinName", new object[] { skin }); }
+        public int GetUsersParentsDefaultSkin() { return (int)Record(null, "GetUsersParentsDefaultSkin", new object[0]); }
+        public EmailTemplateList GetEmailTemplates(SearchObject search) { return (EmailTemplateList)Record(null, "GetEmailTemplates", new object[] { search }); }
+        public void SetEmailTemplateData(int templateID, string fromAddress, string subject, string data) { Record(null, "SetEmailTemplateData", new object[] { templateID, fromAddress, subject, data }); }
+        public ExportList GetExportList(SearchObject search) { return (ExportList)Record(null, "GetExportList", new object[] { search }); }
+        public void UploadBrandingBlob(string filename, int enable, string filetype, byte[] contents) { Record(null, "UploadBrandingBlob", new object[] { filename, enable, filetype, contents }); }
+        public void DeleteBrandingBlob(string filetype) { Record(null, "DeleteBrandingBlob", new object[] { filetype }); }
+        public global::Minonex.Lib.WVH.EDictionary ReadBrandingConfig(string filetype) { return (global::Minonex.Lib.WVH.EDictionary)Record(null, "ReadBrandingConfig", new object[] { filetype }); }
+        public byte[] ReadBrandingBlob(string filetype) { return (byte[])Record(null, "ReadBrandingBlob", new object[] { filetype }); }
+        public void StopServiceComponentInstance(global::Minonex.ResourceManager.ResourceData resource, ServiceComponentKey scKey) { Record(null, "StopServiceComponentInstance", new object[] { resource, scKey }); }
+        public void StartServiceComponentInstance(global::Minonex.ResourceManager.ResourceData resource, ServiceComponentKey scKey) { Record(null, "StartServiceComponentInstance", new object[] { resource, scKey }); }
+        public ServiceComponentInstanceData[] GetServiceComponentInstanceList(global::Minonex.ResourceManager.ResourceData resource) { return (ServiceComponentInstanceData[])Record(null, "GetServiceComponentInstanceList", new object[] { resource }); }
+        public string AsyncCollectUsage() { return (string)Record(null, "AsyncCollectUsage", new object[0]); }
+        public string AsyncUserRemoveServices(UserKey user, VirtualServiceUserKey[] services) { return (string)Record(null, "AsyncUserRemoveServices", new object[] { user, services }); }
+        public string AsyncUserAddServices(UserKey user, VirtualServiceUserInfo[] services) { return (string)Record(null, "AsyncUserAddServices", new object[] { user, services }); }
+        public string AsyncSiteUpdateServices(OUKey site, VirtualServiceInfo[] services) { return (string)Record(null, "AsyncSiteUpdateServices", new object[] { site, services }); }
+        public string AsyncSetLicenseInformation(string licenseFile) { return (string)Record(null, "AsyncSetLicenseInformation", new object[] { licenseFile }); }
+        public string AsyncImportUsersFromBackup(ExportImportOptionsUser[] exportimportoptions) { return (string)Record(null, "AsyncImportUsersFromBackup", new object[] { exportimportoptions }); }
+        public string AsyncExportUsers(ExportImportOptionsUser[] exportimportoptions) { return (string)Record(null, "AsyncExportUsers", new object[] { exportimportoptions }); }
+        public string AsyncImportSites(ExportImportOptionsSite[] exportimportoptions) { return (string)Record(null, "AsyncImportSites", new object[] { exportimportoptions }); }
+        public string AsyncExportSites(ExportImportOptionsSite[] exportimportoptions) { return (string)Record(null, "AsyncExportSites", new object[] { exportimportoptions }); }
+        public string AsyncGetCSVReport(ReportType type) { return (string)Record(null, "AsyncGetCSVReport", new object[] { type }); }
+        public string GetCSVReport(ReportType type) { return (string)Record(null, "GetCSVReport", new object[] { type }); }
+        public string AsyncDeleteReseller(OUKey reseller, bool forced) { return (string)Record(null, "AsyncDeleteReseller", new object[] { reseller, forced }); }
+        public string AsyncAddUser(UserInfo info) { return (string)Record(null, "AsyncAddUser", new object[] { info }); }
+        public string GetEncodingTypeForSendmail() { return (string)Record(null, "GetEncodingTypeForSendmail", new object[0]); }
+        public SearchDataList GetSearchDataList(SearchObject search) { return (SearchDataList)Record(null, "GetSearchDataList", new object[] { search }); }
+        public ScopeSummary GetScopeSummary() { return (ScopeSummary)Record(null, "GetScopeSummary", new object[0]); }
+        public void RevokeCapacity(global::Minonex.ResourceManager.PoolData srcPool, global::Minonex.ResourceManager.RoleData role, global::Minonex.ResourceManager.QuotaGroupData quotaGroup, global::Minonex.ResourceManager.QuotaData[] quotas) { Record(null, "RevokeCapacity", new object[] { srcPool, role, quotaGroup, quotas }); }
+        public void DelegateCapacity(global::Minonex.ResourceManager.PoolData srcPool, global::Minonex.ResourceManager.QuotaGroupData quotaGroup, OUKey ou, global::Minonex.ResourceManager.QuotaData[] quotas) { Record(null, "DelegateCapacity", new object[] { srcPool, quotaGroup, ou, quotas }); }
+        public global::Minonex.ResourceManager.ResourceDataList ListDelegatableResources(SearchObject so, global::Minonex.ResourceManager.QuotaGroupData qg, global::Minonex.ResourceManager.PoolData pool) { return (global::Minonex.ResourceManager.ResourceDataList)Record(null, "ListDelegatableResources", new object[] { so, qg, pool }); }
+        public global::Minonex.ResourceManager.QuotaTypeData[] ListQuotaTypes(SearchObject search) { return (global::Minonex.ResourceManager.QuotaTypeData[])Record(null, "ListQuotaTypes", new object[] { search }); }
+        public ResellerPlanInfoList GetResellerTemplateInfoList(SearchObject search) { return (ResellerPlanInfoList)Record(null, "GetResellerTemplateInfoList", new object[] { search }); }
+        public OUKey AddReseller(CreateResellerInfo resellerInfo, UserData userInfo) { return (OUKey)Record(null, "AddReseller", new object[] { resellerInfo, userInfo }); }
+        public PlanDefKey AddUserTemplate(UserPlanInfo info) { return (PlanDefKey)Record(null, "AddUserTemplate", new object[] { info }); }
+        public PlanDefKey AddSiteTemplate(SitePlanInfo info) { return (PlanDefKey)Record(null, "AddSiteTemplate", new object[] { info }); }
+        public PlanDefKey AddResellerTemplate(ResellerPlanInfo info) { return (PlanDefKey)Record(null, "AddResellerTemplate", new object[] { info }); }
+        public ActionLogList GetActionLogList(SearchObject search) { return (ActionLogList)Record(null, "GetActionLogList", new object[] { search }); }
+        public void UserUpdateServices(UserKey user, VirtualServiceUserInfo[] existingServices) { Record(null, "UserUpdateServices", new object[] { user, existingServices }); }
+        public IPAddressDataCollection GetIPAddressDataCollection(SearchObject search, ScopeKey sKey) { return (IPAddressDataCollection)Record(null, "GetIPAddressDataCollection", new object[] { search, sKey }); }
         public LoginInfo Login { get { return null; } }
         public AuthInfoHeader Credentials { get { return null; } }
         public void SetLoginInfo(string username, string password, string childName, bool verify) { }
+        public void SetLoginPass(string password) { }
         public void Logout() { }
 
         public static void Use()

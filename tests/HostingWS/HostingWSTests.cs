@@ -27,6 +27,7 @@ namespace Tests.HostingWS
             public Dictionary<string, object> Answers = new Dictionary<string, object>();
             public LoginInfo Login { get { return (LoginInfo)Answers["VerifyLogin"]; } }
             public void SetLoginInfo(string username, string password, string childName, bool verify) {}
+            public void SetLoginPass(string password) {}
             public object InvokeMethod(string method, params object[] args)
             {
                 Calls.Add(method);
@@ -199,8 +200,8 @@ namespace Tests.HostingWS
             object ws = NewService(null);
             ExportImportOptionsSite[] export = (ExportImportOptionsSite[])Call(ws, "_PrepareOrgEIData", new[] { o }, true);
             ExportImportOptionsSite[] import = (ExportImportOptionsSite[])Call(ws, "_PrepareOrgEIData", new[] { o }, false);
-            Assert.Equal("", export[0].ExportImportPath);
-            Assert.Equal("/backups/x", import[0].ExportImportPath);
+            Assert.Equal("", export[0].SiteFolderLocation);
+            Assert.Equal("/backups/x", import[0].SiteFolderLocation);
             Assert.True(import[0].WithAllUsers);
             Assert.True(import[0].WithAllServices);
         }

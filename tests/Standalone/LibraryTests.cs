@@ -51,20 +51,19 @@ namespace Tests.Standalone
         [Fact]
         public void ReadsServerSettingsFromTheRegistry()
         {
-            // Mono's registry store gives subkey names in lower case, so the case-sensitive
-            // "WEBppliance" lookup finds no appliance here and the "Minonex Unify" key is read.
-            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Minonex\Minonex Unify"))
+            // The appliance's key (Mono's registry store keeps the subkey name in lower case).
+            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Minonex\WEBppliance"))
             {
                 k.SetValue("ServerFQDN", "web.example.test");
                 k.SetValue("NamebasedIP", "127.0.0.2:80,127.0.0.3:80");
-                k.SetValue("InstallPath", "/srv/unify");
+                k.SetValue("SiteDataPath", "/srv/sites");
             }
 
-            Assert.Equal(@"SOFTWARE\Minonex\Minonex Unify", WVHConfig.SDPKEY);
+            Assert.Equal(@"SOFTWARE\Minonex\WEBppliance", WVHConfig.SDPKEY);
             Assert.Equal("web", WVHConfig.ServerHostname);
             Assert.Equal("example.test", WVHConfig.ServerDomain);
             Assert.Equal("127.0.0.2", WVHConfig.NameBasedIP);
-            Assert.Equal("/srv/unify", WVHConfig.SiteDataPath);
+            Assert.Equal("/srv/sites", WVHConfig.SiteDataPath);
         }
     }
 }

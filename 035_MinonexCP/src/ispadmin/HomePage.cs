@@ -18,6 +18,7 @@ namespace Minonex.CP.ispadmin {
 	using Minonex.CP.Lib.Commands;
 	using Minonex.CP.services;
 	using Minonex.CP.formTables;
+	using ServiceManager = Minonex.CP.services.ServiceManager;
 
 	/// <summary>
 	/// Administrator home page: an optional promotional banner, one panel per command bar, then one

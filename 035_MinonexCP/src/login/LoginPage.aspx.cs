@@ -175,7 +175,7 @@ namespace Minonex.CP.login
             //is expected to be stateless. 
             if (redirectUrl.Equals(""))
             {
-                Response.Redirect(Globals.ApplicationPath, false);
+                Response.Redirect(Globals.ApplicationPath + "/", false);
             }
             else
             {

@@ -8,6 +8,7 @@ using Minonex.Lib.UI;
 using Minonex.CP.Lib;
 using Minonex.WVH;
 using Minonex.Lib.UI.PasswordHint;
+using Minonex.Lib.UI.FormTable;
 
 namespace Minonex.CP.login
 {
@@ -109,7 +110,7 @@ namespace Minonex.CP.login
 				string secretAnswer = m_password_hint_box.SecretAnswer;
 
 
-				Minonex.WVH.IProvEngineConn provEngine = Minonex.CP.Lib.ConnectionManager.CurrentProvEngine();
+				Minonex.WVH.IProvEngineConn provEngine = Minonex.CP.ConnectionManager.CurrentProvEngine();
 				string userName =  provEngine.Login.user;
 				UserInfo userInfo = provEngine.GetUserInfo(new UserKey(userName));
 

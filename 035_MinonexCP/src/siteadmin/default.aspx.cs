@@ -7,6 +7,7 @@ namespace Minonex.CP.siteadmin
 
 	using Minonex.CP.Lib;
 	using Minonex.WVH;
+	using ServiceFrontendPlugin = Minonex.WVH.ServiceFrontendPlugin;
 	using Minonex.CP.Lib.Commands;
 
 	/// <summary>

@@ -1,5 +1,6 @@
 namespace Minonex.CP.useradmin
 {
+	using System;
 	using System.Web.UI.HtmlControls;
 	using Minonex.Lib.UI;
 	using Minonex.Lib.UI.I18N;

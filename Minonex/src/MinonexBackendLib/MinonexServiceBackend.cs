@@ -140,7 +140,7 @@ namespace MinonexBackendLib
 			{
 				foreach (string filename in excludelist)
 				{
-					if (string.Compare(path, filename, true) == 0)
+					if (string.Compare(path, Path.GetFullPath(filename), true) == 0)
 						return false;
 				}
 			}

@@ -2,7 +2,7 @@
 // DIDiskQuotaUser, QuotaStateConstants). Windows NTFS quotas don't exist here, so a volume's quota state and
 // its users' limits are kept in the registry (Mono keeps it in a file store):
 //   HKLM\SOFTWARE\DiskQuotaTypeLibrary\<volume, e.g. "C">  value "QuotaState" (int), subkey Users: <sid> = limit (bytes, long)
-// The file manager reads the limit of a site's administrator from it; an administrator sets it there.
+// The file manager reads the limit of a site's administrator from it; the WebHosting server object sets it.
 using System;
 using System.IO;
 using Microsoft.Win32;
@@ -30,6 +30,8 @@ namespace DiskQuotaTypeLibrary
 		QuotaStateConstants QuotaState { get; set; }
 		string TranslateLogonNameToSID(string logonName);
 		DIDiskQuotaUser FindUser(object logonNameOrSid);
+		DIDiskQuotaUser AddUser(string logonName);
+		void DeleteUser(DIDiskQuotaUser user);
 	}
 
 	public class DiskQuotaControlClass : DiskQuotaControl
@@ -90,23 +92,67 @@ namespace DiskQuotaTypeLibrary
 				object limit = users == null ? null : users.GetValue(name);
 				if (limit == null)
 					throw new ArgumentException("No quota entry for " + name + " on volume " + volume);
-				return new DiskQuotaUser(name, Convert.ToDouble(limit));
+				return new DiskQuotaUser(this, name, Convert.ToDouble(limit));
+			}
+		}
+
+		/// <summary>The user's entry, made with no limit (-1) when the user has none yet.</summary>
+		public DIDiskQuotaUser AddUser(string logonName)
+		{
+			using (RegistryKey users = WritableUsers())
+			{
+				if (users.GetValue(logonName) == null)
+					users.SetValue(logonName, -1L, RegistryValueKind.QWord);
+			}
+			return FindUser(logonName);
+		}
+
+		public void DeleteUser(DIDiskQuotaUser user)
+		{
+			using (RegistryKey users = WritableUsers())
+			{
+				users.DeleteValue(user.LogonName, false);
+			}
+		}
+
+		private RegistryKey WritableUsers()
+		{
+			if (!writable)
+				throw new UnauthorizedAccessException("DiskQuotaControl opened read-only");
+			using (RegistryKey key = VolumeKey(true))
+			{
+				return key.CreateSubKey("Users");
 			}
 		}
 
 		private class DiskQuotaUser : DIDiskQuotaUser
 		{
+			private DiskQuotaControlClass control;
 			private string logonName;
 			private double limit;
 
-			public DiskQuotaUser(string logonName, double limit)
+			public DiskQuotaUser(DiskQuotaControlClass control, string logonName, double limit)
 			{
+				this.control = control;
 				this.logonName = logonName;
 				this.limit = limit;
 			}
 
 			public string LogonName { get { return logonName; } }
-			public double QuotaLimit { get { return limit; } set { limit = value; } }
+
+			/// <summary>Bytes (-1: no limit); a new limit is kept at once, as the quota control does.</summary>
+			public double QuotaLimit
+			{
+				get { return limit; }
+				set
+				{
+					using (RegistryKey users = control.WritableUsers())
+					{
+						users.SetValue(logonName, (long)value, RegistryValueKind.QWord);
+					}
+					limit = value;
+				}
+			}
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace Minonex.CP.common.widgets
 	/// <summary>
 	/// The status of an engine job a page started (its id "ueid" in the address, ISPAdminGlobals.RedirectToAsyncStatusPage):
 	/// while the engine has not finished it the table says so and the page asks again every few seconds;
-	/// once it is done the browser goes on to the page named "returnUrl".
+	/// once it is done the browser goes on to the page named "returnUrl" (to "failUrl", when given, if the job failed).
 	/// </summary>
 	public class AsyncStatusTable : WebControl
 	{
@@ -35,7 +35,20 @@ namespace Minonex.CP.common.widgets
 		{
 			string job = Request.QueryString["ueid"];
 			string returnUrl = Request.QueryString["returnUrl"];
-			if (job != null && ConnectionManager.CurrentProvEngine().CheckCompletion(job))
+			string failUrl = Request.QueryString["failUrl"];
+			bool done;
+			try
+			{
+				done = job != null && ConnectionManager.CurrentProvEngine().CheckCompletion(job);
+			}
+			catch (Minonex.WVH.SDPException)
+			{
+				if (failUrl == null)
+					throw;
+				HttpContext.Current.Response.Redirect(failUrl, true);
+				return;
+			}
+			if (done)
 			{
 				if (returnUrl != null)
 					HttpContext.Current.Response.Redirect(returnUrl, true);

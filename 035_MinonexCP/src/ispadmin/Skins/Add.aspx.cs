@@ -1,6 +1,7 @@
 using System;
 using Minonex.CP.Lib;
 using Minonex.Lib.UI;
+using Minonex.Lib.UI.FormTable;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;

@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Minonex.DataAccessEx;
 using Minonex.WVH;
+using Minonex.Lib.WVH;
 using Minonex.CP.Lib;
 using Minonex.CP.Workflow;
 using Minonex.CP.Workflow.Command;

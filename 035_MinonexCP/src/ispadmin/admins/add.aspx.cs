@@ -2,6 +2,7 @@ using System;
 using Minonex.CP.Lib;
 using Minonex.WVH;
 using Minonex.Lib.UI;
+using Minonex.Lib.UI.FormTable;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 

@@ -19,6 +19,16 @@ namespace Minonex.CP.ispadmin.admins
 	{
 		private PasswordForm m_password_form = null;
 
+		protected override void RenderCanvas()
+		{
+			m_password_form = new PasswordForm(true);
+			m_password_form.Title = _("MSGID_53");
+			m_password_form.Command += new CommandEventHandler(Action_Handler);
+			Html html = new Html();
+			html += m_password_form;
+			SetHtml(html);
+		}
+
 		/// <summary>
 		/// Fixes AdminName to the logged-in master user before the base runs.
 		/// </summary>

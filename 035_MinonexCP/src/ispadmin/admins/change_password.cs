@@ -11,6 +11,16 @@ namespace Minonex.CP.ispadmin.admins
 	{
 		private PasswordForm	m_password_form;
 
+		protected override void RenderCanvas()
+		{
+			m_password_form = new PasswordForm(false);
+			m_password_form.Title = _("MSGID_53");
+			m_password_form.Command += new CommandEventHandler(Action_Handler);
+			Html html = new Html();
+			html += m_password_form;
+			SetHtml(html);
+		}
+
 		protected override void InitializePageData()
 		{
 			EnsureChildControls();

@@ -6,6 +6,7 @@ namespace Minonex.CP.ispadmin.admins
 	using System.Web.UI.WebControls;
 	using System.Web.UI.HtmlControls;
 	using Minonex.Lib.UI;
+	using Minonex.Lib.UI.FormTable;
 	using Minonex.CP.Lib;
     /// <summary>
     /// Page to edit the admin information.

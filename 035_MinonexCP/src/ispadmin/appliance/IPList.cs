@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.SessionState;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.Fliplist;
+using Action = Minonex.Lib.UI.Fliplist.Action;
 
 namespace Minonex.CP.ispadmin.appliance
 {

@@ -78,7 +78,7 @@ namespace Minonex.CP.ispadmin.appliance
         public override void CreateEditColumn(TableCell cell)
         {
             TextBox t = new TextBox();
-            t.Width = Unit.Percentage(100);
+            t.Width = System.Web.UI.WebControls.Unit.Percentage(100);
             if (TextWidth > 0)
             {
                 t.Columns = TextWidth;

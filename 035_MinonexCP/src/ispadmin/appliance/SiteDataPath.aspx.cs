@@ -6,6 +6,7 @@ namespace Minonex.CP.ispadmin.appliance
     using Minonex.Interfaces;
     using Minonex.CP.Lib;
     using Minonex.Lib.UI;
+    using Minonex.Lib.UI.FormTable;
 
     
     public class SiteDataPath : ISPAdminPage

@@ -3,6 +3,8 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Minonex.Lib.UI;
+using Minonex.Lib.UI.FormTable;
+using Minonex.Lib.UI.FormTable;
 using Minonex.Lib;
 using System.Collections;
 

@@ -36,7 +36,7 @@ namespace Minonex.CP.ispadmin.appliance
 				else
 				{
 					Minonex.ResourceManager.ResourceData resoureceData = new ResourceData();
-					resoureceData.id = Resource.rootId;
+					resoureceData.id = (int)Resource.rootId;
 					servicelist.DataSource = new Minonex.CP.ispadmin.rm.server.ServiceInstanceData(resoureceData);
 				}
 				servicelist.Command += new CommandEventHandler(ServiceComponentInstanceAction);

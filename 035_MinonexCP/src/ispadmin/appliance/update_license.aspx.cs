@@ -7,6 +7,7 @@ namespace Minonex.CP.ispadmin.appliance
     using Minonex.Interfaces;
     using Minonex.CP.Lib;
     using Minonex.Lib.UI;
+    using Minonex.Lib.UI.FormTable;
 
     public class update_license : ISPAdminPage
     {

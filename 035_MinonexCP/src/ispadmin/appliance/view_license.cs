@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Minonex.Lib.UI;
+using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.WVH;
 using Minonex.WVH;
 using Minonex.CP;

@@ -41,7 +41,7 @@ namespace Minonex.CP.ispadmin.branding
 
 				case "setDefault":
 					_results = new ArrayList();
-					BrandingForm.GetInstance().HandleSetDefault(e.CommandArgument as string, this, _results);
+					Minonex.WVH.Skins.BrandingForm.GetInstance().HandleSetDefault(e.CommandArgument as string, this, _results);
 					break;
 
 				default:
@@ -54,7 +54,7 @@ namespace Minonex.CP.ispadmin.branding
 			if (RequireRole(SecondaryLoginRole.ISPADMIN)) 
 			{
 				HelpId = "branding";
-				BrandingForm.GetInstance().RenderForm(this);
+				Minonex.WVH.Skins.BrandingForm.GetInstance().RenderForm(this);
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace Minonex.CP.ispadmin.branding
 
 		protected override void OnPreRender(EventArgs e)
 		{
-			BrandingForm.GetInstance().PrepPreRender(_results);
+			Minonex.WVH.Skins.BrandingForm.GetInstance().PrepPreRender(_results);
 			base.OnPreRender(e);
 		}
 
@@ -241,7 +241,7 @@ namespace Minonex.CP.ispadmin.branding
 		{
 			try 
 			{					
-				IDictionary retVal = BrandingForm.GetInstance().GetForm().GetFormProperties();
+				IDictionary retVal = Minonex.WVH.Skins.BrandingForm.GetInstance().GetForm().GetFormProperties();
 				_results = new ArrayList();
 			
 				HttpPostedFile postedFile;
@@ -268,15 +268,15 @@ namespace Minonex.CP.ispadmin.branding
 							{
 								LogoFileId = usertypes[i] + "LogoLocation";
 								LogoFileLocation = retVal[LogoFileId] as string;
-								BrandingForm.GetInstance().UploadLogoFile( postedFile, ".gif ; .jpg", id, _results, LogoFileLocation );
+								Minonex.WVH.Skins.BrandingForm.GetInstance().UploadLogoFile( postedFile, ".gif ; .jpg", id, _results, LogoFileLocation );
 							}
 							else if (categories[j].Equals("Css"))
 							{
-								BrandingForm.GetInstance().UploadBrandingFile(postedFile, ".css", id, _results);
+								Minonex.WVH.Skins.BrandingForm.GetInstance().UploadBrandingFile(postedFile, ".css", id, _results);
 							}
 							else
 							{
-								BrandingForm.GetInstance().UploadBrandingFile(postedFile, ".gif ; .jpg", id, _results);
+								Minonex.WVH.Skins.BrandingForm.GetInstance().UploadBrandingFile(postedFile, ".gif ; .jpg", id, _results);
 							}
 							uploaded = true;
 						}

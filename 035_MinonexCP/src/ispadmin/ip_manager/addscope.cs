@@ -4,6 +4,7 @@ using System.Data;
 using Minonex.Common;
 using Minonex.Lib;
 using Minonex.Lib.UI;
+using Minonex.Lib.UI.FormTable;
 using Minonex.WVH;
 using Minonex.CP.Lib;
 

@@ -7,6 +7,7 @@ using Minonex.Lib;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.FormTable;
 using Minonex.WVH;
+using ProvEngineConn = Minonex.WVH.IProvEngineConn;
 
 namespace Minonex.CP.ispadmin.ip_manager 
 {

@@ -16,6 +16,19 @@ namespace Minonex.CP.ispadmin.logs
     {
         private DateRangeRow r;
 
+        public override void RenderForm()
+        {
+            FormTable form = new FormTable();
+            form.Title = _("MSGID_391");
+            form.Rows.Add(r = new DateRangeRow("daterange", _("Date range")));
+            form.AddButton("search", _("MSGID_391"));
+            form.AddButton("cancel", "Cancel", false);
+            form.Command += new CommandEventHandler(Action_Handler);
+            Minonex.Lib.UI.Html html = new Minonex.Lib.UI.Html();
+            html += form;
+            SetHtml(html);
+        }
+
         #region userinterface and func
 
 

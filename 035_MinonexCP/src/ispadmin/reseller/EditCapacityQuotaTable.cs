@@ -26,6 +26,9 @@ namespace Minonex.CP.ispadmin.reseller
 			ShowAllocated = true;
 		}
 
+		public EditCapacityQuotaTable(ServiceInfo sinfo, string header, ResellerServiceInfo capacity, bool isRevoke)
+			: this(sinfo, header, new ResellerServiceInfo[] { capacity }, isRevoke) { }
+
 		protected override void InitializeQuotaColumns()
 		{
 			base.InitializeQuotaColumns();

@@ -160,7 +160,7 @@ namespace Minonex.CP.ispadmin.reseller {
 						return ;
 					}
 					PoolData pool = new PoolData ();
-					pool.id = PoolID;
+					pool.id = Int32.Parse (PoolID);
 					QuotaGroupData quotagroup = new QuotaGroupData ();
 					// Every quota is taken to share the quota group of the first one.
 					quotagroup.id = quotas[0].quotaGroupId;

@@ -3,6 +3,7 @@ using System.Data;
 using System.Web.UI.WebControls;
 
 using Minonex.WVH;
+using ServiceFrontendPlugin = Minonex.WVH.ServiceFrontendPlugin;
 using Minonex.Lib.DataBase;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.Fliplist;

@@ -8,6 +8,7 @@ using Minonex.Lib;
 using Minonex.Lib.DataBase;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.Fliplist;
+using Action = Minonex.Lib.UI.Fliplist.Action;
 
 namespace Minonex.CP.ispadmin.reseller
 {

@@ -6,6 +6,7 @@ using System.Web.UI;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.FormTable;
 using Minonex.WVH;
+using ServiceFrontendPlugin = Minonex.WVH.ServiceFrontendPlugin;
 using Minonex.CP.Lib;
 using Minonex.CP.common.widgets.plans;
 
@@ -190,7 +191,7 @@ namespace Minonex.CP.ispadmin.reseller
 			ServiceFrontendPlugin.QuotaObject[] quo = 
 				((ServiceFrontendPlugin.IOrganizationPlan)vs).QuotaObjects;
 			if (quo != null && quo.Length > 0) {
-				return quo[0].QuotaGroupId;
+				return quo[0].QuotaGroupID;
 			}
 			return null;
 		}

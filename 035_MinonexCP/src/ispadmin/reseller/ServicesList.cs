@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using Minonex.CP.Lib;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.Fliplist;
+using Action = Minonex.Lib.UI.Fliplist.Action;
 
 namespace Minonex.CP.ispadmin.reseller
 {

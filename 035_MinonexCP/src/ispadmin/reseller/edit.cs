@@ -2,6 +2,7 @@ using System;
 using System.Web.UI.WebControls;
 using Minonex.Lib;
 using Minonex.Lib.UI;
+using Minonex.Lib.UI.FormTable;
 using Minonex.WVH;
 using Minonex.CP;
 using Minonex.CP.Lib;

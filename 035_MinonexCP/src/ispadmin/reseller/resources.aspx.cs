@@ -12,6 +12,7 @@ using Minonex.ResourceManager;
 using Minonex.WVH;
 using Minonex.CP.Lib;
 using Minonex.CP.ispadmin.rm;
+using ResourceState = Minonex.CP.ispadmin.rm.ResourceDataAccessor.ResourceState;
 
 namespace Minonex.CP.ispadmin.reseller
 {
@@ -534,6 +535,17 @@ namespace Minonex.CP.ispadmin.reseller
 				return _ServicesQuotaGroups;
 			}
 		}
+
+		/// <summary>Quota group id -> the name of its service as shown (filled with ServicesQuotaGroups).</summary>
+		protected IDictionary ServiceNameDictionary
+		{
+			get
+			{
+				if (ServicesQuotaGroups == null)
+					return null;
+				return _ServicesNameDictionary;
+			}
+		}
 	}
 
 	public class DedicatedServersDataSource: Minonex.Lib.DBDataSource
@@ -604,7 +616,7 @@ namespace Minonex.CP.ispadmin.reseller
 					row["ResourceName"] = resData.name;
 					string qgroup = resData.quotaGroupId;
 					row["Service"] = Services[qgroup] as string;
-					if(resAccess.State == ResourceState.Free)
+					if(resAccess.State == ResourceDataAccessor.ResourceState.Free)
 					{
 						row["ResourceState"] = _("MSGID_144");
 						row["isFree"] = true;

@@ -5,6 +5,7 @@ using Minonex.Lib;
 using Minonex.Lib.UI;
 using Minonex.Lib.DataBase;
 using Minonex.CP.Lib;
+using Minonex.CP.services;
 using Minonex.WVH;
 
 using Minonex.CP.common.widgets.plans;

@@ -6,6 +6,7 @@ using System.Web.Security;
 using System.Text;
 using System.Text.RegularExpressions;
 using Minonex.Lib.UI;
+using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.WVH;
 using Minonex.Lib.Web.WVH;
 using Minonex.WVH;

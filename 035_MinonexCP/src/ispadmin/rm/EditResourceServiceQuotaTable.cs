@@ -6,9 +6,8 @@ using Minonex.ResourceManager;
 namespace Minonex.CP.ispadmin.rm
 {
 	/// <summary>A server's quotas to change: the limit sold from it ("X" + quota id) and its real limit ("R" + quota id).</summary>
-	public class EditResourceServiceQuotaTable : GenericServiceQuotaTable
+	public class EditResourceServiceQuotaTable : ResourceServiceQuotaTable
 	{
-		public ResourceDetails Resource;
 		private Hashtable _quotaControls = new Hashtable();
 
 		protected override void InitializeQuotaColumns()
@@ -16,31 +15,6 @@ namespace Minonex.CP.ispadmin.rm
 			QuotaColumns.Add(new DescriptionQuotaColumn());
 			QuotaColumns.Add(new EditResourceTotalQuotaColumn(_("Total"), _quotaControls));
 			QuotaColumns.Add(new EditResourceRealLimitQuotaColumn(_("Real limit"), _quotaControls));
-		}
-
-		protected override string GetServiceName()
-		{
-			return _(Resource.Service.Service.DisplayName);
-		}
-
-		protected override QuotaData[] GetServiceQuotaDatas()
-		{
-			return Resource.Quotas == null ? new QuotaData[0] : Resource.Quotas;
-		}
-
-		protected override object[] GetServiceComponentObjects()
-		{
-			return new object[0];
-		}
-
-		protected override string GetServiceComponentName(object svccomp)
-		{
-			return null;
-		}
-
-		protected override QuotaData[] GetServiceComponentQuotaDatas(object svccomp)
-		{
-			return new QuotaData[0];
 		}
 
 		/// <summary>The server's quotas with the limits entered (-1: no limit).</summary>

@@ -49,7 +49,7 @@ namespace Minonex.CP.ispadmin.rm
 				box.Checked = true;
 		}
 
-		/// <summary>What was entered: field id -> text, "C" + component id -> ticked.</summary>
+		/// <summary>What was entered: field id -> text (a number given is shown as text), "C" + component id -> ticked.</summary>
 		public IDictionary Data
 		{
 			get
@@ -68,8 +68,8 @@ namespace Minonex.CP.ispadmin.rm
 				if (value == null)
 					return;
 				foreach (DictionaryEntry e in m_QuotaControls)
-					if (value[e.Key] is string)
-						((TextBox)e.Value).Text = (string)value[e.Key];
+					if (value[e.Key] != null && !(value[e.Key] is bool))
+						((TextBox)e.Value).Text = Convert.ToString(value[e.Key]);
 				foreach (CheckBox box in m_ComponentBoxes.Values)
 					if (value[box.ID] is bool)
 						box.Checked = (bool)value[box.ID];

@@ -12,6 +12,8 @@ using Minonex.CP.Lib;
 using Minonex.CP.Lib.UI;
 using Minonex.CP.ispadmin.rm;
 using Minonex.CP.ispadmin.rm.server;
+using Minonex.CP.services;
+using Minonex.WVH.ServiceFrontendPlugin;
 
 namespace Minonex.CP.ispadmin.sdpmgmt
 {

@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using Microsoft.Web.UI.WebControls;
 using Minonex.Lib.UI;
+using Minonex.Lib.UI.FormTable;
 using Minonex.WVH;
 using Minonex.CP.Workflow;
 using Minonex.CP.Workflow.Command;

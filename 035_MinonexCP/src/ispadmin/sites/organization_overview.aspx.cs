@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using Minonex.WVH;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.FormTable;
+using Fliplist = Minonex.Lib.UI.Fliplist;
 using Minonex.Lib.UI.Portal;
 using Minonex.ResourceManager;
 using Minonex.CP.Lib;

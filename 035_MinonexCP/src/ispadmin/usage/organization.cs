@@ -9,6 +9,7 @@ namespace Minonex.CP.ispadmin.usage
     using Minonex.Lib.Backend;
     
     using Minonex.CP.ispadmin.sites;
+    using SitesListData = Minonex.CP.usage.sites.SitesListData;
     /// <summary>
     ///		Summary description for organization.
     /// </summary>

@@ -4,6 +4,7 @@ using Minonex.Lib.UI;
 using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.WVH;
 using Minonex.WVH;
+using Minonex.CP.siteadmin.users;
 using System.Collections;
 using WebPanel = System.Web.UI.WebControls.Panel;
 using WebControl = System.Web.UI.WebControls.WebControl;
@@ -81,7 +82,7 @@ namespace Minonex.CP.siteadmin.exportimport
 
             try
             {
-              ConnectionManager.CurrentProvEngine().SetOUConfig("Settings","None",settingsTable);
+              ConnectionManager.CurrentProvEngine().SetOUConfig("Settings","None",new EDictionary(settingsTable));
             }
             catch {}
 
@@ -99,7 +100,7 @@ namespace Minonex.CP.siteadmin.exportimport
 
             try
             {
-              ConnectionManager.CurrentProvEngine().SetOUConfig("Settings","None",settingsTable);
+              ConnectionManager.CurrentProvEngine().SetOUConfig("Settings","None",new EDictionary(settingsTable));
             }
             catch {}
           }

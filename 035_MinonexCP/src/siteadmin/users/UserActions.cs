@@ -10,6 +10,7 @@ namespace Minonex.CP.siteadmin.users {
 	using Minonex.WVH;
 	using Minonex.CP.Lib;
 	using Minonex.CP.services;
+	using ServiceManager = Minonex.CP.services.ServiceManager;
 
 	public class UserActions : UserPage {
 		protected override void RenderCanvas() {

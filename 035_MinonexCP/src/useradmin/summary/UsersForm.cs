@@ -8,6 +8,7 @@ using Minonex.WVH;
 using Minonex.Lib.I18N;
 using Minonex.Lib.Backend;
 using Minonex.CP.services;
+using ServiceManager = Minonex.CP.services.ServiceManager;
 using Minonex.CP.Lib;
 using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.WVH;

@@ -127,9 +127,12 @@ namespace Minonex.Services.WebHosting
 				if (_labelFormat == null)	// Default format
 				{
 					switch (Interval) {
+					case StatisticInterval.OneHour:
 					case StatisticInterval.Hour: _labelFormat = "t"; break;
+					case StatisticInterval.OneDay:
 					case StatisticInterval.Day: _labelFormat = "%d"; break;
 					case StatisticInterval.Month: _labelFormat = "d"; break;
+					case StatisticInterval.OneMonth:
 					case StatisticInterval.Year: _labelFormat = "MMM yy"; break;
 					default: throw new ArgumentException();
 					}

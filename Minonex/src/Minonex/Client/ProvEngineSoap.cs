@@ -84,9 +84,9 @@ namespace Minonex.Client
 
 		[SoapHeader("AuthInfoHeaderValue")]
 		[SoapDocumentMethod(NS + "GetSiteTemplateInfo")]
-		public PlanDefInfo GetSiteTemplateInfo(PlanDefKey templateKey)
+		public SitePlanInfo GetSiteTemplateInfo(PlanDefKey templateKey)
 		{
-			return (PlanDefInfo)Invoke("GetSiteTemplateInfo", new object[] { templateKey })[0];
+			return (SitePlanInfo)Invoke("GetSiteTemplateInfo", new object[] { templateKey })[0];
 		}
 
 		[SoapHeader("AuthInfoHeaderValue")]
@@ -161,9 +161,9 @@ namespace Minonex.Client
 
 		[SoapHeader("AuthInfoHeaderValue")]
 		[SoapDocumentMethod(NS + "GetResellerTemplateInfo")]
-		public PlanDefInfo GetResellerTemplateInfo(PlanDefKey templateKey)
+		public ResellerPlanInfo GetResellerTemplateInfo(PlanDefKey templateKey)
 		{
-			return (PlanDefInfo)Invoke("GetResellerTemplateInfo", new object[] { templateKey })[0];
+			return (ResellerPlanInfo)Invoke("GetResellerTemplateInfo", new object[] { templateKey })[0];
 		}
 
 		[SoapHeader("AuthInfoHeaderValue")]

@@ -62,6 +62,12 @@ namespace Minonex.Lib
 		public virtual DataView GetPage(int page)
 		{
 			DataView all = GetData();
+			if (filters.Count > 0 || sortBy.Count > 0)
+			{
+				all.RowFilter = String.Join(" AND ", (string[])filters.ToArray(typeof(string)));
+				all.Sort = String.Join(", ", (string[])sortBy.ToArray(typeof(string)));
+				all = all.ToTable().DefaultView;
+			}
 			DataView = all;
 			if (m_PageSize <= 0)
 				return all;
@@ -72,8 +78,36 @@ namespace Minonex.Lib
 			return table.DefaultView;
 		}
 
+		private System.Collections.ArrayList filters = new System.Collections.ArrayList();
+		private System.Collections.ArrayList sortBy = new System.Collections.ArrayList();
+
+		/// <summary>Serves only the rows meeting the comparison (a field equal or not equal to a value); append: besides the filters set before, else instead of them.</summary>
+		public void SetFilter(Minonex.Lib.DataBase.Comparison comparison, bool append)
+		{
+			if (!append)
+				filters.Clear();
+			string value = comparison.Value is string ? "'" + ((string)comparison.Value).Replace("'", "''") + "'" : Convert.ToString(comparison.Value, System.Globalization.CultureInfo.InvariantCulture);
+			if (comparison.Type != Minonex.Lib.DataBase.CompareType.Equals && comparison.Type != Minonex.Lib.DataBase.CompareType.NotEquals)
+				throw new NotSupportedException("A list filters by equal or not equal only, not " + comparison.Type);
+			filters.Add("[" + comparison.Field + "]" + (comparison.Type == Minonex.Lib.DataBase.CompareType.Equals ? " = " : " <> ") + value);
+		}
+
+		/// <summary>Serves the rows sorted by the field; append: after the sort fields set before, else instead of them.</summary>
+		public void SetSortBy(string field, bool ascending, bool append)
+		{
+			if (!append)
+				sortBy.Clear();
+			sortBy.Add("[" + field + "]" + (ascending ? " ASC" : " DESC"));
+		}
+
 		/// <summary>The rows the source served last.</summary>
 		public DataView DataView;
+
+		/// <summary>Reads all rows of the source (again) into DataView.</summary>
+		public void UpdateData()
+		{
+			DataView = GetData();
+		}
 
 		/// <summary>The page of the item, when the source has only one (a source whose items have no page gives null).</summary>
 		public virtual string GetSingleItemViewURL()

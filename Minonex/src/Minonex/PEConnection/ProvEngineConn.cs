@@ -36,6 +36,12 @@ namespace Minonex.PEConnection
 				login = VerifyLogin();
 		}
 
+		public void SetLoginPass(string password)
+		{
+			if (AuthInfoHeaderValue != null)
+				AuthInfoHeaderValue.password = password;
+		}
+
 		/// <summary>What the engine's last login check answered (null before one).</summary>
 		public LoginInfo Login { get { return login; } }
 
@@ -583,6 +589,286 @@ namespace Minonex.PEConnection
 		public Minonex.ResourceManager.ResourceData UpdateResource(Minonex.ResourceManager.ResourceData resource, Minonex.ResourceManager.QuotaData[] quotas)
 		{
 			return (Minonex.ResourceManager.ResourceData)Invoke("UpdateResource", new object[] { resource, quotas })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetOUStatisticDiff")]
+		public long GetOUStatisticDiff(OUKey ou, StatisticInstanceKey stat, DateTime from, DateTime to)
+		{
+			return (long)Invoke("GetOUStatisticDiff", new object[] { ou, stat, from, to })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetGlobalSiteDataList")]
+		public SiteDataList GetGlobalSiteDataList(SearchObject search)
+		{
+			return (SiteDataList)Invoke("GetGlobalSiteDataList", new object[] { search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetSkinsList")]
+		public DataTable GetSkinsList(SearchObject search)
+		{
+			return (DataTable)Invoke("GetSkinsList", new object[] { search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetSkinsListConfig")]
+		public DataTable GetSkinsListConfig(SearchObject search)
+		{
+			return (DataTable)Invoke("GetSkinsListConfig", new object[] { search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ValidateSkinName")]
+		public bool ValidateSkinName(SkinsData skin)
+		{
+			return (bool)Invoke("ValidateSkinName", new object[] { skin })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetUsersParentsDefaultSkin")]
+		public int GetUsersParentsDefaultSkin()
+		{
+			return (int)Invoke("GetUsersParentsDefaultSkin", new object[0])[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetEmailTemplates")]
+		public EmailTemplateList GetEmailTemplates(SearchObject search)
+		{
+			return (EmailTemplateList)Invoke("GetEmailTemplates", new object[] { search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "SetEmailTemplateData")]
+		public void SetEmailTemplateData(int templateID, string fromAddress, string subject, string data)
+		{
+			Invoke("SetEmailTemplateData", new object[] { templateID, fromAddress, subject, data });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetExportList")]
+		public ExportList GetExportList(SearchObject search)
+		{
+			return (ExportList)Invoke("GetExportList", new object[] { search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "UploadBrandingBlob")]
+		public void UploadBrandingBlob(string filename, int enable, string filetype, byte[] contents)
+		{
+			Invoke("UploadBrandingBlob", new object[] { filename, enable, filetype, contents });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "DeleteBrandingBlob")]
+		public void DeleteBrandingBlob(string filetype)
+		{
+			Invoke("DeleteBrandingBlob", new object[] { filetype });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ReadBrandingConfig")]
+		public Minonex.Lib.WVH.EDictionary ReadBrandingConfig(string filetype)
+		{
+			return (Minonex.Lib.WVH.EDictionary)Invoke("ReadBrandingConfig", new object[] { filetype })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ReadBrandingBlob")]
+		public byte[] ReadBrandingBlob(string filetype)
+		{
+			return (byte[])Invoke("ReadBrandingBlob", new object[] { filetype })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "StopServiceComponentInstance")]
+		public void StopServiceComponentInstance(Minonex.ResourceManager.ResourceData resource, ServiceComponentKey scKey)
+		{
+			Invoke("StopServiceComponentInstance", new object[] { resource, scKey });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "StartServiceComponentInstance")]
+		public void StartServiceComponentInstance(Minonex.ResourceManager.ResourceData resource, ServiceComponentKey scKey)
+		{
+			Invoke("StartServiceComponentInstance", new object[] { resource, scKey });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetServiceComponentInstanceList")]
+		public ServiceComponentInstanceData[] GetServiceComponentInstanceList(Minonex.ResourceManager.ResourceData resource)
+		{
+			return (ServiceComponentInstanceData[])Invoke("GetServiceComponentInstanceList", new object[] { resource })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncCollectUsage")]
+		public string AsyncCollectUsage()
+		{
+			return (string)Invoke("AsyncCollectUsage", new object[0])[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncUserRemoveServices")]
+		public string AsyncUserRemoveServices(UserKey user, VirtualServiceUserKey[] services)
+		{
+			return (string)Invoke("AsyncUserRemoveServices", new object[] { user, services })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncUserAddServices")]
+		public string AsyncUserAddServices(UserKey user, VirtualServiceUserInfo[] services)
+		{
+			return (string)Invoke("AsyncUserAddServices", new object[] { user, services })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncSiteUpdateServices")]
+		public string AsyncSiteUpdateServices(OUKey site, VirtualServiceInfo[] services)
+		{
+			return (string)Invoke("AsyncSiteUpdateServices", new object[] { site, services })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncSetLicenseInformation")]
+		public string AsyncSetLicenseInformation(string licenseFile)
+		{
+			return (string)Invoke("AsyncSetLicenseInformation", new object[] { licenseFile })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncImportUsersFromBackup")]
+		public string AsyncImportUsersFromBackup(ExportImportOptionsUser[] exportimportoptions)
+		{
+			return (string)Invoke("AsyncImportUsersFromBackup", new object[] { exportimportoptions })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncExportUsers")]
+		public string AsyncExportUsers(ExportImportOptionsUser[] exportimportoptions)
+		{
+			return (string)Invoke("AsyncExportUsers", new object[] { exportimportoptions })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncImportSites")]
+		public string AsyncImportSites(ExportImportOptionsSite[] exportimportoptions)
+		{
+			return (string)Invoke("AsyncImportSites", new object[] { exportimportoptions })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncExportSites")]
+		public string AsyncExportSites(ExportImportOptionsSite[] exportimportoptions)
+		{
+			return (string)Invoke("AsyncExportSites", new object[] { exportimportoptions })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncGetCSVReport")]
+		public string AsyncGetCSVReport(ReportType type)
+		{
+			return (string)Invoke("AsyncGetCSVReport", new object[] { type })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetCSVReport")]
+		public string GetCSVReport(ReportType type)
+		{
+			return (string)Invoke("GetCSVReport", new object[] { type })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncDeleteReseller")]
+		public string AsyncDeleteReseller(OUKey reseller, bool forced)
+		{
+			return (string)Invoke("AsyncDeleteReseller", new object[] { reseller, forced })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AsyncAddUser")]
+		public string AsyncAddUser(UserInfo info)
+		{
+			return (string)Invoke("AsyncAddUser", new object[] { info })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetEncodingTypeForSendmail")]
+		public string GetEncodingTypeForSendmail()
+		{
+			return (string)Invoke("GetEncodingTypeForSendmail", new object[0])[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetSearchDataList")]
+		public SearchDataList GetSearchDataList(SearchObject search)
+		{
+			return (SearchDataList)Invoke("GetSearchDataList", new object[] { search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetScopeSummary")]
+		public ScopeSummary GetScopeSummary()
+		{
+			return (ScopeSummary)Invoke("GetScopeSummary", new object[0])[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "RevokeCapacity")]
+		public void RevokeCapacity(Minonex.ResourceManager.PoolData srcPool, Minonex.ResourceManager.RoleData role, Minonex.ResourceManager.QuotaGroupData quotaGroup, Minonex.ResourceManager.QuotaData[] quotas)
+		{
+			Invoke("RevokeCapacity", new object[] { srcPool, role, quotaGroup, quotas });
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ListDelegatableResources")]
+		public Minonex.ResourceManager.ResourceDataList ListDelegatableResources(SearchObject so, Minonex.ResourceManager.QuotaGroupData qg, Minonex.ResourceManager.PoolData pool)
+		{
+			return (Minonex.ResourceManager.ResourceDataList)Invoke("ListDelegatableResources", new object[] { so, qg, pool })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "ListQuotaTypes")]
+		public Minonex.ResourceManager.QuotaTypeData[] ListQuotaTypes(SearchObject search)
+		{
+			return (Minonex.ResourceManager.QuotaTypeData[])Invoke("ListQuotaTypes", new object[] { search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetResellerTemplateInfoList")]
+		public ResellerPlanInfoList GetResellerTemplateInfoList(SearchObject search)
+		{
+			return (ResellerPlanInfoList)Invoke("GetResellerTemplateInfoList", new object[] { search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AddSiteTemplate")]
+		public PlanDefKey AddSiteTemplate(SitePlanInfo info)
+		{
+			return (PlanDefKey)Invoke("AddSiteTemplate", new object[] { info })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "AddResellerTemplate")]
+		public PlanDefKey AddResellerTemplate(ResellerPlanInfo info)
+		{
+			return (PlanDefKey)Invoke("AddResellerTemplate", new object[] { info })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetActionLogList")]
+		public ActionLogList GetActionLogList(SearchObject search)
+		{
+			return (ActionLogList)Invoke("GetActionLogList", new object[] { search })[0];
+		}
+
+		[SoapHeader("AuthInfoHeaderValue")]
+		[SoapDocumentMethod(NS + "GetIPAddressDataCollection")]
+		public IPAddressDataCollection GetIPAddressDataCollection(SearchObject search, ScopeKey sKey)
+		{
+			return (IPAddressDataCollection)Invoke("GetIPAddressDataCollection", new object[] { search, sKey })[0];
 		}
 	}
 }

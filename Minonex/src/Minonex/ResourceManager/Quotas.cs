@@ -27,14 +27,17 @@ namespace Minonex.ResourceManager
 	{
 		public string id;
 		public string name;
-		/// <summary>Message id of the quota's text.</summary>
+		/// <summary>Message id of the quota's text, and the unit its amounts are in.</summary>
 		public string description;
+		public string units;
 	}
 
 	/// <summary>A group of quota types; its id is a GUID string.</summary>
 	public class QuotaGroupData
 	{
 		public string id;
+		/// <summary>Message id of the group's text (the service it is of).</summary>
+		public string description;
 	}
 
 	/// <summary>A quota group with the quota types it holds.</summary>
@@ -42,6 +45,13 @@ namespace Minonex.ResourceManager
 	{
 		public QuotaGroupData quotaGroup;
 		public QuotaTypeData[] quotaTypes;
+
+		public QuotaGroupDetails() {}
+		public QuotaGroupDetails(QuotaGroupData quotaGroup, QuotaTypeData[] quotaTypes)
+		{
+			this.quotaGroup = quotaGroup;
+			this.quotaTypes = quotaTypes;
+		}
 	}
 
 	/// <summary>A pool of servers capacity is taken from.</summary>

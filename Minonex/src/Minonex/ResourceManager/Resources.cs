@@ -27,6 +27,7 @@ namespace Minonex.ResourceManager
 		/// <summary>The service the resource runs, and the quota group of its capacity.</summary>
 		public string serviceName;
 		public string quotaGroupId;
+		public QuotaGroupData quotaGroupData;
 		/// <summary>Addresses the statistics of the resource are gathered from.</summary>
 		public string[] statisticsAddresses;
 
@@ -39,14 +40,22 @@ namespace Minonex.ResourceManager
 	{
 		public ResourceData Resource;
 		public ServiceInfo Service;
-		/// <summary>The resource's quotas (when asked for).</summary>
-		public QuotaData[] Quotas;
+		/// <summary>The service component instances on the resource, and its quotas (when asked for).</summary>
+		public ServiceComponentInstanceData[] ServiceComponents;
+		public QuotaData[] ServiceQuotas;
 	}
 
 	/// <summary>One page of a resource listing; totalCount is the number of items.</summary>
 	public class ResourceDetailsList
 	{
 		public ResourceDetails[] items = new ResourceDetails[0];
+		public int totalCount;
+	}
+
+	/// <summary>One page of resources (without details); totalCount counts all the search matches.</summary>
+	public class ResourceDataList
+	{
+		public ResourceData[] items = new ResourceData[0];
 		public int totalCount;
 	}
 
@@ -66,8 +75,16 @@ namespace Minonex.ResourceManager
 	public class CapacityData
 	{
 		public int id;
+		/// <summary>The pool the capacity is in now (poolData), and the pool it was taken from (the debit pool).</summary>
+		public int poolId;
 		public PoolData poolData;
+		public int debitPoolId;
+		public string debitPoolName;
+		/// <summary>The service's quota group the capacity is of.</summary>
+		public QuotaGroupData quotaGroupData;
+		/// <summary>The server the capacity is provisioned on (none: resourceId null).</summary>
 		public int? resourceId;
+		public string resourceName;
 
 		public CapacityData() {}
 		public CapacityData(int id) { this.id = id; }

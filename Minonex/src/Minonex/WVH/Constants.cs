@@ -40,9 +40,9 @@ namespace Minonex.WVH
 		/// <summary>The skin (its folder under styles/) the panel shows where none is chosen.</summary>
 		public const string SYSTEMS_DEFAULT_SKIN = "default";
 
-		/// <summary>The skin settings a skin page sets or reads: the level's own, the one the levels below start with, a preview kept in the session.</summary>
-		public const string SKIN_CONFIG_CURRENT = "current";
-		public const string SKIN_CONFIG_DEFAULT = "default";
-		public const string SKIN_CONFIG_PREVIEW = "preview";
+		/// <summary>The skin settings a skin page sets or reads (keys of the "Settings" configuration, as the settings pages copy them): the level's own, the one the levels below start with, a preview kept in the session.</summary>
+		public const string SKIN_CONFIG_CURRENT = "CurrentSkin";
+		public const string SKIN_CONFIG_DEFAULT = "DefaultSkin";
+		public const string SKIN_CONFIG_PREVIEW = "PreviewSkin";
 	}
 }

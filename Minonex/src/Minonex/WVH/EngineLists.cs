@@ -22,4 +22,28 @@ namespace Minonex.WVH
 		public VirtualServiceComponentKey VirtualServiceComponentID;
 		public ConfigData config;
 	}
+
+	/// <summary>One hit of the panel's global search (GetSearchDataList): a server, site or reseller.</summary>
+	public class SearchData
+	{
+		public string ID;
+		/// <summary>"server", "site" or "reseller".</summary>
+		public string Type;
+		public string Name;
+		public string ShortName;
+		public string Description;
+	}
+
+	/// <summary>What the global search found: one page of hits, TotalCount counts all of them.</summary>
+	public class SearchDataList
+	{
+		public SearchData[] SearchResults = new SearchData[0];
+		public int TotalCount;
+	}
+
+	/// <summary>The reports the engine writes as comma separated text (GetCSVReport).</summary>
+	public enum ReportType
+	{
+		OrganizationCSVReport
+	}
 }

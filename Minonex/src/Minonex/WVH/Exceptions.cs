@@ -31,4 +31,32 @@ namespace Minonex.WVH
 	{
 		public InvalidCSVRecordFormatException() : base("The user record needs a user name, a password and a template.") {}
 	}
+
+	/// <summary>The engine could not reach the services of the organisation unit (or the service asked for is not there).</summary>
+	[Serializable]
+	public class CannotAccessServicesException : SDPException
+	{
+		public CannotAccessServicesException() : base("The services cannot be accessed.", "") {}
+	}
+
+	/// <summary>The engine's list of scopes could not be read.</summary>
+	[Serializable]
+	public class GetScopeInfoListFailedException : SDPException
+	{
+		public GetScopeInfoListFailedException(Exception inner) : base(inner, "The list of scopes could not be read.", "") {}
+	}
+
+	/// <summary>An organisation unit's data could not be updated (the reason is the message).</summary>
+	[Serializable]
+	public class UpdateOrgErrorException : SDPException
+	{
+		public UpdateOrgErrorException(string reason) : base(reason, "") {}
+	}
+
+	/// <summary>The service component is disabled at this level (for this site or user), so it is not offered.</summary>
+	[Serializable]
+	public class ServiceComponentDisabledException : SDPException
+	{
+		public ServiceComponentDisabledException(string componentName) : base("Service component {0} is disabled.", "", componentName) {}
+	}
 }

@@ -27,6 +27,7 @@ namespace Minonex.WVH
 	/// Identifies an organisation unit (site or reseller) either by its numeric id or by its
 	/// short name; the engine resolves whichever is set.
 	/// </summary>
+	[System.Serializable]
 	public class OUKey : Key
 	{
 		public string ShortName;
@@ -48,6 +49,8 @@ namespace Minonex.WVH
 
 		public UserKey() {}
 		public UserKey(string userName) { UserName = userName; }
+		public UserKey(int id) { ID = id; }
+		public UserKey(UserKey key) : base(key) { UserName = key.UserName; }
 	}
 
 	/// <summary>
@@ -60,10 +63,16 @@ namespace Minonex.WVH
 		public string PlanType;
 
 		public PlanDefKey() {}
+		public PlanDefKey(int id) { ID = id; }
 		public PlanDefKey(string name, string planType) { Name = name; PlanType = planType; }
 	}
 
-	public class ServiceKey : Key {}
+	public class ServiceKey : Key
+	{
+		public ServiceKey() {}
+		/// <summary>The key of the service an engine record names.</summary>
+		public ServiceKey(ServiceInfo service) : base(service.ServiceID) {}
+	}
 	/// <summary>Identifies a service component by id, or by its name and version with its service's.</summary>
 	public class ServiceComponentKey : Key
 	{
@@ -73,6 +82,7 @@ namespace Minonex.WVH
 		public string ServiceVersion;
 
 		public ServiceComponentKey() {}
+		public ServiceComponentKey(int id) { ID = id; }
 
 		public ServiceComponentKey(string componentName, string componentVersion, string serviceName, string serviceVersion)
 		{
@@ -83,8 +93,22 @@ namespace Minonex.WVH
 		}
 	}
 	public class VirtualServiceKey : Key {}
-	public class ResellerServiceKey : Key {}
-	public class SkinsKey : Key {}
+	/// <summary>A user's service (the user's part of a site's service).</summary>
+	public class VirtualServiceUserKey : Key {}
+	/// <summary>A service of a reseller: by id, or by the reseller's id and the service's.</summary>
+	public class ResellerServiceKey : Key
+	{
+		public int ResellerID;
+		public int ServiceID;
+
+		public ResellerServiceKey() {}
+		public ResellerServiceKey(int resellerId, int serviceId) { ResellerID = resellerId; ServiceID = serviceId; }
+	}
+	public class SkinsKey : Key
+	{
+		public SkinsKey() {}
+		public SkinsKey(int id) { ID = id; }
+	}
 	public class DatabaseToolsKey : Key
 	{
 		public DatabaseToolsKey() {}

@@ -9,6 +9,8 @@ namespace Minonex.WVH
 	public class OUData
 	{
 		public OUKey OUID;
+		/// <summary>The organisation unit above this one (a site's reseller, a reseller's parent).</summary>
+		public OUKey ParentOUID;
 		/// <summary>The resource manager role of the organisation unit.</summary>
 		public int RoleID;
 		public string Name;
@@ -47,6 +49,9 @@ namespace Minonex.WVH
 		public bool EnableSubResellers;
 		/// <summary>The kind of organisation unit ("ISP" for the top one, which owns the resellers).</summary>
 		public string Type;
+
+		/// <summary>The reseller's record id (its OUID's).</summary>
+		[System.Xml.Serialization.XmlIgnore] public int PKID { get { return OUID.ID; } }
 
 		public ResellerData() {}
 		public ResellerData(EXMLNode node) : base(node) {}

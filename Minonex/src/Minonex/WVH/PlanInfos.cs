@@ -1,7 +1,10 @@
 namespace Minonex.WVH
 {
 	/// <summary>A site template.</summary>
-	public class SitePlanInfo : PlanDefInfo {}
+	public class SitePlanInfo : PlanDefInfo
+	{
+		[System.Xml.Serialization.XmlIgnore] public PlanDefData SitePlan { get { return Plan; } }
+	}
 
 	/// <summary>A reseller template: its plan data is a ResellerPlanData.</summary>
 	public class ResellerPlanInfo : PlanDefInfo
@@ -27,6 +30,13 @@ namespace Minonex.WVH
 	public class SitePlanInfoList
 	{
 		public SitePlanInfo[] plans;
+		public int totalCount;
+	}
+
+	/// <summary>The reseller templates a search found.</summary>
+	public class ResellerPlanInfoList
+	{
+		public ResellerPlanInfo[] plans;
 		public int totalCount;
 	}
 }

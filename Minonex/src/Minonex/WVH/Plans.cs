@@ -7,18 +7,26 @@ namespace Minonex.WVH
 	/// A template (plan definition): the plan's data and one config per service it gives.
 	/// ServiceList is the same array as ServicePlanConfigs.
 	/// </summary>
-	public class PlanDefInfo
+	public class PlanDefInfo : ServiceBundle
 	{
 		public PlanDefData Plan = new PlanDefData();
 		public ServicePlanConfigInfo[] ServicePlanConfigs;
 
-		[XmlIgnore] public ServicePlanConfigInfo[] ServiceList { get { return ServicePlanConfigs; } }
+		[XmlIgnore] public override ServicePlanConfigInfo[] ServiceList { get { return ServicePlanConfigs; } }
+		protected override object BundleData { get { return Plan; } }
 	}
 
 	/// <summary>A user template.</summary>
 	public class UserPlanInfo : PlanDefInfo
 	{
 		[XmlIgnore] public PlanDefData UserPlan { get { return Plan; } }
+	}
+
+	/// <summary>A template's Enabled value as the engine's searches compare it.</summary>
+	public enum PlanStatus
+	{
+		DISABLE = 0,
+		ENABLE = 1
 	}
 
 	[XmlInclude(typeof(ResellerPlanData))]
@@ -51,6 +59,8 @@ namespace Minonex.WVH
 		public string ServiceVersion;
 		/// <summary>Message id of the service's name as shown.</summary>
 		public string DisplayName;
+		/// <summary>The pool the service's capacity is taken from for what is made from the template.</summary>
+		public string DefaultPoolName;
 
 		[XmlIgnore] public string Name { get { return ServiceName; } }
 		[XmlIgnore] public string Version { get { return ServiceVersion; } }
@@ -74,13 +84,15 @@ namespace Minonex.WVH
 	/// <summary>The templates a search found.</summary>
 	public class UserPlanInfoList
 	{
-		public ServiceBundle[] plans;
+		public UserPlanInfo[] plans;
+		public int totalCount;
 	}
 
-	/// <summary>One template of a list; Data is its PlanDefData.</summary>
-	[XmlInclude(typeof(PlanDefData))]
-	public class ServiceBundle
+	/// <summary>One template of a list; Data is its PlanDefData, ServiceList its services.</summary>
+	public abstract class ServiceBundle
 	{
-		public object Data;
+		[XmlIgnore] public object Data { get { return BundleData; } }
+		[XmlIgnore] public abstract ServicePlanConfigInfo[] ServiceList { get; }
+		protected abstract object BundleData { get; }
 	}
 }

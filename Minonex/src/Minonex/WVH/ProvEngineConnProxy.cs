@@ -7,6 +7,8 @@ namespace Minonex.WVH
 	public interface ILogin
 	{
 		void SetLoginInfo(string username, string password, string childName, bool verify);
+		/// <summary>Sends the new password with the later calls (after the login's password was changed).</summary>
+		void SetLoginPass(string password);
 		LoginInfo Login { get; }
 	}
 

@@ -21,7 +21,10 @@ namespace Minonex.WVH
 		[XmlIgnore] public string Version { get { return Data.ServiceVersion; } }
 	}
 
-	public class ResellerServiceData : ConfigData
+	public class ResellerServiceData : GenericServiceData {}
+
+	/// <summary>What every holder of a service (reseller, site, user) knows of the service it has.</summary>
+	public class GenericServiceData : ConfigData
 	{
 		public ServiceKey ServiceID;
 		public string ServiceName;
@@ -50,6 +53,16 @@ namespace Minonex.WVH
 	{
 		public ServiceKey ServiceID;
 		public EDictionary config;
+		/// <summary>The components of the service the reseller gets (none: all of them).</summary>
+		public CreateResellerServiceComponentInfo[] ServiceComponents;
+
+		[XmlIgnore] public ServiceKey Service { get { return ServiceID; } set { ServiceID = value; } }
+	}
+
+	/// <summary>A component of a service a reseller is given (CreateResellerServiceInfo).</summary>
+	public class CreateResellerServiceComponentInfo
+	{
+		public ServiceComponentKey ServiceComponent;
 	}
 
 	/// <summary>A service the engine offers, with the quota groups (and their quota types) it has.</summary>
@@ -67,11 +80,13 @@ namespace Minonex.WVH
 
 		[XmlIgnore] public string Name { get { return Service.Name; } }
 		[XmlIgnore] public string Version { get { return Service.Version; } }
+		[XmlIgnore] public string DisplayName { get { return Service.DisplayName; } }
 	}
 
 	/// <summary>A service's name and version.</summary>
 	public class ServiceData : ConfigData
 	{
+		public ServiceKey ServiceID;
 		public string Name;
 		public string Version;
 		/// <summary>Message id of the service's name as shown.</summary>

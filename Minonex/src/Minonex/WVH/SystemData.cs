@@ -55,6 +55,16 @@ namespace Minonex.WVH
 		public ScopeInfo(ScopeData scope) { this.scope = scope; }
 	}
 
+	/// <summary>The totals of all scopes (GetScopeSummary): scopes, their addresses and how these are used.</summary>
+	public class ScopeSummary
+	{
+		public int ScopeCount;
+		public int TotalIPs;
+		public int Assigned;
+		public int UnAssigned;
+		public int Reserved;
+	}
+
 	/// <summary>The scopes a search found; totalCount counts all of them.</summary>
 	public class ScopeInfoList
 	{
@@ -65,10 +75,11 @@ namespace Minonex.WVH
 
 namespace Minonex.WVH
 {
-	/// <summary>An address of a scope: the address, its state (free, in use, reserved) and what it is for.</summary>
+	/// <summary>An address of a scope: the address and its subnet mask (as numbers, like a scope's), its state (free, in use, reserved) and what it is for.</summary>
 	public class IPAddressData
 	{
-		public string IPAddress;
+		public long IPAddress;
+		public long SubnetMask;
 		public string Status;
 		public string Description;
 	}

@@ -11,6 +11,8 @@ namespace Minonex.WVH
 	public class UserData
 	{
 		public UserKey UserID;
+		/// <summary>The user's organisation unit (site).</summary>
+		public OUKey OUID;
 		public string UserName;
 		/// <summary>Short name of the user's site (organisation unit).</summary>
 		public string OUName;
@@ -23,6 +25,12 @@ namespace Minonex.WVH
 		public string LastName;
 		public string FullName;
 		public bool IsAdmin;
+		/// <summary>An account the installation made (the first administrator): it can be neither suspended nor removed.</summary>
+		public bool IsPersistent;
+		/// <summary>An administrator's role (AdminRole value).</summary>
+		public int Role;
+		/// <summary>The id of the skin the user chose.</summary>
+		public int CurrentSkin;
 		public bool Enabled;
 		public string Email;
 		public string AlternateEMail;
@@ -67,12 +75,30 @@ namespace Minonex.WVH
 		public UserData User;
 		public VirtualServiceUserInfo[] Services;
 
-		public UserInfo() {}
+		/// <summary>A new user: its data is filled in afterwards.</summary>
+		public UserInfo() { User = new UserData(); }
+
+		public UserInfo(UserData user) : this(user, new VirtualServiceUserInfo[0]) {}
 
 		public UserInfo(UserData user, VirtualServiceUserInfo[] services)
 		{
 			User = user;
 			Services = services;
+		}
+
+		/// <summary>The components of all the user's services.</summary>
+		[System.Xml.Serialization.XmlIgnore]
+		public VirtualServiceComponentUserData[] ServiceOptions
+		{
+			get
+			{
+				System.Collections.ArrayList components = new System.Collections.ArrayList();
+				if (Services != null)
+					foreach (VirtualServiceUserInfo service in Services)
+						if (service.Components != null)
+							components.AddRange(service.Components);
+				return (VirtualServiceComponentUserData[])components.ToArray(typeof(VirtualServiceComponentUserData));
+			}
 		}
 	}
 }

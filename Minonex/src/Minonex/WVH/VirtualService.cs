@@ -18,18 +18,18 @@ namespace Minonex.WVH
 	}
 
 	/// <summary>The site's instance of a service: which service, whether it runs, its config (ConfigData).</summary>
-	public class VirtualServiceData : ConfigData
+	public class VirtualServiceData : GenericServiceData
 	{
 		public VirtualServiceKey VirtualServiceID;
 		/// <summary>The site the service instance belongs to.</summary>
 		public OUKey OUID;
-		public ServiceKey ServiceID;
-		public string ServiceName;
-		public string ServiceDisplayName;
-		public string ServiceVersion;
+		public string ServiceDisplayVersion;
 		public bool Status;
 		public bool CurrentStatus;
 		public bool EnableServices;
+		/// <summary>The site's name and short name (as its components have them).</summary>
+		public string SiteName;
+		public string SiteShortName;
 	}
 
 	/// <summary>A component of a service as a site has it: which site, on which server, what it supports.</summary>
@@ -53,6 +53,14 @@ namespace Minonex.WVH
 		public bool IsConfigurable;
 		public bool IsRemotelyManagable;
 		public bool IsMandatory;
+
+		public VirtualServiceComponentData() {}
+
+		/// <summary>Fills the fields whose names (ignoring case) are keys of info.</summary>
+		public VirtualServiceComponentData(System.Collections.IDictionary info)
+		{
+			Minonex.Lib.WVH.EDictionary.EDictionary2Class(new Minonex.Lib.WVH.EDictionary(info), this);
+		}
 
 		[XmlIgnore] public override string ComponentName { get { return Name; } }
 		[XmlIgnore] public override string ComponentVersion { get { return Version; } }
@@ -82,13 +90,12 @@ namespace Minonex.WVH
 		protected override ComponentData[] BundleComponents { get { return Components; } }
 	}
 
-	public class VirtualServiceUserData : ConfigData
+	public class VirtualServiceUserData : GenericServiceData
 	{
+		public VirtualServiceUserKey VirtualServiceUserID;
 		public VirtualServiceKey VirtualServiceID;
-		public ServiceKey ServiceID;
-		public string ServiceName;
-		public string ServiceVersion;
-		public string ServiceDisplayName;
+		/// <summary>The user's login name.</summary>
+		public string UserName;
 		/// <summary>The site's service is running (not suspended).</summary>
 		public bool Status;
 	}
@@ -99,6 +106,9 @@ namespace Minonex.WVH
 		public string SiteName;
 		public string ServerName;
 		public bool Enabled;
+		/// <summary>The user's component is running (not suspended).</summary>
+		public bool Status;
+		public VirtualServiceComponentUserKey VirtualServiceComponentUserID;
 		public VirtualServiceComponentKey VirtualServiceComponentID;
 		public VirtualServiceKey VirtualServiceID;
 		public ServiceComponentKey ServiceComponentID;
@@ -106,6 +116,7 @@ namespace Minonex.WVH
 		public string Name;
 		public string Version;
 		public string DisplayName;
+		public string ServiceDisplayName;
 
 		[XmlIgnore] public override ServiceComponentKey ComponentID { get { return ServiceComponentID; } }
 		[XmlIgnore] public override string ComponentName { get { return Name; } }

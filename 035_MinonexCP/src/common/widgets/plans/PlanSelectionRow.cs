@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using Minonex.Lib;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.FormTable;
+using Minonex.Lib.UI.I18N;
 using Minonex.CP.Lib.UI;
 using Minonex.CP.Lib;
 using Minonex.Lib.DataBase;

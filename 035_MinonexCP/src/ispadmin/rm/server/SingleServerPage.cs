@@ -9,6 +9,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
+using PoolSelectionData = Minonex.CP.ispadmin.sdpmgmt.PoolSelectionData;
 
 namespace Minonex.CP.ispadmin.rm.server {
 public abstract class SingleServerPage: ISPAdminPage

@@ -16,6 +16,18 @@ namespace Minonex.CP.ispadmin.rm.server
 	{
 		RegisterServerWizard _wizard;
 
+		public override void RenderForm()
+		{
+			Html html = new Html();
+			_wizard = new RegisterServerWizard();
+			_wizard.Title = _("MSGID_52");
+			_wizard.Submit += new EventHandler(WizardSubmit);
+			_wizard.CancelUrl = "resource_list.aspx";
+			_wizard.DoneUrl = "resource_list.aspx";
+			html += _wizard;
+			SetHtml(html);
+		}
+
 		private void WizardSubmit(object sender, EventArgs e)
 		{
 			try
@@ -69,7 +81,7 @@ namespace Minonex.CP.ispadmin.rm.server
 					IDictionaryEnumerator enumerator = servConfig.GetEnumerator();
 					while(enumerator.MoveNext())
 					{
-						servcompKeys[i] = enumerator.Key as ServiceComponentKey;
+						servcompKeys[i] = new ServiceComponentKey((int)enumerator.Key);
 						servcompConfigs[i] = enumerator.Value as EDictionary;
 						++i;
 					}

@@ -4,7 +4,9 @@ using System.Web.UI.WebControls;
 using Minonex.WVH;
 using Minonex.Lib;
 using Minonex.Lib.UI;
+using Minonex.Lib.UI.FormTable;
 using Minonex.Lib.UI.Fliplist;
+using Action = Minonex.Lib.UI.Fliplist.Action;
 using Minonex.CP;
 using Minonex.CP.Web;
 using Minonex.CP.Lib;
@@ -56,7 +58,7 @@ namespace Minonex.CP.ispadmin.rm.server
 				else
 				{
 					ResourceData serverData = new ResourceData();
-					serverData.id = Resource.rootId;
+					serverData.id = (int)Resource.rootId;
 					this.servicelist.DataSource = new ServiceInstanceData(serverData);
 				}
 				( this.servicelist.DataSource as ServiceInstanceData).ServerID = this.ServerID;

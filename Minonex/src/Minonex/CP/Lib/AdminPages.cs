@@ -18,6 +18,12 @@ namespace Minonex.CP.siteadmin
 			get { return Minonex.CP.Lib.Globals.WorkingDomain; }
 		}
 
+		/// <summary>The site the page works on, with its services.</summary>
+		public Minonex.WVH.SiteInfo SiteInfo
+		{
+			get { return Minonex.CP.Lib.Globals.WorkingSiteInfo(); }
+		}
+
 		private Minonex.Lib.WVH.EDictionary settings;
 
 		/// <summary>The site's own settings (its OU configuration "Settings", e.g. the alert addresses), read once per page.</summary>
@@ -33,14 +39,7 @@ namespace Minonex.CP.siteadmin
 	}
 
 	/// <summary>Site administrator's pages of one of the site's services.</summary>
-	public abstract class VirtualServicePage : SiteAdminPage
-	{
-		/// <summary>The site the page works on, with its services.</summary>
-		public Minonex.WVH.SiteInfo SiteInfo
-		{
-			get { return Minonex.CP.Lib.Globals.WorkingSiteInfo(); }
-		}
-	}
+	public abstract class VirtualServicePage : SiteAdminPage { }
 
 	/// <summary>Site administrator's pages of a service plug-in (its back end: the selected site service component).</summary>
 	public abstract class VirtualServiceComponentOrgAdminPage : VirtualServicePage { }
@@ -76,8 +75,46 @@ namespace Minonex.CP.ispadmin
 		}
 	}
 
-	/// <summary>ISP administrator's pages of a service plug-in on a server (the selected service component).</summary>
-	public abstract class ServiceComponentInstancePage : Minonex.CP.Lib.ISPAdminPage { }
+	/// <summary>
+	/// ISP administrator's pages of a service plug-in on a server: the service component selected
+	/// (LoginLevelData "SelectedServiceComponentID") on the server selected ("SelectedResourceID"),
+	/// both also taken from the page's address.
+	/// </summary>
+	public abstract class ServiceComponentInstancePage : Minonex.CP.Lib.ISPAdminPage
+	{
+		private Minonex.WVH.ServiceComponentInstanceData instance;
+
+		protected override void ReadQueryString()
+		{
+			string resource = Request.QueryString["SelectedResourceID"];
+			string component = Request.QueryString["SelectedServiceComponentID"];
+			if (resource != null)
+				Minonex.CP.Lib.Globals.LoginLevelData["SelectedResourceID"] = Int32.Parse(resource);
+			if (component != null)
+				Minonex.CP.Lib.Globals.LoginLevelData["SelectedServiceComponentID"] = new Minonex.WVH.ServiceComponentKey(Int32.Parse(component));
+		}
+
+		/// <summary>The selected component's instance on the selected server, read once per page.</summary>
+		public Minonex.WVH.ServiceComponentInstanceData ServiceComponentInstanceData
+		{
+			get
+			{
+				if (instance == null)
+				{
+					object resource = Minonex.CP.Lib.Globals.LoginLevelData["SelectedResourceID"];
+					Minonex.WVH.ServiceComponentKey component = Minonex.CP.Lib.Globals.LoginLevelData["SelectedServiceComponentID"] as Minonex.WVH.ServiceComponentKey;
+					if (resource == null || component == null)
+						throw new Minonex.WVH.InternalErrorException("No service component selected");
+					foreach (Minonex.WVH.ServiceComponentInstanceData data in ProvEngine.GetServiceComponentInstanceList(new Minonex.ResourceManager.ResourceData((int)resource)))
+						if (data.ServiceComponentID.ID == component.ID)
+							instance = data;
+					if (instance == null)
+						throw new Minonex.WVH.InternalErrorException("The selected service component is not on the server");
+				}
+				return instance;
+			}
+		}
+	}
 }
 
 namespace Minonex.CP.useradmin

@@ -118,11 +118,11 @@ namespace Minonex.CP.Lib
 		public static string ISPAdminPath { get { return ApplicationPath + "/ispadmin"; } }
 		public static string OrgAdminPath { get { return ApplicationPath + "/siteadmin"; } }
 		public static string UserAdminPath { get { return ApplicationPath + "/useradmin"; } }
-		public static string LoginPath { get { return ApplicationPath + "/login/LoginPage.aspx"; } }
+		public static string LoginPath { get { return ApplicationPath + "/login/Login.aspx"; } }
 		public static string LogoutPath { get { return ApplicationPath + "/login/Logout.aspx"; } }
 		public static string TimeOutPath { get { return ApplicationPath + "/timedout.aspx"; } }
-		/// <summary>Folder of the style sheets (styles/SKIN/styles.css).</summary>
-		public static string CssPath { get { return ApplicationPath; } }
+		/// <summary>Folder of the style sheets (styles/SKIN/styles.css), where the skin upload puts a skin's files.</summary>
+		public static string CssPath { get { return ApplicationPath + "/common/css"; } }
 		public static string ImagePath { get { return ApplicationPath + "/images"; } }
 		public static string AddImagePath(string image) { return ImagePath + "/" + image; }
 

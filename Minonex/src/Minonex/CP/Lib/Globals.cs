@@ -61,10 +61,20 @@ namespace Minonex.CP.Lib
 			}
 		}
 
-		/// <summary>The site (organization) the current login level works on.</summary>
+		/// <summary>
+		/// The site (organization) the current login level works on: for a site's administrator or user the login's
+		/// own site, asked of the engine once per login level.
+		/// </summary>
 		public static Minonex.WVH.SiteInfo WorkingSiteInfo()
 		{
-			return (Minonex.WVH.SiteInfo)LoginLevelData["WorkingSiteInfo"];
+			Minonex.WVH.SiteInfo site = (Minonex.WVH.SiteInfo)LoginLevelData["WorkingSiteInfo"];
+			Minonex.WVH.LoginInfo login = site == null && !Minonex.CP.ConnectionManager.IsStackEmpty ? CurrentLogin : null;
+			if (login != null && (login.role == Minonex.WVH.LoginRole.Customer || login.role == Minonex.WVH.LoginRole.EndUser))
+			{
+				site = Minonex.CP.ConnectionManager.CurrentProvEngine().GetSiteInfo(new Minonex.WVH.OUKey(login.OUID));
+				LoginLevelData["WorkingSiteInfo"] = site;
+			}
+			return site;
 		}
 
 		/// <summary>The domain of the working site (its name).</summary>

@@ -9,12 +9,18 @@ namespace Minonex.CP.services
 	/// <summary>
 	/// Finds the front-end plug-in object of a service or component: the plug-in classes (the panel's
 	/// loaded assemblies' non-abstract classes of the plug-in kinds, made without arguments) are indexed
-	/// once by kind and plug-in ID (name and version, name ignoring case); each call hands out a new
+	/// by kind and plug-in ID (name and version, name ignoring case); each call hands out a new
 	/// object. A service without a front end of that kind gives null.
 	/// </summary>
 	public class ServiceManager
 	{
 		private static Hashtable plugins;
+
+		// an assembly loaded later may hold plug-ins: index again at the next lookup
+		static ServiceManager()
+		{
+			AppDomain.CurrentDomain.AssemblyLoad += delegate { plugins = null; };
+		}
 
 		private static Hashtable Plugins
 		{
@@ -66,11 +72,15 @@ namespace Minonex.CP.services
 			return kind.Name + "|" + (id.Name == null ? "" : id.Name.ToLower()) + "|" + id.Version;
 		}
 
+		/// <summary>The plug-in class of a kind (Service, ServiceComponent, ...) and ID; null when none is loaded.</summary>
+		public static Type FindType(Type kind, ServiceComponentID id)
+		{
+			return id == null ? null : (Type)Plugins[Key(kind, id)];
+		}
+
 		private static object Find(Type kind, ServiceComponentID id)
 		{
-			if (id == null)
-				return null;
-			Type type = (Type)Plugins[Key(kind, id)];
+			Type type = FindType(kind, id);
 			return type == null ? null : Activator.CreateInstance(type);
 		}
 
@@ -82,6 +92,12 @@ namespace Minonex.CP.services
 		public static IPageNavigation GetService(ServiceData service)
 		{
 			return (IPageNavigation)Find(typeof(Minonex.WVH.ServiceFrontendPlugin.Service), new ServiceComponentID(service.Name, service.Version));
+		}
+
+		/// <summary>The service's plug-in as a reseller, site or user has the service.</summary>
+		public static IPageNavigation GetService(GenericServiceData service)
+		{
+			return (IPageNavigation)Find(typeof(Minonex.WVH.ServiceFrontendPlugin.Service), new ServiceComponentID(service.ServiceName, service.ServiceVersion));
 		}
 
 		public static IPageNavigation GetServiceComponent(ComponentData component)

@@ -8,12 +8,19 @@ namespace Minonex.Lib.Backend
 	{
 		/// <summary>
 		/// Makes the folder link a junction to target, or (delete) removes the junction link, with
-		/// the linkd tool; throws when the tool fails.
+		/// the linkd tool (off Windows: a symbolic link, with ln and rm); throws when the tool fails.
 		/// </summary>
 		public static void Linkd(string link, string target, bool delete)
 		{
 			string args = delete ? "\"" + link + "\" /D" : "\"" + link + "\" \"" + target + "\"";
-			ProcessStartInfo info = new ProcessStartInfo("linkd.exe", args);
+			string tool = "linkd.exe";
+			if (Path.DirectorySeparatorChar == '/')
+			{
+				// No junctions nor linkd off Windows: a symbolic link does the same work.
+				tool = delete ? "rm" : "ln";
+				args = delete ? "\"" + link.Replace('\\', '/') + "\"" : "-s \"" + target.Replace('\\', '/') + "\" \"" + link.Replace('\\', '/') + "\"";
+			}
+			ProcessStartInfo info = new ProcessStartInfo(tool, args);
 			info.UseShellExecute = false;
 			info.CreateNoWindow = true;
 			info.RedirectStandardOutput = true;
@@ -22,7 +29,7 @@ namespace Minonex.Lib.Backend
 				string output = p.StandardOutput.ReadToEnd();
 				p.WaitForExit();
 				if (p.ExitCode != 0)
-					throw new IOException("linkd " + args + " failed: " + output);
+					throw new IOException(tool + " " + args + " failed: " + output);
 			}
 		}
 

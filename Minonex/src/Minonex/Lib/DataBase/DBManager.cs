@@ -186,6 +186,16 @@ namespace Minonex.Lib.DataBase
 				values.Add(value);
 			}
 
+			/// <summary>Column, value, column, value, ...: each column must equal the value after it.</summary>
+			public SearchString(string[] fieldsAndValues)
+			{
+				for (int i = 0; i + 1 < fieldsAndValues.Length; i += 2)
+				{
+					fields.Add(fieldsAndValues[i]);
+					values.Add(fieldsAndValues[i + 1]);
+				}
+			}
+
 			public void AddWhere(string whereClause)
 			{
 				if (whereClause != null && whereClause != "")

@@ -11,6 +11,10 @@ namespace Minonex.Lib.DataBase
 		[XmlArrayItem(typeof(Comparison))]
 		[XmlArrayItem(typeof(CompositeComparison))]
 		public ArrayList Comparisons = new ArrayList();
+		/// <summary>At most this many results (0: all), in the order of the SearchOrder items of OrderBy.</summary>
+		public int Limit;
+		[XmlArrayItem(typeof(SearchOrder))]
+		public ArrayList OrderBy = new ArrayList();
 
 		public void AddComparison(Comparison comparison)
 		{
@@ -20,6 +24,21 @@ namespace Minonex.Lib.DataBase
 		public void AddComparison(string field, object value)
 		{
 			AddComparison(new Comparison(field, value));
+		}
+	}
+
+	/// <summary>Sorts the results of a search by the named field, ascending or descending.</summary>
+	public class SearchOrder
+	{
+		public string Field;
+		public bool Ascending;
+
+		public SearchOrder() {}
+
+		public SearchOrder(string field, bool ascending)
+		{
+			Field = field;
+			Ascending = ascending;
 		}
 	}
 

@@ -29,10 +29,10 @@ namespace Minonex.Lib.UI
 			return GlobalStrings.GetString(str);
 		}
 
-		/// <summary>The web application's address (its virtual path, without a trailing "/").</summary>
+		/// <summary>The web application's address (its virtual path, without a trailing "/"); pages ask for it in their constructors.</summary>
 		public string GetApplicationPath()
 		{
-			return Request.ApplicationPath.TrimEnd('/');
+			return System.Web.HttpContext.Current.Request.ApplicationPath.TrimEnd('/');
 		}
 
 		/// <summary>Builds the page's content (SetHtml); a page without own content shows none.</summary>

@@ -115,3 +115,17 @@ namespace Minonex.Lib.UI.PasswordHint
 		public string SecretAnswer { get { return (string)GetFormProperties()["secretAnswer"]; } }
 	}
 }
+
+namespace Minonex.Lib.UI.PasswordHint
+{
+	/// <summary>Tells the user the password was sent by e-mail; its one button raises "ok".</summary>
+	public class PasswordCommunication : FormTable.FormTable
+	{
+		public PasswordCommunication(Unit width)
+		{
+			Width = width;
+			Rows.Add(new SubtitleRow(_("The password has been sent to your e-mail address.")));
+			AddButton("ok", _("OK"), false);
+		}
+	}
+}

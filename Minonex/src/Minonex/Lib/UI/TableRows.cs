@@ -17,26 +17,31 @@ namespace Minonex.Lib.UI
 		public Control HelpControl;
 		public int ColumnSpan = 1;
 
+		/// <summary>The row's one cell is there from the start: callers may add controls to Cells[0] (after the title).</summary>
+		public TitleTableRow()
+		{
+			Cells.Add(new TableCell());
+		}
+
 		protected override void OnPreRender(EventArgs e)
 		{
-			Cells.Clear();
 			CssClass = "tableContent-title";
-			TableCell cell = new TableCell();
+			TableCell cell = Cells[0];
 			cell.ColumnSpan = ColumnSpan;
+			int at = 0;
 			if (ImageUrl != null && ImageUrl != "")
 			{
 				Image image = new Image();
 				image.ImageUrl = ImageUrl;
 				image.AlternateText = "";
-				cell.Controls.Add(image);
-				cell.Controls.Add(new LiteralControl(" "));
+				cell.Controls.AddAt(at++, image);
+				cell.Controls.AddAt(at++, new LiteralControl(" "));
 			}
-			cell.Controls.Add(new LiteralControl(HttpUtility.HtmlEncode(Text)));
+			cell.Controls.AddAt(at++, new LiteralControl(HttpUtility.HtmlEncode(Text)));
 			if (HelpControl != null)
-				cell.Controls.Add(HelpControl);
+				cell.Controls.AddAt(at++, HelpControl);
 			if (Description != null && Description != "")
-				cell.Controls.Add(new LiteralControl("<div class=\"tableContent-description\">" + HttpUtility.HtmlEncode(Description) + "</div>"));
-			Cells.Add(cell);
+				cell.Controls.AddAt(at++, new LiteralControl("<div class=\"tableContent-description\">" + HttpUtility.HtmlEncode(Description) + "</div>"));
 			base.OnPreRender(e);
 		}
 	}

@@ -6,13 +6,21 @@ using Minonex.Lib.UI.I18N;
 
 namespace Minonex.Lib.UI
 {
+	/// <summary>An item of a toolbar or of a list's global actions: it makes the control shown for it.</summary>
+	public interface IToolbarItem
+	{
+		Control CreateControl();
+	}
+
 	/// <summary>A link on a toolbar (or a list's global actions): caption and page; a disabled link shows as text.</summary>
-	public class ToolbarLink
+	public class ToolbarLink : IToolbarItem
 	{
 		public string Text;
 		public string NavigateUrl;
 		public string ID;
 		public bool Enabled = true;
+
+		public ToolbarLink() { }
 
 		public ToolbarLink(string text, string url) : this(text, url, null) { }
 
@@ -82,9 +90,9 @@ namespace Minonex.Lib.UI
 			get { return items; }
 		}
 
-		public void AddItem(ToolbarLink link)
+		public void AddItem(IToolbarItem item)
 		{
-			items.Add(link);
+			items.Add(item);
 		}
 
 		/// <summary>A command item: choosing it raises ToolbarCommand with the command name.</summary>
@@ -106,7 +114,7 @@ namespace Minonex.Lib.UI
 			{
 				if (!first)
 					Controls.Add(new LiteralControl(vertical ? "<br/>" : (NeedSeparator ? " | " : " ")));
-				ToolbarLink link = item as ToolbarLink;
+				IToolbarItem link = item as IToolbarItem;
 				if (link != null)
 				{
 					Controls.Add(link.CreateControl());

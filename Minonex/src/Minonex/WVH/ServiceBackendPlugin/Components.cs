@@ -29,6 +29,7 @@ namespace Minonex.WVH.ServiceBackendPlugin
 	/// <summary>A site's instance of a service component.</summary>
 	public interface IVirtualServiceComponent
 	{
+		VirtualServiceComponentData Data { get; }
 	}
 
 	/// <summary>

@@ -72,7 +72,9 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 		ServiceComponentForm OverviewForm();
 		ServiceComponentForm CreateSitePlan();
 		ServiceComponentForm EditSitePlan();
-		ServiceComponentForm OverviewSitePlan();
+		/// <summary>The service component (key) and the site's component data the panel made the plug-in object for.</summary>
+		ServiceComponentKey ServiceComponentID { get; set; }
+		VirtualServiceComponentData VirtualServiceComponentData { get; set; }
 	}
 
 	/// <summary>What the panel's lists and home pages show of a plug-in: its icon and its shortcut links.</summary>
@@ -80,6 +82,7 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 	{
 		string IconURL { get; }
 		ShortcutLink[] ShortcutURLs { get; }
+		string OverviewPageURL { get; }
 	}
 
 	/// <summary>Common part of the front-end plug-in classes.</summary>
@@ -100,6 +103,25 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 
 		public string IconURL { get { return Icon; } }
 		public ShortcutLink[] ShortcutURLs { get { return Shortcuts; } }
+		public string OverviewPageURL { get { return OverviewPage; } }
+		public ShortcutLink[] ParentActionURLs { get { return ParentActions; } }
+
+		private ServiceComponentKey serviceComponentID;
+		private VirtualServiceComponentData virtualServiceComponentData;
+
+		/// <summary>The service component (key) the panel made this plug-in object for.</summary>
+		public ServiceComponentKey ServiceComponentID
+		{
+			get { return serviceComponentID; }
+			set { serviceComponentID = value; }
+		}
+
+		/// <summary>The site's component (with its configuration) the panel made this plug-in object for (a user's: the site's component it belongs to).</summary>
+		public VirtualServiceComponentData VirtualServiceComponentData
+		{
+			get { return virtualServiceComponentData; }
+			set { virtualServiceComponentData = value; }
+		}
 
 		/// <summary>Quotas the plug-in adds to a plan; none unless the plug-in names them.</summary>
 		public virtual QuotaObject[] QuotaObjects
@@ -131,33 +153,26 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 	public abstract class ServiceComponent : FrontendPluginComponent { }
 
 	/// <summary>A service's plug-in at the level of one site (organization).</summary>
-	public abstract class VirtualServiceComponent : FrontendPluginComponent
-	{
-		/// <summary>The service component (key) the panel made this plug-in object for.</summary>
-		public ServiceComponentKey ServiceComponentID;
-
-		/// <summary>The site's component (with its configuration) the panel made this plug-in object for.</summary>
-		public VirtualServiceComponentData VirtualServiceComponentData;
-	}
+	public abstract class VirtualServiceComponent : FrontendPluginComponent { }
 
 	/// <summary>A service's plug-in at the level of one user of a site.</summary>
-	public abstract class VirtualServiceComponentUser : FrontendPluginComponent, IVirtualServiceComponentUser
-	{
-		private VirtualServiceComponentData virtualServiceComponentData;
-
-		/// <summary>The site's component (with its configuration) the user's component belongs to.</summary>
-		public VirtualServiceComponentData VirtualServiceComponentData
-		{
-			get { return virtualServiceComponentData; }
-			set { virtualServiceComponentData = value; }
-		}
-	}
+	public abstract class VirtualServiceComponentUser : FrontendPluginComponent, IVirtualServiceComponentUser { }
 
 	/// <summary>A whole service's plug-in at the level of the ISP (the service on all its servers).</summary>
 	public abstract class Service : FrontendPluginComponent { }
 
 	/// <summary>A whole service's plug-in at the level of one site (the service that holds the components).</summary>
-	public abstract class VirtualService : FrontendPluginComponent, IVirtualService { }
+	public abstract class VirtualService : FrontendPluginComponent, IVirtualService
+	{
+		private VirtualServiceData virtualServiceData;
+
+		/// <summary>The site's service (with its configuration) the panel made this plug-in object for.</summary>
+		public VirtualServiceData VirtualServiceData
+		{
+			get { return virtualServiceData; }
+			set { virtualServiceData = value; }
+		}
+	}
 
 	/// <summary>A whole service's plug-in at the level of one user of a site.</summary>
 	public abstract class VirtualServiceUser : FrontendPluginComponent, IVirtualServiceUser { }
@@ -166,15 +181,22 @@ namespace Minonex.WVH.ServiceFrontendPlugin
 	public interface IOrganizationPlan
 	{
 		QuotaObject[] QuotaObjects { get; }
+		ServiceComponentForm OverviewSitePlan();
+	}
+
+	/// <summary>Links a plug-in shows on its parent's pages (the user list of a site).</summary>
+	public interface IParentActions
+	{
+		ShortcutLink[] ParentActionURLs { get; }
 	}
 
 	/// <summary>The kinds of plug-in object the panel asks for (ServiceManager finds them by plug-in ID).</summary>
-	public interface IVirtualService : IVirtualServiceComponent { }
-	public interface IServiceComponentInstance : IVirtualServiceComponent { }
-	public interface IVirtualServiceComponentUser : IVirtualServiceComponent
+	public interface IVirtualService : IVirtualServiceComponent
 	{
-		VirtualServiceComponentData VirtualServiceComponentData { get; set; }
+		VirtualServiceData VirtualServiceData { get; set; }
 	}
+	public interface IServiceComponentInstance : IVirtualServiceComponent { }
+	public interface IVirtualServiceComponentUser : IVirtualServiceComponent, IParentActions { }
 	public interface IVirtualServiceUser : IVirtualServiceComponent { }
 
 	/// <summary>The service cannot be moved to another server once a site has it.</summary>

@@ -42,7 +42,7 @@ namespace Minonex.CP.Lib.Commands
 		public Command this[string id] { get { return (Command)commands[id]; } }
 	}
 
-	public class CommandGlobals
+	public partial class CommandGlobals
 	{
 		/// <summary>The site administrator's commands, their pages under the site admin root.</summary>
 		public static CommandCollection Commands

@@ -157,7 +157,37 @@ namespace Minonex.CP.Lib.Pages
 		protected override void OnInit(EventArgs e)
 		{
 			base.OnInit(e);
+			SetSkinIcons();
 			ReadQueryString();
+		}
+
+		/// <summary>
+		/// The icons of the login's skin (LoginLevelData "IconPath", which the lists read): set once per login
+		/// (an automatic login sets its own) from the level's "Settings" (CurrentSkin, else DefaultSkin), and
+		/// anew while a skin is previewed in the session. Skins 0 and 1 are the system's default skin.
+		/// </summary>
+		private void SetSkinIcons()
+		{
+			System.Web.SessionState.HttpSessionState session = Context == null ? null : Context.Session;
+			if (session == null)
+				return;
+			object skin = session[Constants.SKIN_CONFIG_PREVIEW];
+			if (skin == null && Globals.LoginLevelData["IconPath"] != null || Minonex.CP.ConnectionManager.IsStackEmpty || Login == null)
+				return;
+			if (skin == null)
+			{
+				try
+				{
+					System.Collections.IDictionary settings = Minonex.CP.ConnectionManager.CurrentProvEngine().GetOUConfig("Settings", "None");
+					skin = settings == null ? null : settings[Constants.SKIN_CONFIG_CURRENT] != null ? settings[Constants.SKIN_CONFIG_CURRENT] : settings[Constants.SKIN_CONFIG_DEFAULT];
+				}
+				catch (Exception)
+				{
+					skin = null;
+				}
+			}
+			string name = skin == null || skin.ToString() == "0" || skin.ToString() == "1" ? Constants.SYSTEMS_DEFAULT_SKIN : skin.ToString();
+			Globals.LoginLevelData["IconPath"] = Globals.CssPath + "/styles/" + name + "/images/icons/";
 		}
 
 		protected override void CreateChildControls()
@@ -222,6 +252,41 @@ namespace Minonex.CP.Lib.Pages
 			EnsureChildControls();
 			toolbarArea.Controls.Clear();
 			toolbarArea.Controls.Add(toolbar);
+		}
+
+		/// <summary>The toolbar shown above the content (SetDiveInToolbar); setting null takes it away.</summary>
+		public WebControl TopToolBar
+		{
+			get
+			{
+				EnsureChildControls();
+				return toolbarArea.Controls.Count > 0 ? toolbarArea.Controls[0] as WebControl : null;
+			}
+			set
+			{
+				if (value != null)
+					SetDiveInToolbar(value);
+				else
+				{
+					EnsureChildControls();
+					toolbarArea.Controls.Clear();
+				}
+			}
+		}
+
+		/// <summary>Whether the page shows its toolbar area.</summary>
+		public bool HasTopToolBar
+		{
+			get
+			{
+				EnsureChildControls();
+				return toolbarArea.Visible;
+			}
+			set
+			{
+				EnsureChildControls();
+				toolbarArea.Visible = value;
+			}
 		}
 
 		/// <summary>Shows the given content as the page's content.</summary>

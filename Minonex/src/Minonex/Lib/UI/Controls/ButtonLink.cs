@@ -1,4 +1,5 @@
 using System;
+using System.Web.UI;
 using System.Web.UI.WebControls;
 
 namespace Minonex.Lib.UI.Controls
@@ -13,6 +14,28 @@ namespace Minonex.Lib.UI.Controls
 			base.OnPreRender(e);
 			if (NavigateUrl != null)
 				OnClientClick = "window.location.href='" + ResolveUrl(NavigateUrl).Replace("\\", "\\\\").Replace("'", "\\'") + "'; return false;";
+		}
+	}
+
+	/// <summary>A button that only shows Message in the browser (without posting the form).</summary>
+	public class AlertButton : Button
+	{
+		public string Message;
+
+		protected override void OnPreRender(EventArgs e)
+		{
+			base.OnPreRender(e);
+			OnClientClick = "alert('" + (Message == null ? "" : Message.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "").Replace("\n", "\\n")) + "'); return false;";
+		}
+	}
+
+	/// <summary>Space between two panels of a page, one above the other.</summary>
+	public class SpacerVertical : WebControl
+	{
+		public SpacerVertical() : base(HtmlTextWriterTag.Div)
+		{
+			CssClass = "spacer-vertical";
+			Height = Unit.Pixel(10);
 		}
 	}
 }

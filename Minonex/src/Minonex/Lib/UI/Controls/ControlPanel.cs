@@ -1,8 +1,9 @@
 using System.Collections;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using Minonex.Lib.UI.Controls;
 
-namespace Minonex.Lib.UI.Controls
+namespace Minonex.Lib.UI
 {
 	/// <summary>A titled box of icon rows (a home page's panel of a service or of commands).</summary>
 	public class ControlPanel : WebControl, INamingContainer
@@ -32,7 +33,10 @@ namespace Minonex.Lib.UI.Controls
 				Controls.Add(row);
 		}
 	}
+}
 
+namespace Minonex.Lib.UI.Controls
+{
 	/// <summary>A row of icons of a ControlPanel.</summary>
 	public class ControlPanelRow : WebControl, INamingContainer
 	{

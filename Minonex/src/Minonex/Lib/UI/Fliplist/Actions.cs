@@ -29,6 +29,15 @@ namespace Minonex.Lib.UI.Fliplist
 		private string confirmationMsg;
 		/// <summary>Name of a yes/no column: the action shows only in rows where it is true (null: in every row).</summary>
 		public string EnableDisplayField;
+		/// <summary>Column whose value the action hands on (or puts into its address) instead of the list's key.</summary>
+		public string DataField;
+		/// <summary>
+		/// Name of a yes/no column for an action that turns something off or on (ActionType.D): in rows where it
+		/// is true the action reads OnText and sends "suspendresume?suspend", elsewhere OffText and "suspendresume?resume".
+		/// </summary>
+		public string StatusField;
+		public string OnText;
+		public string OffText;
 
 		/// <summary>What the browser asks before the action is sent (setting it makes the action ask).</summary>
 		public string ConfirmationMsg
@@ -45,6 +54,63 @@ namespace Minonex.Lib.UI.Fliplist
 			CommandName = GetCommandName(type);
 			Text = GetText(type);
 			Confirm = confirm || type == ActionType.DeleteJavaScript || type == ActionType.ConfirmDeleteAction;
+		}
+
+		/// <summary>An action shown only in rows whose enableDisplayField is true.</summary>
+		public Action(string enableDisplayField, ActionType type) : this(type)
+		{
+			EnableDisplayField = enableDisplayField;
+		}
+
+		/// <summary>An off/on action: onText in rows whose statusField is true, offText in the others.</summary>
+		public Action(string statusField, ActionType type, string onText, string offText) : this(type)
+		{
+			StatusField = statusField;
+			OnText = onText;
+			OffText = offText;
+		}
+
+		public Action(string enableDisplayField, string statusField, ActionType type, string onText, string offText)
+			: this(statusField, type, onText, offText)
+		{
+			EnableDisplayField = enableDisplayField;
+		}
+
+		public static Action Overview
+		{
+			get { return new Action(ActionType.Overview); }
+		}
+
+		public static Action Edit
+		{
+			get { return new Action(ActionType.Edit); }
+		}
+
+		public static Action Remove
+		{
+			get { return new Action(ActionType.Remove); }
+		}
+
+		/// <summary>Shows the row's summary (command "overview").</summary>
+		public static Action VIEW_SUMMARY
+		{
+			get
+			{
+				Action action = new Action(ActionType.Overview);
+				action.Text = "View summary";
+				return action;
+			}
+		}
+
+		/// <summary>Manages the row's item (command "edit").</summary>
+		public static Action MANAGE
+		{
+			get
+			{
+				Action action = new Action(ActionType.Edit);
+				action.Text = "Manage";
+				return action;
+			}
 		}
 
 		/// <summary>A remove action (pages give it to a column as its only action: Actions = Action.DELETE).</summary>
@@ -86,6 +152,10 @@ namespace Minonex.Lib.UI.Fliplist
 					return "view";
 				case ActionType.Separator:
 					return "";
+				case ActionType.S:
+					return "overview";
+				case ActionType.D:
+					return "suspendresume";
 				default:
 					return type.ToString().ToLower();
 			}
@@ -99,6 +169,7 @@ namespace Minonex.Lib.UI.Fliplist
 				case "edit": return "Edit";
 				case "view": return "View";
 				case "viewusage": return "View usage";
+				case "overview": return type == ActionType.S ? "Shortcuts" : "Overview";
 				default: return type.ToString();
 			}
 		}
@@ -108,6 +179,10 @@ namespace Minonex.Lib.UI.Fliplist
 	public class ActionLink : Action
 	{
 		public string UrlFormat;
+		/// <summary>The key is URL-encoded where it is a query value (the column's EncodeUrl sets it).</summary>
+		public bool EncodeUrl = true;
+		/// <summary>The frame (or window) the page opens in; null: the list's own.</summary>
+		public string TargetFrame;
 
 		public ActionLink(ActionType type, string urlFormat) : base(type, false)
 		{
@@ -149,7 +224,7 @@ namespace Minonex.Lib.UI.Fliplist
 		{
 			string value = Convert.ToString(key);
 			int at = UrlFormat.IndexOf("{0}");
-			if (at > 0 && UrlFormat[at - 1] == '=')
+			if (EncodeUrl && at > 0 && UrlFormat[at - 1] == '=')
 				value = System.Web.HttpUtility.UrlEncode(value);
 			return String.Format(UrlFormat, value);
 		}

@@ -12,6 +12,10 @@ namespace Minonex.Lib.UI.Fliplist
 	{
 		public string KeyField;
 		public ActionCollection Actions = new ActionCollection();
+		/// <summary>Caption of a last action that logs in as the row's item (command "divein"); null: none.</summary>
+		public string diveInMessage;
+		/// <summary>Keys put into the links' addresses are URL-encoded.</summary>
+		public bool EncodeUrl = true;
 
 		public event CommandEventHandler Command;
 
@@ -51,18 +55,28 @@ namespace Minonex.Lib.UI.Fliplist
 					LinkButton button = new LinkButton();
 					button.Text = action.Text;
 					button.CommandName = action.CommandName;
-					// The list finds the column (and so the row key) from this.
-					button.CommandArgument = columnIndex.ToString();
+					// The list finds the column and the action (and so the value handed on) from this.
+					button.CommandArgument = columnIndex + "/" + i;
 					button.CausesValidation = false;
 					if (action.Confirm)
 						button.OnClientClick = "return confirm('" + action.ConfirmationMsg.Replace("\\", "\\\\").Replace("'", "\\'") + "');";
-					if (action.EnableDisplayField != null)
+					if (action.EnableDisplayField != null || action.StatusField != null)
 					{
 						button.Attributes["data-action"] = i.ToString();
 						button.DataBinding += new EventHandler(Button_DataBinding);
 					}
 					cell.Controls.Add(button);
 				}
+			}
+			if (diveInMessage != null)
+			{
+				LinkButton divein = new LinkButton();
+				divein.Text = diveInMessage;
+				divein.CommandName = "divein";
+				divein.CommandArgument = columnIndex + "/-1";
+				divein.CausesValidation = false;
+				cell.Controls.Add(new LiteralControl(" "));
+				cell.Controls.Add(divein);
 			}
 		}
 
@@ -80,7 +94,15 @@ namespace Minonex.Lib.UI.Fliplist
 			LinkButton button = (LinkButton)sender;
 			Action action = Actions[Int32.Parse(button.Attributes["data-action"])];
 			button.Attributes.Remove("data-action");
-			button.Visible = Shown(action, (DataGridItem)button.NamingContainer);
+			DataGridItem item = (DataGridItem)button.NamingContainer;
+			button.Visible = Shown(action, item);
+			if (action.StatusField != null)
+			{
+				object status = DataBinder.Eval(item.DataItem, action.StatusField);
+				bool on = status != null && status != DBNull.Value && Convert.ToBoolean(status);
+				button.Text = on ? action.OnText : action.OffText;
+				button.CommandName = action.CommandName + (on ? "?suspend" : "?resume");
+			}
 		}
 
 		private void Link_DataBinding(object sender, EventArgs e)
@@ -90,7 +112,10 @@ namespace Minonex.Lib.UI.Fliplist
 			ActionLink action = (ActionLink)Actions[Int32.Parse(link.Attributes["data-action"])];
 			link.Attributes.Remove("data-action");
 			link.Visible = Shown(action, item);
-			object key = DataBinder.Eval(item.DataItem, KeyField);
+			object key = DataBinder.Eval(item.DataItem, action.DataField != null ? action.DataField : KeyField);
+			action.EncodeUrl = EncodeUrl;
+			if (action.TargetFrame != null)
+				link.Target = action.TargetFrame;
 			link.NavigateUrl = action.RenderJavascriptValue(item, Convert.ToString(key), item.DataItem as System.Data.DataRowView);
 		}
 
@@ -102,14 +127,99 @@ namespace Minonex.Lib.UI.Fliplist
 		}
 	}
 
-	/// <summary>A column showing a data field as a link (DataNavigateUrlField/FormatString give the address).</summary>
+	/// <summary>
+	/// A column showing a data field as a link (DataNavigateUrlField/FormatString give the address; the value is
+	/// URL-encoded where it is a query value unless EncodeUrl is false). With an enable field, rows where that
+	/// field is false show the text without link.
+	/// </summary>
 	public class HLinkColumn : HyperLinkColumn
 	{
+		public bool EncodeUrl = true;
+		public string EnableLinkField;
+
 		public HLinkColumn(string dataField, string headerText)
 		{
 			DataTextField = dataField;
 			HeaderText = headerText;
 			SortExpression = dataField;
+		}
+
+		public HLinkColumn(string enableLinkField, string dataField, string headerText) : this(dataField, headerText)
+		{
+			EnableLinkField = enableLinkField;
+		}
+
+		protected override string FormatDataNavigateUrlValue(object dataUrlValue)
+		{
+			int at = DataNavigateUrlFormatString.IndexOf("{0}");
+			if (EncodeUrl && at > 0 && DataNavigateUrlFormatString[at - 1] == '=' && dataUrlValue != null && dataUrlValue != DBNull.Value)
+				dataUrlValue = System.Web.HttpUtility.UrlEncode(Convert.ToString(dataUrlValue));
+			return base.FormatDataNavigateUrlValue(dataUrlValue);
+		}
+
+		public override void InitializeCell(TableCell cell, int columnIndex, ListItemType itemType)
+		{
+			base.InitializeCell(cell, columnIndex, itemType);
+			if (EnableLinkField != null && cell.Controls.Count > 0 && cell.Controls[0] is HyperLink)
+				cell.Controls[0].DataBinding += new EventHandler(Link_DataBinding);
+		}
+
+		private void Link_DataBinding(object sender, EventArgs e)
+		{
+			HyperLink link = (HyperLink)sender;
+			object enabled = DataBinder.Eval(((DataGridItem)link.NamingContainer).DataItem, EnableLinkField);
+			if (enabled == null || enabled == DBNull.Value || !Convert.ToBoolean(enabled))
+				link.NavigateUrl = "";
+		}
+	}
+
+	/// <summary>
+	/// The state of two yes/no fields in one icon: both true, only the first, only the second, neither; each
+	/// state has its tool tip.
+	/// </summary>
+	public class MultiStatusColumn : DataGridColumn
+	{
+		public string FirstField;
+		public string SecondField;
+		public string IconPath;
+		public string StatusBothToolTip = "";
+		public string StatusOneFirstToolTip = "";
+		public string StatusOneSecondToolTip = "";
+		public string StatusNoneToolTip = "";
+
+		public MultiStatusColumn(string firstField, string secondField, string headerText, string iconPath)
+		{
+			FirstField = firstField;
+			SecondField = secondField;
+			HeaderText = headerText;
+			IconPath = iconPath;
+		}
+
+		public override void InitializeCell(TableCell cell, int columnIndex, ListItemType itemType)
+		{
+			base.InitializeCell(cell, columnIndex, itemType);
+			if (itemType == ListItemType.Item || itemType == ListItemType.AlternatingItem || itemType == ListItemType.SelectedItem)
+			{
+				LiteralControl icon = new LiteralControl();
+				icon.DataBinding += new EventHandler(Icon_DataBinding);
+				cell.Controls.Add(icon);
+			}
+		}
+
+		private static bool On(object item, string field)
+		{
+			object value = DataBinder.Eval(item, field);
+			return value != null && value != DBNull.Value && Convert.ToBoolean(value);
+		}
+
+		private void Icon_DataBinding(object sender, EventArgs e)
+		{
+			LiteralControl icon = (LiteralControl)sender;
+			object item = ((DataGridItem)icon.NamingContainer).DataItem;
+			bool first = On(item, FirstField), second = On(item, SecondField);
+			string image = first && second ? "status_up.gif" : !first && !second ? "status_down.gif" : "status_partial.gif";
+			string tip = HtmlUtil.Encode(first ? (second ? StatusBothToolTip : StatusOneFirstToolTip) : (second ? StatusOneSecondToolTip : StatusNoneToolTip));
+			icon.Text = "<img src=\"" + HtmlUtil.Encode(IconPath + "/" + image) + "\" alt=\"" + tip + "\" title=\"" + tip + "\" border=\"0\" />";
 		}
 	}
 }
@@ -256,16 +366,31 @@ namespace Minonex.Lib.UI.Fliplist
 
 namespace Minonex.Lib.UI.Fliplist
 {
-	/// <summary>A named search of a list: the comparisons the rows must meet (none: all rows).</summary>
+	/// <summary>A named search of a list: the comparisons the rows must meet (none: all rows); Icon is shown beside it when chosen.</summary>
 	public class Filter
 	{
 		public string Name;
+		public string Icon;
 		public Minonex.Lib.DataBase.Comparison[] Comparisons;
 
-		public Filter(string name, Minonex.Lib.DataBase.Comparison[] comparisons)
+		public Filter(string name, params Minonex.Lib.DataBase.Comparison[] comparisons)
 		{
 			Name = name;
 			Comparisons = comparisons;
+		}
+
+		public Filter(string name, string icon, params Minonex.Lib.DataBase.Comparison[] comparisons) : this(name, comparisons)
+		{
+			Icon = icon;
+		}
+
+		/// <summary>The searches of a yes/no field: all rows, rows where it is true (onName), rows where it is false (offName).</summary>
+		public static Filter[] BooleanFilter(string field, string onName, string offName)
+		{
+			return new Filter[] {
+				new Filter(Minonex.Lib.UI.I18N.GlobalStrings.GetString("MSGID_276")),
+				new Filter(onName, new Minonex.Lib.DataBase.Comparison(field, 1)),
+				new Filter(offName, new Minonex.Lib.DataBase.Comparison(field, 0)) };
 		}
 	}
 

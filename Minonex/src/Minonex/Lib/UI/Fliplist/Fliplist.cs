@@ -23,13 +23,32 @@ namespace Minonex.Lib.UI.Fliplist
 		public DataSource DataSource;
 		public ArrayList GlobalActions = new ArrayList();
 		/// <summary>Rows whose searchable columns contain this text are shown; null or empty shows all.</summary>
-		public string Filter;
+		public string SearchText;
 
 		public event CommandEventHandler Command;
 
 		/// <summary>Named searches the list offers (a choice above it); the chosen one's comparisons select the rows of a DBDataSource.</summary>
 		public FilterCollection Filters = new FilterCollection();
 		private DropDownList filterChoice;
+		/// <summary>Shown instead of the rows when there are none.</summary>
+		public string NoItemsText;
+		private Label noItems = new Label();
+
+		/// <summary>The list's search: the filters it offers (the list's Filters).</summary>
+		public class SearchOptions
+		{
+			public readonly FilterCollection Filters;
+
+			public SearchOptions(FilterCollection filters)
+			{
+				Filters = filters;
+			}
+		}
+
+		public SearchOptions Search
+		{
+			get { return new SearchOptions(Filters); }
+		}
 
 		private DataGrid grid = new DataGrid();
 		private ArrayList searchable = new ArrayList();
@@ -111,6 +130,26 @@ namespace Minonex.Lib.UI.Fliplist
 				source.Invalidate();
 		}
 
+		/// <summary>The column the list is sorted by until a header is chosen.</summary>
+		public string SortField
+		{
+			get { return defaultSort; }
+			set { defaultSort = value; }
+		}
+
+		/// <summary>The list shows its first page again (its source changed).</summary>
+		public void ResetPageIndex()
+		{
+			grid.CurrentPageIndex = 0;
+		}
+
+		/// <summary>The rows are read from the source again and shown.</summary>
+		public void UpdateData()
+		{
+			InvalidateCache();
+			DataBind();
+		}
+
 		/// <summary>Passes a column's command (a row action) on to the list's Command handlers.</summary>
 		protected void ParentCommandHandler(object sender, CommandEventArgs e)
 		{
@@ -129,6 +168,12 @@ namespace Minonex.Lib.UI.Fliplist
 			set { ViewState["sort"] = value; }
 		}
 
+		/// <summary>The list is sorted in ascending order (not turned round by a second click on the column).</summary>
+		public bool SortAscending
+		{
+			get { return SortExpression == null || !SortExpression.EndsWith(" DESC"); }
+		}
+
 		/// <summary>The rows shown now: the current page of the source, filtered and sorted.</summary>
 		public DataView CurrentView()
 		{
@@ -142,12 +187,12 @@ namespace Minonex.Lib.UI.Fliplist
 			}
 			DataSource.SetActualDataSource();
 			DataView view = DataSource.GetPage(ShowAlwaysAllItems ? 0 : grid.CurrentPageIndex);
-			if (Filter != null && Filter != "")
+			if (SearchText != null && SearchText != "")
 			{
 				ArrayList terms = new ArrayList();
 				foreach (string field in searchable)
 					if (view.Table.Columns.Contains(field) && view.Table.Columns[field].DataType == typeof(string))
-						terms.Add("[" + field + "] LIKE '%" + Filter.Replace("'", "''").Replace("[", "[[]").Replace("%", "[%]").Replace("*", "[*]") + "%'");
+						terms.Add("[" + field + "] LIKE '%" + SearchText.Replace("'", "''").Replace("[", "[[]").Replace("%", "[%]").Replace("*", "[*]") + "%'");
 				view.RowFilter = terms.Count > 0 ? String.Join(" OR ", (string[])terms.ToArray(typeof(string))) : "";
 			}
 			string sort = SortExpression != null ? SortExpression : defaultSort;
@@ -169,15 +214,18 @@ namespace Minonex.Lib.UI.Fliplist
 
 		private void Grid_ItemCommand(object sender, DataGridCommandEventArgs e)
 		{
-			int columnIndex;
-			if (!(e.CommandArgument is string) || !Int32.TryParse((string)e.CommandArgument, out columnIndex)
+			int columnIndex, actionIndex;
+			string[] argument = e.CommandArgument is string ? ((string)e.CommandArgument).Split('/') : new string[0];
+			if (argument.Length != 2 || !Int32.TryParse(argument[0], out columnIndex) || !Int32.TryParse(argument[1], out actionIndex)
 				|| columnIndex < 0 || columnIndex >= grid.Columns.Count)
 				return;
 			ActionsColumn column = grid.Columns[columnIndex] as ActionsColumn;
 			if (column == null)
 				return;
+			string field = actionIndex >= 0 && actionIndex < column.Actions.Count && column.Actions[actionIndex].DataField != null
+				? column.Actions[actionIndex].DataField : column.KeyField;
 			DataView view = CurrentView();
-			object key = e.Item.ItemIndex >= 0 && e.Item.ItemIndex < view.Count ? view[e.Item.ItemIndex][column.KeyField] : null;
+			object key = e.Item.ItemIndex >= 0 && e.Item.ItemIndex < view.Count ? view[e.Item.ItemIndex][field] : null;
 			column.OnCommand(new CommandEventArgs(e.CommandName, key));
 		}
 
@@ -203,7 +251,7 @@ namespace Minonex.Lib.UI.Fliplist
 			{
 				if (i > 0)
 					toolbar.Controls.Add(new LiteralControl(" | "));
-				toolbar.Controls.Add(((ToolbarLink)links[i]).CreateControl());
+				toolbar.Controls.Add(((IToolbarItem)links[i]).CreateControl());
 			}
 			if (Filters.Count > 0)
 			{
@@ -214,9 +262,20 @@ namespace Minonex.Lib.UI.Fliplist
 					filterChoice.Items.Add(filter.Name);
 				toolbar.Controls.Add(new LiteralControl(" "));
 				toolbar.Controls.Add(filterChoice);
+				foreach (Filter filter in Filters.Values)
+					if (filter.Icon != null)
+					{
+						Image icon = new Image();
+						icon.ID = "filtericon";
+						toolbar.Controls.Add(new LiteralControl(" "));
+						toolbar.Controls.Add(icon);
+						break;
+					}
 			}
 			Controls.Add(toolbar);
 			Controls.Add(grid);
+			noItems.CssClass = "fliplist-empty";
+			Controls.Add(noItems);
 		}
 
 		/// <summary>Fills the list from its source (after the request's commands have run).</summary>
@@ -234,8 +293,18 @@ namespace Minonex.Lib.UI.Fliplist
 				if (grid.CurrentPageIndex >= pages)
 					grid.CurrentPageIndex = pages - 1;
 			}
-			grid.DataSource = CurrentView();
+			DataView view = CurrentView();
+			grid.DataSource = view;
 			grid.DataBind();
+			noItems.Text = HtmlUtil.Encode(NoItemsText);
+			noItems.Visible = view.Count == 0 && NoItemsText != null;
+			Image icon = FindControl("filtericon") as Image;
+			if (icon != null)
+			{
+				Filter chosen = Filters[filterChoice.SelectedIndex < 0 ? 0 : filterChoice.SelectedIndex];
+				icon.ImageUrl = chosen.Icon;
+				icon.Visible = chosen.Icon != null;
+			}
 		}
 
 		protected override void OnPreRender(EventArgs e)

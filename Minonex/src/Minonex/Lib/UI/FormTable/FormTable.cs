@@ -196,7 +196,7 @@ namespace Minonex.Lib.UI.FormTable
 				Command(this, e);
 		}
 
-		private void Button_Command(object sender, CommandEventArgs e)
+		protected void Button_Command(object sender, CommandEventArgs e)
 		{
 			OnCommand(e);
 		}
@@ -234,8 +234,9 @@ namespace Minonex.Lib.UI.FormTable
 				table.Rows.Add(tr);
 				shown.Add(row);
 			}
-			RenderButtons(table);
+			// The fields are part of the form first: a form's RenderButtons may look for them (FindControl).
 			Controls.Add(table);
+			RenderButtons(table);
 			// Values go in once the fields are part of the page, so shown values are kept across requests.
 			foreach (FormTableRow row in shown)
 				row.Created();
@@ -277,6 +278,12 @@ namespace Minonex.Lib.UI.FormTable
 		public void AddButton(string command, string text, bool causesValidation)
 		{
 			buttons.Add(new string[] { command, text, causesValidation ? "1" : "0" });
+		}
+
+		/// <summary>A button of the form's own that does not check the form's input (e.g. "no", "cancel").</summary>
+		public void AddButton(string command, string text)
+		{
+			AddButton(command, text, false);
 		}
 
 		private void AddButton(TableCell cell, string command, string text, bool validates)

@@ -174,9 +174,19 @@ namespace Minonex.Lib.UI.FormTable
 		/// <summary>The field column when the form edits: the field, then the extra text.</summary>
 		public virtual void CreateEditColumn(TableCell cell)
 		{
+			extraTextAdded = false;
 			CreateRightEditColumn(cell);
-			if (ExtraRightColumnText != null)
+			AddExtraText(cell);
+		}
+
+		private bool extraTextAdded;
+
+		/// <summary>Adds ExtraRightColumnText after the field (once, whether the row or the form adds it).</summary>
+		protected void AddExtraText(TableCell cell)
+		{
+			if (ExtraRightColumnText != null && !extraTextAdded)
 				cell.Controls.Add(new LiteralControl(Text(ExtraRightColumnText)));
+			extraTextAdded = true;
 		}
 
 		public abstract void CreateRightEditColumn(TableCell cell);
@@ -190,10 +200,18 @@ namespace Minonex.Lib.UI.FormTable
 		}
 	}
 
-	/// <summary>A heading line between groups of rows.</summary>
+	/// <summary>A heading line between groups of rows; with NavigateUrl the heading is a link to that address.</summary>
 	public class SubtitleRow : FormTableRow
 	{
+		public string NavigateUrl;
+		protected string CssClass = "tableContent-subtitle";
+
 		public SubtitleRow(string text) : base(text, FormTableFlags.None) { }
+
+		public SubtitleRow(string text, string navigateUrl) : this(text)
+		{
+			NavigateUrl = navigateUrl;
+		}
 
 		public override void CreateEditRow(TableRow row)
 		{
@@ -204,14 +222,26 @@ namespace Minonex.Lib.UI.FormTable
 		{
 			TableCell cell = new TableCell();
 			cell.ColumnSpan = 2;
-			cell.CssClass = "tableContent-subtitle";
-			cell.Controls.Add(new LiteralControl(Text(Label)));
+			cell.CssClass = CssClass;
+			if (NavigateUrl != null)
+				cell.Controls.Add(new LiteralControl("<a href=\"" + HttpUtility.HtmlAttributeEncode(NavigateUrl) + "\" target=\"_blank\">" + Text(Label) + "</a>"));
+			else
+				cell.Controls.Add(new LiteralControl(Text(Label)));
 			row.Cells.Add(cell);
 		}
 
 		public override void CreateRightEditColumn(TableCell cell) { }
 
 		public override void CreateRightOverviewColumn(TableCell cell) { }
+	}
+
+	/// <summary>The heading of a part of a form (larger than a SubtitleRow).</summary>
+	public class TitleRow : SubtitleRow
+	{
+		public TitleRow(string text) : base(text)
+		{
+			CssClass = "tableContent-title";
+		}
 	}
 
 	/// <summary>A row holding a value under its ID (GetFormProperties/SetFormProperties).</summary>
@@ -271,19 +301,36 @@ namespace Minonex.Lib.UI.FormTable
 		}
 	}
 
-	/// <summary>A text field (several lines when Rows is more than 1).</summary>
+	/// <summary>
+	/// A text field (several lines when Rows is more than 1). StringLenValidationRequired checks the length of
+	/// the input (StringLenMin to StringLenMax, no upper bound when StringLenMax is 0);
+	/// SpecialCharValidationRequired refuses the characters of InvalidCharacterValidator.
+	/// </summary>
 	public class TextBoxRow : FormTableDataRow
 	{
 		public int Rows = 1;
 		public int MaxLength;
 		/// <summary>Unit shown after the box or value (seconds, MB ...).</summary>
 		public Units Unit = Units.None;
+		/// <summary>Width of the box; TextWidth is its width in characters.</summary>
+		public System.Web.UI.WebControls.Unit InputWidth = System.Web.UI.WebControls.Unit.Empty;
+		public int TextWidth;
+		public bool StringLenValidationRequired;
+		public int StringLenMin;
+		public int StringLenMax;
+		public bool SpecialCharValidationRequired;
 
 		public TextBoxRow(string id, string label) : this(id, label, FormTableFlags.None) { }
 
 		public TextBoxRow(string id, string label, FormTableFlags flags) : base(id, label, flags) { }
 
-		public override void CreateRightEditColumn(TableCell cell)
+		public TextBoxRow(string id, string label, FormTableFlags flags, bool specialCharValidationRequired) : base(id, label, flags)
+		{
+			SpecialCharValidationRequired = specialCharValidationRequired;
+		}
+
+		/// <summary>The row's text box (ID, lines, length and width set), not yet added.</summary>
+		protected virtual WebControl CreateTextBox()
 		{
 			TextBox box = new TextBox();
 			box.ID = ID;
@@ -294,9 +341,19 @@ namespace Minonex.Lib.UI.FormTable
 			}
 			if (MaxLength > 0)
 				box.MaxLength = MaxLength;
+			if (!InputWidth.IsEmpty)
+				box.Width = InputWidth;
+			if (TextWidth > 0)
+				box.Columns = TextWidth;
+			return box;
+		}
+
+		public override void CreateRightEditColumn(TableCell cell)
+		{
+			WebControl box = CreateTextBox();
 			cell.Controls.Add(box);
 			m_dataControl = box;
-			AddUnit(cell);
+			AddUnits(cell);
 			CreateRightCellControls(cell);
 			AddValidators(cell, box);
 		}
@@ -304,7 +361,18 @@ namespace Minonex.Lib.UI.FormTable
 		public override void CreateRightOverviewColumn(TableCell cell)
 		{
 			base.CreateRightOverviewColumn(cell);
-			AddUnit(cell);
+			AddUnits(cell);
+		}
+
+		protected override void AddValidators(TableCell cell, Control text_control)
+		{
+			base.AddValidators(cell, text_control);
+			if (!Validate)
+				return;
+			if (StringLenValidationRequired)
+				cell.Controls.Add(new StringLengthValidator(text_control, Label, StringLenMin, StringLenMax));
+			if (SpecialCharValidationRequired)
+				cell.Controls.Add(new InvalidCharacterValidator(text_control, Label));
 		}
 
 		public static string UnitText(Units unit)
@@ -321,7 +389,7 @@ namespace Minonex.Lib.UI.FormTable
 			}
 		}
 
-		protected void AddUnit(TableCell cell)
+		protected void AddUnits(TableCell cell)
 		{
 			if (Unit != Units.None)
 				cell.Controls.Add(new LiteralControl(" " + UnitText(Unit)));
@@ -336,6 +404,11 @@ namespace Minonex.Lib.UI.FormTable
 		public TextAreaRow(string id, string label, FormTableFlags flags) : base(id, label, flags)
 		{
 			Rows = 5;
+		}
+
+		public TextAreaRow(string id, string label, int rows) : base(id, label, FormTableFlags.None)
+		{
+			Rows = rows;
 		}
 	}
 
@@ -474,6 +547,14 @@ namespace Minonex.Lib.UI.FormTable
 		}
 	}
 
+	/// <summary>The level (percent of a limit, 0 to 100) at which a warning is given.</summary>
+	public class WarningRow : RangeNumericRow
+	{
+		public WarningRow(string id, string label) : this(id, label, FormTableFlags.None) { }
+
+		public WarningRow(string id, string label, FormTableFlags flags) : base(id, label, 0, 100, flags) { }
+	}
+
 	/// <summary>
 	/// A number that may be unlimited (the value -1). With ShowUnlimited the field gets an "Unlimited" box;
 	/// a shown value of -1 reads "Unlimited".
@@ -584,6 +665,48 @@ namespace Minonex.Lib.UI.FormTable
 		public FQDNRow(string id, string label, FormTableFlags flags) : base(id, label, flags, Pattern, "domain name") { }
 	}
 
+	/// <summary>
+	/// Host names or IP addresses, separated by commas, semicolons or spaces; the row's value is the list
+	/// (string[]).
+	/// </summary>
+	public class FQDNListRow : PatternTextBoxRow
+	{
+		private const string Item = "(" + FQDNRow.Pattern + "|" + IPRow.Pattern + ")";
+		public const string Pattern = @"\s*" + Item + @"([\s,;]+" + Item + @")*[\s,;]*";
+		private static readonly char[] Separators = new char[] { ',', ';', ' ', '\t', '\r', '\n' };
+
+		public FQDNListRow(string id, string label) : this(id, label, FormTableFlags.None) { }
+
+		public FQDNListRow(string id, string label, FormTableFlags flags) : base(id, label, flags, Pattern, "list of host names or IP addresses") { }
+
+		protected override object GetDataItem()
+		{
+			object value = base.GetDataItem();
+			if (m_dataControl is TextBox)
+				return ((string)value).Split(Separators, StringSplitOptions.RemoveEmptyEntries);
+			return value;
+		}
+
+		protected override void OnDataItem(object item)
+		{
+			base.OnDataItem(item is string[] ? String.Join(", ", (string[])item) : item);
+		}
+	}
+
+	/// <summary>A list of host names or IP addresses kept as it was typed: the row's value is the text.</summary>
+	public class StoreFQDNListRow : FQDNListRow
+	{
+		public StoreFQDNListRow(string id, string label) : base(id, label) { }
+
+		public StoreFQDNListRow(string id, string label, FormTableFlags flags) : base(id, label, flags) { }
+
+		protected override object GetDataItem()
+		{
+			object value = base.GetDataItem();
+			return value is string[] ? String.Join(", ", (string[])value) : value;
+		}
+	}
+
 	public class IPRow : PatternTextBoxRow
 	{
 		public const string Pattern = @"((25[0-5]|2[0-4]\d|1\d\d|[1-9]?\d)\.){3}(25[0-5]|2[0-4]\d|1\d\d|[1-9]?\d)";
@@ -611,6 +734,12 @@ namespace Minonex.Lib.UI.FormTable
 
 		public DropDownListRow(string id, string label, FormTableFlags flags) : base(id, label, flags) { }
 
+		/// <summary>The items; one marked Selected is chosen when the form shows no other value.</summary>
+		public ListItemCollection Items
+		{
+			get { return m_items; }
+		}
+
 		public void AddItem(string value, string text)
 		{
 			m_items.Add(new ListItem(text, value));
@@ -624,18 +753,64 @@ namespace Minonex.Lib.UI.FormTable
 
 		public override void CreateRightEditColumn(TableCell cell)
 		{
-			DropDownList list = new DropDownList();
+			ListControl list = CreateList();
 			list.ID = ID;
 			foreach (ListItem item in m_items)
-				list.Items.Add(new ListItem(item.Text, item.Value));
+			{
+				ListItem copy = new ListItem(item.Text, item.Value);
+				copy.Selected = item.Selected;
+				list.Items.Add(copy);
+			}
 			cell.Controls.Add(list);
 			m_dataControl = list;
+		}
+
+		/// <summary>The control offering the items.</summary>
+		protected virtual ListControl CreateList()
+		{
+			return new DropDownList();
 		}
 
 		protected override string DisplayText(object item)
 		{
 			ListItem li = m_items.FindByValue(Convert.ToString(item));
 			return li != null ? li.Text : Convert.ToString(item);
+		}
+	}
+
+	/// <summary>A choice of radio buttons, one per item (AddItem(value, text)); the chosen item's value is the row's value.</summary>
+	public class RadioButtonsRow : DropDownListRow
+	{
+		public RadioButtonsRow(string id, string label) : base(id, label) { }
+
+		public RadioButtonsRow(string id, string label, FormTableFlags flags) : base(id, label, flags) { }
+
+		protected override ListControl CreateList()
+		{
+			RadioButtonList list = new RadioButtonList();
+			list.RepeatLayout = RepeatLayout.Flow;
+			return list;
+		}
+	}
+
+	/// <summary>A list of which several items may be chosen; the row's value is the list's items, the chosen ones Selected.</summary>
+	public class ListboxRow : DropDownListRow
+	{
+		public ListboxRow(string id, string label) : base(id, label) { }
+
+		protected override ListControl CreateList()
+		{
+			ListBox list = new ListBox();
+			list.SelectionMode = ListSelectionMode.Multiple;
+			list.Rows = Math.Min(Math.Max(m_items.Count, 2), 10);
+			return list;
+		}
+
+		protected override object GetDataItem()
+		{
+			if (m_dataControl is ListBox)
+				return ((ListBox)m_dataControl).Items;
+			return base.GetDataItem();
 		}
 	}
 
@@ -734,16 +909,16 @@ namespace Minonex.Lib.UI.FormTable
 {
 	/// <summary>
 	/// A file to upload. Its value is the posted file (HttpPostedFile); Extensions (".gif", ...) limit
-	/// what the browser offers and what the form accepts; TargetName names what the file becomes.
+	/// what the browser offers and what the form accepts; FileName names what the file becomes ("": the posted file's name).
 	/// </summary>
 	public class InputFileRow : FormTableDataRow
 	{
-		public string TargetName;
+		public string FileName;
 		public string[] Extensions;
 
 		public InputFileRow(string id, string label, string targetName, string[] extensions) : base(id, label, FormTableFlags.None)
 		{
-			TargetName = targetName;
+			FileName = targetName;
 			Extensions = extensions;
 		}
 

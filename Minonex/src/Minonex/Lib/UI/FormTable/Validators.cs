@@ -1,4 +1,6 @@
+using System;
 using System.Web.UI;
+using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
 namespace Minonex.Lib.UI.FormTable
@@ -28,6 +30,74 @@ namespace Minonex.Lib.UI.FormTable
 			ErrorMessage = errorMessage;
 			Text = "*";
 			Display = ValidatorDisplay.Dynamic;
+		}
+	}
+
+	/// <summary>Checks that the control holds an IP address (an empty input passes).</summary>
+	public class IPAddressValidator : RegexValidator
+	{
+		public IPAddressValidator(Control control, string errorMessage) : base(control, IPRow.Pattern, errorMessage) { }
+	}
+
+	/// <summary>Checks that the input is min to max characters long (no upper bound when max is 0); an empty input is 0 long.</summary>
+	public class StringLengthValidator : BaseValidator
+	{
+		private int min;
+		private int max;
+
+		public StringLengthValidator(Control control, string label, int min, int max)
+		{
+			ControlToValidate = control.ID;
+			this.min = min;
+			this.max = max;
+			ErrorMessage = max > 0 ? String.Format("{0} must be {1} to {2} characters long.", label, min, max)
+				: String.Format("{0} must be at least {1} characters long.", label, min);
+			Text = "*";
+			Display = ValidatorDisplay.Dynamic;
+		}
+
+		protected override bool EvaluateIsValid()
+		{
+			string value = GetControlValidationValue(ControlToValidate);
+			int length = value == null ? 0 : value.Length;
+			return length >= min && (max <= 0 || length <= max);
+		}
+	}
+
+	/// <summary>Checks that the input holds none of the special characters in InvalidCharacters.</summary>
+	public class InvalidCharacterValidator : BaseValidator
+	{
+		public const string InvalidCharacters = "~`!@#$%^&*()+=[]{}|\\:;\"'<>,?/";
+
+		public InvalidCharacterValidator(Control control, string label)
+		{
+			ControlToValidate = control.ID;
+			ErrorMessage = String.Format("{0} must not hold any of the characters {1}", label, InvalidCharacters);
+			Text = "*";
+			Display = ValidatorDisplay.Dynamic;
+		}
+
+		protected override bool EvaluateIsValid()
+		{
+			string value = GetControlValidationValue(ControlToValidate);
+			return value == null || value.IndexOfAny(InvalidCharacters.ToCharArray()) < 0;
+		}
+	}
+
+	/// <summary>Checks that TextBoxControl is filled in when RadioButtonControl is the chosen button.</summary>
+	public class RadioButtonTextBoxValidator : BaseValidator
+	{
+		public TextBox TextBoxControl;
+		public HtmlInputRadioButton RadioButtonControl;
+
+		protected override bool ControlPropertiesValid()
+		{
+			return TextBoxControl != null && RadioButtonControl != null;
+		}
+
+		protected override bool EvaluateIsValid()
+		{
+			return !RadioButtonControl.Checked || TextBoxControl.Text.Trim() != "";
 		}
 	}
 

@@ -20,6 +20,12 @@ namespace Minonex.Lib.UI.Portal
 		protected PortalColumn CenterColumn = new PortalColumn();
 		protected PortalColumn RightColumn = new PortalColumn();
 
+		/// <summary>The site the page works on, with its services.</summary>
+		public Minonex.WVH.SiteInfo SiteInfo
+		{
+			get { return Minonex.CP.Lib.Globals.WorkingSiteInfo(); }
+		}
+
 		/// <summary>The style sheets of the panel's level.</summary>
 		protected virtual void SetupCssFiles()
 		{
@@ -60,7 +66,17 @@ namespace Minonex.Lib.UI.Portal
 	/// <summary>A column of the portal: titles and modules, one under the other.</summary>
 	public class PortalColumn : WebControl, INamingContainer
 	{
+		/// <summary>Heading shown above the column's rows and modules.</summary>
+		public string Title;
+
 		public PortalColumn() : base(HtmlTextWriterTag.Div) { }
+
+		protected override void RenderContents(HtmlTextWriter writer)
+		{
+			if (Title != null)
+				writer.Write("<div class=\"portal-column-title\">" + HtmlUtil.Encode(Title) + "</div>");
+			base.RenderContents(writer);
+		}
 
 		public void AddTitleRow(string title)
 		{

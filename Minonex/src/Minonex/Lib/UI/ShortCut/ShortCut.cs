@@ -9,6 +9,10 @@ namespace Minonex.Lib.UI.ShortCut
 	public class ShortCutTable : WebControl
 	{
 		public ArrayList Sections = new ArrayList();
+		/// <summary>Heading and text above the sections; with DisplayHelpTutorial a link to the help's tutorial follows them.</summary>
+		public string Title;
+		public string Description;
+		public bool DisplayHelpTutorial;
 
 		public ShortCutTable() : base(HtmlTextWriterTag.Div)
 		{
@@ -23,6 +27,18 @@ namespace Minonex.Lib.UI.ShortCut
 		protected override void CreateChildControls()
 		{
 			Controls.Clear();
+			if (Title != null)
+				Controls.Add(new LiteralControl("<h2 class=\"shortcuts-title\">" + HtmlUtil.Encode(Title) + "</h2>"));
+			if (Description != null)
+				Controls.Add(new LiteralControl("<p class=\"shortcuts-description\">" + HtmlUtil.Encode(Description) + "</p>"));
+			if (DisplayHelpTutorial)
+			{
+				HyperLink tutorial = new HyperLink();
+				tutorial.Text = HtmlUtil.Encode(_("Tutorial"));
+				tutorial.NavigateUrl = new ContextHelp("tutorial").Url;
+				tutorial.Target = "online_help_window";
+				Controls.Add(tutorial);
+			}
 			foreach (ShortCutSection section in Sections)
 				Controls.Add(section.Render());
 		}

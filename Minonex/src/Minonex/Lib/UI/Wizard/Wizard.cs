@@ -150,7 +150,7 @@ namespace Minonex.Lib.UI.Wizard
 				AddButton(buttons, "previous", "< Previous", false);
 			if ((nav & WizardNavigation.Next) != 0)
 				AddButton(buttons, "next", "Next >", true);
-			if ((nav & WizardNavigation.Summary) != 0 && (nav & WizardNavigation.Next) != 0)
+			if ((nav & WizardNavigation.Summary) != 0)
 				AddButton(buttons, "summary", "Summary", true);
 			if ((nav & WizardNavigation.Done) != 0)
 				AddButton(buttons, "done", "Done", true);
@@ -187,7 +187,11 @@ namespace Minonex.Lib.UI.Wizard
 					if (!Page.IsValid)
 						return;
 					currentPage.Save_Data(Data);
-					Pages.Add(currentPage.NextPage);
+					Type next = currentPage.NextPage;
+					// A page with no page after it is the last one: going on from it finishes the wizard.
+					if (next == null)
+						goto case "done";
+					Pages.Add(next);
 					break;
 				case "summary":
 					if (!Page.IsValid)
@@ -195,7 +199,7 @@ namespace Minonex.Lib.UI.Wizard
 					currentPage.Save_Data(Data);
 					WizardPage page = currentPage;
 					// Each following page keeps what it holds (its defaults on a first visit) on the way.
-					while ((page.Navigation & WizardNavigation.Next) != 0 && page.NextPage != null)
+					while ((page.Navigation & (WizardNavigation.Next | WizardNavigation.Summary)) != 0 && page.NextPage != null)
 					{
 						Pages.Add(page.NextPage);
 						page = CreatePage((Type)Pages[Pages.Count - 1]);

@@ -1,0 +1,1 @@
+<%@ Page Inherits="Minonex.CP.ispadmin.exportimport.importsites_list" %>

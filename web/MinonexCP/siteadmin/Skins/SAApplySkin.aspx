@@ -1,0 +1,1 @@
+<%@ Page Inherits="Minonex.CP.siteadmin.Skins.SAApplySkin" %>

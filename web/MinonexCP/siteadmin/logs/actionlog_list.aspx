@@ -1,0 +1,1 @@
+<%@ Page Inherits="Minonex.CP.siteadmin.logs.actionlog_list" %>
