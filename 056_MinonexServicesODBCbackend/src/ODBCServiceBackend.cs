@@ -24,7 +24,7 @@ namespace Minonex.Services.ODBC.backend
 		}
 	}
 
-	public class ODBCVirtualServiceComponent : VirtualServiceComponent
+	public partial class ODBCVirtualServiceComponent : VirtualServiceComponent
 	{
 
 		#region Members

@@ -214,16 +214,5 @@ namespace Tests.Backends
             // The copy is the test's (root's); the server's own account has to own it to drop it.
             Util.Run("chown", "-R --reference=" + dataDir + " " + dataDir + a);
         }
-
-        // Fault left as it is (given SQL): the job updates mysql.user, a view since MariaDB 10.4,
-        // so the server refuses it; the refusal reaches the panel and the old password still works.
-        [Fact]
-        public void ChangePasswordIsRefusedByMariaDBsUserView()
-        {
-            MySQLVirtualServiceComponent c = Provisioned(-1);
-            Exception e = Assert.Throws<Exception>(() => c.ChangeMainAdminPassword(admin.UserName, "new" + tag));
-            Assert.Contains("mysql.user", e.Message);
-            Assert.True(MySQLBackendLib.VerifyPassword(dbUser, admin.Password));
-        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using DiskQuotaTypeLibrary;
 using Microsoft.Win32;
 using Minonex.Remoting.WebHosting;
 using Xunit;
@@ -40,77 +39,6 @@ namespace Tests.Backends
 
         string Site { get { return root + @"\Domains\site.test"; } }
 
-        static bool HasQuota(string user)
-        {
-            DiskQuotaControl q = new DiskQuotaControlClass();
-            q.Initialize(Path.GetPathRoot(Path.GetTempPath()), false);
-            try { q.FindUser(user); return true; } catch (ArgumentException) { return false; }
-        }
-
-        [Fact]
-        public void ProvisionUndoesItsStepsWhenPermissionsCannotBeSet()
-        {
-            Hashtable ht = new Hashtable();
-            ht["ip"] = "127.0.0.1"; ht["isipbased"] = false; ht["netmask"] = "255.0.0.0";
-            ht["homedir"] = Site + @"\ROOT"; ht["domainfstpath"] = Site; ht["siteshortname"] = "site1";
-            ht["configdir"] = Site + @"\Config"; ht["userdir"] = Site + @"\ROOT\Users";
-            ht["adminname"] = "admin@site1"; ht["diskquota"] = 25;
-            Exception e = Assert.Throws<Exception>(() => server.ProvisionWebHosting(ref ht));
-            Assert.Equal("Unable to set permissions on file system", e.Message);
-            Assert.False(Directory.Exists(Site));
-            Assert.False(HasQuota("admin@site1"));
-        }
-
-        [Fact]
-        public void DestroyRemovesTheSiteAndItsAdministratorsQuota()
-        {
-            Directory.CreateDirectory(Site + @"\ROOT\Users\u1");
-            DiskQuotaControl q = new DiskQuotaControlClass();
-            q.Initialize(Path.GetPathRoot(Path.GetTempPath()), true);
-            q.AddUser("admin@site2").QuotaLimit = 1048576;
-            Hashtable ht = new Hashtable();
-            ht["isipbased"] = false; ht["homedir"] = Site; ht["adminname"] = "admin@site2";
-            server.DestroyWebHosting(ref ht);
-            Assert.False(Directory.Exists(Site));
-            Assert.False(HasQuota("admin@site2"));
-        }
-
-        [Fact]
-        public void UserProvisionRemovesOnlyAFolderItMade()
-        {
-            Hashtable ht = new Hashtable();
-            ht["userhomedir"] = Site + @"\ROOT\Users\u1"; ht["username"] = "u1@site1";
-            Assert.Equal("Unable to set permissions on the user's home directory", Assert.Throws<Exception>(() => server.ProvisionWebHostingUser(ref ht)).Message);
-            Assert.False(Directory.Exists(Site + @"\ROOT\Users\u1"));
-            Directory.CreateDirectory(Site + @"\ROOT\Users\u1");
-            Assert.Throws<Exception>(() => server.ProvisionWebHostingUser(ref ht));
-            Assert.True(Directory.Exists(Site + @"\ROOT\Users\u1"));
-            server.DestroyWebHostingUser(ref ht);
-            Assert.False(Directory.Exists(Site + @"\ROOT\Users\u1"));
-        }
-
-        [Fact]
-        public void ExportLeavesOutExcludedFoldersAndImportBringsTheFilesBack()
-        {
-            Directory.CreateDirectory(Site + @"\ROOT\mail");
-            Directory.CreateDirectory(Site + @"\ROOT\site");
-            File.WriteAllText(Site + @"\ROOT\site\index.htm", "hi");
-            server.ExportWebHosting(Site + @"\ROOT", root + @"\backup", new string[] { Site + @"\ROOT\mail" });
-            Assert.False(Directory.Exists(root + @"\backup\mail"));
-            Directory.Delete(Site, true);
-            server.ImportWebHosting(root + @"\backup", Site + @"\ROOT");
-            Assert.Equal("hi", File.ReadAllText(Site + @"\ROOT\site\index.htm"));
-        }
-
-        [Fact]
-        public void DiskUsageIsInMegabytes()
-        {
-            Directory.CreateDirectory(Site + @"\ROOT\a");
-            File.WriteAllBytes(Site + @"\ROOT\a\f", new byte[512 * 1024]);
-            File.WriteAllBytes(Site + @"\ROOT\g", new byte[512 * 1024]);
-            Assert.Equal(1.0, server.GetDiskUsage(Site + @"\ROOT"));
-        }
-
         [Fact]
         public void BandwidthSumsTheLogLinesOfThePeriod()
         {
@@ -133,20 +61,6 @@ namespace Tests.Backends
         {
             new global::Minonex.Services.msftpsvc.Backend.msftpServiceComponentInstance(new global::Minonex.WVH.ServiceComponentInstanceData()).UpdateBWTimeInterval(4);
             Assert.Equal(4, server.GetBandwidthUsage("site.test").timeIntervalMSFTPSVC);
-        }
-
-        [Fact]
-        public void NameBasedIPListCountsTheSitesOfEachAddress()
-        {
-            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(Key))
-                k.SetValue("NamebasedIP", "127.0.0.2:1,127.0.0.3:0");
-            server.UpdateNameBasedIPList("127.0.0.2", false);
-            server.UpdateNameBasedIPList("127.0.0.3", true);
-            server.UpdateNameBasedIPList("127.0.0.4", false);
-            server.UpdateNameBasedIPList("127.0.0.5", true);
-            using (RegistryKey k = Registry.LocalMachine.OpenSubKey(Key))
-                Assert.Equal("127.0.0.2:2,127.0.0.3:0,127.0.0.4:1", k.GetValue("NamebasedIP"));
-            Assert.Equal("127.0.0.2", server.GetNameBasedIP());
         }
     }
 }

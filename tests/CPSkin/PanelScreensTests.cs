@@ -6,7 +6,6 @@ using System.Web;
 using System.Web.SessionState;
 using Minonex.CP.Lib;
 using Minonex.Lib.DataBase;
-using Minonex.Lib.I18N;
 using Minonex.Lib.WVH;
 using Minonex.WVH;
 using Tests.HostingUI2;
@@ -14,7 +13,7 @@ using Xunit;
 
 namespace Tests.CPSkin
 {
-    // 035's skin, branding, e-mail template, export and address screens, and their mails, with the engine answering from a table.
+    // 035's skin, branding, e-mail template, export and address screens, with the engine answering from a table.
     [Collection("engine")]
     public class PanelScreensTests
     {
@@ -68,39 +67,10 @@ namespace Tests.CPSkin
         }
 
         [Fact]
-        public void LogoUploadedForTheRightStandsRightAndDownloadsUnderItsName()
-        {
-            TestEngine.Use();
-            EDictionary config = new EDictionary();
-            config["value"] = BrandingHelper.RightLogoMark + "logo.gif";
-            TestEngine.Answers["ReadBrandingConfig"] = config;
-            TestEngine.Answers["DownloadBrandingConfig"] = config;
-            Assert.Equal("right", BrandingHelper.getInstance().getLogoPosition("UserLogo"));
-            Assert.Equal("logo.gif", BrandingHelper.getInstance().getuploadedFileName("UserLogo"));
-            config["value"] = "logo.gif";
-            Assert.Equal("left", BrandingHelper.getInstance().getLogoPosition("UserLogo"));
-        }
-
-        [Fact]
-        public void UnknownCountryCodeIsOther()
-        {
-            Assert.True(Countries.Instance.ExistsCode("de"));
-            Assert.Equal("Germany", Countries.Instance.GetName("de"));
-            Assert.False(Countries.Instance.ExistsCode("zz"));
-            Assert.Equal("Other", Countries.Instance.GetName("zz"));
-        }
-
-        [Fact]
-        public void MailWithoutServerIsRefusedAsMailSendingException()
-        {
-            SendMail mail = new SendMail("panel<admin@example.com>", "user@example.com", "Password hint", "text", "utf-8");
-            Assert.Throws<MailSendingException>(() => mail.Send());
-        }
-
-        [Fact]
         public void PageIconsFollowTheLevelsSkinAndAPreview()
         {
-            SkinnedPage page = new SkinnedPage();
+            global::Minonex.CP.siteadmin.Skins.SASkinList page = new global::Minonex.CP.siteadmin.Skins.SASkinList();
+            MethodInfo init = typeof(System.Web.UI.Control).GetMethod("OnInit", BindingFlags.NonPublic | BindingFlags.Instance);
             HttpContext context = new HttpContext(new HttpRequest("default.aspx", "http://127.0.0.1/default.aspx", ""), new HttpResponse(new StringWriter()));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("cpskin", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
@@ -113,10 +83,10 @@ namespace Tests.CPSkin
                 TestEngine.Answers["GetOUConfig"] = settings;
                 global::Minonex.CP.ConnectionManager.CurrentProvEngine();
                 page.Login = new LoginInfo();
-                page.Start();
+                init.Invoke(page, new object[] { EventArgs.Empty });
                 Assert.EndsWith("/styles/5/images/icons/", Globals.IconPath);
                 context.Session["PreviewSkin"] = "7";
-                page.Start();
+                init.Invoke(page, new object[] { EventArgs.Empty });
                 Assert.EndsWith("/styles/7/images/icons/", Globals.IconPath);
             }
             finally
@@ -125,9 +95,34 @@ namespace Tests.CPSkin
             }
         }
 
-        private class SkinnedPage : global::Minonex.CP.Lib.Pages.NavBaseForm
+        [Fact]
+        public void LogoUploadedForTheRightStandsRightOfTheBanner()
         {
-            public void Start() { OnInit(EventArgs.Empty); }
+            TestEngine.Use();
+            LoginInfo login = new LoginInfo();
+            login.role = LoginRole.reseller;
+            TestEngine.Answers["Login"] = login;
+            EDictionary config = new EDictionary();
+            config["value"] = BrandingHelper.RightLogoMark + "logo.gif";
+            TestEngine.Answers["ReadBrandingConfig"] = config;
+            global::Minonex.CP.common.BannerPage banner = new global::Minonex.CP.common.BannerPage();
+            typeof(System.Web.UI.Control).GetMethod("CreateChildControls", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(banner, null);
+            Assert.Equal("775px", ((System.Web.UI.WebControls.Image)banner.Controls[0]).Style["LEFT"]);
+            Assert.Equal("0px", ((System.Web.UI.WebControls.Image)banner.Controls[1]).Style["LEFT"]);
+            TestEngine.Answers.Remove("Login");
+        }
+
+        [Fact]
+        public void AddressSummaryLeavesOutAnUnknownCountry()
+        {
+            global::Minonex.CP.siteadmin.users.UsersForm form = new global::Minonex.CP.siteadmin.users.UsersForm();
+            form.Mode = global::Minonex.Lib.UI.FormTable.FormTableMode.New;
+            UserData user = new UserData();
+            user.City = "Oslo";
+            user.Country = "zz";
+            Assert.Equal("Oslo, ", form.mapFromUserInfo(new UserInfo(user))["completeaddr"]);
+            user.Country = "de";
+            Assert.Equal("Oslo, Germany", form.mapFromUserInfo(new UserInfo(user))["completeaddr"]);
         }
 
         private static EmailTemplateData Template(int id, string name)

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Data;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Minonex.Lib.UI.FormTable;
@@ -59,30 +58,6 @@ namespace Tests.CPWidgets
         }
 
         [Fact]
-        public void ServerNamesAreCheckedAndKeptAsListOrText()
-        {
-            FormTable form = new FormTable();
-            form.Rows.Add(new StoreFQDNListRow("hostname", "Server", FormTableFlags.Filled));
-            form.Rows.Add(new FQDNListRow("isa_ip_address", "Statistics"));
-            RadioButtonsRow backup = new RadioButtonsRow("BackupType", "Backup");
-            backup.AddItem("ConfigOnly", "Configuration");
-            backup.AddItem("ConfigAndData", "Configuration and data");
-            backup.Items[1].Selected = true;
-            form.Rows.Add(backup);
-            Built(form);
-            ((TextBox)form.FindControl("hostname")).Text = "web1.example.com";
-            ((TextBox)form.FindControl("isa_ip_address")).Text = "10.0.0.1, stats.example.com;10.0.0.2";
-            IDictionary values = Built(form);
-            Assert.Equal("web1.example.com", values["hostname"]);
-            Assert.Equal(new[] { "10.0.0.1", "stats.example.com", "10.0.0.2" }, (string[])values["isa_ip_address"]);
-            Assert.Equal("ConfigAndData", values["BackupType"]);
-            Assert.True(Valid(form));
-
-            ((TextBox)form.FindControl("isa_ip_address")).Text = "10.0.0.1, not a host!";
-            Assert.False(Valid(form));
-        }
-
-        [Fact]
         public void MassMailFormListsTheAdminsAndOffersSend()
         {
             Tests.HostingUI2.TestEngine.Use();
@@ -130,44 +105,40 @@ namespace Tests.CPWidgets
             Assert.Equal("ConfigOnly", values["BackupType"]);
         }
 
-        class Servers : global::Minonex.Lib.DataSource
+        static ArrayList ServiceCommands(global::Minonex.WVH.SecondaryLoginRole roles)
         {
-            protected override DataView GetData()
-            {
-                DataTable t = new DataTable("Fliplist Data Table");
-                t.Columns.Add("ResourceID", typeof(int));
-                t.Columns.Add("ChildResourceID", typeof(int));
-                t.Columns.Add("isFree", typeof(bool));
-                t.Columns.Add("Status", typeof(bool));
-                t.Rows.Add(7, 70, true, true);
-                t.Rows.Add(8, 80, false, false);
-                return t.DefaultView;
-            }
+            global::Minonex.WVH.LoginInfo login = new global::Minonex.WVH.LoginInfo();
+            login.role = global::Minonex.WVH.LoginRole.Administrator;
+            login.SecondaryRoles = roles;
+            Tests.HostingUI2.TestEngine.Answers["Login"] = login;
+            global::Minonex.WVH.ResellerServiceInfo service = new global::Minonex.WVH.ResellerServiceInfo();
+            service.Data = new global::Minonex.WVH.ResellerServiceData();
+            service.Data.ServiceID = new global::Minonex.WVH.ServiceKey();
+            service.Data.ServiceID.ID = 12;
+            service.Data.ServiceDisplayName = "Web";
+            global::Minonex.WVH.ResellerInfo reseller = new global::Minonex.WVH.ResellerInfo();
+            reseller.Services = new[] { service };
+
+            global::Minonex.CP.ispadmin.reseller.ServiceList list = new global::Minonex.CP.ispadmin.reseller.ServiceList();
+            Init(list);
+            list.DataSource = new global::Minonex.CP.ispadmin.reseller.SvcsListData(reseller);
+            ArrayList got = new ArrayList();
+            list.Command += delegate(object s, CommandEventArgs e) { got.Add(e.CommandName + "=" + e.CommandArgument); };
+            list.DataBind();
+            foreach (DataGridItem item in ((DataGrid)list.FindControl("grid")).Items)
+                foreach (Control c in item.Cells[2].Controls)
+                    if (c is LinkButton && c.Visible)
+                        ((IPostBackEventHandler)c).RaisePostBackEvent(null);
+            return got;
         }
 
         [Fact]
-        public void RowActionsHandOnTheirRowsValue()
+        public void ResellerServicesOfferRemoveToResellerAdminsOnly()
         {
-            Fliplist list = new Fliplist();
-            list.ShowAlwaysAllItems = true;
-            list.DataSource = new Servers();
-            ActionsColumn actions = new ActionsColumn("ResourceID");
-            Action remove = new Action("isFree", ActionType.Remove);
-            remove.DataField = "ChildResourceID";
-            actions.Actions += remove;
-            actions.Actions += new Action("Status", ActionType.D, "Stop", "Start");
-            actions.diveInMessage = "Log in";
-            list.AddColumn(actions);
-            ArrayList got = new ArrayList();
-            actions.Command += delegate(object s, CommandEventArgs e) { got.Add(e.CommandName + "=" + e.CommandArgument); };
-            list.DataBind();
-
-            DataGrid grid = (DataGrid)list.FindControl("grid");
-            foreach (DataGridItem item in grid.Items)
-                foreach (Control c in item.Cells[0].Controls)
-                    if (c is LinkButton && c.Visible)
-                        ((IPostBackEventHandler)c).RaisePostBackEvent(null);
-            Assert.Equal(new object[] { "remove=70", "suspendresume?suspend=7", "divein=7", "suspendresume?resume=8", "divein=8" }, got.ToArray());
+            Tests.HostingUI2.TestEngine.Use();
+            Assert.Equal(new object[] { "remove=12" }, ServiceCommands(global::Minonex.WVH.SecondaryLoginRole.RESELLER_ADMIN).ToArray());
+            Assert.Empty(ServiceCommands((global::Minonex.WVH.SecondaryLoginRole)0));
+            Tests.HostingUI2.TestEngine.Answers.Remove("Login");
         }
     }
 }

@@ -13,11 +13,18 @@ using Xunit;
 
 namespace Tests.CPWizards
 {
+    // TestEngine with the session's login (the pages' help links ask whether it is a reseller's).
+    public class SignedInEngine : TestEngine, IProvEngineConn
+    {
+        public new LoginInfo Login { get { return new LoginInfo(); } }
+    }
+
     // The panel's wizards (035) as their pages use them: what was entered on their pages (the wizard's data
     // in the session) becomes what the page hands the engine (TestEngine records it).
     public class WizardTests : IDisposable
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "cpwiz-" + Guid.NewGuid().ToString("N"));
+        private readonly Type engineType = global::Minonex.CP.ConnectionManager.ProvEngineType;
 
         public WizardTests()
         {
@@ -30,12 +37,14 @@ namespace Tests.CPWizards
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
             TestEngine.Use();
+            global::Minonex.CP.ConnectionManager.ProvEngineType = typeof(SignedInEngine);
             TestEngine.Answers["GetServiceInfoList"] = new ServiceInfo[] { Service(1, "mail"), Service(2, "web") };
         }
 
         public void Dispose()
         {
             HttpContext.Current = null;
+            global::Minonex.CP.ConnectionManager.ProvEngineType = engineType;
             foreach (string name in new[] { ".appPath", ".appVPath", ".appId" })
                 AppDomain.CurrentDomain.SetData(name, null);
             Directory.Delete(root, true);
@@ -182,6 +191,54 @@ namespace Tests.CPWizards
             wizard.FindControl("page4");
 
             Assert.Equal(2, Count(wizard, typeof(global::Minonex.CP.common.ServiceInfoOptionsTable)));
+        }
+        [Fact]
+        public void NextOnTheResellerSummaryFinishesTheWizard()
+        {
+            TestEngine.Answers["ListPools"] = new PoolDataList { items = new PoolData[0] };
+            global::Minonex.CP.ispadmin.reseller.ResellerWizard wizard = OnPage(new global::Minonex.CP.ispadmin.reseller.ResellerWizard());
+            wizard.Data["servicesData"] = new Hashtable { { "serviceID1", false }, { "serviceID2", false } };
+            ((ArrayList)wizard.Data["__pages"])[0] = typeof(global::Minonex.CP.ispadmin.reseller.SummaryWizardPage);
+            bool submitted = false;
+            wizard.Submit += delegate { submitted = true; };
+            wizard.FindControl("page1");
+            wizard.Page.Validate();
+
+            typeof(global::Minonex.Lib.UI.Wizard.Wizard).GetMethod("Button_Command", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(wizard, new object[] { null, new System.Web.UI.WebControls.CommandEventArgs("next", null) });
+
+            Assert.True(submitted);
+        }
+        [Fact]
+        public void AddUserTemplateHandsTheEngineAUserTemplate()
+        {
+            TestEngine.Answers["GetSiteInfo"] = new SiteInfo(new SiteData { Name = "site.example" }, new VirtualServiceInfo[0]);
+            global::Minonex.CP.siteadmin.usertemplates.UserTemplateWizard wizard = OnPage(new global::Minonex.CP.siteadmin.usertemplates.UserTemplateWizard("site.example"));
+            wizard.Data["generalData"] = new Hashtable { { "name", "Basic" }, { "description", "mail only" }, { "enabled", false } };
+
+            Submit(new global::Minonex.CP.siteadmin.usertemplates.add_user_template(), "_wizard", wizard);
+
+            UserPlanInfo plan = (UserPlanInfo)Call("AddUserTemplate")[0];
+            Assert.Equal("Basic", plan.Plan.Name);
+            Assert.Equal("mail only", plan.Plan.Description);
+            Assert.False(plan.Plan.Enabled);
+            Assert.Empty(plan.ServicePlanConfigs);
+        }
+        [Fact]
+        public void AddUserHandsTheEngineTheUserAsEntered()
+        {
+            TestEngine.Answers["GetSiteInfo"] = new SiteInfo(new SiteData { Name = "site.example" }, new VirtualServiceInfo[0]);
+            global::Minonex.CP.siteadmin.users.UserWizard wizard = OnPage(new global::Minonex.CP.siteadmin.users.UserWizard("site.example"));
+            wizard.Data["generalData"] = new Hashtable { { "username", "ann" }, { "password", "pw" }, { "firstname", "Ann" },
+                { "middlename", " " }, { "lastname", "Lee" }, { "siteadmin", true } };
+
+            Submit(new global::Minonex.CP.siteadmin.users.add_user(), "_wizard", wizard);
+
+            UserInfo user = (UserInfo)Call("AsyncAddUser")[0];
+            Assert.Equal("ann", user.User.UserName);
+            Assert.Equal("Ann Lee", user.User.FullName);
+            Assert.True(user.User.IsAdmin);
+            Assert.True(user.User.Enabled);
         }
     }
 }

@@ -186,7 +186,7 @@ namespace Tests.HostingUI2
         public ActionLogList GetActionLogList(SearchObject search) { return (ActionLogList)Record(null, "GetActionLogList", new object[] { search }); }
         public void UserUpdateServices(UserKey user, VirtualServiceUserInfo[] existingServices) { Record(null, "UserUpdateServices", new object[] { user, existingServices }); }
         public IPAddressDataCollection GetIPAddressDataCollection(SearchObject search, ScopeKey sKey) { return (IPAddressDataCollection)Record(null, "GetIPAddressDataCollection", new object[] { search, sKey }); }
-        public LoginInfo Login { get { return null; } }
+        public LoginInfo Login { get { return (LoginInfo)Answers["Login"]; } }
         public AuthInfoHeader Credentials { get { return null; } }
         public void SetLoginInfo(string username, string password, string childName, bool verify) { }
         public void SetLoginPass(string password) { }

@@ -67,19 +67,21 @@ namespace Tests.Sites
         static void AnswerAsEngine(IAsyncResult call)
         {
             HttpListener engine = (HttpListener)call.AsyncState;
-            HttpListenerContext context;
-            try { context = engine.EndGetContext(call); }
-            catch (Exception) { return; } // the test closed the listener
-            engine.BeginGetContext(AnswerAsEngine, engine);
-            string name = context.Request.Headers["SOAPAction"].Trim('"').Substring(global::Minonex.Client.ProvEngineSoap.NS.Length);
-            string result = name == "VerifyLogin" ? "<role>Customer</role><OUID>5</OUID><user>admin</user>"
-                : name == "GetSiteInfo" ? "<Site><Name>example.test</Name></Site><Services />" : "<IsGracePeriod>false</IsGracePeriod>";
-            byte[] answer = Encoding.UTF8.GetBytes("<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><" + name
-                + "Response xmlns=\"" + global::Minonex.Client.ProvEngineSoap.NS + "\"><" + name + "Result>" + result + "</" + name + "Result></" + name
-                + "Response></soap:Body></soap:Envelope>");
-            context.Response.ContentType = "text/xml; charset=utf-8";
-            context.Response.OutputStream.Write(answer, 0, answer.Length);
-            context.Response.Close();
+            try
+            {
+                HttpListenerContext context = engine.EndGetContext(call);
+                engine.BeginGetContext(AnswerAsEngine, engine);
+                string name = context.Request.Headers["SOAPAction"].Trim('"').Substring(global::Minonex.Client.ProvEngineSoap.NS.Length);
+                string result = name == "VerifyLogin" ? "<role>Customer</role><OUID>5</OUID><user>admin</user>"
+                    : name == "GetSiteInfo" ? "<Site><Name>example.test</Name></Site><Services />" : "<IsGracePeriod>false</IsGracePeriod>";
+                byte[] answer = Encoding.UTF8.GetBytes("<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><" + name
+                    + "Response xmlns=\"" + global::Minonex.Client.ProvEngineSoap.NS + "\"><" + name + "Result>" + result + "</" + name + "Result></" + name
+                    + "Response></soap:Body></soap:Envelope>");
+                context.Response.ContentType = "text/xml; charset=utf-8";
+                context.Response.OutputStream.Write(answer, 0, answer.Length);
+                context.Response.Close();
+            }
+            catch (Exception) { } // the test closed the listener (an exception here would end the test run)
         }
 
         [Fact]

@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Minonex.Lib.UI;
 using Minonex.Lib.UI.FormTable;
-using Minonex.Lib.UI.FormTable;
 using Minonex.Lib;
 using System.Collections;
 

@@ -19,75 +19,26 @@ namespace Minonex.CP.ispadmin.reseller
 	/// id -> {"quotaData", "serviceQuotas", "serviceComponentQuotas", "poolname"}), then the summary.
 	/// GetCreateResellerInfo and GetAdminData give the result for the engine.
 	/// </summary>
-	public class ResellerWizard : ServiceSelectionWizard
+	public class ResellerWizard : AccountWizard
 	{
-		public ResellerWizard() : base(WizardMode.Add)
+		public ResellerWizard()
 		{
 			FirstPageType = typeof(ResellerInfoPage);
 			ServiceConfigWizardPage = typeof(ServiceConfigWizardPage);
 			SummaryWizardPage = typeof(SummaryWizardPage);
 		}
 
-		protected override Type ServiceType
+		/// <summary>The reseller templates the search finds.</summary>
+		protected override PlanDefInfo[] LoadPlans(SearchObject search)
 		{
-			get { return typeof(ServiceInfo); }
+			ResellerPlanInfoList list = ConnectionManager.CurrentProvEngine().GetResellerTemplateInfoList(search);
+			return list == null ? null : list.plans == null ? new ResellerPlanInfo[0] : list.plans;
 		}
 
-		protected override void DoSetDefaults(IDictionary defaultValues)
+		/// <summary>The reseller template chosen on the first page (null: none).</summary>
+		public new ResellerPlanInfo CurrentPlanInfo
 		{
-			base.DoSetDefaults(defaultValues);
-			defaultValues["generalData"] = new Hashtable();
-			defaultValues["adminData"] = new Hashtable();
-			defaultValues["currentPlan"] = null;
-			if (!Globals.HasServices)
-			{
-				// Without a service choice every service is given.
-				IDictionary selected = new Hashtable();
-				foreach (ComponentBundle service in Services)
-					selected[string.Format("serviceID{0}", service.ServiceID.ID)] = true;
-				defaultValues["servicesData"] = selected;
-			}
-		}
-
-		/// <summary>The services a reseller can sell (asked of the engine once per run).</summary>
-		public override ComponentBundle[] Services
-		{
-			get { return PlanWizard.EngineServices(GetFromCache, AddToCache); }
-		}
-
-		/// <summary>The enabled reseller templates.</summary>
-		public ResellerPlanInfo[] EnabledPlans
-		{
-			get
-			{
-				ResellerPlanInfo[] plans = GetFromCache("plansCacheKey") as ResellerPlanInfo[];
-				if (plans == null)
-				{
-					SearchObject search = new SearchObject();
-					search.AddComparison(new Comparison("Enabled", 1));
-					ResellerPlanInfoList list = ConnectionManager.CurrentProvEngine().GetResellerTemplateInfoList(search);
-					if (list == null)
-						throw new InternalErrorException(_("MSGID_131"));
-					plans = list.plans == null ? new ResellerPlanInfo[0] : list.plans;
-					AddToCache("plansCacheKey", plans);
-				}
-				return plans;
-			}
-		}
-
-		/// <summary>The template chosen on the first page (null: none).</summary>
-		public ResellerPlanInfo CurrentPlanInfo
-		{
-			get
-			{
-				string planName = (Data["generalData"] as IDictionary)["planname"] as string;
-				if (planName == null || planName == "")
-					return null;
-				foreach (ResellerPlanInfo plan in EnabledPlans)
-					if (plan.Plan.Name == planName)
-						return plan;
-				return null;
-			}
+			get { return (ResellerPlanInfo)base.CurrentPlanInfo; }
 		}
 
 		/// <summary>The pools a service's capacity can come from.</summary>
@@ -125,15 +76,7 @@ namespace Minonex.CP.ispadmin.reseller
 		/// <summary>The reseller's administrator as entered.</summary>
 		public UserData GetAdminData()
 		{
-			IDictionary admin = Data["adminData"] as IDictionary;
-			UserData user = new UserData();
-			user.FullName = admin["adminname"] as string;
-			user.UserName = admin["username"] as string;
-			user.Password = admin["password"] as string;
-			user.Email = admin["adminemail"] as string;
-			user.IsAdmin = true;
-			user.Enabled = true;
-			return user;
+			return AdminData;
 		}
 
 		/// <summary>
@@ -186,7 +129,7 @@ namespace Minonex.CP.ispadmin.reseller
 		}
 
 		/// <summary>Quotas ("GROUP;TYPE" -> QuotaData) as limits ("GROUP;TYPE" -> limit, -1 for none).</summary>
-		private static EDictionary Limits(IDictionary quotas)
+		internal static EDictionary Limits(IDictionary quotas)
 		{
 			EDictionary limits = new EDictionary();
 			if (quotas != null)

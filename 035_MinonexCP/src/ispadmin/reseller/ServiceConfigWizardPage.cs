@@ -69,6 +69,7 @@ namespace Minonex.CP.ispadmin.reseller
 					// Component configs are added after the service config. A key already present
 					// from an earlier copy makes Add throw, so overrides must not repeat keys.
 					CopyConfigIntoDictionary (quota, d);
+					quota["C" + scpcd.ComponentID.ID] = true; // the quota table's tick of the component
 				}
 			}
 		}

@@ -12,6 +12,7 @@ namespace Minonex.CP.ispadmin.reseller_plans
 	using Minonex.CP.Lib;
 	using Minonex.CP.common.widgets.plans;
 	using Minonex.CP.ispadmin.rm;
+	using Minonex.CP.ispadmin.reseller;
 
 	/// <summary>
 	/// Adding or changing a reseller template: its data (and whether its resellers may have resellers), the
@@ -26,7 +27,7 @@ namespace Minonex.CP.ispadmin.reseller_plans
 
 		protected override TreeNode Root()
 		{
-			return new WizardTreeRoot("root", null, null);
+			return new PlanTreeRoot(typeof(ResellerTemplateInfoPage), typeof(ResellerTemplateServicesNode), typeof(ResellerTemplateSummaryPage));
 		}
 
 		protected override Type PlanInfoType
@@ -36,7 +37,7 @@ namespace Minonex.CP.ispadmin.reseller_plans
 
 		protected override PlanDefInfo LoadPlanInfo(IProvEngineConn pe, int planID)
 		{
-			return pe.GetResellerTemplateInfo(new PlanDefKey { ID = planID });
+			return pe.GetResellerTemplateInfo(new PlanDefKey(planID));
 		}
 
 		protected override void WritePlanData(IDictionary data, PlanDefData plan)
@@ -51,18 +52,6 @@ namespace Minonex.CP.ispadmin.reseller_plans
 			base.ReadPlanData(data, plan);
 			if (plan is ResellerPlanData && data["enableSubResellers"] is bool)
 				((ResellerPlanData)plan).EnableSubResellers = (bool)data["enableSubResellers"];
-		}
-
-		internal class WizardTreeRoot : TreeNode
-		{
-			public WizardTreeRoot(string id, TreeNode t, Hashtable data) : base(id, t, data) { }
-
-			protected override void InitializeBaseSteps()
-			{
-				AddStep("generalData", typeof(ResellerTemplateInfoPage));
-				AddStep("services", typeof(ResellerTemplateServicesNode));
-				AddStep("summary", typeof(ResellerTemplateSummaryPage));
-			}
 		}
 	}
 
@@ -126,7 +115,7 @@ namespace Minonex.CP.ispadmin.reseller_plans
 				_poolForm.HasButtons = false;
 				_poolForm.Title = _("MSGID_308");
 				DropDownListRow poolList = new DropDownListRow("poolname", _("MSGID_617"), FormTableFlags.Required);
-				foreach (PoolData pool in Minonex.CP.ispadmin.reseller.ResellerWizard.ListPools())
+				foreach (PoolData pool in ResellerWizard.ListPools())
 					poolList.AddItem(pool.name, pool.name);
 				_poolForm.Rows.Add(poolList);
 				Controls.Add(_poolForm);
@@ -161,31 +150,14 @@ namespace Minonex.CP.ispadmin.reseller_plans
 		protected override ServicePlanConfigInfo SaveConfig()
 		{
 			ServicePlanConfigInfo config = NewPlanConfig(Service);
-			config.ServicePlanConfig.config = Limits(_quotaTable.AsServiceQuotas);
+			config.ServicePlanConfig.config = ResellerWizard.Limits(_quotaTable.AsServiceQuotas);
 			if (_poolForm != null)
 				config.ServicePlanConfig.DefaultPoolName = _poolForm.GetFormProperties()["poolname"] as string;
-			Hashtable components = _quotaTable.AsServiceComponentQuotas;
-			ArrayList list = new ArrayList();
-			foreach (ServiceComponentPlanConfigData component in config.ServiceComponentPlanConfigs)
-				if (components.Contains(component.ServiceComponentID.ID))
-				{
-					component.config = Limits((Hashtable)components[component.ServiceComponentID.ID]);
-					list.Add(component);
-				}
-			config.ServiceComponentPlanConfigs = (ServiceComponentPlanConfigData[])list.ToArray(typeof(ServiceComponentPlanConfigData));
+			Hashtable components = new Hashtable();
+			foreach (DictionaryEntry e in _quotaTable.AsServiceComponentQuotas)
+				components[e.Key] = ResellerWizard.Limits((Hashtable)e.Value);
+			KeepComponents(config, components);
 			return config;
-		}
-
-		/// <summary>Quotas ("GROUP;TYPE" -> QuotaData) as a template keeps them: "GROUP;TYPE" -> limit, -1 for none.</summary>
-		private static EDictionary Limits(Hashtable quotas)
-		{
-			EDictionary limits = new EDictionary();
-			foreach (DictionaryEntry e in quotas)
-			{
-				QuotaData q = (QuotaData)e.Value;
-				limits[e.Key] = q.isFinite ? Convert.ToDouble(q.limit) : -1.0;
-			}
-			return limits;
 		}
 	}
 

@@ -5,7 +5,6 @@ namespace Minonex.CP.ispadmin.site_plans
 	using Minonex.Lib.UI.FormTable;
 	using Minonex.Lib.UI.TreeWizard;
 	using Minonex.WVH;
-	using Minonex.CP.Lib;
 	using Minonex.CP.common.widgets.plans;
 
 	/// <summary>
@@ -18,7 +17,7 @@ namespace Minonex.CP.ispadmin.site_plans
 
 		protected override TreeNode Root()
 		{
-			return new WizardTreeRoot("root", null, null);
+			return new PlanTreeRoot(typeof(TemplateInfoPage), typeof(ServicesRootNode), typeof(BaseTemplateSummaryPage));
 		}
 
 		protected override Type PlanInfoType
@@ -28,19 +27,7 @@ namespace Minonex.CP.ispadmin.site_plans
 
 		protected override PlanDefInfo LoadPlanInfo(IProvEngineConn pe, int planID)
 		{
-			return pe.GetSiteTemplateInfo(new PlanDefKey { ID = planID });
-		}
-
-		internal class WizardTreeRoot : TreeNode
-		{
-			public WizardTreeRoot(string id, TreeNode t, Hashtable data) : base(id, t, data) { }
-
-			protected override void InitializeBaseSteps()
-			{
-				AddStep("generalData", typeof(TemplateInfoPage));
-				AddStep("services", typeof(ServicesRootNode));
-				AddStep("summary", typeof(BaseTemplateSummaryPage));
-			}
+			return pe.GetSiteTemplateInfo(new PlanDefKey(planID));
 		}
 	}
 

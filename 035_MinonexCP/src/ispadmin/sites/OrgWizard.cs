@@ -16,103 +16,20 @@ namespace Minonex.CP.ispadmin.sites
 	/// ("servicesSettings": id -> {"config": the plan's or the page's settings}), then the summary.
 	/// SiteInfo and AdminData give the result for the engine.
 	/// </summary>
-	public class OrgWizard : ServiceSelectionWizard
+	public class OrgWizard : AccountWizard
 	{
-		public OrgWizard() : base(WizardMode.Add)
+		public OrgWizard()
 		{
 			FirstPageType = typeof(OrgInfoPage);
 			ServiceConfigWizardPage = typeof(OrgServiceConfigWizardPage);
 			SummaryWizardPage = typeof(AddOrgSummaryWizardPage);
 		}
 
-		protected override Type ServiceType
+		/// <summary>The enabled organization templates the search finds.</summary>
+		protected override PlanDefInfo[] LoadPlans(SearchObject search)
 		{
-			get { return typeof(ServiceInfo); }
-		}
-
-		protected override void DoSetDefaults(IDictionary defaultValues)
-		{
-			base.DoSetDefaults(defaultValues);
-			defaultValues["generalData"] = new Hashtable();
-			defaultValues["adminData"] = new Hashtable();
-			defaultValues["currentPlan"] = null;
-			if (!Globals.HasServices)
-			{
-				// Without a service choice every service is given.
-				IDictionary selected = new Hashtable();
-				foreach (ComponentBundle service in Services)
-					selected[string.Format("serviceID{0}", service.ServiceID.ID)] = true;
-				defaultValues["servicesData"] = selected;
-			}
-		}
-
-		/// <summary>The services an organization can get (asked of the engine once per run).</summary>
-		public override ComponentBundle[] Services
-		{
-			get
-			{
-				ServiceInfo[] services = GetFromCache("servicesCacheKey") as ServiceInfo[];
-				if (services == null)
-				{
-					services = ConnectionManager.CurrentProvEngine().GetServiceInfoList();
-					if (services == null)
-						throw new InternalErrorException(_("MSGID_194"));
-					AddToCache("servicesCacheKey", services);
-				}
-				return services;
-			}
-		}
-
-		/// <summary>The enabled organization templates.</summary>
-		public PlanDefInfo[] EnabledPlans
-		{
-			get
-			{
-				SitePlanInfo[] plans = GetFromCache("plansCacheKey") as SitePlanInfo[];
-				if (plans == null)
-				{
-					SearchObject search = new SearchObject();
-					search.AddComparison(new Comparison("Enabled", 1));
-					SitePlanInfoList list = ConnectionManager.CurrentProvEngine().GetSiteTemplateInfoList(search);
-					if (list == null)
-						throw new InternalErrorException(_("MSGID_131"));
-					plans = list.plans == null ? new SitePlanInfo[0] : list.plans;
-					AddToCache("plansCacheKey", plans);
-				}
-				return plans;
-			}
-		}
-
-		/// <summary>The template chosen on the first page (null: none).</summary>
-		public PlanDefInfo CurrentPlanInfo
-		{
-			get
-			{
-				string planName = (Data["generalData"] as IDictionary)["planname"] as string;
-				if (planName == null || planName == "")
-					return null;
-				foreach (PlanDefInfo plan in EnabledPlans)
-					if (plan.Plan.Name == planName)
-						return plan;
-				return null;
-			}
-		}
-
-		/// <summary>The organization's administrator as entered.</summary>
-		public UserData AdminData
-		{
-			get
-			{
-				IDictionary admin = Data["adminData"] as IDictionary;
-				UserData user = new UserData();
-				user.FullName = admin["adminname"] as string;
-				user.UserName = admin["username"] as string;
-				user.Password = admin["password"] as string;
-				user.Email = admin["adminemail"] as string;
-				user.IsAdmin = true;
-				user.Enabled = true;
-				return user;
-			}
+			SitePlanInfoList list = ConnectionManager.CurrentProvEngine().GetSiteTemplateInfoList(search);
+			return list == null ? null : list.plans == null ? new SitePlanInfo[0] : list.plans;
 		}
 
 		/// <summary>The organization as entered, with the chosen services and their settings.</summary>
@@ -199,7 +116,7 @@ namespace Minonex.CP.ispadmin.sites
 
 		protected override IServiceOptionsTable CreateOptionsTable()
 		{
-			return new ServiceInfoOptionsTable((ServiceInfo)Wizard.CurrentService, true);
+			return BaseTemplateServiceConfigPage.OptionsTableFor(Wizard.CurrentService, true, Minonex.WVH.ServiceFrontendPlugin.ServiceComponentForm.Modes.Create, false);
 		}
 
 		protected override void LoadPageData(IDictionary data)

@@ -195,6 +195,28 @@ namespace Minonex.CP.common.widgets.plans
 		}
 	}
 
+	/// <summary>The root of a template wizard's pages: the template's page ("generalData"), its services node ("services"), the summary.</summary>
+	public class PlanTreeRoot : TreeNode
+	{
+		private Type _infoPage;
+		private Type _servicesNode;
+		private Type _summaryPage;
+
+		public PlanTreeRoot(Type infoPage, Type servicesNode, Type summaryPage) : base("root", null, null)
+		{
+			_infoPage = infoPage;
+			_servicesNode = servicesNode;
+			_summaryPage = summaryPage;
+		}
+
+		protected override void InitializeBaseSteps()
+		{
+			AddStep("generalData", _infoPage);
+			AddStep("services", _servicesNode);
+			AddStep("summary", _summaryPage);
+		}
+	}
+
 	/// <summary>
 	/// The services node of a template wizard: the page choosing the services (SelectServicesPageType), then a
 	/// page per ticked service (ServiceConfigPageType), each given its service by GetService.
@@ -249,7 +271,7 @@ namespace Minonex.CP.common.widgets.plans
 
 		protected override void PrepareForm(FormTable Form)
 		{
-			Form.Rows.Add(new TextBoxRow("name", _("MSGID_1035"), FormTableFlags.Required));
+			Form.Rows.Add(new TextBoxRow("name", _("MSGID_1035"), FormTableFlags.Required, true));
 			Form.Rows.Add(new TextBoxRow("description", _("MSGID_535")));
 			Form.Rows.Add(new CheckBoxRow("enabled", _("MSGID_992"), Globals.LoginLevelData["IconPath"].ToString()));
 		}
@@ -345,7 +367,7 @@ namespace Minonex.CP.common.widgets.plans
 
 		protected override void CreateChildControls()
 		{
-			_optionsTable = OptionsTableFor(Service, true, Wizard.Mode == FormTableMode.Edit ? ServiceComponentForm.Modes.Edit : ServiceComponentForm.Modes.Create);
+			_optionsTable = OptionsTableFor(Service, true, Wizard.Mode == FormTableMode.Edit ? ServiceComponentForm.Modes.Edit : ServiceComponentForm.Modes.Create, true);
 			Controls.Add((Control)_optionsTable);
 		}
 
@@ -372,16 +394,21 @@ namespace Minonex.CP.common.widgets.plans
 		{
 			ServicePlanConfigInfo config = NewPlanConfig(Service);
 			config.ServicePlanConfig.config = _optionsTable.GetServiceConfig();
-			IDictionary components = _optionsTable.GetServiceComponentConfigs();
+			KeepComponents(config, _optionsTable.GetServiceComponentConfigs());
+			return config;
+		}
+
+		/// <summary>Keeps the components with an entry in configs (component id -> its config), with that config.</summary>
+		protected static void KeepComponents(ServicePlanConfigInfo config, IDictionary configs)
+		{
 			ArrayList list = new ArrayList();
 			foreach (ServiceComponentPlanConfigData component in config.ServiceComponentPlanConfigs)
-				if (components.Contains(component.ServiceComponentID.ID))
+				if (configs.Contains(component.ServiceComponentID.ID))
 				{
-					component.config = components[component.ServiceComponentID.ID] as EDictionary;
+					component.config = configs[component.ServiceComponentID.ID] as EDictionary;
 					list.Add(component);
 				}
 			config.ServiceComponentPlanConfigs = (ServiceComponentPlanConfigData[])list.ToArray(typeof(ServiceComponentPlanConfigData));
-			return config;
 		}
 
 		/// <summary>The display name (message id) of a service in any of its shapes.</summary>
@@ -434,10 +461,10 @@ namespace Minonex.CP.common.widgets.plans
 		}
 
 		/// <summary>
-		/// The options table of a service with the plug-ins' site plan forms in the mode (components ticked
-		/// when editable).
+		/// The options table of a service with the plug-ins' forms in the mode, those of a site plan or of a
+		/// site (components ticked when editable).
 		/// </summary>
-		public static IServiceOptionsTable OptionsTableFor(ComponentBundle service, bool editable, ServiceComponentForm.Modes mode)
+		public static IServiceOptionsTable OptionsTableFor(ComponentBundle service, bool editable, ServiceComponentForm.Modes mode, bool sitePlan)
 		{
 			GenericServiceOptionsTable table;
 			if (service is VirtualServiceInfo)
@@ -451,25 +478,26 @@ namespace Minonex.CP.common.widgets.plans
 				IVirtualService plugin = Minonex.CP.services.ServiceManager.GetVirtualService(serviceId);
 				if (plugin == null)
 					throw new PluginMissingException(serviceId.ToString());
-				return SitePlanForm(plugin, mode);
+				return Form(plugin, mode, sitePlan);
 			};
 			table.ServiceComponentFormCreator = delegate(ComponentData component)
 			{
 				IVirtualServiceComponent plugin = Minonex.CP.services.ServiceManager.GetVirtualServiceComponent(component);
 				if (plugin == null)
 					throw new PluginMissingException(component.ComponentName + " " + component.ComponentVersion);
-				return SitePlanForm(plugin, mode);
+				plugin.ServiceComponentID = component.ComponentID;
+				return Form(plugin, mode, sitePlan);
 			};
 			return table;
 		}
 
-		private static ServiceComponentForm SitePlanForm(IVirtualServiceComponent plugin, ServiceComponentForm.Modes mode)
+		private static ServiceComponentForm Form(IVirtualServiceComponent plugin, ServiceComponentForm.Modes mode, bool sitePlan)
 		{
 			if (mode == ServiceComponentForm.Modes.Create)
-				return plugin.CreateSitePlan();
+				return sitePlan ? plugin.CreateSitePlan() : plugin.CreateForm();
 			if (mode == ServiceComponentForm.Modes.Edit)
-				return plugin.EditSitePlan();
-			return plugin.OverviewSitePlan();
+				return sitePlan ? plugin.EditSitePlan() : plugin.EditForm();
+			return sitePlan ? plugin.OverviewSitePlan() : plugin.OverviewForm();
 		}
 	}
 
@@ -519,7 +547,7 @@ namespace Minonex.CP.common.widgets.plans
 		/// <summary>A service's settings in the template.</summary>
 		protected virtual Control ServiceOverview(ComponentBundle service, ServicePlanConfigInfo config)
 		{
-			IServiceOptionsTable table = BaseTemplateServiceConfigPage.OptionsTableFor(service, false, ServiceComponentForm.Modes.Overview);
+			IServiceOptionsTable table = BaseTemplateServiceConfigPage.OptionsTableFor(service, false, ServiceComponentForm.Modes.Overview, true);
 			table.EnforceAtLeastOneComponent = false;
 			table.SetServiceConfig(config.ServicePlanConfig.config);
 			foreach (ServiceComponentPlanConfigData component in config.ServiceComponentPlanConfigs)

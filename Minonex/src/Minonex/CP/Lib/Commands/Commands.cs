@@ -51,7 +51,7 @@ namespace Minonex.CP.Lib.Commands
 			{
 				string root = Globals.OrgAdminPath + "/";
 				CommandCollection commands = new CommandCollection();
-				commands.Add(new Command("list_users", "MSGID_234", root + "users/users_list.aspx", null));
+				commands.Add(new Command("list_users", "MSGID_234", root + "users/list.aspx", null));
 				commands.Add(new Command("add_user", "MSGID_1027", root + "users/add_user.aspx", null));
 				// As the users list offers it: only where the panel has services.
 				commands.Add(new Command("import_users", "MSGID_94", root + "users/import_users.aspx", Globals._HasServices));

@@ -1,0 +1,1 @@
+<%@ Page Inherits="Minonex.CP.ispadmin.email_templates.edit_template" %>

@@ -1,0 +1,1 @@
+<%@ Page Inherits="Minonex.CP.siteadmin.users.ViewUser" %>
